@@ -1,0 +1,9 @@
+public enum WQQuestStatus
+{
+	eWQQuestStatusNone = 0,
+	eWQQuestStatusUndiscovered,
+	eWQQuestStatusDiscovered,
+	eWQQuestStatusStarted,
+	eWQQuestStatusFailed,
+	eWQQuestStatusCompleted
+}

@@ -1,0 +1,19 @@
+public enum WQWarriorType
+{
+	eWQWarriorNone = 0,
+	eWQWarriorFirst = 1,
+
+	eWQWarriorNorseMarauder = 1,
+	eWQWarriorElfWaywatcher,
+	eWQWarriorDwarfIronbreaker,
+	eWQWarriorGreyWizard,
+	eWQWarriorDwarfTrollslayer,
+	eWQWarriorWarriorPriest,
+	eWQWarriorArchMage,
+	eWQWarriorBrightWizard,
+	eWQWarriorShadowWarrior,
+	eWQWarriorOgreIrongut,
+	eWQWarriorWitchHunter,
+	
+	eWQWarriorMax
+};

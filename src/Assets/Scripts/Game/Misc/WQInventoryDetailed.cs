@@ -1,0 +1,4 @@
+public interface WQInventoryDetailedDelegate
+{
+	void onItemSelected(int itemID);
+}

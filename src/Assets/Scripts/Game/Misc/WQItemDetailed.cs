@@ -1,0 +1,4 @@
+public interface WQItemDetailedDelegate
+{
+	void onItemSelected(int itemID);
+}

@@ -1,0 +1,4 @@
+public interface WQLocationPanelDelegate
+{
+	void onLocationPressed(WQSettlementLocation locationID);
+}

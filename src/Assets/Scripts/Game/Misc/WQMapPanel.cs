@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public enum WQMapLocationTypes
+{
+	eWQLocationtypeNone,
+	
+	eWQLocationTypeVillage,
+	eWQLocationTypeTown,
+	eWQLocationTypeCity,
+
+	eWQLocationTypeWhiteDungeon,
+	eWQLocationTypeRedDungeon,
+	eWQLocationTypeBlackDungeon,
+	eWQLocationTypeBlueDungeon
+}

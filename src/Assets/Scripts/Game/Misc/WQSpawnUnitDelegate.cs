@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface WQSpawnUnitDelegate
+{
+	void onContinueTapped();
+}

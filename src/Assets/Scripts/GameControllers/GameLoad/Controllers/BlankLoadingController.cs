@@ -1,0 +1,4 @@
+public class BlankLoadingController : GameLoadController {
+    public BlankLoadingController() {
+    }
+}

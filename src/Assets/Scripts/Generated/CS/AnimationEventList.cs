@@ -1,0 +1,2 @@
+public class AnimationEventList : ListHelper<AnimationEvent> {
+}

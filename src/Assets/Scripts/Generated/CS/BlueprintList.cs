@@ -1,0 +1,2 @@
+public class BlueprintList : ListHelper<Blueprint> {
+}

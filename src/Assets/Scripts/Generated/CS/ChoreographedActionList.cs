@@ -1,0 +1,2 @@
+public class ChoreographedActionList : ListHelper<IChoreographedAction> {
+}

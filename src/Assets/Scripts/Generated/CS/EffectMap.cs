@@ -1,0 +1,4 @@
+using System.Collections.Generic;
+
+public class EffectMap : Dictionary<string, Effect> {
+}

@@ -1,0 +1,4 @@
+using System.Collections.Generic;
+
+public class ItemTemplateMap : Dictionary<int, ItemTemplate> {
+}

@@ -1,0 +1,2 @@
+public class JournalEntryList : ListHelper<JournalEntry> {
+}

@@ -1,0 +1,5 @@
+using System.Collections.Generic;
+using ELROREL;
+
+public class LayerList : List<RenderableLayer> {
+}

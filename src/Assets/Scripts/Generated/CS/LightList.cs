@@ -1,0 +1,4 @@
+using ELROREL;
+
+public class LightList : ListHelper<Light> {
+}

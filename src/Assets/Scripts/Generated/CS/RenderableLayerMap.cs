@@ -1,0 +1,5 @@
+using System.Collections.Generic;
+using ELROREL;
+
+public class RenderableLayerMap : Dictionary<string, RenderableLayer> {
+}

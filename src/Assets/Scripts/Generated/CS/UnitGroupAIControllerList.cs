@@ -1,0 +1,2 @@
+public class UnitGroupAIControllerList : ListHelper<UnitGroupAIController> {
+}

@@ -1,0 +1,2 @@
+public class UnitList : ListHelper<Unit> {
+}

@@ -1,0 +1,2 @@
+public class UnitTalentList : ListHelper<IUnitTalent> {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NGUIButtonCallback : MonoBehaviour
+{
+	public string onPressedCallback;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ItemRarity : MonoBehaviour {
+    public Rarity rarity;
+
+    public ItemRarity() {
+    }
+}

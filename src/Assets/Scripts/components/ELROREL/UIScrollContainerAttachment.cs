@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIScrollContainerAttachment : MonoBehaviour
+{
+	public ELROREL.UIScrollView scrollView;
+	
+	private void OnClick()
+	{
+		scrollView.onClick();
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum WQMagicType{
+	eWQMagicTypeNone = 0,
+	eWQMagicTypeOffensive,
+	eWQMagicTypeDefensive,
+	eWQMagicTypeBlessed,
+	eWQMagicTypeWinds,
+	eWQMagicTypeFaith,
+	eWQMagicTypeCategoryLast
+}

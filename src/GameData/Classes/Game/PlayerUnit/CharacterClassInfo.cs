@@ -1,0 +1,21 @@
+public enum eCharacterProperty
+{
+	eMovement,
+	eWeaponSkill,
+	eBallisticSkill,
+	eStrength,
+	eDamageDice,
+	eToughness,
+	eMaxWounds,
+	eInitiative,
+	eAttacks,
+	eLuck,
+	eWillpower,
+	eWisdom,
+	eUnpin,
+	eRangedAttacks,
+	eHitModifier,
+	eRangedHitModifier,
+	eStrengthBaseDamage,
+	eCharacterPropertyLast
+};

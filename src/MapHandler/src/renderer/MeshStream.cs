@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+public class MeshStream
+{
+	public MeshStream()
+	{
+	}
+	
+	public virtual void Dispose()
+	{
+	}
+}

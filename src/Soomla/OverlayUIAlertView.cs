@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class OverlayUIAlertView : OverlayMessageBox
+{
+	public override void gameUpdate (float timeStep) {
+		if(m_displaying){
+			OverlayManager.it().showComponent(OverlayComponentType.eOverlayUIAlertView);
+		}
+	}
+}

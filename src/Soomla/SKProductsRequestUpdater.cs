@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SKProductsRequestUpdater : MonoBehaviour
+{
+	public SKProductsRequest request;
+	void Update()
+	{
+		request.update();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Soomla.Store;
+
+public class SKProductsResponse
+{
+	public NSMutableArray products;
+}

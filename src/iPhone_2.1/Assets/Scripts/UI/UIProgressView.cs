@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIProgressView : UIView
+{
+    public float progress;
+
+    public UIProgressView()
+    {
+
+    }
+}
