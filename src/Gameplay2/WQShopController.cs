@@ -1,5 +1,4 @@
 using System;
-using RGROSettings;
 using ExtensionMethods;
 
 public class WQShopController : UIViewController, WQShopViewDelegate

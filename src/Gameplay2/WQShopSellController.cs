@@ -1,4 +1,3 @@
-using RGROSettings;
 using ExtensionMethods;
 
 public class WQShopSellController : WQShopViewController, UITableViewDataSource, UITableViewDelegate

@@ -1,4 +1,3 @@
-using RGROSettings;
 
 public class WQShopViewController : UIViewController
 {

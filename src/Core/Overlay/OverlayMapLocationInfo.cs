@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using WorldQuesting;
 
 /**
  * This overlay shows different pieces of information related to a location. It is focused on settlements and

@@ -1,6 +1,5 @@
 using System;
 using ELROREL;
-using QuaraRa;
 
 public class MetaGameStateArrivedEvent : IMetaGameState
 {

@@ -1,6 +1,5 @@
 using System;
 using ELROREL;
-using QuaraRa;
 using ExtensionMethods;
 
 public class MetaGameStateDropLocation : IMetaGameState

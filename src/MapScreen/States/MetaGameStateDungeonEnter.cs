@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ELROREL;
-using QuaraRa;
 using ExtensionMethods;
 using Parse;
 

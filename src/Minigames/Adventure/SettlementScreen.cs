@@ -1,6 +1,4 @@
 using ELROREL;
-using QuaraRa.WiredEngine;
-using QuaraRa.WiredEngine.Graphics;
 using UnityEngine;
 
 public class SettlementScreen : RGSingleton

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using WQ.ExtensionMethods;
+using ExtensionMethods;
 
 public class OverlayPowerPhase: OverlayComponent
 {	

@@ -1,5 +1,5 @@
 using UnityEngine;
-using WQ.ExtensionMethods;
+using ExtensionMethods;
 using ELROREL;
 
 public class OverlayTutorialBanner: OverlayComponent

@@ -1,5 +1,5 @@
 using UnityEngine;
-using WQ.ExtensionMethods;
+using ExtensionMethods;
 
 public class OverlayWalletCounter: OverlayComponent
 {

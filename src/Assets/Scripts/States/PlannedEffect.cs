@@ -1,4 +1,3 @@
-using ProdigalEngine;
 
 public class PlannedEffect
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SynoRix.BririVia;
 
 public class OverlayTalent : OverlayComponent
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ELROREL;
-using SynoRix.BririVia;
 
 public class OverlayTurnCounter : OverlayComponent {
 	private UILabel m_turnsRemaining;

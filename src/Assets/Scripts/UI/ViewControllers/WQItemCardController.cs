@@ -1,4 +1,3 @@
-using ObjCStructsAndEnums;
 using UnityEngine;
 
 public class WQItemCardController : UIViewController

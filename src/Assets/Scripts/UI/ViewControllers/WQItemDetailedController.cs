@@ -1,4 +1,3 @@
-using ObjCStructsAndEnums;
 
 public class WQItemDetailedController : UIViewController
 {

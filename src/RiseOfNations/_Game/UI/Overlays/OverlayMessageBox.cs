@@ -1,5 +1,4 @@
 using System;
-using RTSCore;
 using UnityEngine;
 using UIControlState = WQ.UIControlState;
 using UIEvent = WQ.UIEvent;

@@ -1,4 +1,3 @@
-using RTSCore;
 using UnityEngine;
 using UILabel = WQ.UILabel;
 using UIButton = WQ.UIButton;

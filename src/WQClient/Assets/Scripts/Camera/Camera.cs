@@ -1,9 +1,6 @@
 using System.Linq;
 using UnityEngine;
 
-using logging;
-using networking;
-using Pathfinding.Serialization.JsonFx;
 
 namespace ELROREL
 {

@@ -1,4 +1,3 @@
-using SkillInfoDataMethod;
 public static class GlobalMembersCharacterInventoryController
 {
 	public static WQWarriorType m_currentWarrior = new WQWarriorType();

@@ -1,6 +1,3 @@
-using SkillDataMethod;
-using SkillInfoDataMethod;
-using Extensions;
 public class AbilityViewController : UIViewController
 {
 	private ELROREL.UILabel m_requiredLevel;

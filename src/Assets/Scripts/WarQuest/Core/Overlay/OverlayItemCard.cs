@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using WorldQuesting;
 
 public class OverlayItemCard : OverlayComponent
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DPBase;
 
 public class RenderableInstanceLava : RenderableInstance
 {

@@ -1,0 +1,4 @@
+public static class TalentIDs
+{
+	public const int eTalentIDPoisoned = 32;
+}

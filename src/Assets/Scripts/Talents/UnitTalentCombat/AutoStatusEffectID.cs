@@ -1,0 +1,4 @@
+public static class AutoStatusEffectID
+{
+	public const int eFullyAware = 663;
+}

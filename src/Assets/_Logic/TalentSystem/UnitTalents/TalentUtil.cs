@@ -1,0 +1,9 @@
+public class TalentUtil
+{
+	public enum eEditorSQLCodes
+	{
+		NONE = 0,
+		TEXT,
+		BUFF_STACKED_EFFECT
+	}
+}

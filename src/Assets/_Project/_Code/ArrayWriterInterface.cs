@@ -1,0 +1,6 @@
+using System.Xml.Linq;
+
+public interface ArrayWriterInterface
+{
+	void write(XElement target);
+}

@@ -1,0 +1,5 @@
+public struct CGPoint
+{
+	public float x;
+	public float y;
+}

@@ -1,0 +1,7 @@
+public enum DictionaryValueType
+{
+	DictionaryValueTypeInt,
+	DictionaryValueTypeFloat,
+	DictionaryValueTypeBool,
+	DictionaryValueTypeString,
+}

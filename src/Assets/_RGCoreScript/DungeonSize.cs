@@ -1,0 +1,7 @@
+public enum DungeonSize
+{
+	eDungeonSmall = 0,
+	eDungeonMedium,
+	eDungeonLarge,
+	eDungeonUnknown
+}

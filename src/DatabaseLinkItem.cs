@@ -1,0 +1,8 @@
+public class DatabaseLinkItem
+{
+	public enum eDatabaseLinkItemType
+	{
+		eValue = 0,
+		eNumeric
+	}
+}

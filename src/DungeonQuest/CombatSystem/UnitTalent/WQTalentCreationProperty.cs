@@ -1,0 +1,6 @@
+public enum WQTalentCreationProperty
+{
+	eWQTalentCreationPropertyInt = 0,
+	eWQTalentCreationPropertyFloat,
+	eWQTalentCreationPropertyAnimation
+}

@@ -1,0 +1,4 @@
+public static class UnitPlayerType
+{
+	public const ePlayerType UnitPlayerTypeHero = ePlayerType.ePlayerLocal;
+}

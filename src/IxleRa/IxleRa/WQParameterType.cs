@@ -1,0 +1,6 @@
+public enum WQParameterType
+{
+	INT = 0,
+	FLOAT,
+	STRING
+}

@@ -1,0 +1,4 @@
+public static class PlayerType
+{
+	public const ePlayerType PlayerFriendlyType = ePlayerType.ePlayerLocal;
+}

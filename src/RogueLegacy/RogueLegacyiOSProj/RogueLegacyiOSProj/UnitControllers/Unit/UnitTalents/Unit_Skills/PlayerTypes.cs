@@ -1,0 +1,4 @@
+public static class PlayerTypes
+{
+	public const ePlayerType Human = ePlayerType.ePlayerLocal;
+}

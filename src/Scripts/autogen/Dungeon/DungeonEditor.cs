@@ -1,0 +1,8 @@
+public class DungeonEditor
+{
+	public enum ePropertyType
+	{
+		PropertyTypeInteger = 0,
+		PropertyTypeText
+	}
+}

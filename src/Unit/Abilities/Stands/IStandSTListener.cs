@@ -1,0 +1,4 @@
+public interface IStandSTListener
+{
+	void onStandEnteredNewTile();
+}

@@ -1,0 +1,6 @@
+public enum UnitTalentEditorValueType
+{
+	eUnitTalentEditorValueType_Int = 0,
+	eUnitTalentEditorValueType_Float,
+	eUnitTalentEditorValueType_String
+}

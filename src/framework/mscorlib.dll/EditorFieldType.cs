@@ -1,0 +1,5 @@
+public enum EditorFieldType
+{
+	NaturalNumber = 0,
+	RealDiceMaths
+}
