@@ -1,5 +1,6 @@
 using UnityEngine;
 using ELROREL;
+using ExtensionMethods;
 
 // New Content Flashers code
 public class NewContentFlashersView : UIView 

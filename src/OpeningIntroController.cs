@@ -1,5 +1,6 @@
 using UnityEngine;
 using ELROREL;
+using ExtensionMethods;
 
 public class OpeningIntroController : GameViewController 
 {

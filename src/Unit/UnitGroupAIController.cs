@@ -3,7 +3,6 @@ using System.Linq;
 using Parse;
 using Parse.Unity;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class UnitGroupAIController 
 {

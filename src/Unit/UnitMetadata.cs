@@ -2,7 +2,6 @@ using ExtensionMethods;
 using Parse;
 using Parse.Unity;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class UnitMetadata 
 {

@@ -25,6 +25,32 @@ namespace UnityEngine
 			get { return m_gameObject != null ? m_gameObject.transform : null; }
 		}
 
+		// Unity 4's shortcuts to the object's components.
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
+		}
+
+		public AudioSource audio
+		{
+			get { return GetComponent<AudioSource>(); }
+		}
+
+		public Camera camera
+		{
+			get { return GetComponent<Camera>(); }
+		}
+
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
+		public Renderer renderer
+		{
+			get { return GetComponent<Renderer>(); }
+		}
+
 		public override string name
 		{
 			get { return m_gameObject != null ? m_gameObject.name : base.name; }

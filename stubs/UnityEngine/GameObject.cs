@@ -50,6 +50,32 @@ namespace UnityEngine
 			get { return this; }
 		}
 
+		// Unity 4's shortcuts to the object's components.
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
+		}
+
+		public AudioSource audio
+		{
+			get { return GetComponent<AudioSource>(); }
+		}
+
+		public Camera camera
+		{
+			get { return GetComponent<Camera>(); }
+		}
+
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
+		public Renderer renderer
+		{
+			get { return GetComponent<Renderer>(); }
+		}
+
 		public string tag
 		{
 			get { return m_tag; }

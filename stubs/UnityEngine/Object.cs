@@ -112,9 +112,13 @@ namespace UnityEngine
 				go.transform.root.gameObject.m_dontDestroyOnLoad = true;
 		}
 
-		internal virtual void OnDestroyed()
+		// A copy with its own instance ID.
+		internal Object MemberwiseCopy()
 		{
-			m_destroyed = true;
+			Object copy = (Object)MemberwiseClone();
+			copy.m_instanceID = s_nextInstanceID++;
+			copy.m_destroyed = false;
+			return copy;
 		}
 
 		// Instantiate: clones a GameObject (with its children and components) or a component's GameObject.
@@ -170,12 +174,8 @@ namespace UnityEngine
 					found.Add(go);
 				foreach (Component c in go.m_components)
 				{
-					if (c.m_destroyed || !type.IsInstanceOfType(c))
-						continue;
-					Behaviour b = c as Behaviour;
-					if (b != null && !b.enabled)
-						continue;
-					found.Add(c);
+					if (!c.m_destroyed && type.IsInstanceOfType(c))
+						found.Add(c);
 				}
 			}
 			return found.ToArray();

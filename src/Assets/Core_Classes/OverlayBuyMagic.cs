@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ELROREL;
+using ExtensionMethods;
 
 public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelegate
 {

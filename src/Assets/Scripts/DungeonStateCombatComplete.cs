@@ -1,8 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 public class DungeonStateCombatComplete : DungeonState
 {

@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class InventoryFixedSize
 {
 	private string m_name;

@@ -8,7 +8,7 @@ using ExtensionMethods;
 
 public class IMetaGameStateRegistrar
 {
-    public IMetaGameStateRegistrar(string typeName, IMetaGameStateCreationFunction creationFunction, EditorExportFunction exportFunction, EditorImportFunction importFunction)
+    public IMetaGameStateRegistrar(string typeName, IMetaGameStateCreationFunction creationFunction, EditorExportFunction exportFunction = null, EditorImportFunction importFunction = null)
     {
 		MetaGameStateFactory.registerState(typeName, creationFunction, exportFunction, importFunction);
 	}

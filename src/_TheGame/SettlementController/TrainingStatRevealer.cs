@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class TrainingStatRevealer : UIView
 {
     private ELROREL.UILabel m_statName;//IBOutlet

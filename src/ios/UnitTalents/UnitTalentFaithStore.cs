@@ -3,7 +3,6 @@ using ExtensionMethods;
 using Parse;
 using UnityEngine;
 
-using UIColor = UnityEngine.Color;
 using UIView = UnityEngine.GameObject;
 using UIScreen = UnityEngine.Screen;
 

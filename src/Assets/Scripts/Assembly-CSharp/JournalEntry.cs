@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class JournalEntry
 {
     JournalEntry m_parent;

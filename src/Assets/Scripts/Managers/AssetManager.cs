@@ -21,6 +21,20 @@ public class AssetManager
     private int m_maxAssetIndex;
     private bool m_reactingToLowMemory;
 
+    public AssetManager()
+    {
+        meshBundles = new Dictionary<string, AssetBundle>();
+        meshPrefabs = new Dictionary<string, GameObject>();
+        meshNodeNames = new NSMutableDictionary();
+        pendingLoads = new Dictionary<string, PendingLoad>();
+        pendingLoadQueue = new List<PendingLoad>();
+        m_assets = new AssetHandle[(int)AnonymousEnum7.eMaxAssets];
+        for (int i = 0; i < m_assets.Length; ++i)
+        {
+            m_assets[i] = new AssetHandle();
+        }
+    }
+
     private abstract class PendingLoad
     {
         public string key;

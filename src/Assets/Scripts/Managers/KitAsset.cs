@@ -20,4 +20,24 @@ public static class GlobalMembersKitAsset
         }
     }
 
+	public static bool setFromString(out Vector4 target, string source)
+	{
+		target = new Vector4();
+		if (source == null)
+		{
+			return false;
+		}
+		string[] parts = source.Trim('{', '}', '(', ')', ' ').Split(new char[] { ',', ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i < parts.Length && i < 4; ++i)
+		{
+			float value;
+			if (!float.TryParse(parts[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+			{
+				return false;
+			}
+			target[i] = value;
+		}
+		return parts.Length == 4;
+	}
+
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ELROREL;
-using Material = WQ.Material;
+using Material = ELROREL.Material;
 
 // RenderableListEntry HEADER -----------------------------------------------------------------------------
 

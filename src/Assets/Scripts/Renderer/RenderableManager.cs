@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using UnityEngine;
 using ELROREL;
-using Material = WQ.Material;
+using Material = ELROREL.Material;
 
 // RenderableManager HEADER -------------------------------------------------------------------------------
 

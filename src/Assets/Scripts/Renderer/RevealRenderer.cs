@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using ELROREL;
+using Camera = UnityEngine.Camera;
 
 
 // Tool for applying discover effect to the screen ...

@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class QuestGenerationStatus
 {
 	private NSMutableDictionary m_savedQuests;

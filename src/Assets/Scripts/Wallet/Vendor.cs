@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class Vendor
 {
 	private Dice m_venderDice = null;

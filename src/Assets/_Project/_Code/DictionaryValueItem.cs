@@ -74,5 +74,6 @@ public class DictionaryValueItem : NSObject
 	public static explicit operator NSMutableArray(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSMutableArray)item.m_object; }
 	public static explicit operator NSMutableArray<int>(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSMutableArray<int>)item.m_object; }
 	public static explicit operator NSData(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSData)item.m_object; }
+	public static explicit operator NSValue(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : new NSValue(item.m_object); }
 	public static explicit operator NSDate(DictionaryValueItem item) { return (NSDate)item.m_object; }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Xml.Linq;
 
-public class NSObject : ArrayWriterInterface
+public class NSObject : ArrayWriterInterface, IConvertible
 {
 	public enum eNSObjectType
 	{
@@ -74,6 +74,25 @@ public class NSObject : ArrayWriterInterface
 	public override string ToString() { return m_object == null ? string.Empty : stringValue(); }
 
 	public void write(XElement target) { NSArray<object>.writeElement(target, m_object); }
+
+	// the wrapped value answers Convert.ToInt32(o) and the like
+	public TypeCode GetTypeCode() { return Convert.GetTypeCode(m_object); }
+	public bool ToBoolean(IFormatProvider provider) { return boolValue(); }
+	public byte ToByte(IFormatProvider provider) { return Convert.ToByte(m_object, provider); }
+	public char ToChar(IFormatProvider provider) { return Convert.ToChar(m_object, provider); }
+	public DateTime ToDateTime(IFormatProvider provider) { return Convert.ToDateTime(m_object, provider); }
+	public decimal ToDecimal(IFormatProvider provider) { return Convert.ToDecimal(m_object, provider); }
+	public double ToDouble(IFormatProvider provider) { return Convert.ToDouble(m_object, provider); }
+	public short ToInt16(IFormatProvider provider) { return Convert.ToInt16(m_object, provider); }
+	public int ToInt32(IFormatProvider provider) { return intValue(); }
+	public long ToInt64(IFormatProvider provider) { return Convert.ToInt64(m_object, provider); }
+	public sbyte ToSByte(IFormatProvider provider) { return Convert.ToSByte(m_object, provider); }
+	public float ToSingle(IFormatProvider provider) { return floatValue(); }
+	public string ToString(IFormatProvider provider) { return stringValue(); }
+	public object ToType(Type conversionType, IFormatProvider provider) { return Convert.ChangeType(m_object, conversionType, provider); }
+	public ushort ToUInt16(IFormatProvider provider) { return Convert.ToUInt16(m_object, provider); }
+	public uint ToUInt32(IFormatProvider provider) { return Convert.ToUInt32(m_object, provider); }
+	public ulong ToUInt64(IFormatProvider provider) { return Convert.ToUInt64(m_object, provider); }
 
 	public static explicit operator NSObject(bool b) { return new NSObject(b); }
 	public static explicit operator NSObject(int i) { return new NSObject(i); }

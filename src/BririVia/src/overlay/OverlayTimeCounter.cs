@@ -17,7 +17,7 @@ public class OverlayTimeCounter : OverlayComponent
 	public virtual void checkTimeCounterStatus()
 	{
 		NSMutableDictionary dungeonFolder = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder);
-		NSMutableDictionary timeCounter = dungeonFolder.objectForKey("time_counter") as NSMutableDictionary;
+		NSMutableDictionary timeCounter = dungeonFolder.objectForKey("time_counter").pointerValue() as NSMutableDictionary;
 		
 		if (timeCounter != null)
 		{

@@ -1,5 +1,6 @@
 using UnityEngine;
 using ELROREL;
+using ExtensionMethods;
 
 public class OverlayTurnCounter : OverlayComponent {
 	private UILabel m_turnsRemaining;
@@ -19,7 +20,7 @@ public class OverlayTurnCounter : OverlayComponent {
 
 	public virtual void checkTurnCounterStatus() {
 		NSMutableDictionary dungeonFolder = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder);
-		NSMutableDictionary turnCounter = dungeonFolder.objectForKey("turn_counter") as NSMutableDictionary;
+		NSMutableDictionary turnCounter = dungeonFolder.objectForKey("turn_counter").pointerValue() as NSMutableDictionary;
 
 		if (turnCounter != null) {
 			m_isCounting = true;

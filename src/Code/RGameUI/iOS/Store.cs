@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Text;
+using ExtensionMethods;
 
 public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
 {

@@ -111,7 +111,8 @@ public enum eDirection
 	eDirectionNW,
 	eDirectionDiagonalLast,
 
-	eDirectionLast = 8
+	eDirectionLast = 8,
+	eDirectionMax = 8
 }
 
 public enum eDoorside

@@ -1,4 +1,5 @@
 using System;
+using ExtensionMethods;
 
 public class UnitSkillWeb : IUnitSkillAttack
 {

@@ -1,4 +1,5 @@
 using ELROREL;
+using ExtensionMethods;
 
 
 public class OverlayGamesdayEnd : OverlayComponent

@@ -1,5 +1,6 @@
 using System;
 using ELROREL;
+using ExtensionMethods;
 
 
 public class OverlayMainMenu : OverlayComponent, MessageBoxDelegate, OverlayIAPDelegate

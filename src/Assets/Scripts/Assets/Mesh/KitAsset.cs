@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using ExtensionMethods;
 
 public class KitAsset : Asset
 {

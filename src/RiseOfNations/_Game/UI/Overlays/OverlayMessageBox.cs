@@ -1,17 +1,11 @@
 using System;
 using UnityEngine;
-using UIControlState = WQ.UIControlState;
-using UIEvent = WQ.UIEvent;
-using UILabel = WQ.UILabel;
-using UIButton = WQ.UIButton;
-using UIView = WQ.UIView;
-using UITableView = WQ.UITableView;
 
 public class OverlayMessageBox : OverlayComponent
 {
-    private NSArray<UIButton> m_buttonArray;
-    private UILabel m_titleLabel ;
-    private UILabel m_mainTextLabel;
+    private NSArray<ELROREL.UIButton> m_buttonArray;
+    private ELROREL.UILabel m_titleLabel ;
+    private ELROREL.UILabel m_mainTextLabel;
 
     protected bool m_prepared;
     protected bool m_displaying;
@@ -34,7 +28,7 @@ public class OverlayMessageBox : OverlayComponent
         m_mainTextLabel.setText(message.Trim());
         m_titleLabel.setText(title);
 
-        foreach (UIButton butt in m_buttonArray) 
+        foreach (ELROREL.UIButton butt in m_buttonArray) 
         {
             butt.setAlpha(0f);
         }
@@ -55,7 +49,7 @@ public class OverlayMessageBox : OverlayComponent
         m_mainTextLabel.setText(message.Trim());
         m_titleLabel.setText(title);
 
-        foreach (UIButton butt in m_buttonArray) 
+        foreach (ELROREL.UIButton butt in m_buttonArray) 
         {
             butt.setAlpha(0f);
         }
@@ -67,19 +61,19 @@ public class OverlayMessageBox : OverlayComponent
 
     public void updateButtonText(string title, eMessageBoxButtonIndex buttonIndex)
     {
-        UIButton button = m_buttonArray.objectAtIndex((int) buttonIndex);
+        ELROREL.UIButton button = m_buttonArray.objectAtIndex((int) buttonIndex);
         button.setTitleforState(title, UIControlState.Normal);
         button.setTitleforState(title, UIControlState.Highlighted);
     }
 
-    public UIButton getButton(eMessageBoxButtonIndex buttonIndex)
+    public ELROREL.UIButton getButton(eMessageBoxButtonIndex buttonIndex)
     {
         return m_buttonArray.objectAtIndex((int) buttonIndex);
     }
 
     public virtual void displayWithCenterButton(string title)
     {
-        UIButton button = m_buttonArray.objectAtIndex((int) eMessageBoxButtonIndex.eMessageBoxButtonIndexCenter);
+        ELROREL.UIButton button = m_buttonArray.objectAtIndex((int) eMessageBoxButtonIndex.eMessageBoxButtonIndexCenter);
         button.setAlpha(1.0f);
         button.setTitleforState(title, UIControlState.Normal);
         button.setTitleforState(title, UIControlState.Highlighted);
@@ -98,12 +92,12 @@ public class OverlayMessageBox : OverlayComponent
             return;
         }
 
-        UIButton rightButton = m_buttonArray.objectAtIndex((int) eMessageBoxButtonIndex.eMessageBoxButtonIndexRight);
+        ELROREL.UIButton rightButton = m_buttonArray.objectAtIndex((int) eMessageBoxButtonIndex.eMessageBoxButtonIndexRight);
         rightButton.setAlpha(1.0f);
         rightButton.setTitleforState(rightTitle, UIControlState.Normal);
         rightButton.setTitleforState(rightTitle, UIControlState.Highlighted);
 
-        UIButton leftButton = m_buttonArray.objectAtIndex((int) eMessageBoxButtonIndex.eMessageBoxButtonIndexLeft);
+        ELROREL.UIButton leftButton = m_buttonArray.objectAtIndex((int) eMessageBoxButtonIndex.eMessageBoxButtonIndexLeft);
         leftButton.setAlpha(1.0f);
         leftButton.setTitleforState(leftTitle, UIControlState.Normal);
         leftButton.setTitleforState(leftTitle, UIControlState.Highlighted);
@@ -134,7 +128,7 @@ public class OverlayMessageBox : OverlayComponent
     {
         m_displaying = false;
         m_prepared = false;
-        var button = (UIButton) sender;
+        var button = (ELROREL.UIButton) sender;
 
         if (m_delegate != null)
         {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using UILabel = WQ.UILabel;
-using UIButton = WQ.UIButton;
-using UIView = WQ.UIView;
 
 public class OverlayMessageBoxPortrait : OverlayMessageBox
 {

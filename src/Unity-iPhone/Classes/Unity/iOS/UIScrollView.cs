@@ -96,7 +96,7 @@ namespace ELROREL
             unityScrollView.GetComponent<UIScrollViewAttachment>().scrollEndFlagged = true;
         }
 
-        public override UIView initWithFrame(ELROREL.CGRect f)
+        public override UIView initWithFrame(CGRect f)
         {
             unityPanel = new GameObject().AddComponent<UIPanel>();
 			unityPanel.gameObject.layer = LayerMask.NameToLayer("UI");

@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class EventViewSelectGold : EventView
 {
     public ELROREL.UILabel m_caption;

@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class MonsterGroupInstance
 {
     public int m_csid;

@@ -1,3 +1,4 @@
+using ExtensionMethods;
 public class MapLocationType {
 	public MapLocationType(NSDictionary dictionary) {
 		m_name = StringFunctions.initWithString(DravoNia.GetLocalisedString((string)dictionary.objectForKey("name")));

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ExtensionMethods;
 
 public class MapSpline {
 	public MapSpline(int index) {

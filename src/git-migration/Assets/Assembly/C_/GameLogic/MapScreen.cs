@@ -1,4 +1,5 @@
 using UnityEngine;
+using ExtensionMethods;
 
 public class MapScreen : RGSingleton {
 	public static int s_refCount;

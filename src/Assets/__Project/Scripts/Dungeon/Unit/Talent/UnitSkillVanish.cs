@@ -1,4 +1,5 @@
 using UnityEngine;
+using ExtensionMethods;
 
 public class UnitSkillVanish : IUnitSkillWithTarget
 {

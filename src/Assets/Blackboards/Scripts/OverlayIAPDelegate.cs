@@ -1,0 +1,4 @@
+public interface OverlayIAPDelegate
+{
+	void onIAPFinished();
+}

@@ -1,0 +1,6 @@
+// GameKit's delivery modes for match data
+public enum GKMatchSendData
+{
+	GKMatchSendDataReliable = 0,
+	GKMatchSendDataUnreliable
+}

@@ -1,0 +1,4 @@
+public interface OverlayChangeNameDelegate
+{
+	void onChangeNameFinished();
+}

@@ -1,0 +1,5 @@
+public enum GameOrientation
+{
+	eGameOrientationLandscape = 0,
+	eGameOrientationPortrait
+}

@@ -1,0 +1,6 @@
+public struct SaveGame
+{
+	public bool empty;
+	public string name;
+	public int level;
+}

@@ -1,0 +1,7 @@
+public class BoardColourAsset : Asset
+{
+	public BoardColourAsset(AssetInit init)
+		: base(init)
+	{
+	}
+}

@@ -1,0 +1,7 @@
+public class BoardColourHandle : AssetHandle
+{
+	public BoardColourHandle(AssetHandleData data)
+		: base(data)
+	{
+	}
+}

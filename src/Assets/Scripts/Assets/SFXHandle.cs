@@ -1,0 +1,7 @@
+public class SFXHandle : AssetHandle
+{
+	public SFXHandle(AssetHandleData data)
+		: base(data)
+	{
+	}
+}

@@ -1,0 +1,4 @@
+public static class EMetaGameActorType
+{
+	public const MetaGameAction MetaGameActor_Base = MetaGameAction.eMetaGameActionBasic;
+}

@@ -1,0 +1,8 @@
+public enum VertexType
+{
+	eVertexPosition = 0,
+	eVertexNormal,
+	eVertexTexCoord,
+	eVertexColour,
+	eVertexTypeLast
+}

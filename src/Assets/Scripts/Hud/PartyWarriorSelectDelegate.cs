@@ -1,0 +1,6 @@
+public interface PartyWarriorSelectDelegate
+{
+	void onSelected(WQWarriorType warriorType);
+	void onSelectedButNotInParty(WQWarriorType warriorType);
+	void onSelectedButNotUnlocked(WQWarriorType warriorType);
+}

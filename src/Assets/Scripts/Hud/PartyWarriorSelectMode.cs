@@ -1,0 +1,5 @@
+public enum PartyWarriorSelectMode
+{
+	ePartySelectMode = 0,
+	eAdventurersGuildMode,
+}

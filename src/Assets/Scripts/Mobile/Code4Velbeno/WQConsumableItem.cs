@@ -1,0 +1,4 @@
+public enum WQConsumableItem
+{
+	eWQConsumableItemRepairHammer = 1,
+}

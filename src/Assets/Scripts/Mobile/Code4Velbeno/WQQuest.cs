@@ -1,0 +1,5 @@
+public enum WQQuest
+{
+	eWQQuestFirstQ06 = 6,
+	eWQQuestWarriorPriestQ07 = 7,
+}

@@ -1,0 +1,9 @@
+public enum OverlayAnimation
+{
+	eOverlayAnimationNone = 0,
+	eOverlayAnimationFade,
+	eOverlayAnimationSlideFromBottom,
+	eOverlayAnimationSlideFromLeft,
+	eOverlayAnimationSlideFromRight,
+	eOverlayAnimationSlideFromTop
+}

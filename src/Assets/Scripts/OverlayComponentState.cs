@@ -1,0 +1,9 @@
+public enum OverlayComponentState
+{
+	eOverlayComponentReadyToShow = 0,
+	eOverlayComponentTransitionToShow,
+	eOverlayComponentShowing,
+	eOverlayComponentTransitionToHide,
+	eOverlayComponentReadyToHide,
+	eOverlayComponentHidden
+}

@@ -1,0 +1,6 @@
+public enum DragState
+{
+	eDragStateIdle = 0,
+	eDragStateItemTouched,
+	eDragStateItemDragging
+}

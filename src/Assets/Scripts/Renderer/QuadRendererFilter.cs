@@ -1,0 +1,5 @@
+public enum QuadRendererFilter
+{
+	eQuadPoint = 0,
+	eQuadBilinear
+}

@@ -1,0 +1,9 @@
+public enum RenderingMode
+{
+	eRenderingModeStandard = 0,
+	eRenderingModeGBuffer,
+	eRenderingModeSelectablePicking,
+	eRenderingModeLast,
+
+	eRenderingModeDefault = eRenderingModeStandard
+}

@@ -1,0 +1,8 @@
+public enum GameDeviceOrientation
+{
+	eDeviceOrientationNone = -1,
+	eGameDeviceOrientationUnknown = 0,
+	eGameDeviceOrientationPortraitUpsideDown,
+	eGameDeviceOrientationLandscapeLeft,
+	eGameDeviceOrientationLandscapeRight
+}

@@ -1,0 +1,5 @@
+public enum GameInterfaceOrientation
+{
+	eGameInterfaceOrientationLandscapeLeft = 0,
+	eGameInterfaceOrientationLandscapeRight
+}

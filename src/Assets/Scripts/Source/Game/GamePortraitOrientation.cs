@@ -1,0 +1,6 @@
+public enum GamePortraitOrientation
+{
+	eGamePortraitUnknown = 0,
+	eGamePortraitNormal,
+	eGamePortraitInverted
+}

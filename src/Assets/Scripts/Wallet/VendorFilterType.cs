@@ -1,0 +1,6 @@
+public enum VendorFilterType
+{
+	eVendorFilterNone = 0,
+	eVendorFilterWarrior,
+	eVendorFilterItemType,
+}

@@ -1,0 +1,5 @@
+public enum VendorSortType
+{
+	eVendorSortQuality = 0,
+	eVendorSortGoldValue,
+}

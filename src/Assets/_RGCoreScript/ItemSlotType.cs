@@ -1,0 +1,7 @@
+public enum ItemSlotType
+{
+	eItemSlotAll = 0,
+	eItemSlotGreenOnly,
+	eItemSlotBlueOnly,
+	eItemSlotOrangeOnly,
+}

@@ -1,0 +1,12 @@
+public enum WQDenizen
+{
+	eWQDenizenNone = 0,
+
+	eWQDenizenFirst = 1,
+	eWQDenizenOrcsGoblins,
+	eWQDenizenSkaven,
+	eWQDenizenSkeletonsNecromancer,
+	eWQDenizenZombiesVampires,
+
+	eWQDenizenLast
+}

@@ -1,0 +1,4 @@
+public static class AKUIUserInterfaceIdiom
+{
+	public const TargetIdiom AKUIUserInterfaceIdiomPad = TargetIdiom.iPad;
+}

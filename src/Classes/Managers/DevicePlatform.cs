@@ -1,0 +1,6 @@
+public enum DevicePlatform
+{
+	LowEndMobile = 0,
+	HighEndMobile,
+	Desktop
+}

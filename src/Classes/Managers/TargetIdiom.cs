@@ -1,0 +1,5 @@
+public enum TargetIdiom
+{
+	iPhone = 0,
+	iPad
+}

@@ -1,0 +1,5 @@
+// UIKit's name for the idiom DeviceSettings answers
+public static class UIUserInterfaceIdiom
+{
+	public const TargetIdiom Phone = TargetIdiom.iPhone;
+}

@@ -1,0 +1,4 @@
+public static class eUserInterfaceIdiom
+{
+	public const TargetIdiom PAD = TargetIdiom.iPad;
+}

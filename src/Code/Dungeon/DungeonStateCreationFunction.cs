@@ -1,0 +1,1 @@
+public delegate DungeonState DungeonStateCreationFunction(NSMutableDictionary dict);

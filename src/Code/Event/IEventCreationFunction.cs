@@ -1,0 +1,1 @@
+public delegate IEvent IEventCreationFunction(NSMutableDictionary dictionary);

@@ -1,0 +1,1 @@
+public delegate IUnitState IUnitStateCreationFunction(NSMutableDictionary dictionary);

@@ -1,0 +1,1 @@
+public delegate IUnitTalent IUnitTalentCreationFunction(NSMutableDictionary dictionary);

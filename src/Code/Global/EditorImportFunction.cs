@@ -1,0 +1,1 @@
+public delegate NSMutableDictionary EditorImportFunction(string typeIdentifier, NSMutableDictionary sql);

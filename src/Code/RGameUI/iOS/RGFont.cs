@@ -1,0 +1,7 @@
+// indices into GlobalMembersRGLabel.s_fontNames
+public enum RGFont
+{
+	eRGFontJSLAncient = 0,
+	eRGFontCaslon,
+	eRGFontBody
+}

@@ -1,0 +1,6 @@
+public interface StoreDelegate
+{
+	void onProductDataReceived();
+	void onProductDataFailed();
+	void onTransactionFinished();
+}

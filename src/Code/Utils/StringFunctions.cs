@@ -1,0 +1,7 @@
+public static class StringFunctions
+{
+	public static string initWithString(this string source)
+	{
+		return source;
+	}
+}

@@ -1,0 +1,6 @@
+public enum RumourType
+{
+	eRumourTypeFirst = 0,
+	eRumourLegendaryItem,
+	eRumourRescue,
+}

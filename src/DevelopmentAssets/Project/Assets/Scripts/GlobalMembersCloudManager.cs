@@ -1,0 +1,4 @@
+public static class GlobalMembersCloudManager
+{
+	public static CloudManager s_singleton = null;
+}

@@ -1,0 +1,6 @@
+public enum ShopMode
+{
+	eShopModeBuy = 0,
+	eShopModeSell,
+	eShopModeBuyBack,
+}

@@ -1,0 +1,6 @@
+public enum BlueQuestState
+{
+	eBlueQuestUndiscovered = 0,
+	eBlueQuestDiscovered,
+	eBlueQuestOutOfTime,
+}

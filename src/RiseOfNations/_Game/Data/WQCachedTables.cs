@@ -1,0 +1,6 @@
+public enum WQCachedTables
+{
+	eWQTableEquipType,
+	eWQTableEquipTypeSlot1,
+	eWQTableImage,
+}

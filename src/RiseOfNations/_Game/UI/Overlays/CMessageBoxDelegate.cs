@@ -1,0 +1,4 @@
+public interface CMessageBoxDelegate
+{
+	void onMessageBoxButtonSelected(eMessageBoxButtonIndex button);
+}

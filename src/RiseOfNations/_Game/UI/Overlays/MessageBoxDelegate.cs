@@ -1,0 +1,4 @@
+public interface MessageBoxDelegate
+{
+	void onMessageBoxButtonSelected(eMessageBoxButtonIndex button);
+}

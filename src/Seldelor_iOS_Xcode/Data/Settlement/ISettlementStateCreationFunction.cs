@@ -1,0 +1,1 @@
+public delegate ISettlementState ISettlementStateCreationFunction(NSMutableDictionary dictionary);

@@ -1,0 +1,1 @@
+public delegate IChoreographedAction IChoreographedActionCreationFunction(NSMutableDictionary dictionary);

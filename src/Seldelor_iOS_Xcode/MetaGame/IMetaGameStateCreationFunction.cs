@@ -1,0 +1,1 @@
+public delegate IMetaGameState IMetaGameStateCreationFunction(NSMutableDictionary dictionary);

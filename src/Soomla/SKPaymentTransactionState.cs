@@ -1,0 +1,8 @@
+public enum SKPaymentTransactionState
+{
+	Purchasing = 0,
+	Purchased,
+	Failed,
+	Restored,
+	Cancelled
+}

@@ -1,0 +1,6 @@
+public enum NSTextAlignment
+{
+	Left = 0,
+	Center,
+	Right
+}

@@ -1,0 +1,4 @@
+public enum UIControlEvent
+{
+	TouchUpInside = 64
+}

@@ -1,0 +1,9 @@
+public enum UIGestureRecognizerState
+{
+	Possible = 0,
+	Began,
+	Changed,
+	Ended,
+	Cancelled,
+	Failed
+}

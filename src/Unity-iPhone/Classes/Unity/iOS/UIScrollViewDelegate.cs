@@ -1,0 +1,5 @@
+public interface UIScrollViewDelegate
+{
+	void scrollViewClicked();
+	void scrollViewDidEndDecelerating(ELROREL.UIScrollView scrollView);
+}

@@ -1,0 +1,4 @@
+public enum UITableViewCellSelectionStyle
+{
+	None = 0
+}

@@ -1,0 +1,4 @@
+public enum UITableViewCellStyle
+{
+	Default = 0
+}

@@ -1,0 +1,7 @@
+public enum UITableViewScrollPosition
+{
+	None = 0,
+	Top,
+	Middle,
+	Bottom
+}

@@ -1,0 +1,4 @@
+public enum UIViewContentMode
+{
+	ScaleToFill = 0
+}

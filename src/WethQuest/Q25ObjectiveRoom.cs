@@ -1,0 +1,8 @@
+public enum Q25ObjectiveRoom
+{
+	eQ25Fire = 0,
+	eQ25Ice,
+	eQ25Lair,
+
+	eNumValues
+}

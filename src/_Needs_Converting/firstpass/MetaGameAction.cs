@@ -1,0 +1,5 @@
+public enum MetaGameAction
+{
+	eMetaGameActionBasic = 0,
+	eMetaGameBasic = eMetaGameActionBasic,
+}

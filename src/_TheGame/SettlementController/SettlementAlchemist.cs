@@ -1,0 +1,7 @@
+public class SettlementAlchemist : SettlementLocationController
+{
+	public override WQSettlementLocation getSettlementLocationID()
+	{
+		return WQSettlementLocation.eWQSettlementLocationAlchemist;
+	}
+}

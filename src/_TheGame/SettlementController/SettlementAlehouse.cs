@@ -1,0 +1,7 @@
+public class SettlementAlehouse : SettlementLocationController
+{
+	public override WQSettlementLocation getSettlementLocationID()
+	{
+		return WQSettlementLocation.eWQSettlementLocationAlehouse;
+	}
+}

@@ -1,0 +1,7 @@
+public class SettlementRunesmith : SettlementLocationController
+{
+	public override WQSettlementLocation getSettlementLocationID()
+	{
+		return WQSettlementLocation.eWQSettlementLocationDwarfRunesmith;
+	}
+}

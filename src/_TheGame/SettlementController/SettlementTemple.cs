@@ -1,0 +1,7 @@
+public class SettlementTemple : SettlementLocationController
+{
+	public override WQSettlementLocation getSettlementLocationID()
+	{
+		return WQSettlementLocation.eWQSettlementLocationTemple;
+	}
+}

@@ -1,0 +1,7 @@
+public class SettlementTempleOfSigmar : SettlementLocationController
+{
+	public override WQSettlementLocation getSettlementLocationID()
+	{
+		return WQSettlementLocation.eWQSettlementLocationTempleOfSigmar;
+	}
+}

@@ -1,0 +1,4 @@
+public interface UnitCellDelegate
+{
+	void onRetirePressed(WQWarriorType warriorType);
+}

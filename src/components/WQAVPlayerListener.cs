@@ -1,0 +1,4 @@
+public interface WQAVPlayerListener
+{
+	void onPlayerFinished();
+}

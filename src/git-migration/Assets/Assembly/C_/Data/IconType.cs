@@ -1,0 +1,6 @@
+public enum IconType
+{
+	eOrcsGoblinIcons = 0,
+	eAverlandIcons,
+	eSkavenIcons,
+}

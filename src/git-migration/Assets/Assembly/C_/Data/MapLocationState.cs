@@ -1,0 +1,9 @@
+public enum MapLocationState
+{
+	eMapLocationNone = 0,
+	eMapLocationDisabled,
+	eMapLocationTransitionToVisible,
+	eMapLocationVisible,
+	eMapLocationHighlighted,
+	eMapLocationTransitionToDisabled,
+}

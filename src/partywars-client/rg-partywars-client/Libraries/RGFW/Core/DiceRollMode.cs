@@ -1,0 +1,6 @@
+public enum DiceRollMode
+{
+	eDiceRollResult,
+	eDiceRollMinimum,
+	eDiceRollMaximum,
+}

@@ -1,0 +1,6 @@
+public enum MapLocationStatus
+{
+	eMapLocationUndiscovered = 0,
+	eMapLocationDiscovered,
+	eMapLocationInvisible,
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Android Native plugin (Google Play services): not signed in, answers as with no account.
+public class GP_SpanshotLoadResult : GooglePlayResult
+{
+	public GP_Snapshot Snapshot;
+
+	public GP_SpanshotLoadResult(GP_GamesStatusCodes code) : base(code)
+	{
+	}
+}

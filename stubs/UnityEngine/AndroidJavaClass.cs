@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+namespace UnityEngine
+{
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className)
+		{
+		}
+	}
+}

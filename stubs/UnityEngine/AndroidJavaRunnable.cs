@@ -1,0 +1,5 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+namespace UnityEngine
+{
+	public delegate void AndroidJavaRunnable();
+}

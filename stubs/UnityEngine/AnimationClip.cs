@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+namespace UnityEngine
+{
+	public class AnimationClip : Object
+	{
+		public float length;
+	}
+}

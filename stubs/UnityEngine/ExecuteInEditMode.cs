@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+namespace UnityEngine
+{
+	public enum LightType
+	{
+		Spot = 0,
+		Directional = 1,
+		Point = 2,
+		Area = 3
+	}
+}

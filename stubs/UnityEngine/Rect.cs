@@ -1,0 +1,114 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		float m_XMin;
+		float m_YMin;
+		float m_Width;
+		float m_Height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			m_XMin = x;
+			m_YMin = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		public Rect(Vector2 position, Vector2 size)
+		{
+			m_XMin = position.x;
+			m_YMin = position.y;
+			m_Width = size.x;
+			m_Height = size.y;
+		}
+
+		public float x { get { return m_XMin; } set { m_XMin = value; } }
+		public float y { get { return m_YMin; } set { m_YMin = value; } }
+		public float width { get { return m_Width; } set { m_Width = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+
+		public float xMin
+		{
+			get { return m_XMin; }
+			set { float old = xMax; m_XMin = value; m_Width = old - m_XMin; }
+		}
+
+		public float yMin
+		{
+			get { return m_YMin; }
+			set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; }
+		}
+
+		public float xMax
+		{
+			get { return m_Width + m_XMin; }
+			set { m_Width = value - m_XMin; }
+		}
+
+		public float yMax
+		{
+			get { return m_Height + m_YMin; }
+			set { m_Height = value - m_YMin; }
+		}
+
+		public Vector2 position
+		{
+			get { return new Vector2(m_XMin, m_YMin); }
+			set { m_XMin = value.x; m_YMin = value.y; }
+		}
+
+		public Vector2 size
+		{
+			get { return new Vector2(m_Width, m_Height); }
+			set { m_Width = value.x; m_Height = value.y; }
+		}
+
+		public Vector2 center
+		{
+			get { return new Vector2(m_XMin + m_Width / 2.0f, m_YMin + m_Height / 2.0f); }
+			set { m_XMin = value.x - m_Width / 2.0f; m_YMin = value.y - m_Height / 2.0f; }
+		}
+
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			return Contains(new Vector2(point.x, point.y));
+		}
+
+		public bool Overlaps(Rect other)
+		{
+			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+		}
+
+		public static bool operator ==(Rect lhs, Rect rhs)
+		{
+			return lhs.m_XMin == rhs.m_XMin && lhs.m_YMin == rhs.m_YMin && lhs.m_Width == rhs.m_Width && lhs.m_Height == rhs.m_Height;
+		}
+
+		public static bool operator !=(Rect lhs, Rect rhs)
+		{
+			return !(lhs == rhs);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Rect && this == (Rect)other;
+		}
+
+		public override int GetHashCode()
+		{
+			return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
+namespace UnityEngine
+{
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+	}
+}
