@@ -68,4 +68,7 @@ public class UIPanel : UIRect
 		int finalHeight = Mathf.Max(Mathf.FloorToInt(height + 0.5f), 2);
 		mClipRange = new Vector4(Mathf.Floor(x + 0.5f), Mathf.Floor(y + 0.5f), finalWidth, finalHeight);
 	}
+
+	// Nothing is drawn, so there are no draw calls to rebuild.
+	public void Refresh() { }
 }

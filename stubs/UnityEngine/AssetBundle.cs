@@ -1,22 +1,37 @@
 // Stand-in for the Unity engine (UnityEngine): state only, renders nothing.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
-	// The bundles hold art (meshes): each asset loads as a blank placeholder of the type asked for.
+	// The bundles hold art (models): each asset loads as a blank placeholder, a model as an empty GameObject template.
 	public class AssetBundle : Object
 	{
+		Dictionary<string, Object> m_loaded = new Dictionary<string, Object>();
+
 		internal AssetBundle(string url)
 		{
 			name = url == null ? "" : Path.GetFileNameWithoutExtension(url);
 		}
 
+		public Object Load(string name)
+		{
+			return Load(name, typeof(GameObject));
+		}
+
 		public Object Load(string name, Type type)
 		{
-			if (type == typeof(GameObject))
-				return new GameObject(name, true);
-			return Resources.Placeholder(type, name);
+			string key = type.FullName + ":" + name;
+			Object asset;
+			if (m_loaded.TryGetValue(key, out asset))
+				return asset;
+			if (type == typeof(GameObject) || type == typeof(Object))
+				asset = new GameObject(name, true);
+			else
+				asset = Resources.Placeholder(type, name);
+			m_loaded[key] = asset;
+			return asset;
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

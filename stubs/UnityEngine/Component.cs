@@ -84,11 +84,6 @@ namespace UnityEngine
 			return m_gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(string type)
-		{
-			return m_gameObject.GetComponent(type);
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return m_gameObject.GetComponents(type);
@@ -177,21 +172,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
 			m_gameObject.BroadcastMessage(methodName, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			m_gameObject.SendMessageUpwards(methodName);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			m_gameObject.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessageUpwards(methodName, value, options);
 		}
 
 		// Called when the object's active state or the component's enabled state may have changed.

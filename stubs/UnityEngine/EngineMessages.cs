@@ -77,7 +77,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			if (chosen == null)
+			if (chosen == null && hasValue)
 			{
 				foreach (MethodInfo m in methods)
 				{

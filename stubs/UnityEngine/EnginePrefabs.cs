@@ -177,10 +177,17 @@ namespace UnityEngine
 				Debug.LogError(where + ":" + f.line + ": " + type.Name + "." + f.field + ": " + problem);
 				return;
 			}
-			if (field != null)
-				field.SetValue(f.component, value);
-			else
-				property.SetValue(f.component, value, null);
+			try
+			{
+				if (field != null)
+					field.SetValue(f.component, value);
+				else
+					property.SetValue(f.component, value, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogError(where + ":" + f.line + ": " + type.Name + "." + f.field + ": " + e.InnerException.Message);
+			}
 		}
 
 		static bool Convert(string text, Type type, GameObject root, out object value, out string problem)

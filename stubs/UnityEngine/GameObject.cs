@@ -163,17 +163,6 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component AddComponent(string className)
-		{
-			Type type = EngineTypes.Find(className);
-			if (type == null)
-			{
-				Debug.LogError("AddComponent: no component type named " + className);
-				return null;
-			}
-			return AddComponent(type);
-		}
-
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in m_components)
@@ -188,16 +177,6 @@ namespace UnityEngine
 		{
 			object c = GetComponent(typeof(T));
 			return c == null ? default(T) : (T)c;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-			{
-				if (!c.m_destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-					return c;
-			}
-			return null;
 		}
 
 		public Component[] GetComponents(Type type)
@@ -360,30 +339,6 @@ namespace UnityEngine
 			return received;
 		}
 
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			Transform t = m_transform;
-			while (!ReferenceEquals(t, null))
-			{
-				if (EngineMessages.Send(t.gameObject, methodName, value))
-					received = true;
-				t = t.parent;
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
-
 		// Finds an active object by name, or by a path "a/b" ("/a/b": a is a root).
 		public static GameObject Find(string name)
 		{
@@ -412,32 +367,6 @@ namespace UnityEngine
 					return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in PlayerLoop.SceneObjects())
-			{
-				if (go.activeInHierarchy && go.m_tag == tag)
-					return go;
-			}
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject go in PlayerLoop.SceneObjects())
-			{
-				if (go.activeInHierarchy && go.m_tag == tag)
-					found.Add(go);
-			}
-			return found.ToArray();
 		}
 	}
 }

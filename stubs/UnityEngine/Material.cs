@@ -73,12 +73,6 @@ namespace UnityEngine
 			m_floats[propertyName] = value;
 		}
 
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 v;
-			return m_vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
-		}
-
 		public void SetVector(string propertyName, Vector4 vector)
 		{
 			m_vectors[propertyName] = vector;

@@ -110,25 +110,12 @@ namespace UnityEngine
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 		}
 
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
 		public void SetColumn(int index, Vector4 column)
 		{
 			this[0, index] = column.x;
 			this[1, index] = column.y;
 			this[2, index] = column.z;
 			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
@@ -250,11 +237,6 @@ namespace UnityEngine
 			return m.inverse;
 		}
 
-		public static Matrix4x4 Transpose(Matrix4x4 m)
-		{
-			return m.transpose;
-		}
-
 		// The adjugate (in inv) and the determinant.
 		float Invert(out float[] inv)
 		{
@@ -331,11 +313,6 @@ namespace UnityEngine
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			return Translate(pos) * Rotate(q) * Scale(s);
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
 		}
 
 		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)

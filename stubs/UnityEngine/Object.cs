@@ -23,11 +23,6 @@ namespace UnityEngine
 			set { m_name = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return m_instanceID;
-		}
-
 		public override string ToString()
 		{
 			return (name ?? "") + " (" + GetType().FullName + ")";
@@ -40,10 +35,9 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			Object o = other as Object;
-			if (o == null && other != null)
+			if (other != null && !(other is Object))
 				return false;
-			return CompareObjects(this, o);
+			return CompareObjects(this, (Object)other);
 		}
 
 		static bool IsNull(Object o)
@@ -88,18 +82,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj)
 		{
 			Destroy(obj, 0.0f);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsNull(obj))
-				return;
-			PlayerLoop.DestroyNow(obj);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyImmediate(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

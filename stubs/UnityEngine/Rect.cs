@@ -81,11 +81,6 @@ namespace UnityEngine
 			return Contains(new Vector2(point.x, point.y));
 		}
 
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
 		public static bool operator ==(Rect lhs, Rect rhs)
 		{
 			return lhs.m_XMin == rhs.m_XMin && lhs.m_YMin == rhs.m_YMin && lhs.m_Width == rhs.m_Width && lhs.m_Height == rhs.m_Height;

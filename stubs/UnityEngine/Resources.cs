@@ -55,42 +55,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			List<Object> found = new List<Object>();
-			string dir = Path.Combine(Root(), path.Replace('/', Path.DirectorySeparatorChar));
-			if (!Directory.Exists(dir))
-				return found.ToArray();
-			List<string> names = new List<string>();
-			foreach (string file in Directory.GetFiles(dir))
-			{
-				if (file.EndsWith(".meta"))
-					continue;
-				string name = Path.GetFileNameWithoutExtension(file);
-				if (names.Contains(name))
-					continue;
-				names.Add(name);
-				Object asset = Load(path.TrimEnd('/') + "/" + name, systemTypeInstance);
-				if (asset != null)
-					found.Add(asset);
-			}
-			return found.ToArray();
-		}
-
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = LoadAll(path, typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++)
-				result[i] = (T)all[i];
-			return result;
-		}
-
 		public static void UnloadUnusedAssets()
 		{
 		}

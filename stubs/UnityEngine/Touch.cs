@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 	}
 }

@@ -35,12 +35,6 @@ namespace UnityEngine
 			set { m_localScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_localRotation.eulerAngles; }
-			set { m_localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 position
 		{
 			get { return m_parent == null ? m_localPosition : m_parent.localToWorldMatrix.MultiplyPoint3x4(m_localPosition); }
@@ -51,12 +45,6 @@ namespace UnityEngine
 		{
 			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
@@ -116,11 +104,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 direction)
 		{
 			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			localPosition = m_localPosition + m_localRotation * translation;
 		}
 
 		public void Rotate(Vector3 eulerAngles)
@@ -235,43 +218,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return m_children[index];
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			if (m_parent == null)
-				return;
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Insert(0, this);
-		}
-
-		public void SetAsLastSibling()
-		{
-			if (m_parent == null)
-				return;
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Add(this);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (ReferenceEquals(t, parent))
-					return true;
-			}
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in ChildrenSnapshot())
-				child.SetParent(null, true);
 		}
 
 		// Finds a child by name, or by a path "a/b" below this transform (inactive children too).

@@ -6,9 +6,9 @@ public class OverlayTutorialBanner: OverlayComponent
 {
 	#region Fields
 
-	private UILabel m_tutorialLandscapeBannerText;
-	private UILabel m_tutorialPortraitBannerText;
-	public UILabel m_dismissPrompt;
+	private ELROREL.UILabel m_tutorialLandscapeBannerText;
+	private ELROREL.UILabel m_tutorialPortraitBannerText;
+	public ELROREL.UILabel m_dismissPrompt;
 	private UIImageView m_tutorialLandscapeBannerImage;
 	private UIImageView m_tutorialPortraitBannerImage;
 	private UIImageView m_tutorialPortraitBannerBackingImage;

@@ -3,6 +3,8 @@ using ExtensionMethods;
 
 public abstract class IUnitSkillAttack: IUnitSkillWithTarget
 {
+	public const int eStringField = 0, eIntegerFieldOptional = 1, eFloatFieldOptional = 2, eStringFieldOptional = 3;
+
 	//-------------------------------------------------------------------------
 	// IUnitSkillAttack Public Static Functions
 	//-------------------------------------------------------------------------

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using ELROREL;
 using Object = UnityEngine.Object;
+using eStatusEffect = eStatusEffectType;
 
 public class OverlaySelectedUnit : OverlayComponent, UIGestureRecognizerDelegate
 {

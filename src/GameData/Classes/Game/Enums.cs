@@ -92,7 +92,8 @@ public enum eDifficulty
 	eDifficultyCasual,
 	eDifficultyAdventurer,
 	eDifficultyHardcore,
-	eDifficultyLast
+	eDifficultyLast,
+	DIFFICULTY_INVALID = -1, eHeroic = eDifficultyHardcore
 }
 
 public enum eDirection
@@ -210,7 +211,8 @@ public enum eLightingFlags
 	
 	eLightSimple      = eLightRoomSimple | eLightUnitSimple,
 	eLightComplex     = eLightRoomComplex | eLightUnitComplex,
-	eLightUnit        = eLightUnitSimple | eLightUnitComplex
+	eLightUnit        = eLightUnitSimple | eLightUnitComplex,
+	eLightingFlag_Char = eLightUnit
 }
 
 public enum eMainMenuMode
@@ -223,7 +225,8 @@ public enum eMessageBoxButtonIndex
 {
 	eMBLeftButton = 0,
 	eMBCenterButton,
-	eMBRightButton
+	eMBRightButton,
+	eMBNoButton = -1, eMessageBoxButtonIndexLeft = eMBLeftButton, eMessageBoxButtonIndexCenter = eMBCenterButton, eMessageBoxButtonIndexRight = eMBRightButton
 }
 
 public enum eNetworkMessageType
@@ -261,7 +264,8 @@ public enum ePlayerType
 	ePlayerLocal,
 	ePlayerRemote,
 	ePlayerAI,
-	ePlayerNeutral
+	ePlayerNeutral,
+	ePlayer = ePlayerLocal, ePlayer1 = ePlayerLocal, ePlayerUser = ePlayerLocal, eAlly = ePlayerLocal
 }
 
 public enum eRenderableType
@@ -303,7 +307,8 @@ public enum eStatusEffectType
 	eStatusEffectNone,
 	eStatusEffectPositive,
 	eStatusEffectNegative,
-	eStatusEffectMagic
+	eStatusEffectMagic,
+	eStatusEffectNeutral, eStatusEffectMagicFailed
 }
 
 public enum eTargettingType

@@ -17,7 +17,7 @@ public class UnitSkillSelfAoE : IUnitSkillWithTarget
         m_hitsCaster = ((NSNumber)dict.objectForKey("hitcaster")).boolValue();
         m_oncePerTurn = ((NSNumber)dict.objectForKey("once_per_turn")).boolValue();
         m_hasBeenUsedThisTurn = false;
-        setTargettingType(Unit.eTargettingType.eTargettingSelf);
+        setTargettingType(eTargettingType.eTargettingSelf);
     }
 
     private static IUnitTalentRegistrar s_registrar = new IUnitTalentRegistrar(getNameStatic(), create, getEditorExportDictionary, convertSQLDictionaryToGameDictionary);

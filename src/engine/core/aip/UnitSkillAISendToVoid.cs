@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using eAdventureModifier = eDifficulty;
 
 public class UnitSkillAISendToVoid : IUnitSkill
 {

@@ -7,9 +7,9 @@ public class OverlayGamesdayEnd : OverlayComponent
     private UIView m_defeatedView;
     private UIView m_victoriousView;
     private UIView m_replayView;
-    private UIButton m_victoriousContinueButton;
-    private UIButton m_defeatedContinueButton;
-    private UILabel m_tapToContinue;
+    private ELROREL.UIButton m_victoriousContinueButton;
+    private ELROREL.UIButton m_defeatedContinueButton;
+    private ELROREL.UILabel m_tapToContinue;
     private bool m_allowReplay;
     public DungeonStateDungeonFinished dungeonState;
 

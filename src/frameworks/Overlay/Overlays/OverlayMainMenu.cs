@@ -6,9 +6,9 @@ using ExtensionMethods;
 public class OverlayMainMenu : OverlayComponent, MessageBoxDelegate, OverlayIAPDelegate
 {
     private NSArray<UIView> m_viewArray;
-    private UIButton m_escapeButton;
-    private UIButton m_resumeButton;
-    private UIButton m_resumeButton2;
+    private ELROREL.UIButton m_escapeButton;
+    private ELROREL.UIButton m_resumeButton;
+    private ELROREL.UIButton m_resumeButton2;
     private UIView m_currentView;
     private OverlayMainMenu.eReasonForLeaving m_reasonForLeaving;
     private eMainMenuMode m_mode;

@@ -4,9 +4,9 @@ using ExtensionMethods;
 
 public class OverlayReloadGame : OverlayComponent
 {
-    private UILabel m_explanationLabel;
-    private UILabel m_pleaseWaitLabel;
-    private UIButton m_continueButton;
+    private ELROREL.UILabel m_explanationLabel;
+    private ELROREL.UILabel m_pleaseWaitLabel;
+    private ELROREL.UIButton m_continueButton;
     private GameViewController m_currentViewController;
     private OverlayReloadGame.eReloadState m_reloadState;
     private int m_saveSlot;

@@ -3,7 +3,7 @@ using ELROREL;
 
 public class OverlayResurrection : OverlayComponent, WQWarriorSlideDelegate
 {
-    private UILabel m_titleLabel;
+    private ELROREL.UILabel m_titleLabel;
     private WQWarriorSlide m_warriorSlide;
     private UnitTalentResurrect m_resTalent;
     private bool m_isShowing;

@@ -27,6 +27,8 @@ public enum WQItemSlot
 	
 	eWQItemSlotCategoryLast,
 	eWQItemSlotRange = eWQItemSlotCategoryLast - 1,
+	eWQItemMAX = eWQItemSlotCategoryLast,
+	WQItemSlotInvalid = -1,
 };
 
 

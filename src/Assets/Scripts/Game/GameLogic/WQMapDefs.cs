@@ -8,5 +8,6 @@ public enum WQMapRegion
 	eWQMapRegionWissenland,
 	eWQMapRegionReikland,
 
-	eWQMapRegionMax
+	eWQMapRegionMax,
+	eWQMapRegionEntrance = eWQMapRegionWissenland
 }

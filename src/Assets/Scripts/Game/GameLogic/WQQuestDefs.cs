@@ -5,5 +5,6 @@ public enum WQQuestStatus
 	eWQQuestStatusDiscovered,
 	eWQQuestStatusStarted,
 	eWQQuestStatusFailed,
-	eWQQuestStatusCompleted
+	eWQQuestStatusCompleted,
+	eWQQuestStatusAccepted = eWQQuestStatusStarted, eQuestAccepted = eWQQuestStatusStarted, eQuestCompleted = eWQQuestStatusCompleted
 }

@@ -15,5 +15,6 @@ public enum WQWarriorType
 	eWQWarriorOgreIrongut,
 	eWQWarriorWitchHunter,
 	
-	eWQWarriorMax
+	eWQWarriorMax,
+	WARRIOR_NONE = eWQWarriorNone, EWT_INVALID = eWQWarriorNone, eWQWarriorEnd = eWQWarriorMax
 };

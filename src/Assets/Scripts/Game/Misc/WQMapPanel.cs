@@ -11,5 +11,6 @@ public enum WQMapLocationTypes
 	eWQLocationTypeWhiteDungeon,
 	eWQLocationTypeRedDungeon,
 	eWQLocationTypeBlackDungeon,
-	eWQLocationTypeBlueDungeon
+	eWQLocationTypeBlueDungeon,
+	eWQLocationTypeQuest = eWQLocationTypeRedDungeon
 }

@@ -3,6 +3,8 @@ using ExtensionMethods;
 
 public abstract class IUnitTalent
 {
+	public enum varType { kIntType = 0, kFloatType, kStringType }
+
 	public int[] m_talentFlags = new int[2];
 
 

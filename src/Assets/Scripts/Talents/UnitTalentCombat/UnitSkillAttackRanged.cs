@@ -7,7 +7,7 @@ public class UnitSkillAttackRanged : IUnitSkillAttack
 	{
 		m_projectileName = (string)dict.objectForKey("projectile");
 		m_natural6HitBonusDamage = (string)dict.objectForKey("nat6damage");
-		setTargettingType(IUnitSkillAttack.eTargettingType.eTargettingLos);
+		setTargettingType(eTargettingType.eTargettingLos);
 		setGoldFromKillsMultiplier(1.0f);
 	}
 	

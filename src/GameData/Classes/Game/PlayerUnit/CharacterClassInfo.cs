@@ -17,5 +17,7 @@ public enum eCharacterProperty
 	eHitModifier,
 	eRangedHitModifier,
 	eStrengthBaseDamage,
-	eCharacterPropertyLast
+	eCharacterPropertyLast,
+	eCharacter_NUMPROPERTIES = eCharacterPropertyLast, eMaxCharacterStat = eCharacterPropertyLast, eCharacter_toHitMelee = eHitModifier, eCharacter_toHitRanged = eRangedHitModifier,
+	eCharacter_speed = eCharacterPropertyLast + 1, eCharacter_acTotal
 };

@@ -4,7 +4,7 @@ using ELROREL;
 public class OverlaySelectSave : OverlayComponent
 {
     private UIView m_summaryFrame;
-    private UIButton m_backButton;
+    private ELROREL.UIButton m_backButton;
     private SaveSummaryView[] m_slotViews = new SaveSummaryView[3];
     private OpeningScreenController m_openingScreenController;
 

@@ -3,7 +3,7 @@ using ELROREL;
 
 public class OverlayMainMenuButton : OverlayComponent
 {
-	public UIButton m_optionsButton;
+	public ELROREL.UIButton m_optionsButton;
     bool crawlerWasActive = false;
 
     public OverlayMainMenuButton()

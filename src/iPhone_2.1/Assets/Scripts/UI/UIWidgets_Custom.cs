@@ -207,7 +207,7 @@ public class UIButton : UIView
         // Super expensive, but if the ray hits a collider instead of the original one, the button is not visible,
         // -or is overlapped by something else and is therefore not clickable
         Bounds bounds = NGUIMath.CalculateAbsoluteWidgetBounds(unityWidget.transform);
-        Camera cam = UICamera.FindCameraForLayer(unityWidget.gameObject.layer).camera;
+        UnityEngine.Camera cam = UICamera.FindCameraForLayer(unityWidget.gameObject.layer).camera;
         Vector3 origin = cam.WorldToScreenPoint(bounds.center + Vector3.back * 5f);
         if (UICamera.Raycast(origin, out hit))
         {

@@ -1,0 +1,5 @@
+public enum ePropertyType
+{
+	ePropertyTypeComboBoxEffect = 0,
+	ePropertyTypeMaskPercentage
+}

@@ -1,0 +1,5 @@
+public enum eEditorPropertyTypes
+{
+	eEditorTypetInt = 0,
+	eEditorTypeText
+}

@@ -1,0 +1,5 @@
+public enum eTalentParameterTypes
+{
+	eTalentParameterTypeInteger = 0,
+	eTalentParameterTypeChoice
+}

@@ -1,0 +1,4 @@
+public enum eTalentParameterType
+{
+	eNumericalString = 0
+}

@@ -1,0 +1,5 @@
+public enum eEditorField
+{
+	eEditorFieldInteger = 0,
+	eEditorFieldString
+}

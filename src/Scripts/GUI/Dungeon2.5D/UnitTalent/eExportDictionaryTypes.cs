@@ -1,0 +1,5 @@
+public enum eExportDictionaryTypes
+{
+	eExportDictionaryTypesInt = 0,
+	eExportDictionaryTypesString
+}

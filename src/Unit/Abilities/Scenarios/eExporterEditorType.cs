@@ -1,0 +1,5 @@
+public enum eExporterEditorType
+{
+	eExporterInt = 0,
+	eExporterString
+}

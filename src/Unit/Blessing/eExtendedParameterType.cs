@@ -1,0 +1,5 @@
+public enum eExtendedParameterType
+{
+	String = 0,
+	Effect
+}

@@ -1,0 +1,5 @@
+public enum eIUnitTalentExportType
+{
+	eNumber = 0,
+	eString
+}

@@ -1,0 +1,6 @@
+public enum eOptionType
+{
+	eOptionTypeNumber = 0,
+	eOptionTypeDecimal,
+	eOptionTypeString
+}

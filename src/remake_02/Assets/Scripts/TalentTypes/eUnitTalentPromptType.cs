@@ -1,0 +1,6 @@
+public enum eUnitTalentPromptType
+{
+	eUnitTalentPromptIntegerField = 0,
+	eUnitTalentPromptFloatField,
+	eUnitTalentPromptComboBox
+}
