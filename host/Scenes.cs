@@ -64,7 +64,8 @@ public static class Scenes
 
 		GameObject savingBackground = Inactive("SavingBackground", coreView);
 		savingBackground.AddComponent<UISprite>();
-		savingBackground.AddComponent<TweenAlpha>();
+		savingBackground.AddComponent<TweenAlpha>().enabled = false;
+		Inactive("SavingArrow", savingBackground).AddComponent<UISprite>();
 
 		GameObject movie = Inactive("AndroidMovieTexture", null);
 		movie.AddComponent<MediaPlayerCtrl>();
@@ -85,7 +86,12 @@ public static class Scenes
 
 		GameObject startup = Inactive("GameStartup", null);
 		GameStartup gameStartup = startup.AddComponent<GameStartup>();
-		gameStartup.loadingView = Inactive("LoadingView", coreView);
+		gameStartup.loadingView = new GameObject("LoadingView");
+		gameStartup.loadingView.transform.parent = coreView.transform;
+		gameStartup.loadingView.AddComponent<UISprite>();
+		TweenAlpha loadingFade = gameStartup.loadingView.AddComponent<TweenAlpha>();
+		loadingFade.to = 0f;
+		loadingFade.enabled = false;
 		startup.AddComponent<SoomlaStoreManager>();
 		UIMaterials materials = startup.AddComponent<UIMaterials>();
 		materials.originalMaterials = new Material[0];

@@ -72,7 +72,7 @@ public class StateStack<T> where T : class, IState
 		return (uint)m_stack.Count;
 	}
 
-	public void clear(int statesToKeep)
+	public void clear(int statesToKeep = 0)
 	{
 		int maxStates = m_stack.Count - statesToKeep;
 		for (int i = 0; i < maxStates; ++i)

@@ -724,8 +724,8 @@ public class UnitGroupAIController
 				Choreographer.it().queueChoreographedAction(facing);
 			}
 			// New AI can just instruct the unit to cast the spell and wait for the callback.
-			CAUnitAction start = new CAUnitAction(attackSpell, targetPosition, newFacing);
-			Choreographer.it().queueChoreographedAction(start);
+			CAUnitAction start2 = new CAUnitAction(attackSpell, targetPosition, newFacing);
+			Choreographer.it().queueChoreographedAction(start2);
 			return true;
 		}
 		
@@ -750,8 +750,8 @@ public class UnitGroupAIController
 					Choreographer.it().queueChoreographedAction(facing);
 				}
 				// New AI can just instruct the unit to cast the spell and wait for the callback.
-				CAUnitAction start = new CAUnitAction(rangedAttackSpell, targetPosition, newFacing);
-				Choreographer.it().queueChoreographedAction(start);
+				CAUnitAction start2 = new CAUnitAction(rangedAttackSpell, targetPosition, newFacing);
+				Choreographer.it().queueChoreographedAction(start2);
 				return true;
 			}
 		}

@@ -7,8 +7,6 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
-	public bool oneShot = false;
-
 	MonoBehaviour mTarget;
 	string mMethodName;
 	Callback mCachedCallback;
@@ -80,11 +78,6 @@ public class EventDelegate
 			// The callback may have changed the list
 			if (i >= list.Count) break;
 			if (list[i] != del) continue;
-			if (del.oneShot)
-			{
-				list.RemoveAt(i);
-				continue;
-			}
 			++i;
 		}
 	}
@@ -105,11 +98,6 @@ public class EventDelegate
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
-		return Add(list, callback, false);
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
-	{
 		if (list == null) return null;
 		for (int i = 0; i < list.Count; ++i)
 		{
@@ -117,7 +105,6 @@ public class EventDelegate
 			if (del != null && del.Matches(callback)) return del;
 		}
 		EventDelegate ed = new EventDelegate(callback);
-		ed.oneShot = oneShot;
 		list.Add(ed);
 		return ed;
 	}

@@ -48,7 +48,7 @@ namespace UnityEngine
 			string text = exception.GetType().FullName + ": " + exception.Message;
 			string trace = exception.StackTrace;
 			if (!string.IsNullOrEmpty(trace))
-				text += " (" + trace.Split('\n')[0].Trim() + ")";
+				text += " (" + trace + ")";
 			Write("Error: ", text);
 		}
 

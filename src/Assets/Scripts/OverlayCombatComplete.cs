@@ -48,7 +48,7 @@ public class OverlayCombatComplete : OverlayComponent
         {
             UIView viewCopy = reportView;
 			UIView.animateWithDurationdelayoptionsanimationscompletion(0.8f, delay, UIViewAnimationOption.TransitionNone,
-                                                            speciomethod:()=>
+                                                            ()=>
             {
                 viewCopy.alpha = 1;
             },completion:null);
@@ -191,7 +191,7 @@ public class OverlayCombatComplete : OverlayComponent
 				if (!stillKilling)
 				{
 				    // no more kills
-                    UIView.animateWithDurationanimations(0.25f, speciomethod:()=>
+                    UIView.animateWithDurationanimations(0.25f, ()=>
                     {
 				        this.m_continueButton.alpha = 1;
                     });

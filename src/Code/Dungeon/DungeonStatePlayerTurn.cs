@@ -120,7 +120,16 @@ public class DungeonStatePlayerTurn : DungeonState
 		{
 			return;
 		}
-		if (unit.getPlayerType() != ePlayerType.ePlayerLocal)
+		selectUnit(unit.getPlayerType() != ePlayerType.ePlayerLocal ? eSelectionType.eEnemy : eSelectionType.eFriend, unit);
+	}
+
+	public void selectUnit(eSelectionType selectionType, Unit unit)
+	{
+		if (unit == null)
+		{
+			return;
+		}
+		if (selectionType == eSelectionType.eEnemy)
 		{
 			m_selectedUnits[(int)eSelectionType.eEnemy] = unit;
 			showSelection(unit, eSelectionType.eEnemy);

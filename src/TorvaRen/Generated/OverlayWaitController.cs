@@ -6,7 +6,7 @@ public class OverlayWaitController:OverlayComponent
 {
 	#region Fields
 
-	private UILabel m_message;
+	private ELROREL.UILabel m_message;
 	private bool m_displaying;
 
 	#endregion

@@ -363,13 +363,13 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         {
             foreach (NSMutableArray<SKProduct> products in m_productCollection)
             {
-                foreach (SKProduct product in products)
+                foreach (SKProduct product2 in products)
                 {
-                    if (product.productIdentifier.Equals(Store.defaultStore().getIdentifierFromExpansionID(m_autoSelect)))
+                    if (product2.productIdentifier.Equals(Store.defaultStore().getIdentifierFromExpansionID(m_autoSelect)))
                     {
                         m_autoSelect = WQExpansionPack.eWQExpansionPackCategory;
 
-                        m_selectedRow = products.indexOfObject(product);
+                        m_selectedRow = products.indexOfObject(product2);
                         m_selectedSection = m_productCollection.indexOfObject(products);
                         m_refresh = true;
 

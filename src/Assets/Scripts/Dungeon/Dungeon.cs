@@ -31,7 +31,7 @@ public class Dungeon
 		return s_singleton;
 	}
 
-	public static void destroy()
+	public static void destroy(int forced = 0)
 	{
 		if (s_singleton != null)
 		{

@@ -316,7 +316,7 @@ public class Unit
 		{
 			m_healthbar.Dispose();
 		}
-		m_stateStack.clear(0u);
+		m_stateStack.clear(0);
 		unequipEntireInventory();
 		m_statusEffects.clear();
 		int num = 0;

@@ -546,7 +546,7 @@ public class MathsUtils {
 			writersettings.Encoding = new UTF8Encoding(false);
 			writersettings.Indent = true;
 			
-			XmlTextWriter xmlWriter = (XmlTextWriter)XmlWriter.Create(memoryStream,writersettings);
+			XmlTextWriter xmlWriter = new XmlTextWriter(memoryStream, writersettings.Encoding);
 			xmlWriter.Formatting = Formatting.Indented;
             xmlWriter.Indentation = 4;
 			

@@ -2,7 +2,7 @@ using ELROREL;
 
 // shows the newest of the combat texts while any are rising
 public class OverlayCombatText : OverlayComponent {
-	private UILabel m_combatText;
+	private ELROREL.UILabel m_combatText;
 
 	public OverlayCombatText() {
 	}

@@ -1,7 +1,7 @@
 using ELROREL;
 
 public class OverlayEndTurnButton : OverlayComponent {
-	private UIButton m_endTurnButton;
+	private ELROREL.UIButton m_endTurnButton;
 
 	public OverlayEndTurnButton() {
 	}

@@ -4,7 +4,7 @@ using ExtensionMethods;
 
 public class OverlayTimeCounter : OverlayComponent
 {
-	private UILabel m_timeRemaining;
+	private ELROREL.UILabel m_timeRemaining;
 	private float m_secondsUntilExecute;
 	private int m_eventID;
 	private bool m_isCounting;

@@ -3,7 +3,7 @@ using ELROREL;
 using ExtensionMethods;
 
 public class OverlayTurnCounter : OverlayComponent {
-	private UILabel m_turnsRemaining;
+	private ELROREL.UILabel m_turnsRemaining;
 	private int m_turnToExecuteEvent;
 	private int m_eventID;
 	private bool m_isCounting;

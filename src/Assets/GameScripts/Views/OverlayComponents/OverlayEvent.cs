@@ -82,15 +82,15 @@ public class OverlayEvent : OverlayComponent
 					NSNumber.numberWithInt((int)eIDEventView.eIDEventShowImage), "gen_show_image", 
 					null);
 
-		foreach (EventView view in m_views)
+		foreach (EventView view2 in m_views)
 		{
 			// Create the stuff in each defined view
-			view.setupOutletCollection();
+			view2.setupOutletCollection();
 
 			// Don't have any loaded when the game starts
-			if(view.superview != null)
+			if(view2.superview != null)
 			{
-				view.removeFromSuperview();
+				view2.removeFromSuperview();
 			}
 		}
 

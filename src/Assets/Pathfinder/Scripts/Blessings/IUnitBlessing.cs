@@ -88,7 +88,7 @@ public class IUnitBlessing : IUnitSkillWithTarget
                 break;
             }
 
-            uint r = Dungeon.it().rand();
+            uint r = (uint)Dungeon.it().rand();
 
             long targetPos = r % validTargets;
             Unit target = validUnits.at((int)targetPos);

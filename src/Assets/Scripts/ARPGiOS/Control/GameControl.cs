@@ -190,10 +190,10 @@ public class GameControl
 					break;
 				}
 				GameViewController controller = (GameViewController)Activator.CreateInstance(controllerType);
-				controller.initGameViewController(m_gameViewInit.options);
 				m_currentGameViewController = controller;
-				m_rootViewController.view.insertSubviewatIndex(controller.view, 0);
 				m_swapState = eSwapState.eSwapWaitingForLoad;
+				controller.initGameViewController(m_gameViewInit.options);
+				m_rootViewController.view.insertSubviewatIndex(controller.view, 0);
 				controller.loadGameView();
 			}
 			break;

@@ -80,6 +80,7 @@ using UnityEngine;
 		// Use this for initialization
 		void Start () 
 		{
+			if (Application.platform == RuntimePlatform.Android)
 			using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{
 				AndroidJavaClass contextClass = new AndroidJavaClass("android.content.Context");

@@ -6,5 +6,6 @@ public enum WQQuestStatus
 	eWQQuestStatusStarted,
 	eWQQuestStatusFailed,
 	eWQQuestStatusCompleted,
-	eWQQuestStatusAccepted = eWQQuestStatusStarted, eQuestAccepted = eWQQuestStatusStarted, eQuestCompleted = eWQQuestStatusCompleted
+	eWQQuestStatusAccepted = eWQQuestStatusStarted, eQuestAccepted = eWQQuestStatusStarted, eQuestCompleted = eWQQuestStatusCompleted,
+	eQuestStatusUnlocked = eWQQuestStatusDiscovered, eQuestStatusCompleted = eWQQuestStatusCompleted
 }

@@ -307,7 +307,7 @@ public class AchievementManager
 
         GameCenter.it().requestAchievements();
     }
-    public void eventTriggered(eAchievementEvent eventVar, int eventData)
+    public void eventTriggered(eAchievementEvent eventVar, int eventData = 0)
     {
         switch (eventVar)
         {

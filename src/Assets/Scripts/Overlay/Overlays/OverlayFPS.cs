@@ -3,7 +3,7 @@ using ExtensionMethods;
 
 public class OverlayFPS : OverlayComponent
 {
-    private UILabel m_fpsCounter;
+    private ELROREL.UILabel m_fpsCounter;
     private float m_totalTime;
     private int m_frameIndex;
     private float[] m_frameTimes = new float[60];

@@ -7,6 +7,7 @@ This state manages the party select screen and waits for the player to click on 
 
 using System;
 using ExtensionMethods;
+using eMetaGameActionType = MetaGameAction;
 
 public class MetaGameStatePartySelect : IMetaGameState
 {

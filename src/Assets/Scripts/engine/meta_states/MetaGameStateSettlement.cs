@@ -6,6 +6,7 @@ This state pushes the settlement scene, clicking plots will push settlement subl
 
 
 using System;
+using eMetaGameActionType = MetaGameAction;
 
 public class MetaGameStateSettlement : IMetaGameState
 {

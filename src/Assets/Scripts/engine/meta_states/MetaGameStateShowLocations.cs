@@ -5,6 +5,7 @@ A generic meta game state for revealing hidden locations on the map
 */
 
 using System;
+using eQuestStatus = WQQuestStatus;
 
 public class MetaGameStateShowLocations : IMetaGameState
 {

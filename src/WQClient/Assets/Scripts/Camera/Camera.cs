@@ -348,7 +348,7 @@ namespace ELROREL
 		// normally we zoom to just fill the screen, but we need an additional 'border' so that when, say, the battle description UI appears
 		// at the top the drop game is still visible.
 		// These overzoomed frame* should only be used for showing drop games.
-		public void frameDropgameLocations(Vector2 locationA, Vector2 locationB, float seconds, float border)
+		public void frameDropgameLocations(Vector2 locationA, Vector2 locationB, float seconds = 0.5f, float border = 3.0f)
 		{
 			m_cameraControl.frameDropgameLocations(locationA, locationB, seconds, border);
 		}

@@ -310,7 +310,7 @@ public class UnitTalentGetHit : IUnitTalent
 		AchievementManager.it().eventTriggered(eAchievementEvent.eWarriorHealed, this.getOwner());
     }
 
-	public void takeDamage(int wounds, Vector4?source, bool react)
+	public void takeDamage(int wounds, Vector4?source = null, bool react = true)
 	{
 		Vector4 hitMarkerDif = ELROREL.Camera.getActiveCamera().getViewInverse().GetColumn(1);;
 		if(source.HasValue)

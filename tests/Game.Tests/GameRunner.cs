@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the host does (its scene set-up, then the frame loop) in a fresh save folder.
+public static class GameRunner
+{
+	public const float FrameTime = 1.0f / 30.0f;
+
+	public static void Boot()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "wq-tests-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(folder, "persistent"));
+		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(folder, "cache"));
+		PlayerLoop.Reset();
+		Scenes.Start();
+	}
+
+	// Steps frames until the condition holds; fails after the given number of frames.
+	public static void StepUntil(Func<bool> condition, int maxFrames, string what)
+	{
+		for (int frame = 0; frame < maxFrames; ++frame)
+		{
+			if (condition())
+			{
+				return;
+			}
+			PlayerLoop.Step(FrameTime);
+		}
+		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what);
+	}
+
+	public static void Step(int frames)
+	{
+		for (int frame = 0; frame < frames; ++frame)
+		{
+			PlayerLoop.Step(FrameTime);
+		}
+	}
+
+	public static void BootToOpeningScreen()
+	{
+		Boot();
+		StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
+	}
+}
