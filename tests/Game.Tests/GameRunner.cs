@@ -41,6 +41,15 @@ public static class GameRunner
 		}
 	}
 
+	// A tap as NGUI's click path makes it: OnClick sent to the named object of the running UI.
+	public static void Tap(string objectName)
+	{
+		GameObject tapped = GameObject.Find(objectName);
+		Assert.True(tapped != null, "No active object named " + objectName);
+		tapped.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Step(1);
+	}
+
 	public static void BootToOpeningScreen()
 	{
 		Boot();
