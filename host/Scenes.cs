@@ -5,29 +5,42 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Hands Application.LoadLevel the scene loader and loads scene 0, as the player does at launch.
+	// Hands Application.LoadLevel the scene loader and loads the first scene, as the player does at launch:
+	// Bootstrap, or a test scene of the project chosen by name (the intro comes before the main scene).
 	public static void Start()
 	{
+		Start("Bootstrap");
+	}
+
+	public static void Start(string firstScene)
+	{
 		PlayerLoop.SceneNames.Clear();
-		PlayerLoop.SceneNames.Add("Bootstrap");
-		PlayerLoop.SceneNames.Add("Main");
+		PlayerLoop.SceneNames.Add(firstScene == "Intro" ? "Intro" : "Bootstrap");
+		PlayerLoop.SceneNames.AddRange(new string[] { "Main", "KitLoadTest", "Loading", "MainMenu", "DungeonTestScene", "GameSavesMenu", "SteamTest" });
 		PlayerLoop.SceneLoader = Load;
-		Load(0);
+		int index = PlayerLoop.SceneNames.IndexOf(firstScene);
+		if (index < 0)
+		{
+			Debug.LogError("No scene " + firstScene);
+			return;
+		}
+		Load(index);
 	}
 
 	public static void Load(int index)
 	{
-		if (index == 0)
+		switch (index >= 0 && index < PlayerLoop.SceneNames.Count ? PlayerLoop.SceneNames[index] : string.Empty)
 		{
-			LoadBootstrap();
-		}
-		else if (index == 1)
-		{
-			LoadMain();
-		}
-		else
-		{
-			Debug.LogError("No scene " + index);
+			case "Bootstrap": LoadBootstrap(); break;
+			case "Intro": LoadIntro(); break;
+			case "Main": LoadMain(); break;
+			case "KitLoadTest": LoadKitLoadTest(); break;
+			case "Loading": Inactive("LoadingScreenTest", null).AddComponent<LoadingScreenTest>().gameObject.SetActive(true); break;
+			case "MainMenu": Clickable("PlayButton").AddComponent<PlayButton>().gameObject.SetActive(true); break;
+			case "DungeonTestScene": Clickable("MainMenuButton").AddComponent<MainMenuButton>().gameObject.SetActive(true); break;
+			case "GameSavesMenu": LoadGameSavesMenu(); break;
+			case "SteamTest": Inactive("SteamTest", null).AddComponent<SteamTest>().gameObject.SetActive(true); break;
+			default: Debug.LogError("No scene " + index); break;
 		}
 	}
 
@@ -54,18 +67,8 @@ public static class Scenes
 		stringTable.instanceStringsItalian = Resources.Load<TextAsset>("Strings/Italian");
 		stringTable.instanceStringsSpanish = Resources.Load<TextAsset>("Strings/Spanish");
 
-		GameObject uiRoot = Inactive("UI Root", null);
-		uiRoot.AddComponent<UIRoot>();
-		GameObject uiCamera = Inactive("UI Camera", uiRoot);
-		uiCamera.AddComponent<Camera>();
-		uiCamera.AddComponent<UICamera>();
-		GameObject coreView = Inactive("UICoreView", uiCamera);
-		coreView.AddComponent<UIPanel>();
-
-		GameObject savingBackground = Inactive("SavingBackground", coreView);
-		savingBackground.AddComponent<UISprite>();
-		savingBackground.AddComponent<TweenAlpha>().enabled = false;
-		Inactive("SavingArrow", savingBackground).AddComponent<UISprite>();
+		LoadUIRoot();
+		GameObject coreView = GameObject.Find("UICoreView");
 
 		GameObject movie = Inactive("AndroidMovieTexture", null);
 		movie.AddComponent<MediaPlayerCtrl>();
@@ -99,13 +102,74 @@ public static class Scenes
 		materials.androidMaterials = new Material[0];
 
 		stringTableObject.SetActive(true);
+		movie.SetActive(true);
+		moreGames.SetActive(true);
+		startup.SetActive(true);
+	}
+
+	// The UI root of the main scene: NGUI's orthographic UI camera in pixel units, and the views the code finds by name.
+	static GameObject LoadUIRoot()
+	{
+		GameObject uiRoot = Inactive("UI Root", null);
+		UIRoot root = uiRoot.AddComponent<UIRoot>();
+		GameObject uiCamera = Inactive("UI Camera", uiRoot);
+		Camera camera = uiCamera.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = root.activeHeight / 2;
+		camera.nearClipPlane = -10.0f;
+		camera.farClipPlane = 10.0f;
+		uiCamera.AddComponent<UICamera>();
+		GameObject coreView = Inactive("UICoreView", uiCamera);
+		coreView.AddComponent<UIPanel>();
+		GameObject savingBackground = Inactive("SavingBackground", coreView);
+		savingBackground.AddComponent<UISprite>();
+		savingBackground.AddComponent<TweenAlpha>().enabled = false;
+		Inactive("SavingArrow", savingBackground).AddComponent<UISprite>();
 		uiRoot.SetActive(true);
 		uiCamera.SetActive(true);
 		coreView.SetActive(true);
 		savingBackground.SetActive(true);
-		movie.SetActive(true);
-		moreGames.SetActive(true);
-		startup.SetActive(true);
+		return uiRoot;
+	}
+
+	// The intro: its animation's events fade the music and go on to the next scene.
+	static void LoadIntro()
+	{
+		GameObject intro = Inactive("StartFullGameScene", null);
+		intro.AddComponent<AudioSource>();
+		intro.AddComponent<StartFullGameScene>();
+		intro.SetActive(true);
+		intro.SendMessage("StartFadeMusic");
+		intro.SendMessage("LoadNextScene");
+	}
+
+	static void LoadKitLoadTest()
+	{
+		LoadUIRoot();
+		GameObject test = Inactive("KitLoadTest", null);
+		KitLoadTest kitLoadTest = test.AddComponent<KitLoadTest>();
+		GameObject label = new GameObject("Label");
+		label.transform.parent = test.transform;
+		kitLoadTest.label = label.AddComponent<UILabel>();
+		test.SetActive(true);
+	}
+
+	static void LoadGameSavesMenu()
+	{
+		GameObject menu = Inactive("GameSavesMenu", null);
+		GameSavesMenu gameSavesMenu = menu.AddComponent<GameSavesMenu>();
+		gameSavesMenu.NewAdventurePanel = Inactive("NewAdventurePanel", menu).AddComponent<UIWidget>();
+		gameSavesMenu.ContinueAdventurePanel = Inactive("ContinueAdventurePanel", menu).AddComponent<UIWidget>();
+		gameSavesMenu.ContinueAdventurePanel.width = 900;
+		gameSavesMenu.DeleteAdventurePanel = Inactive("DeleteAdventurePanel", menu).AddComponent<UIWidget>();
+		menu.SetActive(true);
+	}
+
+	static GameObject Clickable(string name)
+	{
+		GameObject gameObject = Inactive(name, null);
+		gameObject.AddComponent<BoxCollider>();
+		return gameObject;
 	}
 
 	static GameObject Inactive(string name, GameObject parent)

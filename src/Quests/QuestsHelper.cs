@@ -86,7 +86,7 @@ public static class GlobalMembersQuestHelper
 		for(int i = 0; i < queryResult.getRowCount(); ++i)
 		{
 			int questID = queryResult.intForColumn(i, "id");
-			questsHosted.addObject(NSNumber.numberWithInt(questID));
+			questsHosted.addObject(questID);
 		}
 		return questsHosted;
 	}

@@ -44,6 +44,7 @@ public class UICamera : MonoBehaviour
 	static bool mSelectionPending = false;
 	static ControlScheme mNextScheme = ControlScheme.Controller;
 	static MouseOrTouch mMouse = new MouseOrTouch();
+	static MouseOrTouch mController = new MouseOrTouch();
 
 	public bool useMouse = true;
 	public bool useTouch = true;
@@ -164,11 +165,17 @@ public class UICamera : MonoBehaviour
 		list.Remove(this);
 	}
 
-	// The mouse: press, drag, release and click, sent to the object under the pointer.
 	void Update()
 	{
-		if (list.size == 0 || list[0] != this || !useMouse) return;
+		if (list.size == 0 || list[0] != this) return;
 
+		if (useMouse) ProcessMouse();
+		ProcessKeys();
+	}
+
+	// The mouse: press, drag, release and click, sent to the object under the pointer.
+	void ProcessMouse()
+	{
 		bool pressed = Input.GetMouseButtonDown(0);
 		bool unpressed = Input.GetMouseButtonUp(0);
 		bool held = Input.GetMouseButton(0);
@@ -191,6 +198,39 @@ public class UICamera : MonoBehaviour
 
 		currentTouch = null;
 		current = null;
+	}
+
+	// The keyboard and controller: arrows and cancel go to the selected object as OnKey, submit presses and clicks it.
+	void ProcessKeys()
+	{
+		int vertical = GetDirection(KeyCode.UpArrow, KeyCode.DownArrow);
+		int horizontal = GetDirection(KeyCode.RightArrow, KeyCode.LeftArrow);
+		bool submitDown = Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.JoystickButton0);
+		bool submitUp = Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.JoystickButton0);
+		bool cancel = Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.JoystickButton1);
+		if (vertical == 0 && horizontal == 0 && !submitDown && !submitUp && !cancel) return;
+
+		current = this;
+		currentCamera = cachedCamera;
+		currentScheme = ControlScheme.Controller;
+		if (vertical != 0) Notify(mCurrentSelection, "OnKey", vertical > 0 ? KeyCode.UpArrow : KeyCode.DownArrow);
+		if (horizontal != 0) Notify(mCurrentSelection, "OnKey", horizontal > 0 ? KeyCode.RightArrow : KeyCode.LeftArrow);
+		if (cancel) Notify(mCurrentSelection, "OnKey", KeyCode.Escape);
+
+		currentTouchID = -100;
+		currentTouch = mController;
+		mController.delta = Vector2.zero;
+		mController.current = mCurrentSelection;
+		ProcessTouch(submitDown, submitUp);
+		currentTouch = null;
+		current = null;
+	}
+
+	static int GetDirection(KeyCode up, KeyCode down)
+	{
+		if (Input.GetKeyDown(up)) return 1;
+		if (Input.GetKeyDown(down)) return -1;
+		return 0;
 	}
 
 	void LateUpdate()

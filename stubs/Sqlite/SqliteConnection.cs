@@ -11,6 +11,14 @@ namespace Mono.Data.Sqlite
 		{
 		}
 
+		// Mono's sqlite takes "double-quoted" text as a string literal where no column has that name; the game's queries rely on it.
+		public override void Open()
+		{
+			base.Open();
+			int result;
+			global::SQLitePCL.raw.sqlite3_db_config(Handle, global::SQLitePCL.raw.SQLITE_DBCONFIG_DQS_DML, 1, out result);
+		}
+
 		private static string toMicrosoftConnectionString(string connectionString)
 		{
 			global::Microsoft.Data.Sqlite.SqliteConnectionStringBuilder builder = new global::Microsoft.Data.Sqlite.SqliteConnectionStringBuilder();

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	// The bundles hold art (models): each asset loads as a blank placeholder, a model as an empty GameObject template.
+	// The bundles hold art (models): each asset loads as a blank placeholder, a model as an empty GameObject template with an Animation.
 	public class AssetBundle : Object
 	{
 		Dictionary<string, Object> m_loaded = new Dictionary<string, Object>();
@@ -27,7 +27,12 @@ namespace UnityEngine
 			if (m_loaded.TryGetValue(key, out asset))
 				return asset;
 			if (type == typeof(GameObject) || type == typeof(Object))
-				asset = new GameObject(name, true);
+			{
+				// a model comes with its (legacy) Animation component, as Unity imports it
+				GameObject model = new GameObject(name, true);
+				model.AddComponent<Animation>();
+				asset = model;
+			}
 			else
 				asset = Resources.Placeholder(type, name);
 			m_loaded[key] = asset;

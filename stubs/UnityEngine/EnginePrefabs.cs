@@ -14,6 +14,7 @@ namespace UnityEngine
 	//     + ComponentType          a component of the object one level up
 	//       field = value          a field or property of that component
 	//     ChildName [(inactive)]   a child object
+	//       tag = 2 / layer = 5    the object's own tag or layer
 	internal static class EnginePrefabs
 	{
 		class FieldLine
@@ -84,6 +85,8 @@ namespace UnityEngine
 				}
 				if (eq > 0 && At(objects, level - 1) == null)
 					continue;
+				if (eq > 0 && SetObjectMember(At(objects, level - 1), text.Substring(0, eq).Trim(), text.Substring(eq + 1).Trim()))
+					continue;
 				GameObject parent = At(objects, level - 1);
 				if (parent == null)
 				{
@@ -99,6 +102,22 @@ namespace UnityEngine
 			foreach (FieldLine f in fields)
 				SetMember(f, root, where);
 			return root;
+		}
+
+		// "tag = 2" or "layer = 5" directly under an object sets the object's own tag or layer
+		static bool SetObjectMember(GameObject go, string field, string value)
+		{
+			if (field == "tag")
+			{
+				go.tag = value;
+				return true;
+			}
+			if (field == "layer")
+			{
+				go.layer = int.Parse(value, CultureInfo.InvariantCulture);
+				return true;
+			}
+			return false;
 		}
 
 		static int Level(string raw)

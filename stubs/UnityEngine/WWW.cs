@@ -6,6 +6,7 @@ using System.Text;
 namespace UnityEngine
 {
 	// Reads local files (file:// addresses and plain paths) at once; any other address fails, as with no network.
+	// An asset bundle (.unity3d: art) that isn't there loads as a blank bundle.
 	public class WWW : IDisposable
 	{
 		string m_url;
@@ -21,6 +22,8 @@ namespace UnityEngine
 				m_error = "Empty URL";
 			else if (path == null)
 				m_error = "Cannot connect to destination host (no network)";
+			else if (!File.Exists(path) && path.EndsWith(".unity3d", StringComparison.OrdinalIgnoreCase))
+				m_bytes = new byte[0];
 			else if (!File.Exists(path))
 				m_error = "Couldn't open file " + path;
 			else

@@ -37,6 +37,11 @@ public class DeviceSettings
 
 	public static void destroy(int forced = 0)
 	{
+		// both the game settings and the asset manager let go of it
+		if (s_singleton == null)
+		{
+			return;
+		}
 		s_singleton.removeReference();
 		if (s_singleton.getReferenceCount() == 0 || forced != 0)
 		{

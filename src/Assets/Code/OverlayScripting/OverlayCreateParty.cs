@@ -90,6 +90,21 @@ public class OverlayCreateParty : OverlayComponent
 	// makes the adventure of the new party; the opening screen calls this as it leaves for the tutorial or the opening intro
 	public virtual void createNewSave(bool tutorialRequested)
 	{
+		if (m_partyName == null)
+		{	// a continued save that never reached its first dungeon starts over: it keeps its party's name and difficulty
+			NSMutableDictionary saveDictionary = SaveGameManager.it().loadGame(-1);
+			if (saveDictionary != null && saveDictionary.ContainsKey(GlobalMembersMetaGameEnums.c_metaSaveKey[0]))
+			{
+				AdventureHeader header = new AdventureHeader((NSMutableDictionary)saveDictionary.objectForKey(GlobalMembersMetaGameEnums.c_metaSaveKey[0]));
+				m_partyName = header.getPartyName();
+				m_difficulty = header.getDifficulty();
+			}
+			else
+			{
+				m_partyName = DravoNia.GetLocalisedString("DEFAULT_PARTY_NAME");
+			}
+		}
+
 		NSMutableDictionary dictionary = new NSMutableDictionary();
 		dictionary.setObjectforKey(m_partyName, "name");
 		dictionary.setObjectforKey(NSNumber.numberWithInt((int)m_difficulty), "difficulty");

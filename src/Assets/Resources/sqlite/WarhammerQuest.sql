@@ -658,6 +658,10 @@ INSERT INTO Tips (tip) VALUES
 	('Rest in a town between quests to recover your wounds.'),
 	('A warrior who carries bread never goes hungry on the road.');
 
+-- the opening screen's new-content flashers: m_iconChoices must reach version 2 and content type 3 (icon 0 = no icon)
+INSERT INTO NewContentFlashersIconID (content_type, icon_id, added_in) VALUES
+	(3, 0, 2);
+
 -- Rows the dungeon reads
 
 INSERT INTO Blueprints (tileset_id, tiletype_id, filename) VALUES
@@ -671,3 +675,395 @@ INSERT INTO Blueprints (tileset_id, tiletype_id, filename) VALUES
 
 INSERT INTO Talents (id, base_talent_name, display_name, description) VALUES
 	(32, 'poisoned', 'Poisoned', 'Poison is in the blood.');
+
+-- [map] rows
+-- 37 is the starting village (eMetaLocation_Village), 85 the first dungeon where a new party starts; 37, 95 and 15
+-- are the settlements fast travel goes between (regions 1, 4 and 2); 95 is discovered from the start, 15 when a game
+-- is loaded; 40 is found when the party comes out of 85; 60 is the vault a blue quest sends the party to.
+-- Routes are one row each way; distance is the weeks the trip takes.
+
+INSERT INTO MapLocationTypes (ID, name, icon, isSettlement, isEventSpawner, isDungeon) VALUES
+	(1, 'MAP_TYPE_SETTLEMENT', 0, 1, 0, 0),
+	(5, 'MAP_TYPE_RED_DUNGEON', 0, 0, 0, 1),
+	(7, 'MAP_TYPE_BLUE_DUNGEON', 0, 0, 0, 1);
+
+-- OverlayRegionInfo shows MapRegion.name as it is (not a string key)
+INSERT INTO MapRegion (id, name) VALUES
+	(1, 'The Lowmarch'),
+	(2, 'The Southfold'),
+	(4, 'The Westvale');
+
+INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_texture, reveal_size_x) VALUES
+	(37, 1, 1, 'MAP_LOCATION_37', -4.0, 2.0, 'reveal_round', 256),
+	(40, 1, 1, 'MAP_LOCATION_40', 5.0, -3.0, 'reveal_round', 256),
+	(85, 5, 1, 'MAP_LOCATION_85', 3.0, 6.0, 'reveal_round', 128),
+	(15, 1, 2, 'MAP_LOCATION_15', -12.0, -4.0, 'reveal_round', 256),
+	(60, 7, 1, 'MAP_LOCATION_60', -2.0, -7.0, '', 0),
+	(95, 1, 4, 'MAP_LOCATION_95', 9.0, 11.0, 'reveal_round', 256);
+
+INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
+	(85, 37, 2, ''),
+	(37, 85, 2, ''),
+	(85, 40, 3, ''),
+	(40, 85, 3, ''),
+	(37, 40, 4, '0.5,-0.5'),
+	(40, 37, 4, '0.5,-0.5'),
+	(37, 60, 3, ''),
+	(60, 37, 3, '');
+
+-- the random event a trip of more than two weeks may meet on the road (event_category 1, a chain start)
+INSERT INTO Events (id, event_type, event_category, is_random_event_chain_start, p1, p2, p3, p4) VALUES
+	(950, 'gen_text_large', 1, 1, 'TRAVEL_EVENT_TITLE', 'TRAVEL_EVENT_TEXT', 'LOC_CONTINUE', '0');
+
+-- the journal's root (id 0) and the map's page (182, unlocked when the map is first active)
+INSERT INTO JournalContents (id, parent_id, page_id, display_name, subpage_order) VALUES
+	(0, -1, 0, 'JOURNAL_CONTENTS', 0),
+	(1, 0, 182, 'JOURNAL_MAP', 1);
+
+INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
+	(182, 3, 'JOURNAL_MAP_TEXT');
+
+-- [dungeon-entry] rows
+-- Room pieces the deck deals from for every tile set (1 classic, 2 snow, 3 moss, 4 fire, 5 rat warrens, 6 crypts):
+-- tiletype 1 corner, 2 corridor, 3 junction, 4 room; objective rooms are named by the quests. Set 1 is above.
+INSERT INTO Blueprints (tileset_id, tiletype_id, filename) VALUES
+	(2, 1, 'og_corner_01'),
+	(2, 2, 'og_corridor_01'),
+	(2, 2, 'og_corridor_02'),
+	(2, 3, 'og_junction_01'),
+	(2, 4, 'og_room_01'),
+	(2, 4, 'og_room_02'),
+	(2, 4, 'og_room_04'),
+	(3, 1, 'og_corner_01'),
+	(3, 2, 'og_corridor_01'),
+	(3, 2, 'og_corridor_02'),
+	(3, 3, 'og_junction_01'),
+	(3, 4, 'og_room_01'),
+	(3, 4, 'og_room_02'),
+	(3, 4, 'og_room_04'),
+	(4, 1, 'og_corner_01'),
+	(4, 2, 'og_corridor_01'),
+	(4, 2, 'og_corridor_02'),
+	(4, 3, 'og_junction_01'),
+	(4, 4, 'og_room_01'),
+	(4, 4, 'og_room_02'),
+	(4, 4, 'og_room_04'),
+	(6, 1, 'og_corner_01'),
+	(6, 2, 'og_corridor_01'),
+	(6, 2, 'og_corridor_02'),
+	(6, 3, 'og_junction_01'),
+	(6, 4, 'og_room_01'),
+	(6, 4, 'og_room_02'),
+	(6, 4, 'og_room_04'),
+	(5, 1, 'og_corner_01'),
+	(5, 2, 'og_corridor_01'),
+	(5, 2, 'og_corridor_02'),
+	(5, 3, 'og_junction_01'),
+	(5, 4, 'ska_room_01'),
+	(5, 4, 'ska_room_04');
+
+-- the monsters: race 5 orc, 6 goblin, 7 critter, 8 rat-kin; wounds and attacks are dice strings
+INSERT INTO CharacterSheets (id, display_name, kit_name, race_id, gold, xp, move, weapon_skill, ballistic_skill, strength, damage_dice, toughness, wounds, initiative, attacks, luck, willpower, wisdom, escape_pinning, ranged_attacks, is_enemy) VALUES
+	(500, 'MONSTER_500', 'cave_goblin', 6, 5, 10, 4, 2, 5, 3, 1, 3, '3', 2, '1', 0, 2, 0, 0, '0', 1),
+	(501, 'MONSTER_501', 'orc_brute', 5, 10, 25, 4, 3, 5, 3, 1, 4, '1D6+2', 2, '1', 0, 3, 0, 0, '0', 1),
+	(502, 'MONSTER_502', 'orc_chief', 5, 40, 90, 4, 4, 4, 4, 2, 4, '2D6+4', 3, '2', 0, 4, 0, 0, '0', 1),
+	(503, 'MONSTER_503', 'rat_warrior', 8, 6, 15, 5, 3, 4, 3, 1, 3, '4', 4, '1', 0, 2, 0, 0, '0', 1),
+	(504, 'MONSTER_504', 'rat_brute', 8, 30, 80, 6, 3, 6, 5, 2, 5, '3D6', 3, '3', 0, 3, 0, 0, '0', 1),
+	(505, 'MONSTER_505', 'cave_bat', 7, 1, 5, 8, 2, 6, 2, 1, 2, '1', 5, '1', 0, 1, 0, 0, '0', 1);
+
+-- monster parties by level (1-based), objective or not, and denizens (1 critters, 2 orcs and goblins, 3 rat-kin);
+-- the rows with a filter or with level 0 are the ones quests name
+INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, count_1, csid_2, count_2) VALUES
+	(1, 1, 0, 2, '', 500, '1D3+1', 0, ''),
+	(2, 2, 0, 2, '', 500, '1D3+1', 0, ''),
+	(3, 3, 0, 2, '', 500, '1D3+2', 501, '1D2'),
+	(4, 4, 0, 2, '', 500, '1D3+2', 501, '1D3'),
+	(5, 5, 0, 2, '', 500, '1D3+3', 501, '1D3'),
+	(6, 6, 0, 2, '', 500, '1D3+3', 501, '1D4'),
+	(7, 7, 0, 2, '', 500, '1D3+4', 501, '1D4'),
+	(8, 8, 0, 2, '', 500, '1D3+4', 501, '1D5'),
+	(11, 1, 1, 2, '', 502, '1', 501, '1D3+0'),
+	(12, 2, 1, 2, '', 502, '1', 501, '1D3+1'),
+	(13, 3, 1, 2, '', 502, '1', 501, '1D3+1'),
+	(14, 4, 1, 2, '', 502, '1', 501, '1D3+2'),
+	(15, 5, 1, 2, '', 502, '1', 501, '1D3+2'),
+	(16, 6, 1, 2, '', 502, '1', 501, '1D3+3'),
+	(17, 7, 1, 2, '', 502, '1', 501, '1D3+3'),
+	(18, 8, 1, 2, '', 502, '1', 501, '1D3+4'),
+	(21, 1, 0, 3, '', 503, '1D3+1', 0, ''),
+	(22, 2, 0, 3, '', 503, '1D3+1', 0, ''),
+	(23, 3, 0, 3, '', 503, '1D3+2', 0, ''),
+	(24, 4, 0, 3, '', 503, '1D3+2', 0, ''),
+	(25, 5, 0, 3, '', 503, '1D3+3', 504, '1'),
+	(26, 6, 0, 3, '', 503, '1D3+3', 504, '1'),
+	(27, 7, 0, 3, '', 503, '1D3+4', 504, '1'),
+	(28, 8, 0, 3, '', 503, '1D3+4', 504, '1'),
+	(31, 1, 1, 3, '', 504, '1', 503, '1D3+0'),
+	(32, 2, 1, 3, '', 504, '1', 503, '1D3+1'),
+	(33, 3, 1, 3, '', 504, '1', 503, '1D3+1'),
+	(34, 4, 1, 3, '', 504, '1', 503, '1D3+2'),
+	(35, 5, 1, 3, '', 504, '1', 503, '1D3+2'),
+	(36, 6, 1, 3, '', 504, '1', 503, '1D3+3'),
+	(37, 7, 1, 3, '', 504, '1', 503, '1D3+3'),
+	(38, 8, 1, 3, '', 504, '1', 503, '1D3+4'),
+	(41, 1, 0, 1, '', 505, '1D3', 0, ''),
+	(42, 2, 0, 1, '', 505, '1D3+1', 0, ''),
+	(51, 3, 0, 2, 'Q04', 501, '1D3', 0, ''),
+	(52, 5, 0, 3, 'QS04', 503, '1D3+2', 0, ''),
+	(53, 5, 1, 3, 'QS04', 504, '1', 503, '2'),
+	(54, 6, 0, 3, 'B04_Random', 503, '1D6', 0, ''),
+	(179, 0, 1, 2, '', 502, '1', 500, '1D3'),
+	(185, 0, 1, 2, '', 502, '1', 501, '1D3'),
+	(188, 0, 0, 1, '', 505, '1', 0, ''),
+	(189, 0, 0, 1, '', 505, '2', 0, ''),
+	(190, 0, 0, 3, '', 503, '2', 0, ''),
+	(191, 0, 0, 3, '', 503, '1D3', 0, ''),
+	(192, 0, 0, 3, '', 503, '1D3+1', 0, ''),
+	(193, 0, 0, 3, '', 503, '1D3+2', 0, ''),
+	(198, 0, 0, 3, '', 503, '2', 504, '1'),
+	(205, 0, 0, 3, '', 504, '1', 0, ''),
+	(210, 0, 0, 3, '', 503, '1D6', 0, ''),
+	(211, 0, 0, 3, '', 504, '1', 503, '1D3'),
+	(212, 0, 1, 3, '', 504, '2', 0, ''),
+	(128, 0, 1, 3, '', 504, '1', 503, '1D3'),
+	(184, 0, 1, 2, '', 502, '1', 500, '1D6'),
+	(197, 0, 1, 3, '', 504, '1', 503, '2'),
+	(206, 0, 1, 3, '', 504, '2', 0, ''),
+	(209, 0, 1, 3, '', 504, '1', 503, '1D3+1'),
+	(255, 0, 0, 2, '', 500, '1', 0, ''),
+	(257, 0, 0, 3, '', 503, '1D3', 0, ''),
+	(258, 0, 1, 3, '', 504, '1', 503, '2'),
+	(343, 0, 1, 2, '', 501, '1', 500, '1D3'),
+	(1040, 0, 1, 2, '', 502, '1', 501, '2'),
+	(1046, 0, 1, 2, '', 502, '1', 501, '1D3+1');
+
+-- the story quests the quest classes name (minimum_level is 1-based); quest 3 is offered at the red dungeon 85
+INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id, minimum_level, dungeon_generator, quest_tier) VALUES
+	(3, 'QUEST_NAME_3', 85, 37, 1, 'QuestQ01', 1),
+	(9, 'QUEST_NAME_9', 0, 0, 2, 'QuestQ02', 2),
+	(1, 'QUEST_NAME_1', 0, 0, 1, 'QuestQ03', 1),
+	(10, 'QUEST_NAME_10', 0, 0, 3, 'QuestQ04', 3),
+	(2, 'QUEST_NAME_2', 0, 0, 2, 'QuestQ05', 2),
+	(11, 'QUEST_NAME_11', 0, 0, 4, 'QuestQ06', 4),
+	(12, 'QUEST_NAME_12', 0, 0, 5, 'QuestQ07', 5),
+	(14, 'QUEST_NAME_14', 0, 0, 6, 'QuestQ08', 6),
+	(26, 'QUEST_NAME_26', 0, 0, 4, 'QuestQS01', 2),
+	(27, 'QUEST_NAME_27', 0, 0, 3, 'QuestQS02', 3),
+	(25, 'QUEST_NAME_25', 0, 0, 4, 'QuestQS03', 1),
+	(29, 'QUEST_NAME_29', 0, 0, 5, 'QuestQS04', 3),
+	(30, 'QUEST_NAME_30', 0, 0, 6, 'QuestQS05', 4),
+	(28, 'QUEST_NAME_28', 0, 0, 5, 'QuestQS06', 3),
+	(31, 'QUEST_NAME_31', 0, 0, 7, 'QuestQS07', 5),
+	(32, 'QUEST_NAME_32', 0, 0, 8, 'QuestQS08', 6);
+
+-- the dungeon's own room events: 22 a room's monsters, 23 the objective room's, 26 a room cleared without a fight,
+-- 62 loot, 84 and 85 the way out; their event classes come with dungeon play (which sets event_type)
+INSERT INTO Events (id, event_category) VALUES
+	(22, 0),
+	(23, 0),
+	(26, 0),
+	(62, 0),
+	(84, 0),
+	(85, 0);
+
+-- [saves] rows
+-- A new party (Party.createNewWarriorSet): the four starting heroes and, as the store answers every pack owned, the
+-- seven pack heroes. HeroTypes.id is WQWarriorType, csID the CharacterSheets row the code names; race 1 human, 2 elf,
+-- 3 dwarf, 9 ogre. One name each, the talents heroes are made with (179 unarmed attack, 147 moving, 28 and 1 spells,
+-- 359 faith, 2000 a watch bonus) and the starting items GlobalMembersWarriorHelper.GiveUnitStartingItems hands out.
+INSERT INTO HeroTypes (id, name, architype, description, raceID, csID) VALUES
+	(1, 'raider', 'HERO_ARCHETYPE_1', 'HERO_DESCRIPTION_1', 1, 1),
+	(2, 'scout', 'HERO_ARCHETYPE_2', 'HERO_DESCRIPTION_2', 2, 2),
+	(3, 'guard', 'HERO_ARCHETYPE_3', 'HERO_DESCRIPTION_3', 3, 3),
+	(4, 'mage', 'HERO_ARCHETYPE_4', 'HERO_DESCRIPTION_4', 1, 4),
+	(5, 'axeman', 'HERO_ARCHETYPE_5', 'HERO_DESCRIPTION_5', 3, 51),
+	(6, 'priest', 'HERO_ARCHETYPE_6', 'HERO_DESCRIPTION_6', 1, 52),
+	(7, 'high_mage', 'HERO_ARCHETYPE_7', 'HERO_DESCRIPTION_7', 2, 71),
+	(8, 'fire_mage', 'HERO_ARCHETYPE_8', 'HERO_DESCRIPTION_8', 1, 1003),
+	(9, 'shadow', 'HERO_ARCHETYPE_9', 'HERO_DESCRIPTION_9', 2, 1004),
+	(10, 'cook', 'HERO_ARCHETYPE_10', 'HERO_DESCRIPTION_10', 9, 1005),
+	(11, 'warden', 'HERO_ARCHETYPE_11', 'HERO_DESCRIPTION_11', 1, 1100);
+
+INSERT INTO HeroNames (name, hero_type_id) VALUES
+	('Orvald Stane', 1),
+	('Lirien Ashvale', 2),
+	('Dorrik Flintbrow', 3),
+	('Maelis Corran', 4),
+	('Brannoc Emberhand', 5),
+	('Sister Adela Voss', 6),
+	('Caerion Dawnmere', 7),
+	('Tamsin Holloway', 8),
+	('Veyra Nightfen', 9),
+	('Grub Wideback', 10),
+	('Hallam Crane', 11);
+
+INSERT INTO CharacterSheets (id, display_name, kit_name, race_id, move, weapon_skill, ballistic_skill, strength, damage_dice, toughness, wounds, initiative, attacks, luck, willpower, wisdom, escape_pinning, ranged_attacks) VALUES
+	(1, 'HERO_ARCHETYPE_1', 'hero_raider', 1, 4, 4, 5, 4, 1, 3, 9, 3, 1, 0, 2, 0, 4, 0),
+	(2, 'HERO_ARCHETYPE_2', 'hero_scout', 2, 5, 4, 3, 3, 1, 3, 7, 6, 1, 0, 3, 0, 5, 1),
+	(3, 'HERO_ARCHETYPE_3', 'hero_guard', 3, 4, 4, 5, 3, 1, 4, 8, 2, 1, 0, 4, 0, 4, 0),
+	(4, 'HERO_ARCHETYPE_4', 'hero_mage', 1, 4, 2, 6, 3, 1, 3, 6, 3, 1, 0, 4, 3, 4, 0),
+	(51, 'HERO_ARCHETYPE_5', 'hero_axeman', 3, 4, 5, 5, 4, 1, 4, 9, 2, 1, 0, 3, 0, 4, 0),
+	(52, 'HERO_ARCHETYPE_6', 'hero_priest', 1, 4, 4, 5, 3, 1, 3, 8, 3, 1, 0, 4, 2, 4, 0),
+	(71, 'HERO_ARCHETYPE_7', 'hero_high_mage', 2, 4, 3, 5, 3, 1, 3, 6, 5, 1, 0, 4, 3, 5, 0),
+	(1003, 'HERO_ARCHETYPE_8', 'hero_fire_mage', 1, 4, 2, 6, 3, 1, 3, 6, 3, 1, 0, 4, 3, 4, 0),
+	(1004, 'HERO_ARCHETYPE_9', 'hero_shadow', 2, 5, 4, 3, 3, 1, 3, 7, 6, 1, 0, 3, 0, 5, 1),
+	(1005, 'HERO_ARCHETYPE_10', 'hero_cook', 9, 4, 3, 5, 5, 1, 5, 11, 2, 1, 0, 2, 0, 3, 0),
+	(1100, 'HERO_ARCHETYPE_11', 'hero_warden', 1, 4, 4, 4, 3, 1, 3, 8, 4, 1, 0, 4, 1, 4, 1);
+
+INSERT INTO Talents (id, base_talent_name, display_name, description, p1, p2, p3, p4, p5, p6, p7, p8, p9, p10, p11, p12) VALUES
+	(179, 'attack_melee_st', 'TALENT_179', 'TALENT_179_DESCRIPTION', 'attack', '1D3', '', '', '', '', '', '', '', '', '', ''),
+	(147, 'move_st', 'TALENT_147', 'TALENT_147_DESCRIPTION', '', '', '', '', '', '', '', '', '', '', '', ''),
+	(28, 'spell_pool', 'TALENT_28', 'TALENT_28_DESCRIPTION', '2', '', '', '', '', '', '', '', '', '', '', ''),
+	(1, 'spell_pool', 'TALENT_1', 'TALENT_1_DESCRIPTION', '3', '', '', '', '', '', '', '', '', '', '', ''),
+	(359, 'faith_store', 'TALENT_359', 'TALENT_359_DESCRIPTION', '0', '2', '0', '8', '10', '0', '10', '1', '1', '2', '1', '1'),
+	(2000, 'value', 'TALENT_2000', 'TALENT_2000_DESCRIPTION', 'value', '1', '0', '', '', '', '', '', '', '', '', '');
+
+INSERT INTO Items (id, name, display_name, description, rp_description, mesh_name, gold, gold_sell_value, uses_size_max, is_consumed, equip_type_id, item_quality_id, is_vendor_item, is_trashable) VALUES
+	(3, 'iron_hammer', 'Iron Hammer', 'A heavy head on a short haft.', 'Dented from honest work.', 'iron_hammer', 60, 30, 1, 0, 1, 1, 1, 1),
+	(49, 'healing_draught', 'Healing Draught', 'Heals some wounds when drunk.', 'Tastes of moss.', '', 30, 15, 1, 1, 13, 1, 1, 1),
+	(116, 'hide_jerkin', 'Hide Jerkin', 'Light armour of stitched hide.', 'Smells of the forest.', 'hide_jerkin', 50, 25, 1, 0, 6, 1, 1, 1),
+	(119, 'round_shield', 'Round Shield', 'A wooden shield rimmed with iron.', 'Painted long ago.', 'round_shield', 40, 20, 1, 0, 8, 1, 1, 1),
+	(123, 'felt_cap', 'Felt Cap', 'Keeps the rain off.', 'A feather in the band.', 'felt_cap', 20, 10, 1, 0, 7, 1, 1, 1),
+	(127, 'crow_mace', 'Crow Mace', 'A mace with a beaked head.', 'Black iron, cold to the touch.', 'crow_mace', 120, 60, 1, 0, 1, 2, 0, 1),
+	(204, 'clay_chalice', 'Clay Chalice', 'A small cup blessed at a shrine.', 'Never quite empty.', '', 90, 45, 1, 0, 12, 1, 0, 1),
+	(370, 'great_axe', 'Great Axe', 'An axe for two hands.', 'Heavier than it looks.', 'great_axe', 90, 45, 1, 0, 2, 1, 1, 1),
+	(376, 'dusk_cloak', 'Dusk Cloak', 'A cloak that is hard to hit.', 'The colour of evening.', '', 80, 40, 1, 0, 12, 1, 0, 1),
+	(379, 'grey_robe', 'Grey Robe', 'A mage''s plain robe.', 'Patched at the elbows.', 'grey_robe', 40, 20, 1, 0, 6, 1, 1, 1),
+	(386, 'yew_bow', 'Yew Bow', 'A long bow of yew.', 'Strung with care.', 'yew_bow', 70, 35, 1, 0, 4, 1, 1, 1),
+	(389, 'ash_staff', 'Ash Staff', 'A walking staff that steadies a spell.', 'Carved with small runes.', 'ash_staff', 50, 25, 1, 0, 11, 1, 1, 1),
+	(395, 'hunting_knife', 'Hunting Knife', 'A short knife for close work.', 'Sharp enough.', 'hunting_knife', 30, 15, 1, 0, 1, 1, 1, 1),
+	(398, 'plain_mace', 'Plain Mace', 'A flanged mace.', 'Worn smooth at the grip.', 'plain_mace', 50, 25, 1, 0, 1, 1, 1, 1),
+	(407, 'hand_axe', 'Hand Axe', 'A one-handed axe.', 'Nicked along the edge.', 'hand_axe', 40, 20, 1, 0, 1, 1, 1, 1),
+	(424, 'kitchen_hammer', 'Kitchen Hammer', 'A hammer meant for meat.', 'Greasy.', 'kitchen_hammer', 110, 55, 1, 0, 2, 2, 0, 1),
+	(435, 'pocket_crossbow', 'Pocket Crossbow', 'A small crossbow for one hand.', 'Clicks when cocked.', 'pocket_crossbow', 80, 40, 1, 0, 4, 1, 1, 1),
+	(445, 'glow_lantern', 'Glow Lantern', 'A lantern that never runs dry.', 'Warm in the hand.', '', 300, 150, 1, 0, 12, 3, 0, 0),
+	(1005, 'herb_salve', 'Herb Salve', 'Soothes a wound.', 'Smells of mint.', '', 20, 10, 1, 1, 13, 1, 1, 1),
+	(1023, 'wide_hat', 'Wide Hat', 'A hat with a broad brim.', 'Singed at the edge.', 'wide_hat', 30, 15, 1, 0, 7, 1, 1, 1),
+	(2000, 'short_blade', 'Short Blade', 'A plain straight blade.', 'Kept oiled.', 'short_blade', 40, 20, 1, 0, 1, 1, 1, 1),
+	(2003, 'buckler', 'Buckler', 'A small fist shield.', 'Studded with nails.', 'buckler', 30, 15, 1, 0, 8, 1, 1, 1),
+	(2013, 'hand_gun', 'Hand Gun', 'A powder pistol.', 'Smells of smoke.', 'hand_gun', 100, 50, 1, 0, 4, 1, 1, 1),
+	(2016, 'leather_vest', 'Leather Vest', 'A stiff leather vest.', 'Buckled tight.', 'leather_vest', 90, 45, 1, 0, 6, 2, 0, 1);
+
+INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
+	(3, 3),
+	(49, 1), (49, 2), (49, 3), (49, 4), (49, 5), (49, 6), (49, 7), (49, 8), (49, 9), (49, 10), (49, 11),
+	(116, 2),
+	(119, 3),
+	(123, 1),
+	(127, 4),
+	(204, 6),
+	(370, 5),
+	(376, 7),
+	(379, 4),
+	(386, 2), (386, 9),
+	(389, 4), (389, 8),
+	(395, 2), (395, 7), (395, 9),
+	(398, 6),
+	(407, 1),
+	(424, 10),
+	(435, 1),
+	(445, 8),
+	(1005, 10),
+	(1023, 8),
+	(2000, 11),
+	(2003, 11),
+	(2013, 11),
+	(2016, 11);
+
+-- [events] rows
+-- 323 is the chain the opening intro starts (and the tutorial's outro): a page of text, then a choice of two roads;
+-- the forest road unlocks the journal page 300 before its own page of text.
+INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6, p7) VALUES
+	(323, 'gen_text_large', 'INTRO_EVENT_TITLE', 'INTRO_EVENT_TEXT', 'LOC_CONTINUE', '600', '', '', ''),
+	(600, 'gen_text_decision', 'INTRO_CHOICE_TITLE', 'INTRO_CHOICE_TEXT', 'INTRO_CHOICE_RIVER', '601', '', 'INTRO_CHOICE_FOREST', '602'),
+	(601, 'gen_text_large', 'INTRO_RIVER_TITLE', 'INTRO_RIVER_TEXT', 'LOC_CONTINUE', '0', '', '', ''),
+	(602, 'gen_unlock_journal', '300', '603', '', '', '', '', ''),
+	(603, 'gen_text_large', 'INTRO_FOREST_TITLE', 'INTRO_FOREST_TEXT', 'LOC_CONTINUE', '0', '', '', '');
+
+-- the first dungeon's own events (QuestFirstDungeon): its intro text (313, also the tutorial's), a banner-free
+-- reminder (586) and the objective room's text (588); 589 is its outro, played on the map afterwards.
+-- The tutorial (QuestTutorial): 457 opens it with the first banner; 279 dismisses the banner as each room opens;
+-- the banners (tut_show_banner_event, p1 the Tutorials id, p2 the next event) teach as the rows of Tutorials say;
+-- 311 starts the fight in the rooms whose monsters stand still until then; 312 and 324 are the last room's texts.
+INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
+	(313, 'gen_text_large', 'DUNGEON_INTRO_TITLE', 'DUNGEON_INTRO_TEXT', 'LOC_CONTINUE', '0'),
+	(586, 'gen_text_large', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_TEXT', 'LOC_CONTINUE', '0'),
+	(588, 'gen_text_large', 'FIRST_DUNGEON_OBJECTIVE_TITLE', 'FIRST_DUNGEON_OBJECTIVE_TEXT', 'LOC_CONTINUE', '0'),
+	(589, 'gen_text_large', 'FIRST_DUNGEON_OUTRO_TITLE', 'FIRST_DUNGEON_OUTRO_TEXT', 'LOC_CONTINUE', '0'),
+	(457, 'tut_show_banner_event', '1', '0', '', ''),
+	(279, 'tut_dismiss_banner_event', '', '', '', ''),
+	(732, 'tut_show_banner_event', '2', '0', '', ''),
+	(283, 'gen_text_large', 'TUTORIAL_CORRIDOR_TITLE', 'TUTORIAL_CORRIDOR_TEXT', 'LOC_CONTINUE', '0'),
+	(459, 'tut_show_banner_event', '3', '0', '', ''),
+	(281, 'tut_show_banner_event', '4', '0', '', ''),
+	(311, 'tut_set_in_combat', '', '', '', ''),
+	(524, 'tut_show_banner_event', '5', '0', '', ''),
+	(528, 'tut_transfer_neutral_units', '', '', '', ''),
+	(526, 'tut_show_banner_event', '6', '0', '', ''),
+	(287, 'gen_text_large', 'TUTORIAL_ROOM_TITLE', 'TUTORIAL_ROOM_TEXT', 'LOC_CONTINUE', '0'),
+	(312, 'gen_text_large', 'TUTORIAL_BOSS_TITLE', 'TUTORIAL_BOSS_TEXT', 'LOC_CONTINUE', '0'),
+	(525, 'tut_show_banner_event', '7', '0', '', ''),
+	(324, 'tut_show_banner_event', '8', '0', '', '');
+
+-- dismiss_condition is WQTutorialConditions (0 tap, 1 select, 3 player end turn, 4 combat complete, 9 move, 11 time)
+INSERT INTO Tutorials (ID, display_text, chained_tutorial, dismiss_condition, time_limit) VALUES
+	(1, 'TUTORIAL_1', 0, 1, 0),
+	(2, 'TUTORIAL_2', 0, 9, 0),
+	(3, 'TUTORIAL_3', 0, 3, 0),
+	(4, 'TUTORIAL_4', 0, 0, 0),
+	(5, 'TUTORIAL_5', 0, 4, 0),
+	(6, 'TUTORIAL_6', 0, 3, 0),
+	(7, 'TUTORIAL_7', 0, 4, 0),
+	(8, 'TUTORIAL_8', 0, 11, 8);
+
+-- the tutorial's warrior (Party.createTutorialWarriorSet: sheet 70, a maul, a helm, a mail shirt and boots)
+INSERT INTO CharacterSheets (id, display_name, kit_name, race_id, move, weapon_skill, ballistic_skill, strength, damage_dice, toughness, wounds, initiative, attacks, luck, willpower, wisdom, escape_pinning, ranged_attacks) VALUES
+	(70, 'HERO_ARCHETYPE_1', 'hero_raider', 1, 4, 4, 5, 4, 1, 3, 12, 3, 1, 0, 2, 0, 4, 0);
+
+INSERT INTO Items (id, name, display_name, description, rp_description, mesh_name, gold, gold_sell_value, uses_size_max, is_consumed, equip_type_id, item_quality_id, is_vendor_item, is_trashable) VALUES
+	(309, 'war_maul', 'War Maul', 'A heavy maul for two hands.', 'Its head is chipped stone.', 'war_maul', 100, 50, 1, 0, 2, 2, 0, 0),
+	(164, 'iron_helm', 'Iron Helm', 'A round helm of iron.', 'Dented over the brow.', 'iron_helm', 60, 30, 1, 0, 7, 2, 0, 0),
+	(90, 'mail_shirt', 'Mail Shirt', 'A shirt of iron rings.', 'Rattles when you walk.', 'mail_shirt', 120, 60, 1, 0, 6, 2, 0, 0),
+	(139, 'road_boots', 'Road Boots', 'Thick boots for long roads.', 'Resoled twice.', 'road_boots', 40, 20, 1, 0, 9, 2, 0, 0);
+
+INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
+	(309, 1),
+	(164, 1),
+	(90, 1),
+	(139, 1);
+
+INSERT INTO JournalContents (id, parent_id, page_id, display_name, subpage_order) VALUES
+	(2, 0, 300, 'JOURNAL_FOREST_ROAD', 2);
+
+INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
+	(300, 0, 'JOURNAL_FOREST_ROAD_TEXT');
+
+-- [store] rows
+-- the store's packs: ids are WQExpansionPack, store_kit_token the product ids the code names (OverlayBuyGold,
+-- OverlayBuyMagic, SKPaymentQueue); a warrior pack's expansion_info is its HeroTypes id; names starting magic_pack
+-- are left out of the billing goods (GameStoreAssets); an item pack's expansion_info is its Items id (a new game puts
+-- the items of the packs owned in the stash: Party.createPurchasedItems).
+INSERT INTO ExpansionPacks (id, name, store_kit_token, expansion_type_id, expansion_info, basic_description, added_in_update, subtitle, description_a, description_b, description_c) VALUES
+	(1, 'warrior_axeman', 'uk.co.evmemex.wq.dwarftrollslayer', 1, '5', 'The Axeman', 1, 'A new warrior', 'Fights with a great axe.', 'Joins your party in the next town.', 'Starts with his own axe.'),
+	(2, 'warrior_priest', 'uk.co.evmemex.wq.warriorpriest', 1, '6', 'The Priest', 1, 'A new warrior', 'Heals his friends between blows.', 'Joins your party in the next town.', 'Starts with a hammer and a prayer book.'),
+	(3, 'warrior_high_mage', 'uk.co.evmemex.wq.archmage', 1, '7', 'The High Mage', 1, 'A new warrior', 'Casts the oldest spells.', 'Joins your party in the next town.', 'Starts with a staff.'),
+	(4, 'region_south', 'uk.co.evmemex.wq.regionskaven', 2, '', 'The South', 1, 'A new region', 'New towns to visit.', 'New roads to travel.', 'New quests to take.'),
+	(5, 'gold_pack_a', 'uk.co.evmemex.wq.goldpacka', 5, '', 'A small purse of gold', 1, '', '', '', ''),
+	(6, 'gold_pack_b', 'uk.co.evmemex.wq.goldpackb', 5, '', 'A chest of gold', 1, '', '', '', ''),
+	(7, 'gold_pack_c', 'uk.co.evmemex.wq.goldpackc', 5, '', 'A cart of gold', 1, '', '', '', ''),
+	(8, 'warrior_fire_mage', 'uk.co.evmemex.wq.brightwizard', 1, '8', 'The Fire Mage', 2, 'A new warrior', 'Throws fire at his foes.', 'Joins your party in the next town.', 'Starts with a staff.'),
+	(9, 'warrior_shadow', 'uk.co.evmemex.wq.elfshadowwarrior', 1, '9', 'The Shadow', 2, 'A new warrior', 'Strikes from the dark.', 'Joins your party in the next town.', 'Starts with a bow and a blade.'),
+	(10, 'warrior_cook', 'uk.co.evmemex.wq.ogreirongut', 1, '10', 'The Cook', 2, 'A new warrior', 'Big, hungry and hard to stop.', 'Joins your party in the next town.', 'Starts with a cleaver.'),
+	(11, 'region_east', 'uk.co.evmemex.wq.regionaverland', 2, '', 'The East', 2, 'A new region', 'New towns to visit.', 'New roads to travel.', 'New quests to take.'),
+	(12, 'item_war_maul', 'uk.co.evmemex.wq.item.gotreksaxe', 3, '309', 'The War Maul', 1, 'A new item', 'A heavy maul for two hands.', 'Waits in your stash.', ''),
+	(13, 'item_short_sword', 'uk.co.evmemex.wq.item.slayerofkings', 3, '1', 'The Short Sword', 1, 'A new item', 'A plain blade, easy to carry.', 'Waits in your stash.', ''),
+	(14, 'item_iron_hammer', 'uk.co.evmemex.wq.item.sunfang', 3, '3', 'The Iron Hammer', 1, 'A new item', 'A heavy head on a short haft.', 'Waits in your stash.', ''),
+	(15, 'item_round_shield', 'uk.co.evmemex.wq.item.staffofvolans', 3, '119', 'The Round Shield', 1, 'A new item', 'A wooden shield rimmed with iron.', 'Waits in your stash.', ''),
+	(16, 'item_iron_helm', 'uk.co.evmemex.wq.item.reaverbow', 3, '164', 'The Iron Helm', 1, 'A new item', 'A round helm of iron.', 'Waits in your stash.', ''),
+	(17, 'enemy_bones', 'uk.co.evmemex.wq.enemy.skeletonsandnecromancers', 4, '', 'The Restless Bones', 2, 'New enemies', 'The dead walk in the dungeons.', '', ''),
+	(18, 'enemy_night', 'uk.co.evmemex.wq.enemy.vampireandzombies', 4, '', 'The Night Folk', 2, 'New enemies', 'Pale hunters of the night.', '', ''),
+	(19, 'tileset_crypt', 'uk.co.evmemex.wq.tileset.vampire', 4, '', 'The Crypts', 2, 'New dungeons', 'Dungeons of cold stone.', '', ''),
+	(20, 'warrior_warden', 'uk.co.evmemex.wq.witchhunter', 1, '11', 'The Warden', 2, 'A new warrior', 'Hunts the wicked.', 'Joins your party in the next town.', 'Starts with a pistol and a sword.'),
+	(21, 'magic_pack_a', 'uk.co.evmemex.wq.magica', 5, '', 'One magic point', 2, '', '', '', ''),
+	(22, 'magic_pack_b', 'uk.co.evmemex.wq.magicb', 5, '', 'A handful of magic points', 2, '', '', '', ''),
+	(23, 'magic_pack_c', 'uk.co.evmemex.wq.magicc', 5, '', 'A store of magic points', 2, '', '', '', '');

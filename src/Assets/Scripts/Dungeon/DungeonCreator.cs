@@ -33,7 +33,12 @@ public class DungeonCreator
 			}
 		}
 
+		// a dungeon the rumour mill has offered no quest for (a blue quest's) gets one made as the mill makes them
 		NSMutableDictionary questDictionary = Adventure.it().getQuestGenerationStatus().getQuestSetupForLocation(locationID);
+		if (questDictionary == null)
+		{
+			questDictionary = QuestMillSetup.createQuest(locationID);
+		}
 		return dealRoomDeck(createWhiteQuestLayout(locationID, questDictionary));
 	}
 

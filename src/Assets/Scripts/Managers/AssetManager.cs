@@ -665,7 +665,7 @@ public class AssetManager
 
     public NSArray getMeshNodesForFile(string meshFileName)
     {
-        return (NSArray)meshNodeNames[meshFileName];
+        return meshNodeNames.ContainsKey(meshFileName) ? (NSArray)meshNodeNames[meshFileName] : new NSArray();
     }
 
     public void freeUnityAssets()

@@ -72,7 +72,18 @@ public class DictionaryValueItem : NSObject
 	public static explicit operator NSMutableDictionary(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSMutableDictionary)item.m_object; }
 	public static explicit operator NSArray(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSArray)item.m_object; }
 	public static explicit operator NSMutableArray(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSMutableArray)item.m_object; }
-	public static explicit operator NSMutableArray<int>(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSMutableArray<int>)item.m_object; }
+	// a list read back from a save holds plain numbers: the item keeps the typed list it is turned into
+	public static explicit operator NSMutableArray<int>(DictionaryValueItem item)
+	{
+		if (ReferenceEquals(item, null) || item.m_object == null) { return null; }
+		if (!(item.m_object is NSMutableArray<int>) && item.m_object is IList)
+		{
+			NSMutableArray<int> typed = new NSMutableArray<int>();
+			foreach (object element in (IList)item.m_object) { typed.Add(element.intValue()); }
+			item.m_object = typed;
+		}
+		return (NSMutableArray<int>)item.m_object;
+	}
 	public static explicit operator NSData(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : (NSData)item.m_object; }
 	public static explicit operator NSValue(DictionaryValueItem item) { return ReferenceEquals(item, null) ? null : new NSValue(item.m_object); }
 	public static explicit operator NSDate(DictionaryValueItem item) { return (NSDate)item.m_object; }

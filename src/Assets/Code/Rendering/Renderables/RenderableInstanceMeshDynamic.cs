@@ -13,7 +13,10 @@ public class RenderableInstanceMeshDynamic : RenderableInstanceMesh
 
     public void loadMesh(string meshName)
     {
-
+        AssetInit init = new AssetInit(eAssetType.eAssetTypeMesh);
+        init.setFilename(meshName);
+        init.setExtension("mesh");
+        setMesh(AssetManager.it().getAsset(init));
     }
 
     public void reduce()

@@ -2,7 +2,7 @@ using UnityEngine;
 using ELROREL;
 
 // the dungeon screen: builds the dungeon from the dictionary it is handed (layout, units, states) and ticks it
-public class DungeonController : GameViewController, UIGestureRecognizerDelegate
+public class DungeonController : OpenGLViewController, UIGestureRecognizerDelegate
 {
 	private ELROREL.Camera m_camera;
 
@@ -13,6 +13,8 @@ public class DungeonController : GameViewController, UIGestureRecognizerDelegate
 	public override void loadGameView()
 	{
 		NSMutableDictionary dungeonDictionary = (NSMutableDictionary)options.objectVar;
+
+		initialiseRenderer("default_renderer");
 
 		float screenWidth = 0;
 		float screenHeight = 0;
@@ -48,6 +50,7 @@ public class DungeonController : GameViewController, UIGestureRecognizerDelegate
 		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlayDungeonFocus);
 		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlaySelectedUnit);
 		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlayEvent);
+		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlayTutorialBanner);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlaySpawnUnits);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCombatComplete);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayGamesdayEnd);
@@ -77,6 +80,8 @@ public class DungeonController : GameViewController, UIGestureRecognizerDelegate
 			m_camera.Dispose();
 			m_camera = null;
 		}
+
+		destroyRenderer();
 
 		GameControl.it().onGameViewFinishedUnload();
 	}

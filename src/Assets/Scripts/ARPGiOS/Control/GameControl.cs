@@ -72,6 +72,47 @@ public class GameControl
 		return s_singleton;
 	}
 
+	// the main scene is going: the adventure and the screens' singletons go with it, then the managers made above
+	public static void destroy()
+	{
+		if (s_singleton == null)
+		{
+			return;
+		}
+		if (Adventure.isActive())
+		{
+			Adventure.it().closeGame();
+			Adventure.destroy(1);
+		}
+		if (MetaGameActionManager.isActive())
+		{
+			MetaGameActionManager.destroy(1);
+		}
+		if (SettlementScreen.isActive())
+		{
+			SettlementScreen.destroy(1);
+		}
+		if (MapScreen.isActive())
+		{
+			MapScreen.destroy(1);
+		}
+		if (RevealRenderer.isActive())
+		{
+			RevealRenderer.destroy(1);
+		}
+		if (RenderableManager.isActive())
+		{
+			RenderableManager.it().destroyRenderer();
+			RenderableManager.destroy(1);
+		}
+		OverlayManager.destroy(1);
+		GameOrientationControl.destroy(1);
+		AudioManager.destroy(1);
+		GameSettings.destroy(1);
+		AssetManager.destroy(1);
+		s_singleton = null;
+	}
+
 	public static bool isActive()
 	{
 		return s_singleton != null;
@@ -240,6 +281,12 @@ public class GameControl
 		float timeStep = Time.deltaTime * SingletonManager.it().getTimeStepMultiplier();
 
 		updateGameViewSwap(timeStep);
+
+		// the views' animated changes (fades, moves) run on real time, paused or not
+		UIView.ExecuteAnimations(Time.deltaTime);
+
+		// mesh bundles load one at a time, a step each frame
+		AssetManager.it().checkPendingLoads();
 
 		SingletonManager.it().systemUpdate(timeStep);
 		if (m_currentGameViewController != null && m_currentGameViewController.isLoaded)

@@ -62,6 +62,7 @@ using UnityEngine;
 		void OnDestroy()
 		{
             Dungeon.destroy();
+            GameControl.destroy();
             Database.destroy();
 		}
 		

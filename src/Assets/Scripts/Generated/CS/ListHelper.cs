@@ -1,6 +1,12 @@
 using System.Collections.Generic;
 
 public class ListHelper<T> : List<T> {
+    // as Unity's Mono runtime: setting an element does not end an enumeration of the list
+    public new T this[int index] {
+        get { return base[index]; }
+        set { System.Runtime.InteropServices.CollectionsMarshal.AsSpan(this)[index] = value; }
+    }
+
     public ListHelper<T> Clone() {
         var listHelper = new ListHelper<T>();
         listHelper.AddRange(this);

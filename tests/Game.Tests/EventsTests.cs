@@ -1,0 +1,156 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Events, the journal and the tutorial, reached as a new player reaches them: a new game from the opening screen.
+public class EventsTests
+{
+	static System.IO.StreamWriter s_log;
+	public EventsTests() { if (s_log == null) { s_log = new System.IO.StreamWriter("/tmp/ev/scratch.log"); s_log.AutoFlush = true; } Console.SetOut(s_log); Console.WriteLine("SCRATCH ===== new test"); }
+
+	// from the opening menu with no saves: the create party screen, with or without the tutorial, start
+	private static void StartNewGame(bool tutorial)
+	{
+		GameRunner.BootToOpeningScreen();
+		StepUntilTheMenuShows();
+		GameRunner.Tap("playButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCreateParty); }, 100, "the create party screen");
+		if (!tutorial)
+		{
+			GameRunner.Tap("m_tutorialSwitch");
+		}
+		GameRunner.Tap("m_startButton");
+	}
+
+	private static void StepUntilTheMenuShows()
+	{
+		GameRunner.StepUntil(delegate { return GameObject.Find("playButton") != null && GameObject.Find("m_menuView").GetComponent<UIWidget>().alpha >= 1.0f; }, 300, "the opening menu");
+	}
+
+	private static IEvent CurrentEvent()
+	{
+		return EventManager.isActive() ? EventManager.it().getCurrentEvent() : null;
+	}
+
+	private static EventView ShownView()
+	{
+		IEventWithView withView = CurrentEvent() as IEventWithView;
+		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
+	}
+
+	// a tap on the shown event view's button of that name and tag
+	private static void TapEventButton(string name, int tag)
+	{
+		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+		{
+			if (button.name == name && button.tag == tag.ToString() && button.gameObject.activeInHierarchy)
+			{
+				button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				GameRunner.Step(1);
+				return;
+			}
+		}
+		Assert.Fail("No active button " + name + " tagged " + tag);
+	}
+
+	[Fact]
+	public void OpeningIntroDecisionTakesTheChosenBranch()
+	{
+		StartNewGame(false);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
+		Assert.IsType<OpeningIntroController>(GameControl.it().getCurrentGameViewController());
+		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
+
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewStandardTextDecision; }, 100, "the decision");
+		EventViewStandardTextDecision decision = (EventViewStandardTextDecision)ShownView();
+		Assert.Equal(2, decision.m_numButtons);
+		Assert.Equal("A Fork in the Road", decision.m_header.text);
+
+		TapEventButton("m_buttonsTwo", 1);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the forest branch");
+		Assert.Equal("Into the Forest", ((EventViewTextLarge)ShownView()).m_head.text);
+		Assert.False(Journal.it().getJournalEntryWithPageID(300).getHidden());
+
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null; }, 100, "the end of the chain");
+	}
+	[Fact]
+	public void JournalPageUnlockedByAnEventIsNotifiedAndComesBackWithTheSave()
+	{
+		StartNewGame(false);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewStandardTextDecision; }, 100, "the decision");
+		Assert.True(Journal.it().getJournalEntryWithPageID(300).getHidden());
+		TapEventButton("m_buttonsTwo", 1);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the forest branch");
+		JournalEntry page = Journal.it().getJournalEntryWithPageID(300);
+		Assert.False(page.getHidden());
+		Assert.False(page.getRead());
+
+		// the notification waits for the game to show it; it names the new page
+		Journal.it().showUnlockNotification();
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayJournalNotification); }, 100, "the journal notification");
+		Assert.Equal("The Forest Road", GameObject.Find("m_journalEntryNameLabel").GetComponent<UILabel>().text);
+
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
+		GameRunner.Tap("m_continueButton");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive(); }, 300, "the first dungeon");
+		SaveGameManager.it().saveGame();
+
+		RestartKeepingTheSaves();
+		GameRunner.Tap("playButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySelectSave); }, 100, "the save slots");
+		TapInSlot(0, "m_continueButton");
+		GameRunner.StepUntil(delegate { return Adventure.isActive() && Adventure.it().getIsLoaded(); }, 100, "the adventure loaded");
+		Assert.False(Journal.it().getJournalEntryWithPageID(300).getHidden());
+		Assert.Contains(300, Journal.it().getUnlockArray().ToArray());
+	}
+
+	// the player quits and starts the game again: the same save folder
+	private static void RestartKeepingTheSaves()
+	{
+		PlayerLoop.Reset();
+		Scenes.Start();
+		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
+		StepUntilTheMenuShows();
+	}
+
+	// a tap on the named button of the save slot's view (the summary frame's children are the slots in order)
+	private static void TapInSlot(int slot, string name)
+	{
+		Transform slotView = GameObject.Find("m_summaryFrame").transform.GetChild(slot);
+		foreach (Transform child in slotView.GetComponentsInChildren<Transform>(false))
+		{
+			if (child.name == name)
+			{
+				child.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				GameRunner.Step(1);
+				return;
+			}
+		}
+		Assert.Fail("No active " + name + " in slot " + slot);
+	}
+
+	[Fact]
+	public void TutorialDungeonEndLeadsToTheOpeningIntro()
+	{
+		StartNewGame(true);
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayTutorialBanner); }, 300, "the tutorial dungeon with its first banner");
+		Assert.True(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("is_tutorial_dungeon").boolValue());
+		Assert.Equal("Bolthor Gunnvarr", Adventure.it().getParty().getWarriorUnit(WQWarriorType.eWQWarriorFirst).getName());
+		Assert.Equal("Tap your warrior to select him.", GameObject.Find("m_tutorialLandscapeBannerText").GetComponent<UILabel>().text);
+
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the dungeon's intro text");
+		Assert.Equal("Under the Hill", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.Tap("m_button");
+
+		// the dungeon's way out, as the end of the tutorial's fight requests it
+		NSMutableDictionary leave = new NSMutableDictionary(); leave.setObjectforKey("dun_leave_dungeon", "type"); EventManager.it().requestEventChain(leave);
+		GameRunner.StepUntil(delegate { Console.WriteLine("SCRATCH " + GameControl.it().getCurrentGameViewController() + " " + (Dungeon.isActive() && Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "-") + " ev " + (CurrentEvent() == null ? "-" : CurrentEvent().getNameIEvent())); return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
+		Assert.False(Dungeon.isActive());
+		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
+	}
+}
