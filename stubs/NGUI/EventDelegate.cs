@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
 	MonoBehaviour mTarget;
 	string mMethodName;
-	Callback mCachedCallback;
+	[System.NonSerialized] Callback mCachedCallback;
 
 	public EventDelegate() { }
 

@@ -173,7 +173,21 @@ namespace UnityEngine
 				return copy;
 			}
 			if (Copyable(type))
-				return s_memberwiseClone.Invoke(value, null);
+			{
+				// a serialized object's references into the tree point to the copy too (e.g. an EventDelegate's target)
+				object copy = s_memberwiseClone.Invoke(value, null);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(FieldFlags))
+					{
+						object mapped;
+						object fieldValue = f.IsLiteral ? null : f.GetValue(value);
+						if (fieldValue is Object && map.TryGetValue(fieldValue, out mapped))
+							f.SetValue(copy, mapped);
+					}
+				}
+				return copy;
+			}
 			copied = false;
 			return null;
 		}

@@ -15,6 +15,8 @@ namespace UnityEngine
 	//       field = value          a field or property of that component
 	//     ChildName [(inactive)]   a child object
 	//       tag = 2 / layer = 5    the object's own tag or layer
+	//   values: numbers, true/false, "x, y, z", enum names, "@path/from/root" (an object, its Transform or component),
+	//   "@path Component.method" (an EventDelegate); lists and arrays are comma-separated
 	internal static class EnginePrefabs
 	{
 		class FieldLine
@@ -254,7 +256,9 @@ namespace UnityEngine
 					value = System.Convert.ChangeType(text, type, inv);
 					return true;
 				}
-				if (text.StartsWith("@"))
+				if (text.StartsWith("@") && type == typeof(EventDelegate))
+					return Delegate(text.Substring(1).Trim(), root, out value, out problem);
+				if (text.StartsWith("@") && !typeof(IList).IsAssignableFrom(type))
 					return Reference(text.Substring(1).Trim(), type, root, out value, out problem);
 				Type element = null;
 				if (type.IsArray)
@@ -290,6 +294,30 @@ namespace UnityEngine
 			}
 			problem = "can't set a " + type.Name + " from '" + text + "'";
 			return false;
+		}
+
+		// "@path/from/root Component.method": an EventDelegate calling that component's method (NGUI's onChange, onClick… lists)
+		static bool Delegate(string text, GameObject root, out object value, out string problem)
+		{
+			value = null;
+			int space = text.LastIndexOf(' ');
+			int dot = text.LastIndexOf('.');
+			if (space < 0 || dot < space)
+			{
+				problem = "an event needs '@path Component.method'";
+				return false;
+			}
+			object target;
+			Type type = EngineTypes.Find(text.Substring(space + 1, dot - space - 1));
+			if (type == null || !typeof(MonoBehaviour).IsAssignableFrom(type))
+			{
+				problem = "no behaviour type named " + text.Substring(space + 1, dot - space - 1);
+				return false;
+			}
+			if (!Reference(text.Substring(0, space).Trim(), type, root, out target, out problem))
+				return false;
+			value = new EventDelegate((MonoBehaviour)target, text.Substring(dot + 1));
+			return true;
 		}
 
 		// "@path/from/root": the object there, its Transform, or its component of the member's type.

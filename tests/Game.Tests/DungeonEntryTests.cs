@@ -49,13 +49,12 @@ public class DungeonEntryTests
 		Assert.Equal(2, players.getUnitCount());
 		Assert.Equal(party.getWarriorUnit(WQWarriorType.eWQWarriorNorseMarauder).getName(), players.getUnit(0).getName());
 		Assert.Equal(party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker).getName(), players.getUnit(1).getName());
-		// quest 3 at this location: QuestQ01's six rooms at least, its objective room last on the main line
+		// quest 3 at this location: QuestQ01's six rooms at least
 		Assert.True(Dungeon.it().getRoomCount() >= 6);
-		System.Console.WriteLine("STEPPING DUNGEON loaded " + GameControl.it().getCurrentGameViewController().isLoaded + " paused " + typeof(GameControl).GetField("m_gamePaused", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(GameControl.it())); try { Dungeon.it().getPlayerUnitGroup().getUnit(0).update(0.033f); } catch (Exception e) { System.Console.WriteLine("UPD " + e); }
-		for (int k = 0; k < 10; ++k) { GameRunner.Step(20);
-		Unit u0 = Dungeon.it().getPlayerUnitGroup().getUnit(0); var f = typeof(Unit).GetField("m_mini", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance); var sf = typeof(Unit).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance); dynamic st = sf.GetValue(u0);
-		System.Console.WriteLine("U0 mini " + (f.GetValue(u0) != null) + " placed " + u0.isPlaced() + " stack " + st.getSize() + " top " + st.getState().getNameIUnitState() + " groups " + Dungeon.it().getUnitGroupCount());
-		System.Console.WriteLine("STATE " + Dungeon.it().getState().getNameDungeonState() + " ev " + (EventManager.it().getCurrentEvent() != null) + " q " + EventManager.it().hasEventsInQueue() + " idle " + Dungeon.it().isIdle()); }
+
+		// the party takes its places in the first room and the first turn begins
+		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStatePlayerTurn; }, 300, "the player's turn");
+		Assert.True(players.getUnit(0).isPlaced() && players.getUnit(1).isPlaced());
 	}
 
 	// a tap on the party select's card of that warrior (the card showing the warrior's name)

@@ -148,8 +148,8 @@ public class EventsTests
 		GameRunner.Tap("m_button");
 
 		// the dungeon's way out, as the end of the tutorial's fight requests it
-		NSMutableDictionary leave = new NSMutableDictionary(); leave.setObjectforKey("dun_leave_dungeon", "type"); EventManager.it().requestEventChain(leave);
-		GameRunner.StepUntil(delegate { Console.WriteLine("SCRATCH " + GameControl.it().getCurrentGameViewController() + " " + (Dungeon.isActive() && Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "-") + " ev " + (CurrentEvent() == null ? "-" : CurrentEvent().getNameIEvent())); return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
+		EventManager.it().requestEventChain(84);
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
 		Assert.False(Dungeon.isActive());
 		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
 	}

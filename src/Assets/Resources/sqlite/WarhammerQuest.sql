@@ -856,6 +856,10 @@ INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id,
 	(31, 'QUEST_NAME_31', 0, 0, 7, 'QuestQS07', 5),
 	(32, 'QUEST_NAME_32', 0, 0, 8, 'QuestQS08', 6);
 
+-- the bar drawn around a figure on the board; every character sheet so far uses healthbar 0
+INSERT INTO Healthbars (id, angle, bar_speed, colour, decrease_colour, increase_colour, distance, effect_template, pause_length, thickness) VALUES
+	(0, 1.2, 2.0, '0.2,0.8,0.2,1', '0.8,0.1,0.1,1', '0.9,0.9,0.9,1', 0.45, 'healthbar', 0.5, 0.08);
+
 -- the dungeon's own room events: 22 a room's monsters, 23 the objective room's, 26 a room cleared without a fight,
 -- 62 loot, 84 and 85 the way out; their event classes come with dungeon play (which sets event_type)
 INSERT INTO Events (id, event_category) VALUES
@@ -1004,6 +1008,10 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(312, 'gen_text_large', 'TUTORIAL_BOSS_TITLE', 'TUTORIAL_BOSS_TEXT', 'LOC_CONTINUE', '0'),
 	(525, 'tut_show_banner_event', '7', '0', '', ''),
 	(324, 'tut_show_banner_event', '8', '0', '', '');
+
+-- 84, the dungeon's way out (its row is in the [dungeon-entry] block), leaves the dungeon: to the map, or from the
+-- tutorial to the opening intro
+UPDATE Events SET event_type='dun_leave_dungeon' WHERE id=84;
 
 -- dismiss_condition is WQTutorialConditions (0 tap, 1 select, 3 player end turn, 4 combat complete, 9 move, 11 time)
 INSERT INTO Tutorials (ID, display_text, chained_tutorial, dismiss_condition, time_limit) VALUES

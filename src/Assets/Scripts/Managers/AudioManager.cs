@@ -80,14 +80,17 @@ public class AudioManager : RGSingleton
 	}
 
 	// volumes
+	// the player's volumes are kept in the settings
 	public void setSFXVolume(float volume)
 	{
 		m_sfxVolume = volume;
+		GameSettings.it().setVolume(eAudioType.eAudioTypeSFX, volume);
 	}
 
 	public void setMusicVolume(float volume)
 	{
 		m_musicVolume = volume;
+		GameSettings.it().setVolume(eAudioType.eAudioTypeMusic, volume);
 	}
 
 	// sound effects

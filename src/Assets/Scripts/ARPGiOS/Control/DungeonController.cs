@@ -35,6 +35,10 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		view.addGestureRecognizer(tapper);
 		tapper.release();
 
+		EffectManager.initialise();
+		EffectManager.it().initialiseEffectSheets(eEffectSheetSet.eEffectSheetsDungeon);
+		LightManager.initialise();
+
 		CombatManager.initialise();
 		CombatTextManager.initialise();
 		Choreographer.initialise((eChoreographerType)dungeonDictionary.objectForKey("choreographer").intValue());
@@ -74,6 +78,8 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		CombatManager.destroy();
 		DungeonCrawler.ReleaseInputFocus();
 		DungeonFocus.destroy();
+		LightManager.destroy();
+		EffectManager.destroy();
 
 		if (m_camera != null)
 		{

@@ -1,0 +1,256 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class OpeningTests
+{
+
+	[Fact]
+	public void StartOnAFreshInstallOpensTheNewPartyScreenAndCancelBringsTheMenuBack()
+	{
+		GameRunner.BootToOpeningScreen();
+		StepUntilTheMenuShows();
+
+		GameRunner.Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
+		Assert.Equal(0.0f, MenuAlpha());
+		Assert.Equal(0, SaveGameManager.it().getActiveSlot());
+
+		GameRunner.Tap("m_cancelButton");
+		StepUntilTheMenuShows();
+		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
+	}
+
+	[Fact]
+	public void SettingsChangedAndConfirmedAreThereAfterARestart()
+	{
+		GameRunner.BootToOpeningScreen();
+		string folder = Application.persistentDataPath;
+		OpenSettings();
+
+		GameRunner.Tap("m_bloodSwitch");
+		GameObject.Find("m_musicSlider").GetComponent<UISlider>().value = 0.2f;
+		GameObject.Find("m_sfxSlider").GetComponent<UISlider>().value = 0.8f;
+		GameRunner.Tap("m_OKButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySettings); }, 60, "the settings closed");
+
+		Restart(folder);
+		Assert.False(GameSettings.it().getFeature(eFeature.eFeatureBlood));
+		Assert.Equal(0.2f, GameSettings.it().getVolume(eAudioType.eAudioTypeMusic));
+		Assert.Equal(0.8f, GameSettings.it().getVolume(eAudioType.eAudioTypeSFX));
+		OpenSettings();
+		Assert.False(GameObject.Find("m_bloodSwitch").GetComponent<UIToggle>().value);
+		Assert.Equal(0.2f, GameObject.Find("m_musicSlider").GetComponent<UISlider>().value);
+	}
+
+	[Fact]
+	public void ChoosingFrenchReloadsTheOpeningScreenInFrenchAndKeepsItAfterARestart()
+	{
+		GameRunner.BootToOpeningScreen();
+		string folder = Application.persistentDataPath;
+		OpeningScreenController before = (OpeningScreenController)GameControl.it().getCurrentGameViewController();
+		OpenSettings();
+
+		GameRunner.Tap("french");
+		GameRunner.Tap("m_OKButton");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameControl.it().getCurrentGameViewController() != before; }, 300, "the opening screen again");
+		StepUntilTheMenuShows();
+
+		Assert.Equal(DravoNia.SupportedLanguages.eLanguageFrench, DravoNia.GetLanguage());
+		Assert.Equal("Jouer", ButtonLabel("playButton"));
+		Assert.Equal("Paramètres", ButtonLabel("settingsButton"));
+
+		Restart(folder);
+		Assert.Equal(DravoNia.SupportedLanguages.eLanguageFrench, DravoNia.GetLanguage());
+		Assert.Equal("Jouer", ButtonLabel("playButton"));
+	}
+
+	[Fact]
+	public void AKeyMissingFromTheTableIsShownAsTheKeyItself()
+	{
+		GameRunner.BootToOpeningScreen();
+
+		Assert.Equal("Play", DravoNia.GetLocalisedString("MENU_START"));
+		Assert.Equal("NO_SUCH_TEXT", DravoNia.GetLocalisedString("NO_SUCH_TEXT"));
+		Assert.Equal("", DravoNia.GetLocalisedString(""));
+		Assert.Null(DravoNia.GetLocalisedString(null));
+	}
+
+	[Fact]
+	public void AliasesInATextAreReplacedOnceTheAdventureNamesThem()
+	{
+		GameRunner.BootToOpeningScreen();
+		// no adventure yet: nothing names the alias, the token stays
+		Assert.Contains("<party_leader>", DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE"));
+
+		StartANewGameFromTheMenu();
+		Party party = Adventure.it().getParty();
+		party.createNewWarriorSet();
+		party.setCurrentDungeonParty(0, WQWarriorType.eWQWarriorDwarfIronbreaker);
+		string leader = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker).getName();
+
+		string text = DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE");
+		Assert.Equal("Escape from the dungeon? " + leader + " leads the party out and the quest is lost.", text);
+	}
+
+	[Fact]
+	public void AboutShowsUntilContinueAndEscapeOnTheMenuEndsTheRun()
+	{
+		GameRunner.BootToOpeningScreen();
+		StepUntilTheMenuShows();
+
+		GameRunner.Tap("aboutButton");
+		StepUntilShowing(OverlayComponentType.eOverlayAboutScreen);
+		GameRunner.Tap("m_continueButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayAboutScreen); }, 60, "the about screen closed");
+
+		// the exit button shows on television sets only; elsewhere escape (or back) on the menu exits
+		Assert.False(PlayerLoop.QuitRequested);
+		Input.SetKey(KeyCode.Escape, true);
+		GameRunner.Step(1);
+		Input.SetKey(KeyCode.Escape, false);
+		Assert.True(PlayerLoop.QuitRequested);
+	}
+
+	[Fact]
+	public void TheMapsInGameMenuOpensSettingsAndQuitsToTheTitle()
+	{
+		GameRunner.BootToOpeningScreen();
+		string folder = Application.persistentDataPath;
+		StartANewGameFromTheMenu();
+		// as after the first dungeon: the party made, back in the village, saved
+		Adventure.it().getParty().createNewWarriorSet();
+		Adventure.it().getMapStatus().setCurrentLocation(37);
+		Adventure.it().SetIsNewSave(false);
+		SaveGameManager.it().saveGame();
+
+		Restart(folder);
+		GameRunner.Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlaySelectSave);
+		Transform slot = GameObject.Find("m_summaryFrame").transform.GetChild(0);
+		FindIn(slot, "m_continueButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		StepUntilShowing(OverlayComponentType.eOverlayHeaderTab);
+		Assert.IsType<MetaGameController>(GameControl.it().getCurrentGameViewController());
+
+		GameRunner.Tap("m_optionsButton");
+		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
+		// the map's page shows, the dungeon's (with its escape) doesn't
+		Transform menu = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMainMenu).view.unityPanel.transform;
+		Assert.Equal(1.0f, FindIn(menu, "mapQuitButton").parent.GetComponent<UIWidget>().alpha);
+		Assert.Equal(0.0f, FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
+
+		GameRunner.Tap("mapSettingsButton");
+		StepUntilShowing(OverlayComponentType.eOverlaySettings);
+		GameRunner.Tap("m_OKButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySettings); }, 60, "the settings closed");
+		Assert.True(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu));
+
+		GameRunner.Tap("mapQuitButton");
+		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
+		Assert.Equal(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		TapMessageBoxButton("OK");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 300, "the title screen");
+		StepUntilTheMenuShows();
+		Assert.False(Adventure.isActive());
+	}
+
+	// The create party screen with its defaults but no tutorial: the new adventure starts with the opening intro.
+	private static void StartANewGameFromTheMenu()
+	{
+		StepUntilTheMenuShows();
+		GameRunner.Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
+		GameRunner.Tap("m_tutorialSwitch");
+		GameRunner.Tap("m_startButton");
+		GameRunner.StepUntil(delegate { return Adventure.isActive() && Adventure.it().getIsLoaded(); }, 100, "the new adventure");
+	}
+
+	[Fact]
+	public void NotSignedInAndWithoutNetworkTheMenuOffersSignInAndHidesMoreGamesAndStreams()
+	{
+		GameRunner.BootToOpeningScreen();
+		StepUntilTheMenuShows();
+		GameRunner.Step(30);
+
+		Assert.Equal("Sign In", ButtonLabel("m_achievementsButton"));
+		GameRunner.Tap("m_achievementsButton");
+		Assert.False(URLParser.moreGamesEnabled);
+		Assert.False(URLParser.streamsEnabled);
+		Assert.Null(GameObject.Find("moreGamesButton"));
+		Assert.Null(GameObject.Find("streamsButton"));
+		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
+	}
+
+	private static void OpenSettings()
+	{
+		StepUntilTheMenuShows();
+		GameRunner.Tap("settingsButton");
+		StepUntilShowing(OverlayComponentType.eOverlaySettings);
+		// the switches are set from the settings for two frames before taps count
+		GameRunner.Step(3);
+	}
+
+	// The player quits and starts the game again with the same saves and preferences.
+	private static void Restart(string persistentFolder)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentFolder);
+		PlayerLoop.Reset();
+		Scenes.Start();
+		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
+		StepUntilTheMenuShows();
+	}
+
+	private static void StepUntilTheMenuShows()
+	{
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameObject.Find("playButton") != null && MenuAlpha() >= 1.0f; }, 300, "the opening menu");
+	}
+
+	private static void StepUntilShowing(OverlayComponentType type)
+	{
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
+	}
+
+	private static Transform FindIn(Transform parent, string name)
+	{
+		if (parent.name == name)
+		{
+			return parent;
+		}
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform found = FindIn(parent.GetChild(i), name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	private static void TapMessageBoxButton(string title)
+	{
+		Transform box = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox).view.unityPanel.transform;
+		foreach (UILabel label in box.GetComponentsInChildren<UILabel>(false))
+		{
+			if (label.transform.parent.name == "m_buttonArray" && label.text == title)
+			{
+				label.transform.parent.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				GameRunner.Step(1);
+				return;
+			}
+		}
+		Assert.Fail("No message box button " + title);
+	}
+
+	private static float MenuAlpha()
+	{
+		Transform screen = ((UIPanel)GameControl.it().getCurrentGameViewController().view.unityPanel).transform;
+		return screen.Find("view/m_menuView").GetComponent<UIWidget>().alpha;
+	}
+
+	private static string ButtonLabel(string button)
+	{
+		return GameObject.Find(button).GetComponentInChildren<UILabel>().text;
+	}
+}
