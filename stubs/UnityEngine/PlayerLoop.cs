@@ -95,6 +95,7 @@ namespace UnityEngine
 			s_pendingLevelName = null;
 			QuitRequested = false;
 			Application.ResetState();
+			PlayerPrefs.ResetState();
 			Time.ResetState();
 			Input.ResetState();
 		}

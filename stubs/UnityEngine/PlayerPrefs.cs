@@ -69,6 +69,13 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
+		// a new start of the program reads the preferences from the file again
+		internal static void ResetState()
+		{
+			s_values = null;
+			s_loadedFrom = null;
+		}
+
 		public static void Save()
 		{
 			Dictionary<string, string> values = Values();

@@ -76,6 +76,39 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null; }, 100, "the end of the chain");
 	}
 	[Fact]
+	public void RiverRoadPaysItsGoldAndTheFirstDungeonsWarriorDecisionNamesTheChosenWarrior()
+	{
+		StartNewGame(false);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewStandardTextDecision; }, 100, "the decision");
+		TapEventButton("m_buttonsTwo", 0);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the river branch");
+		Assert.Equal("By the River", ((EventViewTextLarge)ShownView()).m_head.text);
+		int gold = Adventure.it().getParty().getWallet().getGold();
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewReceiveItem; }, 100, "the purse found");
+		Assert.Equal("You have received 50 gold", GameObject.Find("m_goldAmountLabel").GetComponent<UILabel>().text);
+		GameRunner.Tap("m_okButton");
+		GameRunner.StepUntil(delegate { return CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
+		Assert.Equal(gold + 50, Adventure.it().getParty().getWallet().getGold());
+		Assert.Equal(4, Adventure.it().getParty().getDungeonPartyCount());
+
+		GameRunner.Tap("m_continueButton");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && ShownView() is EventViewTextLarge; }, 300, "the first dungeon's intro text");
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewChooseWarrior; }, 100, "the warrior decision");
+		Assert.Equal("Choose who leads", ((EventViewChooseWarrior)ShownView()).m_actionText.text);
+
+		GameRunner.Tap("finishButton");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the leader's page");
+		int selected = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).objectForKey("selected_warrior").intValue();
+		Unit leader = Adventure.it().getParty().getWarriorUnit((WQWarriorType)selected);
+		Assert.True(leader != null, "no warrior selected");
+		Assert.Equal(leader.getName() + " takes the torch and leads the way down.", ((EventViewTextLarge)ShownView()).m_body.text);
+	}
+
+	[Fact]
 	public void JournalPageUnlockedByAnEventIsNotifiedAndComesBackWithTheSave()
 	{
 		StartNewGame(false);
@@ -146,6 +179,12 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the dungeon's intro text");
 		Assert.Equal("Under the Hill", ((EventViewTextLarge)ShownView()).m_head.text);
 		GameRunner.Tap("m_button");
+
+		// the first banner goes when the warrior is selected (a tap on him in the dungeon), and its chained banner follows
+		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStatePlayerTurn; }, 300, "the player's turn");
+		Unit warrior = Adventure.it().getParty().getWarriorUnit(WQWarriorType.eWQWarriorFirst);
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_tutorialLandscapeBannerText").GetComponent<UILabel>().text == "Drag along the floor to move."; }, 100, "the next banner");
 
 		// the dungeon's way out, as the end of the tutorial's fight requests it
 		EventManager.it().requestEventChain(84);

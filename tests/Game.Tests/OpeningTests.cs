@@ -5,7 +5,6 @@ using Xunit;
 
 public class OpeningTests
 {
-
 	[Fact]
 	public void StartOnAFreshInstallOpensTheNewPartyScreenAndCancelBringsTheMenuBack()
 	{
@@ -29,7 +28,10 @@ public class OpeningTests
 		string folder = Application.persistentDataPath;
 		OpenSettings();
 
+		bool readableFont = GameStartup.androidSystemFont;
 		GameRunner.Tap("m_bloodSwitch");
+		GameRunner.Tap("m_cloudSwitch");
+		GameRunner.Tap("m_FontReadability");
 		GameObject.Find("m_musicSlider").GetComponent<UISlider>().value = 0.2f;
 		GameObject.Find("m_sfxSlider").GetComponent<UISlider>().value = 0.8f;
 		GameRunner.Tap("m_OKButton");
@@ -37,11 +39,37 @@ public class OpeningTests
 
 		Restart(folder);
 		Assert.False(GameSettings.it().getFeature(eFeature.eFeatureBlood));
+		Assert.False(GameSettings.it().getFeature(eFeature.eFeatureCloud));
+		Assert.Equal(!readableFont, GameStartup.androidSystemFont);
 		Assert.Equal(0.2f, GameSettings.it().getVolume(eAudioType.eAudioTypeMusic));
 		Assert.Equal(0.8f, GameSettings.it().getVolume(eAudioType.eAudioTypeSFX));
 		OpenSettings();
 		Assert.False(GameObject.Find("m_bloodSwitch").GetComponent<UIToggle>().value);
+		Assert.False(GameObject.Find("m_cloudSwitch").GetComponent<UIToggle>().value);
 		Assert.Equal(0.2f, GameObject.Find("m_musicSlider").GetComponent<UISlider>().value);
+	}
+
+	[Fact]
+	public void CancelInSettingsPutsBackWhatTheScreenOpenedWith()
+	{
+		GameRunner.BootToOpeningScreen();
+		OpenSettings();
+		float music = GameSettings.it().getVolume(eAudioType.eAudioTypeMusic);
+
+		GameRunner.Tap("m_bloodSwitch");
+		GameRunner.Tap("german");
+		GameObject.Find("m_musicSlider").GetComponent<UISlider>().value = 0.1f;
+		Assert.False(GameSettings.it().getFeature(eFeature.eFeatureBlood));
+		Assert.Equal("de", PlayerPrefs.GetString("language"));
+		GameRunner.Tap("cancelButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySettings); }, 60, "the settings closed");
+
+		Assert.True(GameSettings.it().getFeature(eFeature.eFeatureBlood));
+		Assert.Equal(music, GameSettings.it().getVolume(eAudioType.eAudioTypeMusic));
+		Assert.Equal(music, PlayerPrefs.GetFloat("Volume0"));
+		Assert.Equal(DravoNia.SupportedLanguages.eLanguageEnglish, DravoNia.GetLanguage());
+		Assert.Equal("en-GB", PlayerPrefs.GetString("language"));
+		Assert.Equal("Play", ButtonLabel("playButton"));
 	}
 
 	[Fact]
@@ -155,17 +183,6 @@ public class OpeningTests
 		Assert.False(Adventure.isActive());
 	}
 
-	// The create party screen with its defaults but no tutorial: the new adventure starts with the opening intro.
-	private static void StartANewGameFromTheMenu()
-	{
-		StepUntilTheMenuShows();
-		GameRunner.Tap("playButton");
-		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
-		GameRunner.Tap("m_tutorialSwitch");
-		GameRunner.Tap("m_startButton");
-		GameRunner.StepUntil(delegate { return Adventure.isActive() && Adventure.it().getIsLoaded(); }, 100, "the new adventure");
-	}
-
 	[Fact]
 	public void NotSignedInAndWithoutNetworkTheMenuOffersSignInAndHidesMoreGamesAndStreams()
 	{
@@ -180,6 +197,17 @@ public class OpeningTests
 		Assert.Null(GameObject.Find("moreGamesButton"));
 		Assert.Null(GameObject.Find("streamsButton"));
 		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
+	}
+
+	// The create party screen with its defaults but no tutorial: the new adventure starts with the opening intro.
+	private static void StartANewGameFromTheMenu()
+	{
+		StepUntilTheMenuShows();
+		GameRunner.Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
+		GameRunner.Tap("m_tutorialSwitch");
+		GameRunner.Tap("m_startButton");
+		GameRunner.StepUntil(delegate { return Adventure.isActive() && Adventure.it().getIsLoaded(); }, 100, "the new adventure");
 	}
 
 	private static void OpenSettings()

@@ -976,22 +976,28 @@ INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
 
 -- [events] rows
 -- 323 is the chain the opening intro starts (and the tutorial's outro): a page of text, then a choice of two roads;
--- the forest road unlocks the journal page 300 before its own page of text.
+-- the forest road unlocks the journal page 300 before its own page of text, the river road finds 50 gold (608,
+-- gen_receive_item: p1 an item id or 0, p2 the gold, p3 the next event). Both roads end in 606, which gives the
+-- party its warriors for the first dungeon (tut_finish_tutorial: the starting four, the tutorial's hero let go).
 INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6, p7) VALUES
 	(323, 'gen_text_large', 'INTRO_EVENT_TITLE', 'INTRO_EVENT_TEXT', 'LOC_CONTINUE', '600', '', '', ''),
 	(600, 'gen_text_decision', 'INTRO_CHOICE_TITLE', 'INTRO_CHOICE_TEXT', 'INTRO_CHOICE_RIVER', '601', '', 'INTRO_CHOICE_FOREST', '602'),
-	(601, 'gen_text_large', 'INTRO_RIVER_TITLE', 'INTRO_RIVER_TEXT', 'LOC_CONTINUE', '0', '', '', ''),
+	(601, 'gen_text_large', 'INTRO_RIVER_TITLE', 'INTRO_RIVER_TEXT', 'LOC_CONTINUE', '608', '', '', ''),
+	(608, 'gen_receive_item', '0', '50', '606', '', '', '', ''),
 	(602, 'gen_unlock_journal', '300', '603', '', '', '', '', ''),
-	(603, 'gen_text_large', 'INTRO_FOREST_TITLE', 'INTRO_FOREST_TEXT', 'LOC_CONTINUE', '0', '', '', '');
+	(603, 'gen_text_large', 'INTRO_FOREST_TITLE', 'INTRO_FOREST_TEXT', 'LOC_CONTINUE', '606', '', '', ''),
+	(606, 'tut_finish_tutorial', '', '', '', '', '', '', '');
 
--- the first dungeon's own events (QuestFirstDungeon): its intro text (313, also the tutorial's), a banner-free
--- reminder (586) and the objective room's text (588); 589 is its outro, played on the map afterwards.
+-- the first dungeon's own events (QuestFirstDungeon): its intro text (313, also the tutorial's), the choice of the
+-- warrior who leads (586, a warrior decision: 227 selects the warrior chosen, 607 names them), the objective room's
+-- text (588); 589 is its outro, played on the map afterwards.
 -- The tutorial (QuestTutorial): 457 opens it with the first banner; 279 dismisses the banner as each room opens;
 -- the banners (tut_show_banner_event, p1 the Tutorials id, p2 the next event) teach as the rows of Tutorials say;
 -- 311 starts the fight in the rooms whose monsters stand still until then; 312 and 324 are the last room's texts.
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(313, 'gen_text_large', 'DUNGEON_INTRO_TITLE', 'DUNGEON_INTRO_TEXT', 'LOC_CONTINUE', '0'),
-	(586, 'gen_text_large', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_TEXT', 'LOC_CONTINUE', '0'),
+	(607, 'gen_text_large', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_LEAD_TEXT', 'LOC_CONTINUE', '0'),
+	(227, 'gen_select_unit', '0', '', '', '0'),
 	(588, 'gen_text_large', 'FIRST_DUNGEON_OBJECTIVE_TITLE', 'FIRST_DUNGEON_OBJECTIVE_TEXT', 'LOC_CONTINUE', '0'),
 	(589, 'gen_text_large', 'FIRST_DUNGEON_OUTRO_TITLE', 'FIRST_DUNGEON_OUTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(457, 'tut_show_banner_event', '1', '0', '', ''),
@@ -1013,9 +1019,12 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 -- tutorial to the opening intro
 UPDATE Events SET event_type='dun_leave_dungeon' WHERE id=84;
 
+INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6) VALUES
+	(586, 'gen_warrior_decision', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_TEXT', 'FIRST_DUNGEON_ACTION', '1', '', '607');
+
 -- dismiss_condition is WQTutorialConditions (0 tap, 1 select, 3 player end turn, 4 combat complete, 9 move, 11 time)
 INSERT INTO Tutorials (ID, display_text, chained_tutorial, dismiss_condition, time_limit) VALUES
-	(1, 'TUTORIAL_1', 0, 1, 0),
+	(1, 'TUTORIAL_1', 2, 1, 0),
 	(2, 'TUTORIAL_2', 0, 9, 0),
 	(3, 'TUTORIAL_3', 0, 3, 0),
 	(4, 'TUTORIAL_4', 0, 0, 0),
@@ -1044,7 +1053,7 @@ INSERT INTO JournalContents (id, parent_id, page_id, display_name, subpage_order
 	(2, 0, 300, 'JOURNAL_FOREST_ROAD', 2);
 
 INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
-	(300, 0, 'JOURNAL_FOREST_ROAD_TEXT');
+	(300, 3, 'JOURNAL_FOREST_ROAD_TEXT');
 
 -- [store] rows
 -- the store's packs: ids are WQExpansionPack, store_kit_token the product ids the code names (OverlayBuyGold,
@@ -1075,3 +1084,38 @@ INSERT INTO ExpansionPacks (id, name, store_kit_token, expansion_type_id, expans
 	(21, 'magic_pack_a', 'uk.co.evmemex.wq.magica', 5, '', 'One magic point', 2, '', '', '', ''),
 	(22, 'magic_pack_b', 'uk.co.evmemex.wq.magicb', 5, '', 'A handful of magic points', 2, '', '', '', ''),
 	(23, 'magic_pack_c', 'uk.co.evmemex.wq.magicc', 5, '', 'A store of magic points', 2, '', '', '', '');
+
+-- [settlement] rows
+-- The places of a settlement: id is WQSettlementLocation; filter picks the warriors (HeroTypes) a place is listed for
+-- in the warrior's column of the square ('' every warrior); market, guild and teleporter are in the column for all
+-- (WQLocationsPanel.setupForNonSpecific), so they and the two non-places match no warrior.
+INSERT INTO SettlementLocation (id, name, display_name, filter) VALUES
+	(1, 'alehouse', 'SETTLEMENT_LOCATION_ALEHOUSE', 'WHERE id=0'),
+	(2, 'alchemist', 'SETTLEMENT_LOCATION_ALCHEMIST', 'WHERE id IN (4, 7, 8)'),
+	(3, 'runesmith', 'SETTLEMENT_LOCATION_RUNESMITH', 'WHERE raceID=3'),
+	(4, 'training_grounds', 'SETTLEMENT_LOCATION_TRAINING_GROUNDS', ''),
+	(5, 'temple', 'SETTLEMENT_LOCATION_TEMPLE', 'WHERE id=6'),
+	(6, 'market', 'SETTLEMENT_LOCATION_MARKET', 'WHERE id=0'),
+	(7, 'adventurers_guild', 'SETTLEMENT_LOCATION_ADVENTURERS_GUILD', 'WHERE id=0'),
+	(8, 'teleporter', 'SETTLEMENT_LOCATION_TELEPORTER', 'WHERE id=0'),
+	(9, 'trollslayer_shrine', 'SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE', 'WHERE id=5'),
+	(10, 'temple_of_sigmar', 'SETTLEMENT_LOCATION_TEMPLE_OF_SIGMAR', 'WHERE id=11'),
+	(11, 'exit', 'SETTLEMENT_LOCATION_EXIT', 'WHERE id=0'),
+	(12, 'enter', 'SETTLEMENT_LOCATION_ENTER', 'WHERE id=0');
+
+-- 8 is the chain every arrival starts (SettlementStateArrivalEvent): it runs the event a place has stored for the way in
+INSERT INTO Events (id, event_type) VALUES
+	(8, 'set_arrive_at_settlement');
+
+-- the village's (37) trader: two draughts, a hammer and a lantern dearer than a new party's purse; the has_* pools
+-- are off (they pick from vendors 1-6, which stay empty)
+INSERT INTO Vendors (id, name, display_name) VALUES
+	(10, 'village_trader', 'VENDOR_VILLAGE_TRADER');
+
+INSERT INTO linkSettlementVendor (settlement_id, vendor_id) VALUES
+	(37, 10);
+
+INSERT INTO linkItemVendor (item_id, vendor_id, item_count) VALUES
+	(49, 10, 2),
+	(3, 10, 1),
+	(445, 10, 1);

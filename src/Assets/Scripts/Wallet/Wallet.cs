@@ -54,7 +54,7 @@ public class Wallet
 	
 	public void subtractGold(int gold)
 	{
-		m_gold += gold;
+		m_gold -= gold;
 		if(m_gold < 0)
 		{
 			m_gold = 0;
