@@ -20,4 +20,13 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 		_state = GPConnectionState.STATE_DISCONNECTED;
 		ActionConnectionResultReceived(new GooglePlayConnectionResult(GP_ConnectionResultCode.SIGN_IN_REQUIRED));
 	}
+
+	// The plugin's object lives as long as the app: when it goes, the app's listeners and state go with it.
+	void OnDestroy()
+	{
+		ActionPlayerConnected = delegate {};
+		ActionPlayerDisconnected = delegate {};
+		ActionConnectionResultReceived = delegate {};
+		_state = GPConnectionState.STATE_UNCONFIGURED;
+	}
 }

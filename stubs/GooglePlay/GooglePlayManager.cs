@@ -37,4 +37,10 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 	public void showAchievementsUI()
 	{
 	}
+
+	// The plugin's object lives as long as the app: when it goes, the app's listeners go with it.
+	void OnDestroy()
+	{
+		ActionAchievementsLoaded = delegate {};
+	}
 }

@@ -1,13 +1,9 @@
-using System;
 using UnityEngine;
 using Xunit;
 
 // Events, the journal and the tutorial, reached as a new player reaches them: a new game from the opening screen.
 public class EventsTests
 {
-	static System.IO.StreamWriter s_log;
-	public EventsTests() { if (s_log == null) { s_log = new System.IO.StreamWriter("/tmp/ev/scratch.log"); s_log.AutoFlush = true; } Console.SetOut(s_log); Console.WriteLine("SCRATCH ===== new test"); }
-
 	// from the opening menu with no saves: the create party screen, with or without the tutorial, start
 	private static void StartNewGame(bool tutorial)
 	{
@@ -53,6 +49,18 @@ public class EventsTests
 		Assert.Fail("No active button " + name + " tagged " + tag);
 	}
 
+	private static string BannerText()
+	{
+		foreach (UILabel label in OverlayManager.it().getComponent(OverlayComponentType.eOverlayTutorialBanner).view.unityPanel.GetComponentsInChildren<UILabel>(true))
+		{
+			if (label.name == "m_tutorialLandscapeBannerText")
+			{
+				return label.text;
+			}
+		}
+		return null;
+	}
+
 	[Fact]
 	public void OpeningIntroDecisionTakesTheChosenBranch()
 	{
@@ -75,6 +83,7 @@ public class EventsTests
 		GameRunner.Tap("m_button");
 		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null; }, 100, "the end of the chain");
 	}
+
 	[Fact]
 	public void RiverRoadPaysItsGoldAndTheFirstDungeonsWarriorDecisionNamesTheChosenWarrior()
 	{
@@ -121,18 +130,22 @@ public class EventsTests
 		JournalEntry page = Journal.it().getJournalEntryWithPageID(300);
 		Assert.False(page.getHidden());
 		Assert.False(page.getRead());
-
-		// the notification waits for the game to show it; it names the new page
-		Journal.it().showUnlockNotification();
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayJournalNotification); }, 100, "the journal notification");
-		Assert.Equal("The Forest Road", GameObject.Find("m_journalEntryNameLabel").GetComponent<UILabel>().text);
-
 		GameRunner.Tap("m_button");
 		GameRunner.StepUntil(delegate { return CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
 		GameRunner.Tap("m_continueButton");
-		GameRunner.StepUntil(delegate { return Dungeon.isActive(); }, 300, "the first dungeon");
-		SaveGameManager.it().saveGame();
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && OverlayManager.it().getComponent(OverlayComponentType.eOverlayJournal) != null; }, 300, "the first dungeon");
 
+		// the pending notification shows when the game next shows notifications; it names the page, and a tap opens it
+		Journal.it().showUnlockNotification();
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayJournalNotification); }, 100, "the journal notification");
+		Assert.Equal("The Forest Road", GameObject.Find("m_journalEntryNameLabel").GetComponent<UILabel>().text);
+		GameRunner.Tap("notificationButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayJournal); }, 100, "the journal");
+		Assert.Equal("The Forest Road", GameObject.Find("m_titleLabel").GetComponent<UILabel>().text);
+		Assert.True(page.getRead());
+		GameRunner.Tap("backButton");
+
+		SaveGameManager.it().saveGame();
 		RestartKeepingTheSaves();
 		GameRunner.Tap("playButton");
 		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySelectSave); }, 100, "the save slots");
@@ -174,7 +187,7 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayTutorialBanner); }, 300, "the tutorial dungeon with its first banner");
 		Assert.True(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("is_tutorial_dungeon").boolValue());
 		Assert.Equal("Bolthor Gunnvarr", Adventure.it().getParty().getWarriorUnit(WQWarriorType.eWQWarriorFirst).getName());
-		Assert.Equal("Tap your warrior to select him.", GameObject.Find("m_tutorialLandscapeBannerText").GetComponent<UILabel>().text);
+		Assert.Equal("Tap your warrior to select him.", BannerText());
 
 		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the dungeon's intro text");
 		Assert.Equal("Under the Hill", ((EventViewTextLarge)ShownView()).m_head.text);
@@ -184,7 +197,7 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStatePlayerTurn; }, 300, "the player's turn");
 		Unit warrior = Adventure.it().getParty().getWarriorUnit(WQWarriorType.eWQWarriorFirst);
 		Dungeon.it().tapWorldPos(warrior.getPosition());
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_tutorialLandscapeBannerText").GetComponent<UILabel>().text == "Drag along the floor to move."; }, 100, "the next banner");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayTutorialBanner) && BannerText() == "Drag along the floor to move."; }, 100, "the next banner");
 
 		// the dungeon's way out, as the end of the tutorial's fight requests it
 		EventManager.it().requestEventChain(84);

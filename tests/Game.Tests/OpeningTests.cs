@@ -142,23 +142,9 @@ public class OpeningTests
 	}
 
 	[Fact]
-	public void TheMapsInGameMenuOpensSettingsAndQuitsToTheTitle()
+	public void TheMapsInGameMenuOpensSettingsAndTheJournalAndQuitsToTheTitle()
 	{
-		GameRunner.BootToOpeningScreen();
-		string folder = Application.persistentDataPath;
-		StartANewGameFromTheMenu();
-		// as after the first dungeon: the party made, back in the village, saved
-		Adventure.it().getParty().createNewWarriorSet();
-		Adventure.it().getMapStatus().setCurrentLocation(37);
-		Adventure.it().SetIsNewSave(false);
-		SaveGameManager.it().saveGame();
-
-		Restart(folder);
-		GameRunner.Tap("playButton");
-		StepUntilShowing(OverlayComponentType.eOverlaySelectSave);
-		Transform slot = GameObject.Find("m_summaryFrame").transform.GetChild(0);
-		FindIn(slot, "m_continueButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		StepUntilShowing(OverlayComponentType.eOverlayHeaderTab);
+		BootToTheMap();
 		Assert.IsType<MetaGameController>(GameControl.it().getCurrentGameViewController());
 
 		GameRunner.Tap("m_optionsButton");
@@ -173,6 +159,10 @@ public class OpeningTests
 		GameRunner.Tap("m_OKButton");
 		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySettings); }, 60, "the settings closed");
 		Assert.True(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu));
+
+		GameRunner.Tap("mapJournalButton");
+		StepUntilShowing(OverlayComponentType.eOverlayJournal);
+		Assert.Equal(DravoNia.GetLocalisedString("JOURNAL_DUNGEON_TEXT"), GameObject.Find("m_mechanicDescriptionLabel").GetComponent<UILabel>().text);
 
 		GameRunner.Tap("mapQuitButton");
 		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
@@ -197,6 +187,25 @@ public class OpeningTests
 		Assert.Null(GameObject.Find("moreGamesButton"));
 		Assert.Null(GameObject.Find("streamsButton"));
 		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
+	}
+
+	// A new game saved as after the first dungeon (the party made, back in the village), then continued after a restart.
+	private static void BootToTheMap()
+	{
+		GameRunner.BootToOpeningScreen();
+		string folder = Application.persistentDataPath;
+		StartANewGameFromTheMenu();
+		Adventure.it().getParty().createNewWarriorSet();
+		Adventure.it().getMapStatus().setCurrentLocation(37);
+		Adventure.it().SetIsNewSave(false);
+		SaveGameManager.it().saveGame();
+
+		Restart(folder);
+		GameRunner.Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlaySelectSave);
+		Transform slot = GameObject.Find("m_summaryFrame").transform.GetChild(0);
+		FindIn(slot, "m_continueButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		StepUntilShowing(OverlayComponentType.eOverlayHeaderTab);
 	}
 
 	// The create party screen with its defaults but no tutorial: the new adventure starts with the opening intro.

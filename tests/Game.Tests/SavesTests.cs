@@ -16,6 +16,7 @@ public class SavesTests
 		Assert.Equal(eDifficulty.eDifficultyHardcore, header.getDifficulty());
 		Assert.Equal("OpeningIntroController", GameControl.it().getGameViewInit().viewControllerName);
 		Assert.True(File.Exists(SlotFile(0)));
+		Assert.DoesNotContain("plist", File.ReadAllText(SlotFile(0)));
 
 		// the party is made from the database and the adventure moves on, as after the first dungeon; then it is saved
 		Party party = Adventure.it().getParty();

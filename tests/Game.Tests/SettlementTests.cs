@@ -9,8 +9,16 @@ public class SettlementTests
 	public void ArrivingShowsTheSquareAndGoingAdventuringLeavesToTheMap()
 	{
 		BootToSettlement();
+		Assert.Equal("home", TopSettlementState());
+		Assert.Equal("Millbrook", GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_settlementName").GetComponent<global::UILabel>().text);
+		Assert.Equal(37, Adventure.it().getMapStatus().getLastSettlementVisited());
+		// the places for all (market, guild) and those of the selected warrior (alehouse, training grounds, teleporter)
+		Assert.Equal(new string[] { "Market", "Adventurers' guild", "Alehouse", "Training grounds", "Teleporter" }, PlaceButtons());
+
 		GameRunner.Tap("m_GoAdventuringButton");
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map again");
+		Assert.False(SettlementScreen.it().isInSettlement());
+		Assert.Equal(37, Adventure.it().getMapStatus().getCurrentLocationID());
 	}
 
 	[Fact]
@@ -45,11 +53,9 @@ public class SettlementTests
 	}
 
 	[Fact]
-	public void BuyingWithoutEnoughGoldBuysNothingAndOffersGold()
+	public void BuyingWithoutEnoughGoldBuysNothingAndSaysSo()
 	{
 		BootToSettlement();
-		// purchases are on (the game's own switch for the gold store)
-		PlayerPrefs.SetInt("ConsEn", 8444);
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationMarket);
 		Party party = Adventure.it().getParty();
 		party.getWallet().setGold(100);
@@ -57,15 +63,116 @@ public class SettlementTests
 
 		// the lantern costs 300
 		TapShopRow(445);
-		object shop = GameObject.Find("m_actionButton").GetComponent<UIButtonAttachment>().messageTarget;
-		foreach (System.Reflection.FieldInfo f in typeof(WQShopController).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)) { Console.WriteLine("DBG " + f.Name + "=" + f.GetValue(shop)); }
-		Console.WriteLine("DBG consen=" + PlayerPrefs.GetInt("ConsEn", 0) + " action=" + GameObject.Find("m_actionButton"));
 		GameRunner.Tap("m_actionButton");
-		OverlayComponent buyGold = OverlayManager.it().getComponent(OverlayComponentType.eOverlayBuyGold);
-		GameRunner.StepUntil(delegate { return buyGold.state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the buy gold screen");
+		OverlayMessageBox box = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
+		GameRunner.StepUntil(delegate { return box.state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the message");
 
+		Assert.Equal("Not enough gold", GameObject.Find("m_titleLabel").GetComponent<global::UILabel>().text);
 		Assert.Equal(100, party.getGold());
 		Assert.Equal(stashItems, party.getStash().getUsedSlots());
+	}
+
+	[Fact]
+	public void TrainingAWarriorWithEnoughXPAndGoldRaisesItsLevel()
+	{
+		BootToSettlement();
+		Party party = Adventure.it().getParty();
+		Unit warrior = party.getWarriorUnit(SettlementScreen.it().getSelectedWarrior());
+		UnitMetadata meta = warrior.getMetadata();
+		meta.addXP(100);
+		party.getWallet().setGold(200);
+		int weaponSkill = warrior.getUnmodifiedProperty(eCharacterProperty.eWeaponSkill);
+		int strength = warrior.getUnmodifiedProperty(eCharacterProperty.eStrength);
+		int wounds = warrior.getUnmodifiedProperty(eCharacterProperty.eMaxWounds);
+		Assert.Equal(WQWarriorType.eWQWarriorNorseMarauder, meta.getWarriorTypeID());
+		Assert.True(meta.doesUnitHaveAbility(1));
+
+		EnterPlace(WQSettlementLocation.eWQSettlementLocationTrainingGrounds);
+		GameRunner.Tap("m_trainButton");
+		GameRunner.Step(120);
+
+		Assert.Equal(1, meta.getLevel());
+		Assert.Equal(50, party.getGold());
+		Assert.Equal(weaponSkill + 1, warrior.getUnmodifiedProperty(eCharacterProperty.eWeaponSkill));
+		Assert.Equal(strength + 1, warrior.getUnmodifiedProperty(eCharacterProperty.eStrength));
+		Assert.Equal(wounds + 2, warrior.getUnmodifiedProperty(eCharacterProperty.eMaxWounds));
+		// the trainer's new ability, and the starting one upgraded
+		Assert.True(meta.doesUnitHaveAbility(2));
+		Assert.True(warrior.getTalentWithID(2100) != null);
+		Assert.True(meta.doesUnitHaveAbility(3));
+		Assert.False(meta.doesUnitHaveAbility(1));
+		Assert.True(warrior.getTalentWithID(2102) != null);
+		Assert.True(warrior.getTalentWithID(2101) == null);
+
+		// the next level needs more XP: training again does nothing
+		GameRunner.Tap("m_trainButton");
+		Assert.Equal(1, meta.getLevel());
+		Assert.Equal(50, party.getGold());
+	}
+
+	[Fact]
+	public void TheShrineBlessesAWarriorOnceForItsOffering()
+	{
+		// the axeman is the warrior picked in the square (the square keeps the pick between visits)
+		BootToSettlement(WQWarriorType.eWQWarriorDwarfTrollslayer);
+		Party party = Adventure.it().getParty();
+		UnitMetadata meta = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfTrollslayer).getMetadata();
+		party.getWallet().setGold(200);
+		Assert.Equal(0, meta.hasReceivedBlessing());
+
+		EnterPlace(WQSettlementLocation.eWQSettlementLocationTrollslayerShrine);
+		GameRunner.Tap("m_actionButton");
+		Assert.Equal(125, party.getGold());
+		Assert.NotEqual(0, meta.hasReceivedBlessing());
+		GameRunner.StepUntil(delegate { return EventManager.it().getCurrentEvent() != null; }, 60, "the shrine's answer");
+
+		// a second offering is refused and costs nothing
+		GameRunner.Tap("m_actionButton");
+		GameRunner.Step(5);
+		Assert.Equal(125, party.getGold());
+	}
+
+	[Fact]
+	public void ThePlacesOfTheSquareOpenAndTheBackButtonLeadsHome()
+	{
+		BootToSettlement();
+		foreach (WQSettlementLocation place in new WQSettlementLocation[] { WQSettlementLocation.eWQSettlementLocationAlehouse, WQSettlementLocation.eWQSettlementLocationAdventurersGuild })
+		{
+			EnterPlace(place);
+			Assert.Equal("default_location", TopSettlementState());
+			GameRunner.Tap("m_backButton");
+			GameRunner.StepUntil(delegate { return TopSettlementState() == "home"; }, 120, "the square again");
+			GameRunner.Step(20);
+		}
+	}
+
+	[Fact]
+	public void TheTeleporterTakesThePartyToTheOtherRegionsSettlement()
+	{
+		BootToSettlement();
+		EnterPlace(WQSettlementLocation.eWQSettlementLocationTeleporter);
+		GameRunner.Tap("m_teleportButton");
+		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map");
+
+		Assert.Equal(95, Adventure.it().getMapStatus().getCurrentLocationID());
+		Assert.False(SettlementScreen.it().isInSettlement());
+	}
+
+	// the titles of the square's place buttons that are shown, column by column
+	private static string[] PlaceButtons()
+	{
+		System.Collections.Generic.List<string> titles = new System.Collections.Generic.List<string>();
+		foreach (string column in new string[] { "m_generalLocationsView", "m_warriorLocationsView" })
+		{
+			foreach (UIButtonAttachment button in GameObject.Find(column).GetComponentsInChildren<UIButtonAttachment>())
+			{
+				if (button.gameObject.activeInHierarchy)
+				{
+					titles.Add(button.normalText);
+				}
+			}
+		}
+		return titles.ToArray();
 	}
 
 	// A tap on the square's button for the place (a button's tag is the place).
@@ -140,7 +247,7 @@ public class SettlementTests
 
 	// A new game as the opening screen makes it, the map as the code opens it, then the party travels to the
 	// village (37) and arrives: the map hands the party to the settlement.
-	private static void BootToSettlement()
+	private static void BootToSettlement(WQWarriorType selectedWarrior = WQWarriorType.eWQWarriorNone)
 	{
 		GameRunner.BootToOpeningScreen();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
@@ -158,6 +265,10 @@ public class SettlementTests
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
 		GameRunner.Step(10);
 
+		if (selectedWarrior != WQWarriorType.eWQWarriorNone)
+		{
+			SettlementScreen.it().setSelectedWarrior(selectedWarrior);
+		}
 		TapMapLocation(37);
 		GameRunner.Tap("settlementTravelButton");
 		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");

@@ -1,7 +1,7 @@
 using System;
 
 // the inventory and character screen: the warrior's items of each quality, the party's stash and the warrior's characteristics
-public class OverlayCharacterView : OverlayComponent
+public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 {
 	private ELROREL.UILabel m_warriorName;
 	private CharacterSheetView m_characterSheetView;
@@ -9,6 +9,7 @@ public class OverlayCharacterView : OverlayComponent
 	private WQInventoryView m_blueInventoryView;
 	private WQInventoryView m_orangeInventoryView;
 	private WQInventoryView m_stashView;
+	private RGDragArea m_dragArea;
 	private UIView m_tutorialHighlight;
 	private ELROREL.UIButton m_closeButton;
 
@@ -31,6 +32,10 @@ public class OverlayCharacterView : OverlayComponent
 			this.isPortrait = false;
 
 			m_characterSheetView.setupOutletCollection();
+			m_greenInventoryView.setBackingQuality(WQItemQuality.eWQItemQualityCommon);
+			m_blueInventoryView.setBackingQuality(WQItemQuality.eWQItemQualitySuperior);
+			m_orangeInventoryView.setBackingQuality(WQItemQuality.eWQItemQualityLegendary);
+			m_dragArea.delegateVar = this;
 			m_tutorialHighlight.alpha = 0.0f;
 			m_displaying = false;
 		}
@@ -115,6 +120,7 @@ public class OverlayCharacterView : OverlayComponent
 		if (warrior == null)
 		{
 			m_warriorName.text = string.Empty;
+			resetDragArea();
 			return;
 		}
 
@@ -128,5 +134,145 @@ public class OverlayCharacterView : OverlayComponent
 			m_blueInventoryView.setInventory(inventory.getInventory(WQItemQuality.eWQItemQualitySuperior));
 			m_orangeInventoryView.setInventory(inventory.getInventory(WQItemQuality.eWQItemQualityLegendary));
 		}
+		resetDragArea();
+	}
+
+	// the sockets are the item views of the inventories, made anew with each refresh
+	private void resetDragArea()
+	{
+		m_dragArea.deactivateDragArea();
+		m_dragArea.activateDragArea();
+	}
+
+	private WQInventoryView getInventoryView(int inventoryID)
+	{
+		switch ((InventorySelect)inventoryID)
+		{
+			case InventorySelect.eInventorySelectGreen:
+				return m_greenInventoryView;
+			case InventorySelect.eInventorySelectBlue:
+				return m_blueInventoryView;
+			case InventorySelect.eInventorySelectOrange:
+				return m_orangeInventoryView;
+			case InventorySelect.eInventorySelectStash:
+				return m_stashView;
+		}
+		return null;
+	}
+
+	// a warrior's inventory takes only the items of its quality that the warrior can equip; the stash takes anything
+	private bool canPlaceItem(ItemInstance item, int inventoryID)
+	{
+		if (!GlobalMembersCharacterInventoryController.isPlayerInventory(inventoryID))
+		{
+			return true;
+		}
+		if (item.getItemQuality() != (WQItemQuality)(inventoryID + 1))
+		{
+			return false;
+		}
+		return item.canWarriorEquip(GlobalMembersCharacterInventoryController.m_currentWarrior);
+	}
+
+	// moves (or swaps) the item of one slot into another: what leaves the warrior is unequipped, what reaches him equipped
+	private void moveItem(int fromID, int fromIndex, int toID, int toIndex)
+	{
+		WQInventoryView fromView = getInventoryView(fromID);
+		WQInventoryView toView = getInventoryView(toID);
+		if (fromView == null || toView == null || fromView.getInventory() == null || toView.getInventory() == null)
+		{
+			return;
+		}
+
+		ItemSlot fromSlot = fromView.getInventory().getItemSlot(fromIndex);
+		ItemSlot toSlot = toView.getInventory().getItemSlot(toIndex);
+		if (fromSlot == null || toSlot == null || fromSlot == toSlot || fromSlot.getItem() == null)
+		{
+			return;
+		}
+
+		ItemInstance item = fromSlot.getItem();
+		ItemInstance other = toSlot.getItem();
+		if (!canPlaceItem(item, toID) || (other != null && !canPlaceItem(other, fromID)))
+		{
+			return;
+		}
+
+		bool fromWarrior = GlobalMembersCharacterInventoryController.isPlayerInventory(fromID);
+		bool toWarrior = GlobalMembersCharacterInventoryController.isPlayerInventory(toID);
+		Unit warrior = Adventure.it().getParty().getWarriorUnit(GlobalMembersCharacterInventoryController.m_currentWarrior);
+		UnitTalentInventory inventory = warrior != null ? (UnitTalentInventory)warrior.getTalent(UnitTalentInventory.getNameStatic()) : null;
+		if (inventory == null && (fromWarrior || toWarrior))
+		{
+			return;
+		}
+
+		if (fromWarrior != toWarrior)
+		{
+			if (fromWarrior)
+			{
+				inventory.unequipItem(item);
+			}
+			else if (other != null)
+			{
+				inventory.unequipItem(other);
+			}
+		}
+
+		ItemSlot.swapItems(fromSlot, toSlot);
+
+		if (fromWarrior != toWarrior)
+		{
+			if (toWarrior)
+			{
+				inventory.equipItem(item, false);
+			}
+			else if (other != null)
+			{
+				inventory.equipItem(other, false);
+			}
+		}
+
+		for (int inventoryID = 0; inventoryID <= (int)InventorySelect.eInventorySelectStash; ++inventoryID)
+		{
+			if (getInventoryView(inventoryID).getInventory() != null)
+			{
+				getInventoryView(inventoryID).refresh();
+			}
+		}
+		m_characterSheetView.showUnitStats(warrior);
+	}
+
+	public void onItemTouchDown(RGDragSocket socket)
+	{
+	}
+
+	public void onItemDragBegin(RGDragSocket socket)
+	{
+		GlobalMembersCharacterInventoryController.m_dragSourceInventoryID = (InventorySelect)socket.customID1;
+		GlobalMembersCharacterInventoryController.m_socketID = socket.customID2;
+	}
+
+	public void onItemDragOverBegin(RGDragSocket socket)
+	{
+		socket.isHighlighted = true;
+		socket.onSocketStatusChanged();
+	}
+
+	public void onItemDragOverEnd(RGDragSocket socket)
+	{
+		socket.isHighlighted = false;
+		socket.onSocketStatusChanged();
+	}
+
+	public void onItemDragEndDropitemBegan(RGDragSocket socket, RGDragSocket began)
+	{
+		socket.isHighlighted = false;
+		socket.onSocketStatusChanged();
+		moveItem(began.customID1, began.customID2, socket.customID1, socket.customID2);
+	}
+
+	public void onItemDragEndNoDropitemBegan(RGDragSocket socket, RGDragSocket began)
+	{
 	}
 }

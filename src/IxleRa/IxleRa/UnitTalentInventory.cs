@@ -68,7 +68,7 @@ public class UnitTalentInventory : IUnitTalent //this is used to house a unit's 
     
     public ItemInstance getItemEquipped(WQItemSlot itemSlot)
     {
-        if(itemSlot == WQItemSlot.WQItemSlotInvalid)
+        if(itemSlot == WQItemSlot.WQItemSlotInvalid || itemSlot == WQItemSlot.eWQItemSlotCategory)
         {   return null;
         }
         return m_equippedItems[(int)itemSlot];

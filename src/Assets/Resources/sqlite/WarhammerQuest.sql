@@ -1049,11 +1049,15 @@ INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
 	(90, 1),
 	(139, 1);
 
+-- the journal's pages: 300 the forest road (the opening intro unlocks it), 192 the dungeon (the dungeon menu's journal
+-- button opens it)
 INSERT INTO JournalContents (id, parent_id, page_id, display_name, subpage_order) VALUES
-	(2, 0, 300, 'JOURNAL_FOREST_ROAD', 2);
+	(2, 0, 300, 'JOURNAL_FOREST_ROAD', 2),
+	(3, 0, 192, 'JOURNAL_DUNGEON', 3);
 
 INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
-	(300, 3, 'JOURNAL_FOREST_ROAD_TEXT');
+	(300, 3, 'JOURNAL_FOREST_ROAD_TEXT'),
+	(192, 3, 'JOURNAL_DUNGEON_TEXT');
 
 -- [store] rows
 -- the store's packs: ids are WQExpansionPack, store_kit_token the product ids the code names (OverlayBuyGold,
@@ -1087,17 +1091,17 @@ INSERT INTO ExpansionPacks (id, name, store_kit_token, expansion_type_id, expans
 
 -- [settlement] rows
 -- The places of a settlement: id is WQSettlementLocation; filter picks the warriors (HeroTypes) a place is listed for
--- in the warrior's column of the square ('' every warrior); market, guild and teleporter are in the column for all
--- (WQLocationsPanel.setupForNonSpecific), so they and the two non-places match no warrior.
+-- in the warrior's column of the square ('' every warrior); market and guild are in the column for all
+-- (WQLocationsPanel.setupForNonSpecific), so they and the two non-places (exit, enter) match no warrior.
 INSERT INTO SettlementLocation (id, name, display_name, filter) VALUES
-	(1, 'alehouse', 'SETTLEMENT_LOCATION_ALEHOUSE', 'WHERE id=0'),
+	(1, 'alehouse', 'SETTLEMENT_LOCATION_ALEHOUSE', ''),
 	(2, 'alchemist', 'SETTLEMENT_LOCATION_ALCHEMIST', 'WHERE id IN (4, 7, 8)'),
 	(3, 'runesmith', 'SETTLEMENT_LOCATION_RUNESMITH', 'WHERE raceID=3'),
 	(4, 'training_grounds', 'SETTLEMENT_LOCATION_TRAINING_GROUNDS', ''),
 	(5, 'temple', 'SETTLEMENT_LOCATION_TEMPLE', 'WHERE id=6'),
 	(6, 'market', 'SETTLEMENT_LOCATION_MARKET', 'WHERE id=0'),
 	(7, 'adventurers_guild', 'SETTLEMENT_LOCATION_ADVENTURERS_GUILD', 'WHERE id=0'),
-	(8, 'teleporter', 'SETTLEMENT_LOCATION_TELEPORTER', 'WHERE id=0'),
+	(8, 'teleporter', 'SETTLEMENT_LOCATION_TELEPORTER', ''),
 	(9, 'trollslayer_shrine', 'SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE', 'WHERE id=5'),
 	(10, 'temple_of_sigmar', 'SETTLEMENT_LOCATION_TEMPLE_OF_SIGMAR', 'WHERE id=11'),
 	(11, 'exit', 'SETTLEMENT_LOCATION_EXIT', 'WHERE id=0'),
@@ -1119,3 +1123,71 @@ INSERT INTO linkItemVendor (item_id, vendor_id, item_count) VALUES
 	(49, 10, 2),
 	(3, 10, 1),
 	(445, 10, 1);
+
+-- levelling at the training grounds: Levels.id is the level reached + 1 (the XP it needs and the gold the training
+-- costs); a starting hero's (sheets 1-4) step to the second level (linkCharacterStatUp.level 2) is StatUp 1 (plain
+-- numbers, new_skill on): the trainer teaches ability 2 then (Abilities.level_min/max is the level shown, counted
+-- from 1), and the first hero's starting ability 1 (GiveUnitStartingAbilities) is upgraded to 3
+INSERT INTO Levels (id, xp_to_next, gold_required) VALUES
+	(1, 100, 150),
+	(2, 250, 300);
+
+INSERT INTO StatUp (id, new_skill, weapon_skill, strength, wounds) VALUES
+	(1, 1, '1', '1', '2');
+
+INSERT INTO linkCharacterStatUp (character_id, level, stat_up_id) VALUES
+	(1, 2, 1),
+	(2, 2, 1),
+	(3, 2, 1),
+	(4, 2, 1);
+
+INSERT INTO Abilities (id, talent_id, display_name, type_description, level_min, level_max) VALUES
+	(1, 2101, 'ABILITY_1', 'ABILITY_TYPE_SKILL', 1, 1),
+	(2, 2100, 'ABILITY_2', 'ABILITY_TYPE_SKILL', 2, 2),
+	(3, 2102, 'ABILITY_3', 'ABILITY_TYPE_SKILL', 2, 2);
+
+INSERT INTO linkAbilitiesTrainer (ability_id, character_id, weight) VALUES
+	(2, 1, 1),
+	(2, 2, 1),
+	(2, 3, 1),
+	(2, 4, 1);
+
+INSERT INTO linkAbilityUpgrades (csid, level, old_ability_id, new_ability_id) VALUES
+	(1, 1, 1, 3);
+
+INSERT INTO Talents (id, base_talent_name, display_name, description, p1, p2, p3) VALUES
+	(2100, 'value', 'TALENT_2100', 'TALENT_2100_DESCRIPTION', 'value', '1', '0'),
+	(2101, 'value', 'TALENT_2101', 'TALENT_2101_DESCRIPTION', 'value', '1', '0'),
+	(2102, 'value', 'TALENT_2102', 'TALENT_2102_DESCRIPTION', 'value', '2', '0');
+
+-- the slayers' shrine (SettlementTrollslayerShrine): 100 gives its blessing (talent_id, num_dungeons and who_to_give_to
+-- are set by the shrine) to the selected warrior; 274-276 are the blessings it may roll
+INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
+	(100, 'gen_apply_talent', '0', '2', '1', '0');
+
+INSERT INTO Talents (id, base_talent_name, display_name, description, p1, p2, p3) VALUES
+	(274, 'value', 'TALENT_274', 'TALENT_274_DESCRIPTION', 'value', '1', '0'),
+	(275, 'value', 'TALENT_275', 'TALENT_275_DESCRIPTION', 'value', '1', '0'),
+	(276, 'value', 'TALENT_276', 'TALENT_276_DESCRIPTION', 'value', '1', '0');
+
+-- [inventory] rows
+-- the iron helm (164, in every new party's stash) toughens its wearer by one while worn: a stat_modifier talent
+-- (p1..p17 are the eCharacterProperty modifiers, p6 toughness)
+INSERT INTO Talents (id, base_talent_name, display_name, description, p6) VALUES
+	(2200, 'stat_modifier', 'TALENT_2200', 'TALENT_2200_DESCRIPTION', '1');
+
+INSERT INTO linkItemTalent (item_id, talent_id, talent_group) VALUES
+	(164, 2200, 0);
+
+-- [dungeon-play] rows
+-- the warriors' melee attack (179) adds the attacker's strength once (p5, the strength multiplier)
+UPDATE Talents SET p5='1' WHERE id=179;
+
+-- the monsters fight with the same melee attack
+INSERT INTO linkCharacterTalent (character_id, talent_id, use_weighting) VALUES
+	(500, 179, 0),
+	(501, 179, 0),
+	(502, 179, 0),
+	(503, 179, 0),
+	(504, 179, 0),
+	(505, 179, 0);

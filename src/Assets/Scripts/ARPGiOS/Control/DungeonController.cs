@@ -55,6 +55,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlaySelectedUnit);
 		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlayEvent);
 		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlayTutorialBanner);
+		OverlayManager.it().setRequiredOverlay(OverlayComponentType.eOverlayJournalNotification);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlaySpawnUnits);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCombatComplete);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayGamesdayEnd);
@@ -63,6 +64,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenu);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenuButton);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMessageBox);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayJournal);
 		OverlayManager.it().cleanupOverlays();
 
 		SaveGameManager.it().setDungeonLoadInProgress(false);

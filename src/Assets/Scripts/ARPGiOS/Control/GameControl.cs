@@ -84,6 +84,27 @@ public class GameControl
 			Adventure.it().closeGame();
 			Adventure.destroy(1);
 		}
+		// the adventure's dependencies keep a reference for each initialiseDependencies; at the end they all go
+		if (EventManager.isActive())
+		{
+			EventManager.destroy(1);
+		}
+		if (Journal.isActive())
+		{
+			Journal.destroy(1);
+		}
+		if (AliasManager.isActive())
+		{
+			AliasManager.destroy(1);
+		}
+		if (PersonalGoalManager.isActive())
+		{
+			PersonalGoalManager.destroy(1);
+		}
+		if (ProjectileManager.isActive())
+		{
+			ProjectileManager.destroy(1);
+		}
 		if (MetaGameActionManager.isActive())
 		{
 			MetaGameActionManager.destroy(1);

@@ -18,19 +18,19 @@ public class RGDragSocket : UIView
 		m_dragArea = dragArea;
 	}
 
-	// non-zero when the point, in the drag area's space, lies within this socket
+	// non-zero when the point, in the drag area's space (y down), lies within this socket (its top-left at its origin)
 	public int intersectWithPoint(Vector2 point)
 	{
-		float x = 0.0f;
-		float y = 0.0f;
-		for (UIView view = this; view != null && view != m_dragArea; view = view.superview)
+		if (unityWidget == null || !unityWidget.gameObject.activeInHierarchy || m_dragArea == null || m_dragArea.unityWidget == null)
 		{
-			x += view.frame.origin.x;
-			y += view.frame.origin.y;
+			return 0;
 		}
 
+		Vector3 world = m_dragArea.unityWidget.transform.TransformPoint(new Vector3(point.x, -point.y, 0.0f));
+		Vector3 local = unityWidget.transform.InverseTransformPoint(world);
+
 		CGSize size = frame.size;
-		if (point.x >= x && point.x < x + size.width && point.y >= y && point.y < y + size.height)
+		if (local.x >= 0.0f && local.x < size.width && -local.y >= 0.0f && -local.y < size.height)
 		{
 			return 1;
 		}

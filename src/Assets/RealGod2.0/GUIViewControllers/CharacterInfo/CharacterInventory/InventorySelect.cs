@@ -1,3 +1,7 @@
 public enum InventorySelect
 {
+	eInventorySelectGreen = 0,
+	eInventorySelectBlue,
+	eInventorySelectOrange,
+	eInventorySelectStash
 }

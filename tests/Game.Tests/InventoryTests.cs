@@ -1,0 +1,178 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The inventory screen: a warrior's items of each quality and the party's stash; items dragged between them are
+// equipped and unequipped by the slot and class rules.
+public class InventoryTests
+{
+	[Fact]
+	public void TheInventoryOpensFromTheHeaderWithTheWarriorsItemsAndTheStash()
+	{
+		Party party = OpenInventory();
+		Unit raider = party.getWarriorUnit(WQWarriorType.eWQWarriorFirst);
+
+		Assert.Equal(raider.getName(), GameObject.Find("m_warriorName").GetComponent<global::UILabel>().text);
+		Assert.Equal(party.getStash().getTotalSlots(), Sockets("m_stashView").Count);
+		Assert.Equal(407, ItemIn("m_greenInventoryView", 0).getItemTemplateID());
+		Assert.Equal(164, ItemIn("m_stashView", StashIndexOf(party, 164)).getItemTemplateID());
+		Assert.Equal(raider.getProperty(eCharacterProperty.eToughness).ToString(), ToughnessLabel());
+	}
+
+	[Fact]
+	public void EquippingTheHelmAddsItsToughnessAndTakingItOffRestoresIt()
+	{
+		Party party = OpenInventory();
+		Unit raider = party.getWarriorUnit(WQWarriorType.eWQWarriorFirst);
+		int toughness = raider.getProperty(eCharacterProperty.eToughness);
+		int stashIndex = StashIndexOf(party, 164);
+
+		DragItem("m_stashView", stashIndex, "m_blueInventoryView", 0);
+		ItemInstance helm = ItemIn("m_blueInventoryView", 0);
+		Assert.Equal(164, helm.getItemTemplateID());
+		Assert.True(helm.isEquipped());
+		Assert.Equal(toughness + 1, raider.getProperty(eCharacterProperty.eToughness));
+		Assert.Equal((toughness + 1).ToString(), ToughnessLabel());
+
+		// (the helm sent the raider's felt cap to the stash's free slot: it goes back to another)
+		DragItem("m_blueInventoryView", 0, "m_stashView", party.getStash().getNextFreeSlot().getIndex());
+		Assert.Null(ItemIn("m_blueInventoryView", 0));
+		Assert.False(helm.isEquipped());
+		Assert.Equal(toughness, raider.getProperty(eCharacterProperty.eToughness));
+		Assert.Equal(toughness.ToString(), ToughnessLabel());
+	}
+
+	[Fact]
+	public void AnItemTheWarriorCannotEquipIsRefused()
+	{
+		// the round shield (119) is a common item only the guard may carry
+		Party party = OpenInventory();
+		int stashIndex = StashIndexOf(party, 119);
+		ItemInstance handAxe = ItemIn("m_greenInventoryView", 0);
+
+		DragItem("m_stashView", stashIndex, "m_greenInventoryView", 0);
+
+		Assert.Equal(119, ItemIn("m_stashView", stashIndex).getItemTemplateID());
+		Assert.False(ItemIn("m_stashView", stashIndex).isEquipped());
+		Assert.Same(handAxe, ItemIn("m_greenInventoryView", 0));
+		Assert.True(handAxe.isEquipped());
+	}
+
+	[Fact]
+	public void ATwoHandedWeaponSendsTheWornOneHandedWeaponToTheStash()
+	{
+		// the war maul (309, superior) takes the weapon hand and the off hand; the raider wears a hand axe (407)
+		Party party = OpenInventory();
+		ItemInstance handAxe = ItemIn("m_greenInventoryView", 0);
+		Assert.Equal(407, handAxe.getItemTemplateID());
+		Assert.True(handAxe.isEquipped());
+
+		DragItem("m_stashView", StashIndexOf(party, 309), "m_blueInventoryView", 0);
+
+		Assert.Equal(309, ItemIn("m_blueInventoryView", 0).getItemTemplateID());
+		Assert.True(ItemIn("m_blueInventoryView", 0).isEquipped());
+		Assert.Null(ItemIn("m_greenInventoryView", 0));
+		Assert.False(handAxe.isEquipped());
+		Assert.Same(party.getStash(), handAxe.getOwningItemSlot().getOwnerInventory());
+	}
+
+	// A new game on the map (as MapTests starts it), then the header's inventory button
+	private static Party OpenInventory()
+	{
+		GameRunner.BootToOpeningScreen();
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
+		SaveGameManager.it().setActiveSlot(0);
+		NSMutableDictionary dictionary = new NSMutableDictionary();
+		dictionary.setObjectforKey("Pack Party", "name");
+		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
+		AchievementManager.it().createNewGame(dictionary);
+		Adventure.initialise();
+		Adventure.it().createNewGame(dictionary, false);
+		Adventure.it().initialiseDependencies();
+		// the party the tutorial's end gives a new game before its first dungeon
+		Adventure.it().getParty().createNewWarriorSet();
+		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");
+		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", options), 0.0f);
+		GameRunner.StepUntil(delegate { return MapScreen.isActive() && GameObject.Find("m_inventoryButton") != null; }, 600, "the map's header");
+		GameRunner.Step(10);
+
+		GameRunner.Tap("m_inventoryButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCharacterView); }, 60, "the inventory");
+		GameRunner.Step(2);
+		Assert.Equal(WQWarriorType.eWQWarriorFirst, GlobalMembersCharacterInventoryController.m_currentWarrior);
+		return Adventure.it().getParty();
+	}
+
+	private static int StashIndexOf(Party party, int itemID)
+	{
+		InventoryFixedSize stash = party.getStash();
+		for (int i = 0; i < stash.getTotalSlots(); ++i)
+		{
+			if (stash.getItemInSlot(i) != null && stash.getItemInSlot(i).getItemTemplateID() == itemID)
+			{
+				return i;
+			}
+		}
+		Assert.True(false, "No item " + itemID + " in the stash");
+		return -1;
+	}
+
+	private static WQInventoryView InventoryView(string name)
+	{
+		return (WQInventoryView)GameObject.Find(name).GetComponent<UIOutletAssignment>().assignedTo;
+	}
+
+	private static ItemInstance ItemIn(string viewName, int index)
+	{
+		return InventoryView(viewName).getInventory().getItemInSlot(index);
+	}
+
+	private static System.Collections.Generic.List<WQItemView> Sockets(string viewName)
+	{
+		System.Collections.Generic.List<WQItemView> sockets = new System.Collections.Generic.List<WQItemView>();
+		foreach (UIView view in InventoryView(viewName).subviews)
+		{
+			if (view is WQItemView)
+			{
+				sockets.Add((WQItemView)view);
+			}
+		}
+		return sockets;
+	}
+
+	private static string ToughnessLabel()
+	{
+		foreach (global::UILabel label in GameObject.Find("m_characterSheetView").GetComponentsInChildren<global::UILabel>(true))
+		{
+			if (label.name == "m_propertyLabels" && label.gameObject.tag == ((int)eCharacterProperty.eToughness).ToString())
+			{
+				return label.text;
+			}
+		}
+		return null;
+	}
+
+	// A drag as NGUI hands it to the screen's drag area: press on the item, move over the target slot, release there
+	private static void DragItem(string fromView, int fromIndex, string toView, int toIndex)
+	{
+		GameObject area = GameObject.Find("m_dragArea");
+		Vector3 from = ScreenCentre(area, Sockets(fromView)[fromIndex]);
+		Vector3 to = ScreenCentre(area, Sockets(toView)[toIndex]);
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		UICamera.currentTouch = touch;
+		touch.pos = from;
+		area.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		touch.pos = to;
+		area.SendMessage("OnDrag", SendMessageOptions.DontRequireReceiver);
+		area.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		GameRunner.Step(1);
+	}
+
+	private static Vector3 ScreenCentre(GameObject area, WQItemView socket)
+	{
+		UIWidget widget = socket.unityWidget;
+		Vector3 world = widget.transform.TransformPoint(new Vector3(widget.width * 0.5f, -widget.height * 0.5f, 0.0f));
+		return NGUITools.FindCameraForLayer(area.layer).WorldToScreenPoint(world);
+	}
+}
