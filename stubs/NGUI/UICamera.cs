@@ -46,6 +46,21 @@ public class UICamera : MonoBehaviour
 	static MouseOrTouch mMouse = new MouseOrTouch();
 	static MouseOrTouch mController = new MouseOrTouch();
 
+	// a new run starts with no touch, no selection and the mouse scheme (PlayerLoop.Reset)
+	internal static void ResetState()
+	{
+		currentScheme = ControlScheme.Mouse;
+		currentTouch = null;
+		currentTouchID = -1;
+		current = null;
+		currentCamera = null;
+		hoveredObject = null;
+		mCurrentSelection = null;
+		mNextSelection = null;
+		mSelectionPending = false;
+		mNextScheme = ControlScheme.Controller;
+	}
+
 	public bool useMouse = true;
 	public bool useTouch = true;
 	public float mouseDragThreshold = 4f;

@@ -76,7 +76,7 @@ public class UIWidget : UIRect
 	}
 
 	// (0,0) is the bottom-left corner, (1,1) the top-right one.
-	internal Vector2 pivotOffset
+	public Vector2 pivotOffset
 	{
 		get
 		{
@@ -91,7 +91,7 @@ public class UIWidget : UIRect
 	}
 
 	// The corners in the widget's own space: bottom-left, top-left, top-right, bottom-right.
-	internal Vector3[] localCorners
+	public Vector3[] localCorners
 	{
 		get
 		{

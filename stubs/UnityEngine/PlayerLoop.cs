@@ -98,6 +98,7 @@ namespace UnityEngine
 			PlayerPrefs.ResetState();
 			Time.ResetState();
 			Input.ResetState();
+			UICamera.ResetState();
 		}
 
 		static List<MonoBehaviour> ActiveBehaviours()

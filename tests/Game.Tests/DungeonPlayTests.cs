@@ -31,7 +31,7 @@ public class DungeonPlayTests
 		EnterDungeon();
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
 		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		Unit monster = SpawnMonsterNextTo(warrior, 1, 40);
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 40);
 
 		IUnitSkillAttack attack = warrior.getAttackSkill();
 		int strength = warrior.getProperty(eCharacterProperty.eStrength) * attack.getStrengthMultiplier();
@@ -44,18 +44,7 @@ public class DungeonPlayTests
 		for (int attempt = 0; attempt < 12 && hits == 0; ++attempt)
 		{
 			int woundsBefore = monster.getWounds();
-			warrior.setAttacksRemaining(1);
-			Dungeon.it().tapWorldPos(warrior.getPosition());
-			GameRunner.Step(2);
-			Assert.True(warrior.isDisplayingOptions(), "the tapped warrior shows no options");
-			// the first tap on the monster makes it the target, the second attacks it
-			Dungeon.it().tapWorldPos(monster.getPosition());
-			GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
-			Dungeon.it().tapWorldPos(monster.getPosition());
-			GameRunner.Step(2);
-			StrikeOnAnimationEvent(warrior);
-			GameRunner.StepUntil(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the attack's end");
-			Assert.Equal(0, warrior.getAttacksRemaining());
+			AttackOnce(warrior, monster);
 			int lost = woundsBefore - monster.getWounds();
 			if (lost != 0)
 			{
@@ -86,51 +75,115 @@ public class DungeonPlayTests
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
 		GameRunner.Tap("m_endTurnButton");
 		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
+		bool[] attacked = new bool[monsters.getUnitCount()];
+		bool[] moved = new bool[monsters.getUnitCount()];
 		for (int frame = 0; frame < 600 && Dungeon.it().getState().getNameDungeonState() == DungeonStateEnemyTurn.getNameStatic(); ++frame)
 		{
 			for (int i = 0; i < monsters.getUnitCount(); ++i)
 			{
-				if (monsters.getUnit(i).getTopState() is IUnitSkillAttack)
+				Unit monster = monsters.getUnit(i);
+				if (monster.getTopState() is IUnitSkillAttack)
 				{
-					Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), monsters.getUnit(i));
+					attacked[i] = true;
+					Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), monster);
 				}
+				moved[i] |= monster.getPosition() != startPositions[i];
 			}
 			GameRunner.Step(1);
 		}
-		for (int i = 0; i < monsters.getUnitCount(); ++i) Console.WriteLine("DBG m" + i + " top " + monsters.getUnit(i).getTopState().GetType().Name + " att " + monsters.getUnit(i).getAttacksRemaining() + " steps " + monsters.getUnit(i).getStepsRemaining() + " pos " + monsters.getUnit(i).getPosition() + " was " + startPositions[i]);
-		Console.WriteLine("DBG idle " + Dungeon.it().isIdle() + " ch " + Choreographer.it().isIdle() + " ev " + (EventManager.it().getCurrentEvent() != null));
-		for (int i = 0; i < Dungeon.it().getPlayerUnitGroup().getUnitCount(); ++i) Console.WriteLine("DBG w" + i + " top " + Dungeon.it().getPlayerUnitGroup().getUnit(i).getTopState().GetType().Name + " idle " + Dungeon.it().getPlayerUnitGroup().getUnit(i).isIdle());
+		for (int i = 0; i < monsters.getUnitCount(); ++i) Console.WriteLine("DBG m" + i + " f " + monsters.getUnit(i).getFacing() + " tf " + monsters.getUnit(i).getTargetFacing() + " top " + monsters.getUnit(i).getTopState().GetType().Name + " att " + monsters.getUnit(i).getAttacksRemaining() + " steps " + monsters.getUnit(i).getStepsRemaining() + " pos " + monsters.getUnit(i).getPosition() + " alive " + monsters.getUnit(i).isAlive());
+		for (int i = 0; i < monsters.getUnitCount(); ++i) { var st = monsters.getUnit(i).getTopState(); if (st is UnitSkillMoveST) { var bf = System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public; var t = typeof(UnitSkillMoveST); AssetHandle an = (AssetHandle)t.GetField("m_animation", bf).GetValue(st); float inf = (float)t.GetField("m_initialFacing", bf).GetValue(st);
+			Console.WriteLine("DBG stuck unit " + monsters.getUnit(i).GetHashCode() + " anim " + (an != null) + " valid " + (an != null && an.isValid()) + " same " + (monsters.getUnit(i).getCurrentAnimation() == an) + " init " + inf + " facing " + monsters.getUnit(i).isFacing(inf) + " prog " + t.GetField("m_splineProgress", bf).GetValue(st) + " path " + ((UnitSkillMoveST)st).getPath().Count); } }
+		{ var q = typeof(Choreographer).GetField("m_queue", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance); var ca = typeof(Choreographer).GetField("m_currentAction", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance);
+		Console.WriteLine("DBG idle " + Dungeon.it().isIdle() + " q " + ((System.Collections.ICollection)q.GetValue(Choreographer.it())).Count + " cur " + ca.GetValue(Choreographer.it()) + " ev " + (EventManager.it().getCurrentEvent() != null)); 
+		for (int i = 0; i < Dungeon.it().getPlayerUnitGroup().getUnitCount(); ++i) Console.WriteLine("DBG w" + i + " top " + Dungeon.it().getPlayerUnitGroup().getUnit(i).getTopState().GetType().Name + " idle " + Dungeon.it().getPlayerUnitGroup().getUnit(i).isIdle() + " idling " + Dungeon.it().getPlayerUnitGroup().getUnit(i).isIdling()); }
 		Assert.NotEqual(DungeonStateEnemyTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
 
-		// the one beside the warrior struck at it (a hit, a miss or a deflection is in its combat report)
-		Assert.Equal(0, attacker.getAttacksRemaining());
-		Assert.Equal(startPositions[0], attacker.getPosition());
+		// the one beside the warrior struck at it without moving; every other one moved or struck
+		Assert.True(attacked[0], "the monster beside the warrior did not attack");
+		Assert.False(moved[0], "the monster beside the warrior moved");
 		for (int i = 1; i < monsters.getUnitCount(); ++i)
 		{
-			Unit monster = monsters.getUnit(i);
-			Assert.True(monster.getAttacksRemaining() == 0 || monster.getPosition() != startPositions[i], "monster " + i + " neither moved nor attacked");
+			Assert.True(attacked[i] || moved[i], "monster " + i + " neither moved nor attacked");
 		}
 	}
 
-	// A warrior whose wounds fall to zero dies: the death state takes it off the board.
+	// Zero wounds: a monster dies (the death state takes it off the board); a warrior is knocked down, no longer alive
+	// but still on the board; with the whole party down the dungeon is lost and continuing goes back to the map.
 	[Fact]
-	public void WarriorReducedToZeroWoundsDies()
+	public void ZeroWoundsKillsAMonsterAndDownsAWarriorTillThePartyIsDefeated()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
+		Unit warrior = party.getUnit(0);
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 0);
+
+		CombatManager.it().applyDamage(warrior, monster, (uint)monster.getWounds());
+		Assert.False(monster.isAlive());
+		Assert.True(monster.getTopState() is UnitStateDeath, "the monster's top state is " + monster.getTopState().GetType().Name);
+		StepPlayingAnimationEvents(delegate { return !monster.isPlaced(); }, 60, "the dead monster off the board");
+		Assert.Equal(1, CombatManager.it().getKillCountForUnit(warrior));
+
+		int wounds = warrior.getWounds();
+		CombatManager.it().applyDamage(null, warrior, (uint)(wounds - 1));
+		Assert.Equal(1, warrior.getWounds());
+		Assert.True(warrior.isAlive() && warrior.isStanding());
+		CombatManager.it().applyDamage(null, warrior, 1);
+		Assert.Equal(0, warrior.getWounds());
+		Assert.False(warrior.isAlive());
+		Assert.False(warrior.isStanding());
+		Assert.True(warrior.isPlaced());
+		GameRunner.Step(5);
+		Assert.Equal(DungeonStatePlayerTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
+
+		for (int i = 1; i < party.getUnitCount(); ++i)
+		{
+			CombatManager.it().applyDamage(null, party.getUnit(i), (uint)party.getUnit(i).getWounds());
+		}
+		StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 30);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_defeatedContinueButton") != null; }, 120, "the defeat screen");
+		GameRunner.Tap("m_defeatedContinueButton");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController; }, 300, "the map");
+		Assert.False(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).objectForKey("was_success").boolValue());
+	}
+
+	// Clearing the dungeon: the warrior who killed a monster gets its XP when the dungeon is left victorious (the victory
+	// screen, then the combat report), and the party goes back to the map with the dungeon won.
+	[Fact]
+	public void ClearingTheDungeonPaysTheKillsXP()
 	{
 		EnterDungeon();
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
 		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		Unit monster = SpawnMonsterNextTo(warrior, 1, 0);
-		int wounds = warrior.getWounds();
+		Unit partyWarrior = Adventure.it().getParty().getWarriorUnitFromAdventure(warrior.getMetadata().getWarriorTypeID());
+		int xpBefore = partyWarrior.getMetadata().getXP();
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 1);
+		int xpAwarded = GlobalMembersDungeonHelper.getUnitXPAwarded(monster.getOwner().getCSID());
+		Assert.True(xpAwarded > 0);
+		CombatManager.it().startCombat();
 
-		CombatManager.it().applyDamage(monster, warrior, (uint)(wounds - 1));
-		Assert.Equal(1, warrior.getWounds());
-		Assert.True(warrior.isAlive());
+		for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
+		{
+			AttackOnce(warrior, monster);
+		}
+		Assert.False(monster.isPlaced(), "twenty attacks and the monster still stands");
+		GameRunner.StepUntil(delegate { return !CombatManager.it().getInCombat(); }, 60, "the end of the fight");
+		Assert.Equal(1, CombatManager.it().getKillCountForUnit(warrior));
 
-		CombatManager.it().applyDamage(monster, warrior, 1);
-		Assert.Equal(0, warrior.getWounds());
-		Assert.True(warrior.getTopState() is UnitStateDeath, "top state " + warrior.getTopState().GetType().Name);
-		GameRunner.StepUntil(delegate { return !warrior.isPlaced(); }, 300, "the dead warrior off the board");
-		Assert.False(warrior.isAlive());
+		// the way out
+		EventManager.it().requestEventChain(84);
+		StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 60);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, 120, "the victory screen");
+		GameRunner.Tap("m_victoriousContinueButton");
+		StepUntilState(DungeonEventRewardXP.getNameStatic(), 30);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
+		GameRunner.Tap("m_continueButton");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController; }, 300, "the map");
+
+		Assert.Equal(xpBefore + xpAwarded, partyWarrior.getMetadata().getXP());
+		Assert.Equal(0, partyWarrior.getMetadata().getDungeonXP());
+		Assert.True(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).objectForKey("was_success").boolValue());
 	}
 
 	// brings the monsters of a MonsterTable row in through the dungeon's spawn event and puts the first on the tile beside
@@ -173,15 +226,44 @@ public class DungeonPlayTests
 		return monster;
 	}
 
-	// the minis are blank placeholders whose animations have no clips: the attack animation's action event, which the
-	// mini sends through the choreographer when its clip reaches it, is sent here
-	private static void StrikeOnAnimationEvent(Unit unit)
+	// the player's attack: a tap on the warrior shows its options, a first tap on the monster makes it the target, a
+	// second attacks it (the warrior is given one attack again first, and its options are shown afresh)
+	private static void AttackOnce(Unit warrior, Unit monster)
 	{
-		for (int frame = 0; frame < 60 && unit.getTopState() is IUnitSkillAttack; ++frame)
+		warrior.setAttacksRemaining(1);
+		warrior.stopDisplayingOptions();
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.Step(2);
+		Assert.True(warrior.isDisplayingOptions(), "the tapped warrior shows no options");
+		Dungeon.it().tapWorldPos(monster.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
+		Dungeon.it().tapWorldPos(monster.getPosition());
+		GameRunner.Step(2);
+		StepPlayingAnimationEvents(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the attack's end");
+		Assert.Equal(0, warrior.getAttacksRemaining());
+	}
+
+	// the minis are blank placeholders whose animations have no clips: the action events an attack or a death waits
+	// for, which a mini sends through the choreographer when its clip reaches them, are sent here each frame
+	private static void StepPlayingAnimationEvents(Func<bool> condition, int maxFrames, string what)
+	{
+		for (int frame = 0; frame < maxFrames && !condition(); ++frame)
 		{
-			Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), unit);
+			for (int g = 0; g < Dungeon.it().getUnitGroupCount(); ++g)
+			{
+				UnitGroup group = Dungeon.it().getUnitGroup(g);
+				for (int i = 0; group != null && i < group.getUnitCount(); ++i)
+				{
+					Unit unit = group.getUnit(i);
+					if (unit.getTopState() is IUnitSkillAttack || unit.getTopState() is UnitStateDeath)
+					{
+						Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), unit);
+					}
+				}
+			}
 			GameRunner.Step(1);
 		}
+		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what);
 	}
 
 	private static void StepUntilState(string stateName, int maxFrames)

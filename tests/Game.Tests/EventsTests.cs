@@ -145,6 +145,7 @@ public class EventsTests
 		Assert.True(page.getRead());
 		GameRunner.Tap("backButton");
 
+		// saved in the dungeon (as its menu's save does), then the player quits and continues the slot
 		SaveGameManager.it().saveGame();
 		RestartKeepingTheSaves();
 		GameRunner.Tap("playButton");

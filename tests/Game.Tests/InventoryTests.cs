@@ -16,7 +16,28 @@ public class InventoryTests
 		Assert.Equal(party.getStash().getTotalSlots(), Sockets("m_stashView").Count);
 		Assert.Equal(407, ItemIn("m_greenInventoryView", 0).getItemTemplateID());
 		Assert.Equal(164, ItemIn("m_stashView", StashIndexOf(party, 164)).getItemTemplateID());
+		// the stash greys out what the raider can't use: the guard's round shield, not the helm
+		Assert.True(Sockets("m_stashView")[StashIndexOf(party, 119)].isDisabled);
+		Assert.False(Sockets("m_stashView")[StashIndexOf(party, 164)].isDisabled);
 		Assert.Equal(raider.getProperty(eCharacterProperty.eToughness).ToString(), ToughnessLabel());
+
+		// a press on an item shows its card
+		Press(Sockets("m_greenInventoryView")[0]);
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayItemCard); }, 60, "the item's card");
+		Assert.Equal("Hand Axe", GameObject.Find("m_itemName").GetComponent<global::UILabel>().text);
+		GameRunner.Tap("m_finishButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayItemCard); }, 60, "the card put away");
+
+		// another warrior chosen on the slide: his name, his items, his characteristics
+		Unit guard = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker);
+		TapWarrior(party.getFullPartyArray().indexOfObject((int)WQWarriorType.eWQWarriorDwarfIronbreaker));
+		Assert.Equal(guard.getName(), GameObject.Find("m_warriorName").GetComponent<global::UILabel>().text);
+		UnitTalentInventory guardInventory = (UnitTalentInventory)guard.getTalent(UnitTalentInventory.getNameStatic());
+		Assert.Same(guardInventory.getInventory(WQItemQuality.eWQItemQualityCommon), InventoryView("m_greenInventoryView").getInventory());
+		Assert.Equal(guard.getProperty(eCharacterProperty.eToughness).ToString(), ToughnessLabel());
+
+		GameRunner.Tap("m_closeButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCharacterView); }, 60, "the inventory closed");
 	}
 
 	[Fact]
@@ -74,6 +95,29 @@ public class InventoryTests
 		Assert.Null(ItemIn("m_greenInventoryView", 0));
 		Assert.False(handAxe.isEquipped());
 		Assert.Same(party.getStash(), handAxe.getOwningItemSlot().getOwnerInventory());
+	}
+
+	[Fact]
+	public void AnItemDroppedOnTheBinIsThrownAwayUnlessItCannotBe()
+	{
+		Party party = OpenInventory();
+		Unit raider = party.getWarriorUnit(WQWarriorType.eWQWarriorFirst);
+		UnitTalentInventory inventory = (UnitTalentInventory)raider.getTalent(UnitTalentInventory.getNameStatic());
+		UIView bin = (UIView)GameObject.Find("m_trashSocket").GetComponent<UIOutletAssignment>().assignedTo;
+
+		// the worn hand axe goes, and is no longer worn
+		Drag(Sockets("m_greenInventoryView")[0], bin);
+		Assert.Null(ItemIn("m_greenInventoryView", 0));
+		Assert.False(inventory.hasItemWithID(407));
+		Assert.Null(inventory.getItemEquipped(WQItemSlot.eWQItemSlotMeleeWeapon));
+
+		// the war maul can't be thrown away: it stays in the stash and the player is told
+		int stashIndex = StashIndexOf(party, 309);
+		Drag(Sockets("m_stashView")[stashIndex], bin);
+		OverlayComponent mb = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
+		GameRunner.Step(5);
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMessageBox); }, 30, "the message");
+		Assert.Equal(309, ItemIn("m_stashView", stashIndex).getItemTemplateID());
 	}
 
 	// A new game on the map (as MapTests starts it), then the header's inventory button
@@ -152,12 +196,39 @@ public class InventoryTests
 		return null;
 	}
 
+	// A tap on the warrior slide's icon, as NGUI hands it to the slide's scroll container
+	private static void TapWarrior(int index)
+	{
+		GameObject slide = GameObject.Find("m_warriorSlide");
+		System.Collections.Generic.List<UIWidget> icons = new System.Collections.Generic.List<UIWidget>();
+		foreach (UIWidget widget in slide.GetComponentsInChildren<UIWidget>())
+		{
+			if (widget.name == "WQWarriorView")
+			{
+				icons.Add(widget);
+			}
+		}
+		UIWidget icon = icons[index];
+		Vector3 world = icon.transform.TransformPoint(new Vector3(icon.width * 0.5f, -icon.height * 0.5f, 0.0f));
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		touch.pos = UICamera.mainCamera.WorldToScreenPoint(world);
+		UICamera.currentTouch = touch;
+		slide.GetComponentInChildren<UIScrollContainerAttachment>().SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		GameRunner.Step(1);
+	}
+
 	// A drag as NGUI hands it to the screen's drag area: press on the item, move over the target slot, release there
 	private static void DragItem(string fromView, int fromIndex, string toView, int toIndex)
 	{
+		Drag(Sockets(fromView)[fromIndex], Sockets(toView)[toIndex]);
+	}
+
+	private static void Drag(UIView fromSocket, UIView toSocket)
+	{
 		GameObject area = GameObject.Find("m_dragArea");
-		Vector3 from = ScreenCentre(area, Sockets(fromView)[fromIndex]);
-		Vector3 to = ScreenCentre(area, Sockets(toView)[toIndex]);
+		Vector3 from = ScreenCentre(area, fromSocket);
+		Vector3 to = ScreenCentre(area, toSocket);
 		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
 		UICamera.currentTouch = touch;
 		touch.pos = from;
@@ -169,10 +240,22 @@ public class InventoryTests
 		GameRunner.Step(1);
 	}
 
-	private static Vector3 ScreenCentre(GameObject area, WQItemView socket)
+	private static void Press(UIView socket)
 	{
-		UIWidget widget = socket.unityWidget;
-		Vector3 world = widget.transform.TransformPoint(new Vector3(widget.width * 0.5f, -widget.height * 0.5f, 0.0f));
+		GameObject area = GameObject.Find("m_dragArea");
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		touch.pos = ScreenCentre(area, socket);
+		UICamera.currentTouch = touch;
+		area.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		area.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		GameRunner.Step(1);
+	}
+
+	private static Vector3 ScreenCentre(GameObject area, UIView socket)
+	{
+		Vector3[] corners = socket.unityWidget.localCorners;
+		Vector3 world = socket.unityWidget.transform.TransformPoint((corners[0] + corners[2]) * 0.5f);
 		return NGUITools.FindCameraForLayer(area.layer).WorldToScreenPoint(world);
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// The settlement: arriving from the map, the square, the market, the training grounds and the shrine.
+// The settlement: arriving from the map, the square and its places (market, training grounds, shrine, teleporter, ...).
 public class SettlementTests
 {
 	[Fact]
@@ -113,9 +113,11 @@ public class SettlementTests
 	[Fact]
 	public void TheShrineBlessesAWarriorOnceForItsOffering()
 	{
-		// the axeman is the warrior picked in the square (the square keeps the pick between visits)
-		BootToSettlement(WQWarriorType.eWQWarriorDwarfTrollslayer);
+		// the shrine is in the axeman's column: pick him on the square's warrior slide
+		BootToSettlement();
 		Party party = Adventure.it().getParty();
+		TapWarrior(party.getFullPartyArray().IndexOf((int)WQWarriorType.eWQWarriorDwarfTrollslayer));
+		Assert.Equal(WQWarriorType.eWQWarriorDwarfTrollslayer, SettlementScreen.it().getSelectedWarrior());
 		UnitMetadata meta = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfTrollslayer).getMetadata();
 		party.getWallet().setGold(200);
 		Assert.Equal(0, meta.hasReceivedBlessing());
@@ -173,6 +175,28 @@ public class SettlementTests
 			}
 		}
 		return titles.ToArray();
+	}
+
+	// A tap on the square's warrior slide icon, as NGUI hands it to the slide's scroll container
+	private static void TapWarrior(int index)
+	{
+		GameObject slide = GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject;
+		System.Collections.Generic.List<UIWidget> icons = new System.Collections.Generic.List<UIWidget>();
+		foreach (UIWidget widget in slide.GetComponentsInChildren<UIWidget>())
+		{
+			if (widget.name == "WQWarriorView")
+			{
+				icons.Add(widget);
+			}
+		}
+		UIWidget icon = icons[index];
+		Vector3 world = icon.transform.TransformPoint(new Vector3(icon.width * 0.5f, -icon.height * 0.5f, 0.0f));
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		touch.pos = UICamera.mainCamera.WorldToScreenPoint(world);
+		UICamera.currentTouch = touch;
+		slide.GetComponentInChildren<UIScrollContainerAttachment>().SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		GameRunner.Step(1);
 	}
 
 	// A tap on the square's button for the place (a button's tag is the place).
@@ -247,7 +271,7 @@ public class SettlementTests
 
 	// A new game as the opening screen makes it, the map as the code opens it, then the party travels to the
 	// village (37) and arrives: the map hands the party to the settlement.
-	private static void BootToSettlement(WQWarriorType selectedWarrior = WQWarriorType.eWQWarriorNone)
+	private static void BootToSettlement()
 	{
 		GameRunner.BootToOpeningScreen();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
@@ -265,10 +289,6 @@ public class SettlementTests
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
 		GameRunner.Step(10);
 
-		if (selectedWarrior != WQWarriorType.eWQWarriorNone)
-		{
-			SettlementScreen.it().setSelectedWarrior(selectedWarrior);
-		}
 		TapMapLocation(37);
 		GameRunner.Tap("settlementTravelButton");
 		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");

@@ -29,6 +29,10 @@ public class StoreTests
 		GameRunner.Step(2);
 		Assert.Equal("The purchase was cancelled.", AlertText());
 		Assert.Equal(0f, GameObject.Find("m_waitSpinner").GetComponent<UIPanel>().alpha);
+
+		iap.view.unityPanel.transform.FindChild("view/m_backButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameRunner.StepUntil(delegate { return iap.state == OverlayComponentState.eOverlayComponentHidden; }, 100, "the store closed");
+		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
 	}
 
 	// Gold bought on the map: the billing stand-in answers unpaid, so nothing is granted; once the test's own call has
@@ -112,10 +116,11 @@ public class StoreTests
 		return stack.getSize() > 0 && stack.getState() is MetaGameStateUserActive;
 	}
 
-	// A tap on the map where the location is drawn, as NGUI hands it on: the touch's screen position, then OnClick
-	// on the map's focus object.
+	// A tap on the map where the location is drawn, as NGUI hands it on: a press puts NGUI in its mouse/touch scheme,
+	// the touch's screen position, then OnClick on the map's focus object.
 	private static void TapMapLocation(int locationID)
 	{
+		UICamera.currentScheme = UICamera.ControlScheme.Mouse;
 		float x = 0, y = 0;
 		MapLocationData.it().getMapLocation(locationID).getPosition(ref x, ref y);
 		Vector3 viewport = ELROREL.Camera.getActiveCamera().unityCamera.WorldToViewportPoint(new Vector3(x, y, 0));

@@ -1,7 +1,7 @@
 using System;
 
 // the inventory and character screen: the warrior's items of each quality, the party's stash and the warrior's characteristics
-public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
+public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate, WQWarriorSlideDelegate
 {
 	private ELROREL.UILabel m_warriorName;
 	private CharacterSheetView m_characterSheetView;
@@ -10,6 +10,8 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 	private WQInventoryView m_orangeInventoryView;
 	private WQInventoryView m_stashView;
 	private RGDragArea m_dragArea;
+	private WQWarriorSlide m_warriorSlide;
+	private RGDragSocket m_trashSocket;
 	private UIView m_tutorialHighlight;
 	private ELROREL.UIButton m_closeButton;
 
@@ -36,6 +38,8 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 			m_blueInventoryView.setBackingQuality(WQItemQuality.eWQItemQualitySuperior);
 			m_orangeInventoryView.setBackingQuality(WQItemQuality.eWQItemQualityLegendary);
 			m_dragArea.delegateVar = this;
+			m_warriorSlide.slideDelegate = this;
+			m_trashSocket.customID1 = (int)InventorySelect.eInventorySelectTrash;
 			m_tutorialHighlight.alpha = 0.0f;
 			m_displaying = false;
 		}
@@ -53,7 +57,30 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 		base.show();
 
 		GlobalMembersCharacterInventoryController.m_currentWarrior = getWarriorToShow();
+		m_warriorSlide.mode = Dungeon.isActive() ? WQWarrioSlideMode.eWQWarriorSlideModeDungeonParty : WQWarrioSlideMode.eWQWarriorSlideModeFullParty;
+		m_warriorSlide.refresh();
+		m_warriorSlide.setSelectedWarrior(GlobalMembersCharacterInventoryController.m_currentWarrior);
 		refresh();
+	}
+
+	public void onWarriorChanged(WQWarriorType warriorType)
+	{
+		if (warriorType == WQWarriorType.eWQWarriorNone || warriorType == GlobalMembersCharacterInventoryController.m_currentWarrior)
+		{
+			return;
+		}
+
+		GlobalMembersCharacterInventoryController.m_currentWarrior = warriorType;
+		refresh();
+	}
+
+	public bool getShowGameCenterInWarriorList()
+	{
+		return false;
+	}
+
+	public void onGameCenterSelected()
+	{
 	}
 
 	public virtual void onClosePressed()
@@ -115,6 +142,7 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 	private void refresh()
 	{
 		m_stashView.setInventory(Adventure.it().getParty().getStash());
+		m_stashView.matchWarriorType(GlobalMembersCharacterInventoryController.m_currentWarrior);
 
 		Unit warrior = Adventure.it().getParty().getWarriorUnit(GlobalMembersCharacterInventoryController.m_currentWarrior);
 		if (warrior == null)
@@ -233,6 +261,45 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 			}
 		}
 
+		refreshItems(warrior);
+	}
+
+	// an item dropped on the bin is thrown away (unequipped first), unless it can't be
+	private void trashItem(int fromID, int fromIndex)
+	{
+		WQInventoryView fromView = getInventoryView(fromID);
+		if (fromView == null || fromView.getInventory() == null)
+		{
+			return;
+		}
+
+		ItemSlot fromSlot = fromView.getInventory().getItemSlot(fromIndex);
+		if (fromSlot == null || fromSlot.getItem() == null)
+		{
+			return;
+		}
+
+		ItemInstance item = fromSlot.getItem();
+		if (!item.getItemTemplate().isTrashable())
+		{
+			OverlayMessageBox messageBox = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
+			messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("YOU_CANNOT_DISCARD"), DravoNia.GetLocalisedString("YOU_CANNOT_DISCARD_TITLE"), null);
+			messageBox.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+			return;
+		}
+
+		Unit warrior = Adventure.it().getParty().getWarriorUnit(GlobalMembersCharacterInventoryController.m_currentWarrior);
+		if (GlobalMembersCharacterInventoryController.isPlayerInventory(fromID) && warrior != null)
+		{
+			((UnitTalentInventory)warrior.getTalent(UnitTalentInventory.getNameStatic())).unequipItem(item);
+		}
+		fromSlot.clearSlotAndDeleteItem();
+
+		refreshItems(warrior);
+	}
+
+	private void refreshItems(Unit warrior)
+	{
 		for (int inventoryID = 0; inventoryID <= (int)InventorySelect.eInventorySelectStash; ++inventoryID)
 		{
 			if (getInventoryView(inventoryID).getInventory() != null)
@@ -240,15 +307,33 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 				getInventoryView(inventoryID).refresh();
 			}
 		}
+		m_stashView.matchWarriorType(GlobalMembersCharacterInventoryController.m_currentWarrior);
 		m_characterSheetView.showUnitStats(warrior);
 	}
 
+	// a press on an item shows its card; dragging the item away puts the card away
 	public void onItemTouchDown(RGDragSocket socket)
 	{
+		WQInventoryView inventoryView = getInventoryView(socket.customID1);
+		if (inventoryView == null || inventoryView.getInventory() == null)
+		{
+			return;
+		}
+
+		ItemInstance item = inventoryView.getInventory().getItemInSlot(socket.customID2);
+		if (item != null)
+		{
+			((OverlayItemCard)OverlayManager.it().getComponent(OverlayComponentType.eOverlayItemCard)).displayWithItemInstance(item.getItemTemplateID());
+		}
 	}
 
 	public void onItemDragBegin(RGDragSocket socket)
 	{
+		OverlayItemCard itemCard = (OverlayItemCard)OverlayManager.it().getComponent(OverlayComponentType.eOverlayItemCard);
+		if (itemCard.isDisplaying())
+		{
+			itemCard.onFinishPressed();
+		}
 		GlobalMembersCharacterInventoryController.m_dragSourceInventoryID = (InventorySelect)socket.customID1;
 		GlobalMembersCharacterInventoryController.m_socketID = socket.customID2;
 	}
@@ -269,6 +354,11 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate
 	{
 		socket.isHighlighted = false;
 		socket.onSocketStatusChanged();
+		if (socket.customID1 == (int)InventorySelect.eInventorySelectTrash)
+		{
+			trashItem(began.customID1, began.customID2);
+			return;
+		}
 		moveItem(began.customID1, began.customID2, socket.customID1, socket.customID2);
 	}
 

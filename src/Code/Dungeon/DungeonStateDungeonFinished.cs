@@ -141,6 +141,11 @@ public class DungeonStateDungeonFinished : DungeonState
 	{
 		m_stage = eFinishedStage.eLeaving;
 
+		// the map's exit and outro states read how the dungeon went
+		NSMutableDictionary transition = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder);
+		transition.setObjectforKey(NSNumber.numberWithBool(m_victorious), "is_success");
+		transition.setObjectforKey(NSNumber.numberWithBool(m_victorious), "was_success");
+
 		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");
 		GameViewInit init = new GameViewInit("MetaGameController", "StandardLoadingController", options);
 		GameControl.it().swapGameView(init, 0.5f);

@@ -993,7 +993,7 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6, p7) VALUES
 -- text (588); 589 is its outro, played on the map afterwards.
 -- The tutorial (QuestTutorial): 457 opens it with the first banner; 279 dismisses the banner as each room opens;
 -- the banners (tut_show_banner_event, p1 the Tutorials id, p2 the next event) teach as the rows of Tutorials say;
--- 311 starts the fight in the rooms whose monsters stand still until then; 312 and 324 are the last room's texts.
+-- 311 starts the fight in the rooms whose monsters stand still until then; 312 is the last room's text.
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(313, 'gen_text_large', 'DUNGEON_INTRO_TITLE', 'DUNGEON_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(607, 'gen_text_large', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_LEAD_TEXT', 'LOC_CONTINUE', '0'),
@@ -1015,12 +1015,12 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(525, 'tut_show_banner_event', '7', '0', '', ''),
 	(324, 'tut_show_banner_event', '8', '0', '', '');
 
+INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6) VALUES
+	(586, 'gen_warrior_decision', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_TEXT', 'FIRST_DUNGEON_ACTION', '1', '', '607');
+
 -- 84, the dungeon's way out (its row is in the [dungeon-entry] block), leaves the dungeon: to the map, or from the
 -- tutorial to the opening intro
 UPDATE Events SET event_type='dun_leave_dungeon' WHERE id=84;
-
-INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6) VALUES
-	(586, 'gen_warrior_decision', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_TEXT', 'FIRST_DUNGEON_ACTION', '1', '', '607');
 
 -- dismiss_condition is WQTutorialConditions (0 tap, 1 select, 3 player end turn, 4 combat complete, 9 move, 11 time)
 INSERT INTO Tutorials (ID, display_text, chained_tutorial, dismiss_condition, time_limit) VALUES

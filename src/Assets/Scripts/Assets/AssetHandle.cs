@@ -25,9 +25,38 @@ public class AssetHandle
 		retain();
 	}
 
+	// two handles are the same when they hold the same asset data, as the engine's handles compare
+	public static bool operator ==(AssetHandle a, AssetHandle b)
+	{
+		if (ReferenceEquals(a, b))
+		{
+			return true;
+		}
+		if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+		{
+			return false;
+		}
+		return a.m_data == b.m_data;
+	}
+
+	public static bool operator !=(AssetHandle a, AssetHandle b)
+	{
+		return !(a == b);
+	}
+
+	public override bool Equals(object obj)
+	{
+		return this == (obj as AssetHandle);
+	}
+
+	public override int GetHashCode()
+	{
+		return (m_data != null) ? m_data.GetHashCode() : 0;
+	}
+
 	public void CopyFrom(AssetHandle other)
 	{
-		if (other == this)
+		if (ReferenceEquals(other, this))
 		{
 			return;
 		}

@@ -18,7 +18,7 @@ public class RGDragSocket : UIView
 		m_dragArea = dragArea;
 	}
 
-	// non-zero when the point, in the drag area's space (y down), lies within this socket (its top-left at its origin)
+	// non-zero when the point, in the drag area's space (y down), lies within this socket's widget
 	public int intersectWithPoint(Vector2 point)
 	{
 		if (unityWidget == null || !unityWidget.gameObject.activeInHierarchy || m_dragArea == null || m_dragArea.unityWidget == null)
@@ -29,8 +29,8 @@ public class RGDragSocket : UIView
 		Vector3 world = m_dragArea.unityWidget.transform.TransformPoint(new Vector3(point.x, -point.y, 0.0f));
 		Vector3 local = unityWidget.transform.InverseTransformPoint(world);
 
-		CGSize size = frame.size;
-		if (local.x >= 0.0f && local.x < size.width && -local.y >= 0.0f && -local.y < size.height)
+		Vector3[] corners = unityWidget.localCorners;
+		if (local.x >= corners[0].x && local.x < corners[2].x && local.y > corners[0].y && local.y <= corners[2].y)
 		{
 			return 1;
 		}

@@ -3,5 +3,6 @@ public enum InventorySelect
 	eInventorySelectGreen = 0,
 	eInventorySelectBlue,
 	eInventorySelectOrange,
-	eInventorySelectStash
+	eInventorySelectStash,
+	eInventorySelectTrash
 }
