@@ -334,7 +334,6 @@ public class Mini
 
 	public AnimationHandle requestAnimation(string animName, bool immediate, float speedMultiplier = 1)
 	{
-		System.Console.WriteLine("DBGANIM " + m_owner.GetHashCode() + " " + animName + " " + immediate + " " + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().DeclaringType.Name + "." + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().Name + "/" + new System.Diagnostics.StackTrace().GetFrame(2).GetMethod().DeclaringType.Name);
 		string filename = ( string )m_currentAnimationSet.objectForKey(animName);
 		
 		AssetInit animInit = new AssetInit(eAssetType.eAssetTypeAnimation);

@@ -23,6 +23,11 @@ public class AnimationAsset : Asset
 		string name = init.getFilename();
 		if (name == null || !MeshAsset.animationToRefMeshLookup.ContainsKey(name))
 		{
+			// no mesh spec (placeholder art): the animation holds, as a looping one whose next is itself
+			if (name != null)
+			{
+				m_nextAnimationName = name;
+			}
 			return;
 		}
 
