@@ -23,8 +23,236 @@ public class DungeonPlayTests
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
 	}
 
+	// Exploring: a warrior walks (a tap on it, then two taps on a tile: the path, then the move) to the edge of its room,
+	// which reveals the room beyond; a room's reveal event brings in its monsters from the quest's tables and the fight begins.
+	[Fact]
+	public void WalkingToTheNextRoomRevealsItAndItsMonsters()
+	{
+		// no room is revealed by walking during a fight: a dungeon whose first room is quiet
+		for (int attempt = 0; attempt < 5 && (attempt == 0 || CombatManager.it().getInCombat()); ++attempt)
+		{
+			EnterDungeon();
+			StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		}
+		Assert.False(CombatManager.it().getInCombat());
+		int groupsBefore = Dungeon.it().getUnitGroupCount();
+
+		// the warrior nearest to a tile of its room beside a room not yet revealed, and that tile
+		Unit warrior = null;
+		DungeonTile edge = null;
+		DungeonRoom nextRoom = null;
+		int nearest = int.MaxValue;
+		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
+		for (int w = 0; w < party.getUnitCount(); ++w)
+		{
+			DungeonTile start = ((StandST)party.getUnit(w).getStand()).getTile();
+			foreach (DungeonTile tile in start.getRoom().getTiles())
+			{
+				for (int d = 0; d < (int)eDirection.eDirectionMax; ++d)
+				{
+					DungeonTile beyond = tile.getNeighbour((eDirection)d);
+					if (beyond != null && beyond.getRoom() != start.getRoom() && !beyond.getRoom().getRevealed() && tile.getUnit() == null && Distance(tile, start) < nearest)
+					{
+						warrior = party.getUnit(w);
+						edge = tile;
+						nextRoom = beyond.getRoom();
+						nearest = Distance(tile, start);
+					}
+				}
+			}
+		}
+		Assert.True(edge != null, "no way out of the first room");
+		Assert.True(nearest <= warrior.getStepsRemaining(), "the way out is " + nearest + " steps away");
+
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.Step(2);
+		Dungeon.it().tapWorldPos(edge.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
+		Dungeon.it().tapWorldPos(edge.getPosition());
+		StepPlayingAnimationEvents(delegate { return nextRoom.getRevealed(); }, 300, "the next room revealed");
+		Assert.Equal(edge, ((StandST)warrior.getStand()).getTile());
+
+		// a room whose reveal event brings monsters: the one just revealed, or (when that one had none) the next such
+		// room revealed as a warrior at its edge reveals it
+		DungeonRoom monsterRoom = null;
+		for (int r = 0; r < Dungeon.it().getRoomCount() && monsterRoom == null; ++r)
+		{
+			DungeonRoom room = Dungeon.it().getRoom(r);
+			NSMutableDictionary reveal = (NSMutableDictionary)room.getDictionary().objectForKey("reveal");
+			if (reveal != null && reveal.objectForKey("type").stringValue() == EventSpawnMonsters.getNameStatic() && (room == nextRoom || !room.getRevealed()))
+			{
+				monsterRoom = room;
+			}
+		}
+		Assert.True(monsterRoom != null, "no room with monsters");
+		Dungeon.it().revealRoom(monsterRoom);
+		StepUntilState(DungeonEventSpawnUnits.getNameStatic(), 100);
+		GameRunner.StepUntil(delegate { return GameObject.Find("continueButton") != null; }, 60, "the spawn summary");
+		GameRunner.Tap("continueButton");
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 100);
+
+		Assert.True(CombatManager.it().getInCombat());
+		Assert.True(Dungeon.it().getUnitGroupCount() > groupsBefore, "no monsters came");
+		for (int g = groupsBefore; g < Dungeon.it().getUnitGroupCount(); ++g)
+		{
+			UnitGroup monsters = Dungeon.it().getUnitGroup(g);
+			for (int i = 0; i < monsters.getUnitCount(); ++i)
+			{
+				Assert.Equal(ePlayerType.ePlayerAI, monsters.getUnit(i).getPlayerType());
+				Assert.True(monsters.getUnit(i).getRoom() == monsterRoom, "a monster outside the revealed room");
+			}
+		}
+	}
+
+	// A dungeon saved in the middle of a turn (the game saves with the dungeon up, e.g. on quitting with unsaved
+	// purchases) comes back when the save is continued: the same turn, the party where it stood with its wounds, the monsters.
+	[Fact]
+	public void ADungeonSavedMidwayLoadsAgainWhereItWas()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
+		GameRunner.Tap("m_endTurnButton");
+		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 30);
+		CombatManager.it().applyDamage(monster, warrior, 2);
+		CombatManager.it().applyDamage(warrior, monster, 5);
+
+		int turn = Dungeon.it().getTurnCount();
+		int roomCount = Dungeon.it().getRoomCount();
+		string name = warrior.getName();
+		int x = ((StandST)warrior.getStand()).getTile().getX(), y = ((StandST)warrior.getStand()).getTile().getY();
+		int wounds = warrior.getWounds();
+		int monsterX = ((StandST)monster.getStand()).getTile().getX(), monsterY = ((StandST)monster.getStand()).getTile().getY();
+		int monsterCSID = monster.getOwner().getCSID();
+		SaveGameManager.it().saveGame();
+
+		PlayerLoop.Reset();
+		Scenes.Start();
+		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
+		GameRunner.StepUntil(delegate { return GameObject.Find("playButton") != null && GameObject.Find("m_menuView").GetComponent<UIWidget>().alpha >= 1.0f; }, 300, "the opening menu");
+		GameRunner.Tap("playButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().getComponent(OverlayComponentType.eOverlaySelectSave).state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the save slots");
+		GameObject continueButton = null;
+		Transform firstSlot = GameObject.Find("m_summaryFrame").transform.GetChild(0);
+		foreach (NGUIButtonCallback callback in UnityEngine.Object.FindObjectsOfType<NGUIButtonCallback>())
+		{
+			for (Transform parent = callback.transform; parent != null && callback.gameObject.name == "m_continueButton"; parent = parent.parent)
+			{
+				if (parent == firstSlot)
+				{
+					continueButton = callback.gameObject;
+				}
+			}
+		}
+		Assert.True(continueButton != null, "no continue button in the first slot");
+		continueButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the saved dungeon");
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 100);
+
+		Assert.Equal(turn, Dungeon.it().getTurnCount());
+		Assert.Equal(roomCount, Dungeon.it().getRoomCount());
+		Unit loaded = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		Assert.Equal(name, loaded.getName());
+		Assert.Equal(wounds, loaded.getWounds());
+		Assert.Equal(x, ((StandST)loaded.getStand()).getTile().getX());
+		Assert.Equal(y, ((StandST)loaded.getStand()).getTile().getY());
+		Unit loadedMonster = null;
+		for (int g = 0; g < Dungeon.it().getUnitGroupCount(); ++g)
+		{
+			if (Dungeon.it().getUnitGroup(g).getCSID() == monsterCSID)
+			{
+				loadedMonster = Dungeon.it().getUnitGroup(g).getUnit(0);
+			}
+		}
+		Assert.True(loadedMonster != null, "the monster is gone");
+		Assert.Equal(25, loadedMonster.getWounds());
+		Assert.Equal(monsterX, ((StandST)loadedMonster.getStand()).getTile().getX());
+		Assert.Equal(monsterY, ((StandST)loadedMonster.getStand()).getTile().getY());
+	}
+
+	// A monster killed after its side has had a turn is worth its gold: the party's wallet gains it as it dies.
+	[Fact]
+	public void AMonsterKilledAfterItsTurnPaysItsGold()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 1);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
+		GameRunner.Tap("m_endTurnButton");
+		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Assert.True(monster.getOwner().getAIController() != null);
+
+		int gold = Adventure.it().getParty().getWallet().getGold();
+		int value = GlobalMembersDungeonHelper.getUnitValue(monster.getOwner().getCSID());
+		Assert.True(value > 0);
+		CombatManager.it().applyDamage(warrior, monster, 1);
+		StepPlayingAnimationEvents(delegate { return !monster.isPlaced(); }, 60, "the dead monster off the board");
+		Assert.Equal(gold + value, Adventure.it().getParty().getWallet().getGold());
+	}
+
+	// The magic button of the player's turn opens the schools of magic: a spell is refused when its condition fails
+	// (mass resurrection on the casual difficulty, the smart bomb outside a fight) and costs nothing; buying points finds
+	// no store (billing answers unpaid); so the party's magic points stay as they were.
+	[Fact]
+	public void MagicSpellsAreRefusedOutsideTheirConditionsAndTheStoreSellsNothing()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		int magic = Adventure.it().getParty().getWallet().getMagic();
+		Assert.True(magic > 0);
+		GameRunner.StepUntil(delegate { return GameObject.Find("magicButton") != null; }, 30, "the magic button");
+		GameRunner.Tap("magicButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayBuyMagic); }, 60, "the schools of magic");
+		OverlayMessageBox messageBox = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
+		GameRunner.StepUntil(delegate { return messageBox.isDisplaying(); }, 30, "the first-time notice");
+		TapMessageBoxButton(1);
+
+		GameRunner.Tap("m_use1");
+		GameRunner.StepUntil(delegate { return messageBox.isDisplaying(); }, 30, "the resurrection's refusal");
+		Assert.Equal(DravoNia.GetLocalisedString("MASS_RESURRECT_ERROR"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		TapMessageBoxButton(1);
+		GameRunner.Tap("m_use2");
+		GameRunner.StepUntil(delegate { return messageBox.isDisplaying(); }, 30, "the smart bomb's refusal");
+		Assert.Equal(DravoNia.GetLocalisedString("SMART_BOMB_ERROR"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		TapMessageBoxButton(1);
+
+		GameRunner.Tap("buyButton1");
+		OverlayComponent alert = OverlayManager.it().getComponent(OverlayComponentType.eOverlayUIAlertView);
+		GameRunner.StepUntil(delegate { return alert.state == OverlayComponentState.eOverlayComponentShowing; }, 30, "the store's answer");
+		TapMessageBoxButton(1);
+		Assert.Equal(magic, Adventure.it().getParty().getWallet().getMagic());
+		GameRunner.Tap("cancelButton");
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayBuyMagic); }, 60, "the schools of magic closed");
+		Assert.Equal(DungeonStatePlayerTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
+	}
+
+	// a tap on the message box's button of that index (0 left, 1 centre, 2 right)
+	private static void TapMessageBoxButton(int index)
+	{
+		foreach (NGUIButtonCallback callback in UnityEngine.Object.FindObjectsOfType<NGUIButtonCallback>())
+		{
+			if (callback.gameObject.name == "m_buttonArray" && callback.gameObject.tag == index.ToString())
+			{
+				callback.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				GameRunner.Step(2);
+				return;
+			}
+		}
+		Assert.Fail("No message box button " + index);
+	}
+
+	private static int Distance(DungeonTile a, DungeonTile b)
+	{
+		return Math.Abs(a.getX() - b.getX()) + Math.Abs(a.getY() - b.getY());
+	}
+
 	// A warrior's melee attack: a hit takes (damage dice + strength), less 5% a point of the target's toughness, off
-	// the target's wounds; a miss takes nothing.
+	// the target's wounds, and the wounds show as combat text; a miss takes nothing.
 	[Fact]
 	public void MeleeAttackDamageFollowsTheDiceAndTheStats()
 	{
@@ -50,9 +278,14 @@ public class DungeonPlayTests
 			{
 				Assert.InRange(lost, lowest, highest);
 				hits++;
+				// the wounds done rise over the board
+				GameRunner.StepUntil(delegate { return GameObject.Find("m_combatText") != null; }, 30, "the combat text");
+				Assert.Equal(lost.ToString(), GameObject.Find("m_combatText").GetComponent<UILabel>().text);
 			}
 		}
 		Assert.True(hits > 0, "twelve attacks and no hit");
+		// the selected warrior's card names it
+		Assert.Equal(warrior.getName(), GameObject.Find("m_unitNameLabelArray").GetComponent<UILabel>().text);
 	}
 
 	// puts a monster of the character sheet on the tile beside the unit, as the dungeon's spawn event brings monsters in
@@ -91,12 +324,6 @@ public class DungeonPlayTests
 			}
 			GameRunner.Step(1);
 		}
-		for (int i = 0; i < monsters.getUnitCount(); ++i) Console.WriteLine("DBG m" + i + " f " + monsters.getUnit(i).getFacing() + " tf " + monsters.getUnit(i).getTargetFacing() + " top " + monsters.getUnit(i).getTopState().GetType().Name + " att " + monsters.getUnit(i).getAttacksRemaining() + " steps " + monsters.getUnit(i).getStepsRemaining() + " pos " + monsters.getUnit(i).getPosition() + " alive " + monsters.getUnit(i).isAlive());
-		for (int i = 0; i < monsters.getUnitCount(); ++i) { var st = monsters.getUnit(i).getTopState(); if (st is UnitSkillMoveST) { var bf = System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public; var t = typeof(UnitSkillMoveST); AssetHandle an = (AssetHandle)t.GetField("m_animation", bf).GetValue(st); float inf = (float)t.GetField("m_initialFacing", bf).GetValue(st);
-			Console.WriteLine("DBG stuck unit " + monsters.getUnit(i).GetHashCode() + " anim " + (an != null) + " valid " + (an != null && an.isValid()) + " same " + (monsters.getUnit(i).getCurrentAnimation() == an) + " init " + inf + " facing " + monsters.getUnit(i).isFacing(inf) + " prog " + t.GetField("m_splineProgress", bf).GetValue(st) + " path " + ((UnitSkillMoveST)st).getPath().Count); } }
-		{ var q = typeof(Choreographer).GetField("m_queue", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance); var ca = typeof(Choreographer).GetField("m_currentAction", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance);
-		Console.WriteLine("DBG idle " + Dungeon.it().isIdle() + " q " + ((System.Collections.ICollection)q.GetValue(Choreographer.it())).Count + " cur " + ca.GetValue(Choreographer.it()) + " ev " + (EventManager.it().getCurrentEvent() != null)); 
-		for (int i = 0; i < Dungeon.it().getPlayerUnitGroup().getUnitCount(); ++i) Console.WriteLine("DBG w" + i + " top " + Dungeon.it().getPlayerUnitGroup().getUnit(i).getTopState().GetType().Name + " idle " + Dungeon.it().getPlayerUnitGroup().getUnit(i).isIdle() + " idling " + Dungeon.it().getPlayerUnitGroup().getUnit(i).isIdling()); }
 		Assert.NotEqual(DungeonStateEnemyTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
 
 		// the one beside the warrior struck at it without moving; every other one moved or struck
@@ -244,7 +471,8 @@ public class DungeonPlayTests
 	}
 
 	// the minis are blank placeholders whose animations have no clips: the action events an attack or a death waits
-	// for, which a mini sends through the choreographer when its clip reaches them, are sent here each frame
+	// for, which a mini sends through the choreographer when its clip reaches them, are sent here each frame; and the
+	// player continues past the summary of monsters arriving
 	private static void StepPlayingAnimationEvents(Func<bool> condition, int maxFrames, string what)
 	{
 		for (int frame = 0; frame < maxFrames && !condition(); ++frame)
@@ -261,15 +489,21 @@ public class DungeonPlayTests
 					}
 				}
 			}
+			// monsters arriving (the power phase's unexpected event) wait for the player to continue
+			GameObject continueButton = GameObject.Find("continueButton");
+			if (continueButton != null && Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == DungeonEventSpawnUnits.getNameStatic())
+			{
+				continueButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
 			GameRunner.Step(1);
 		}
-		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what);
+		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what + " (the dungeon in " + (Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "no state") + ")");
 	}
 
 	private static void StepUntilState(string stateName, int maxFrames)
 	{
-		GameRunner.StepUntil(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,
-			"the dungeon state " + stateName + " (now " + (Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "none") + ")");
+		StepPlayingAnimationEvents(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,
+			"the dungeon state " + stateName);
 	}
 
 	// a new game, the map, and the red dungeon beside the start entered with the whole party through the party select

@@ -120,6 +120,79 @@ public class InventoryTests
 		Assert.Equal(309, ItemIn("m_stashView", stashIndex).getItemTemplateID());
 	}
 
+	// In a dungeon, a long press on the selected warrior's panel opens his character sheet
+	[Fact]
+	public void ALongPressOnTheSelectedWarriorShowsHisCharacterSheet()
+	{
+		EnterDungeon();
+		GameRunner.StepUntil(delegate { return Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 600, "the player's turn");
+		// the warrior the player taps on the board
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		((DungeonStatePlayerTurn)Dungeon.it().getState()).selectUnit(warrior);
+		OverlaySelectedUnit selectedUnit = (OverlaySelectedUnit)OverlayManager.it().getComponent(OverlayComponentType.eOverlaySelectedUnit);
+		GameRunner.StepUntil(delegate { return SelectedFriend(selectedUnit) == warrior; }, 60, "the warrior's panel");
+
+		NSArray<UIView> gestureViews = (NSArray<UIView>)typeof(OverlaySelectedUnit).GetField("m_gestureViews", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(selectedUnit);
+		GameObject panel = gestureViews.objectAtIndex((int)eSelectionType.eFriend).unityWidget.gameObject;
+		GameRunner.StepUntil(delegate { return panel.activeInHierarchy; }, 120, "the warrior's panel shown (overlay " + selectedUnit.state + ")");
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		UICamera.currentTouch = touch;
+		panel.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		GameRunner.Step(20);
+		panel.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCharacterSheet); }, 60, "the character sheet");
+
+		OverlayCharacterSheet sheet = (OverlayCharacterSheet)OverlayManager.it().getComponent(OverlayComponentType.eOverlayCharacterSheet);
+		UIView sheetView = (UIView)typeof(OverlayCharacterSheet).GetField("m_characterSheetView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sheet);
+		string name = null;
+		string wounds = null;
+		foreach (global::UILabel label in sheetView.unityWidget.GetComponentsInChildren<global::UILabel>(true))
+		{
+			if (label.name == "m_nameLabel")
+			{
+				name = label.text;
+			}
+			else if (label.name == "m_propertyLabels" && label.gameObject.tag == ((int)eCharacterProperty.eMaxWounds).ToString())
+			{
+				wounds = label.text;
+			}
+		}
+		Assert.Equal(warrior.getName(), name);
+		Assert.Equal(warrior.getProperty(eCharacterProperty.eMaxWounds).ToString(), wounds);
+
+		ELROREL.UIButton dismiss = (ELROREL.UIButton)typeof(OverlayCharacterSheet).GetField("m_dismissButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sheet);
+		dismiss.unityButton.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCharacterSheet); }, 60, "the sheet put away");
+	}
+
+	private static Unit SelectedFriend(OverlaySelectedUnit selectedUnit)
+	{
+		Unit[] units = (Unit[])typeof(OverlaySelectedUnit).GetField("m_selectedUnit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(selectedUnit);
+		return units[(int)eSelectionType.eFriend];
+	}
+
+	// A new game's party sent into its first dungeon from the map, as DungeonPlayTests start it
+	private static void EnterDungeon()
+	{
+		GameRunner.BootToOpeningScreen();
+		SaveGameManager.it().setActiveSlot(0);
+		NSMutableDictionary dictionary = new NSMutableDictionary();
+		dictionary.setObjectforKey("Dungeon Party", "name");
+		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
+		AchievementManager.it().createNewGame(dictionary);
+		Adventure.initialise();
+		Adventure.it().createNewGame(dictionary, false);
+		Adventure.it().initialiseDependencies();
+		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && MapScreen.isActive(); }, 300, "the map");
+		GameRunner.Step(30);
+		MapScreen.it().pushState(MetaGameStateFactory.it().createObject("dungeon_enter"));
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
+		GameRunner.Tap("m_readyButton");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the dungeon");
+	}
+
 	// A new game on the map (as MapTests starts it), then the header's inventory button
 	private static Party OpenInventory()
 	{

@@ -84,6 +84,7 @@ public class DungeonStatePlayerTurn : DungeonState
 		}
 
 		OverlayManager.it().showComponent(OverlayComponentType.eOverlayEndTurnButton);
+		OverlayManager.it().showComponent(OverlayComponentType.eOverlayMainMenuButton);
 		if (m_selectedUnits[(int)eSelectionType.eFriend] != null)
 		{
 			OverlayManager.it().showComponent(OverlayComponentType.eOverlaySelectedUnit);

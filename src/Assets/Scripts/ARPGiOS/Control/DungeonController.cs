@@ -61,10 +61,16 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayGamesdayEnd);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayReportXP);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayTurnCounter);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayWalletCounter);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayBuyMagic);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayUIAlertView);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenu);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenuButton);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMessageBox);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayJournal);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterSheet);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayItemCard);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterView);
 		OverlayManager.it().cleanupOverlays();
 
 		SaveGameManager.it().setDungeonLoadInProgress(false);

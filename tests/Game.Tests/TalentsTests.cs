@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The talents and skills: every class that registers with UnitTalentFactory is made from a Talents row of the game's
+// database, as the game makes them.
+public class TalentsTests
+{
+	// Every Talents row builds (TalentManager reads it, the class's converter turns p1..pN into its dictionary, the
+	// factory makes it) a talent that answers to the row's base_talent_name; together the rows make every talent class.
+	[Fact]
+	public void EveryTalentClassIsMadeFromATalentsRow()
+	{
+		GameRunner.BootToOpeningScreen();
+		// the adventure holds the talent manager (OpeningScreenController starts it so when a game is begun)
+		Adventure.initialise();
+		Adventure.it().initialiseDependencies();
+
+		SQLResult rows = new SQLResult(Database.it().queryDatabase("SELECT id, base_talent_name FROM Talents"));
+		HashSet<Type> made = new HashSet<Type>();
+		List<string> failures = new List<string>();
+		for (int row = 0; row < rows.getRowCount(); ++row)
+		{
+			int id = rows.intForColumn(row, "id");
+			string typeName = rows.stringForColumn(row, "base_talent_name");
+			try
+			{
+				IUnitTalent talent = GlobalMembersDungeonHelper.createTalentWithID(id);
+				if (talent == null || !talent.respondsToIUnitTalent(typeName))
+				{
+					failures.Add(id + " " + typeName + ": " + (talent == null ? "not made" : "made as " + talent.getNameIUnitTalent()));
+					continue;
+				}
+				made.Add(talent.GetType());
+			}
+			catch (Exception e)
+			{
+				failures.Add(id + " " + typeName + ": " + e.GetType().Name + " " + e.Message);
+			}
+		}
+		Assert.True(failures.Count == 0, "rows that do not build:\n" + string.Join("\n", failures));
+
+		foreach (Type type in typeof(UnitTalentFactory).Assembly.GetTypes())
+		{
+			if (RegistersWithTheFactory(type) && !MadeFromDictionariesOnly(type))
+			{
+				Assert.True(made.Contains(type), "no Talents row makes " + type.Name);
+			}
+		}
+	}
+
+	// In a warrior's hands: every talent of the [talents] rows on one warrior, who attacks a monster beside him; the
+	// enemies' turn and the next turn's power phase and player turn then run every talent's turn and attack hooks.
+	[Fact]
+	public void EveryTalentRunsInAWarriorsHandsThroughATurn()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 200);
+
+		SQLResult rows = new SQLResult(Database.it().queryDatabase("SELECT id, base_talent_name FROM Talents WHERE id >= 3000 AND id < 3200 OR id = 663"));
+		List<IUnitSkillAttack> primaryAttacks = new List<IUnitSkillAttack>();
+		for (int row = 0; row < rows.getRowCount(); ++row)
+		{
+			int id = rows.intForColumn(row, "id");
+			IUnitTalent talent = GlobalMembersDungeonHelper.createTalentWithID(id);
+			IUnitSkillAttack attack = talent as IUnitSkillAttack;
+			if (talent is UnitSkillWeb)
+			{
+				// the spiders' web strikes at the target their turn picks: the monster's attack
+				monster.getAttackSkill().removeFromUnit();
+				talent.addToUnitPermanent(monster);
+				Assert.True(monster.getAttackSkill() == talent);
+				continue;
+			}
+			if (attack != null && attack.isPrimaryAttack() && attack.respondsToIUnitTalent(IUnitSkillAttack.getNameStatic()))
+			{
+				primaryAttacks.Add(attack);
+				continue;
+			}
+			talent.addToUnitPermanent(warrior);
+			Assert.True(warrior.getTalentWithID(id) == talent, rows.stringForColumn(row, "base_talent_name") + " is not on the warrior");
+		}
+
+		// a unit has one primary attack: the warrior strikes once with each in his own's place
+		IUnitSkillAttack ownAttack = warrior.getAttackSkill();
+		ownAttack.removeFromUnit();
+		foreach (IUnitSkillAttack attack in primaryAttacks)
+		{
+			attack.addToUnit(warrior);
+			Assert.True(warrior.getAttackSkill() == attack, attack.getNameIUnitTalent() + " is not the warrior's attack");
+			AttackOnce(warrior, monster);
+			attack.removeFromUnit();
+		}
+		ownAttack.addToUnit(warrior);
+		AttackOnce(warrior, monster);
+
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
+		GameRunner.Tap("m_endTurnButton");
+		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
+		StepUntilState(DungeonStatePowerPhase.getNameStatic(), 600);
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Assert.Equal(1, Dungeon.it().getTurnCount());
+	}
+
+	private static bool RegistersWithTheFactory(Type type)
+	{
+		foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+		{
+			if (field.FieldType == typeof(IUnitTalentRegistrar))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// the warriors' inventory, get-hit and move talents register no row converter: the game builds their dictionaries itself
+	private static bool MadeFromDictionariesOnly(Type type)
+	{
+		return type == typeof(UnitTalentInventory) || type == typeof(UnitTalentGetHit) || type == typeof(IUnitSkillMove);
+	}
+
+	private static void EnterDungeon()
+	{
+		GameRunner.BootToOpeningScreen();
+		SaveGameManager.it().setActiveSlot(0);
+		NSMutableDictionary dictionary = new NSMutableDictionary();
+		dictionary.setObjectforKey("Dungeon Party", "name");
+		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
+		AchievementManager.it().createNewGame(dictionary);
+		Adventure.initialise();
+		Adventure.it().createNewGame(dictionary, false);
+		Adventure.it().initialiseDependencies();
+
+		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && MapScreen.isActive(); }, 300, "the map");
+		GameRunner.Step(30);
+		MapScreen.it().pushState(MetaGameStateFactory.it().createObject("dungeon_enter"));
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
+		GameRunner.Tap("m_readyButton");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the dungeon");
+	}
+
+	private static Unit SpawnMonsterNextTo(Unit unit, int monsterTableID, int wounds)
+	{
+		WQDenizen denizen = WQDenizen.eWQDenizenOrcsGoblins;
+		NSMutableArray groups = new MonsterTable().requestMonstersWithMonsterTableID(monsterTableID, ref denizen);
+		if (wounds != 0)
+		{
+			NSMutableDictionary unitDict = (NSMutableDictionary)((NSMutableArray)((NSMutableDictionary)groups.objectAtIndex(0)).objectForKey("units")).objectAtIndex(0);
+			((NSMutableDictionary)unitDict.objectForKey("charactersheet")).setObjectforKey(NSNumber.numberWithInt(wounds), "6");
+			foreach (NSMutableDictionary talent in (NSMutableArray)unitDict.objectForKey("talents"))
+			{
+				if ((string)talent.objectForKey("type") == "gethit")
+				{
+					talent.setObjectforKey(NSNumber.numberWithInt(wounds), "wounds");
+				}
+			}
+		}
+		NSMutableDictionary spawn = new NSMutableDictionary();
+		spawn.setObjectforKey(DungeonEventSpawnUnits.getNameStatic(), "type");
+		spawn.setObjectforKey(groups, "units");
+		spawn.setObjectforKey(NSValue.valueWithPointer(unit.getRoom()), IEvent.s_targetRoom);
+		int groupCount = Dungeon.it().getUnitGroupCount();
+		Dungeon.it().pushState(DungeonStateFactory.it().createObject(spawn));
+		Unit monster = Dungeon.it().getUnitGroup(groupCount).getUnit(0);
+
+		DungeonTile beside = unit.getRandomAdjacentEmptyTile();
+		Assert.True(beside != null, "no empty tile beside " + unit.getName());
+		((StandST)monster.getStand()).removeFromBoard();
+		((StandST)monster.getStand()).placeOnBoard(beside);
+		GameRunner.StepUntil(delegate { return GameObject.Find("continueButton") != null || Dungeon.it().getState().getNameDungeonState() != DungeonEventSpawnUnits.getNameStatic(); }, 60, "the spawn summary");
+		if (Dungeon.it().getState().getNameDungeonState() == DungeonEventSpawnUnits.getNameStatic())
+		{
+			GameRunner.Tap("continueButton");
+		}
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 100);
+		GameRunner.StepUntil(delegate { return Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 100, "the dungeon idle");
+		return monster;
+	}
+
+	private static void AttackOnce(Unit warrior, Unit monster)
+	{
+		warrior.setAttacksRemaining(1);
+		warrior.stopDisplayingOptions();
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.Step(2);
+		Assert.True(warrior.isDisplayingOptions(), "the tapped warrior shows no options");
+		Dungeon.it().tapWorldPos(monster.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
+		Dungeon.it().tapWorldPos(monster.getPosition());
+		GameRunner.Step(2);
+		StepPlayingAnimationEvents(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the attack's end");
+		Assert.Equal(0, warrior.getAttacksRemaining());
+	}
+
+	private static void StepPlayingAnimationEvents(Func<bool> condition, int maxFrames, string what)
+	{
+		for (int frame = 0; frame < maxFrames && !condition(); ++frame)
+		{
+			for (int g = 0; g < Dungeon.it().getUnitGroupCount(); ++g)
+			{
+				UnitGroup group = Dungeon.it().getUnitGroup(g);
+				for (int i = 0; group != null && i < group.getUnitCount(); ++i)
+				{
+					Unit unit = group.getUnit(i);
+					if (unit.getTopState() is IUnitSkillAttack || unit.getTopState() is UnitStateDeath)
+					{
+						Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), unit);
+					}
+				}
+			}
+			// monsters arriving (the power phase's unexpected event) wait for the player to continue
+			GameObject continueButton = GameObject.Find("continueButton");
+			if (continueButton != null && Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == DungeonEventSpawnUnits.getNameStatic())
+			{
+				continueButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
+			GameRunner.Step(1);
+		}
+		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what + " (the dungeon in " + (Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "no state") + ")");
+	}
+
+	private static void StepUntilState(string stateName, int maxFrames)
+	{
+		StepPlayingAnimationEvents(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,
+			"the dungeon state " + stateName);
+	}
+}
