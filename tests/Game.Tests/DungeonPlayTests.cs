@@ -231,6 +231,30 @@ public class DungeonPlayTests
 		Assert.Equal(DungeonStatePlayerTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
 	}
 
+	// A turn counter set by an event shows the turns left and, when they run out, plays its event (here the way out).
+	[Fact]
+	public void TurnCounterPlaysItsEventWhenItsTurnsRunOut()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		NSMutableDictionary counter = new NSMutableDictionary();
+		counter.setObjectforKey(EventSetTurnEvent.getNameStatic(), "type");
+		counter.setObjectforKey(1, "turn_counter");
+		counter.setObjectforKey(84, "trigger_event");
+		counter.setObjectforKey(0, "on_turn");
+		counter.setObjectforKey(0, "next_event");
+		EventManager.it().requestEventChain(counter);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_turnsRemaining") != null; }, 30, "the turn counter");
+		Assert.StartsWith("1", GameObject.Find("m_turnsRemaining").GetComponent<UILabel>().text);
+
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
+		GameRunner.Tap("m_endTurnButton");
+		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
+		Assert.Equal(DungeonStateEnemyTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
+		StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 600);
+		Assert.Equal(1, Dungeon.it().getTurnCount());
+	}
+
 	// a tap on the message box's button of that index (0 left, 1 centre, 2 right)
 	private static void TapMessageBoxButton(int index)
 	{

@@ -189,6 +189,33 @@ public class OpeningTests
 		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
 	}
 
+	[Fact]
+	public void TheDungeonsInGameMenuEscapesFromTheDungeon()
+	{
+		BootToTheMap();
+		// the party enters the dungeon where it stands
+		MapScreen.it().pushState(MetaGameStateFactory.it().createObject("dungeon_enter"));
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
+		GameRunner.Tap("m_readyButton");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && Dungeon.it().getState() is DungeonStatePlayerTurn; }, 600, "the player's turn");
+		StepUntilShowing(OverlayComponentType.eOverlayMainMenuButton);
+		Assert.IsType<DungeonController>(GameControl.it().getCurrentGameViewController());
+
+		GameRunner.Tap("m_optionsButton");
+		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
+		Transform menu = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMainMenu).view.unityPanel.transform;
+		Assert.Equal(1.0f, FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
+		GameRunner.Tap("m_escapeButton");
+		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
+		Party party = Adventure.it().getParty();
+		Assert.Contains(party.getWarriorUnit(party.getCurrentDungeonParty(0)).getName(), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		TapMessageBoxButton("OK");
+		// the way out (event 84): the dungeon ends and its result screen shows
+		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStateDungeonFinished; }, 300, "the dungeon finished");
+		StepUntilShowing(OverlayComponentType.eOverlayGamesdayEnd);
+		Assert.False(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu));
+	}
+
 	// A new game saved as after the first dungeon (the party made, back in the village), then continued after a restart.
 	private static void BootToTheMap()
 	{

@@ -51,8 +51,9 @@ public class TalentsTests
 		}
 	}
 
-	// In a warrior's hands: every talent of the [talents] rows on one warrior, who attacks a monster beside him; the
-	// enemies' turn and the next turn's power phase and player turn then run every talent's turn and attack hooks.
+	// In a warrior's hands: every talent of the [talents] rows on one warrior (663 is their webbed state), who strikes a
+	// monster beside him once with each primary attack; the web is the monster's attack. The enemies' turn and the next
+	// turn's power phase and player turn then run every talent's turn and attack hooks.
 	[Fact]
 	public void EveryTalentRunsInAWarriorsHandsThroughATurn()
 	{
@@ -60,6 +61,9 @@ public class TalentsTests
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
 		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
 		Unit monster = SpawnMonsterNextTo(warrior, 255, 200);
+		Unit partyWarrior = Adventure.it().getParty().getWarriorUnitFromAdventure(warrior.getMetadata().getWarriorTypeID());
+		Assert.True(partyWarrior.getTalent(UnitTalentInventory.getNameStatic()) is UnitTalentInventory);
+		Assert.True(warrior.getTalent(UnitTalentGetHit.getNameStatic()) is UnitTalentGetHit);
 
 		SQLResult rows = new SQLResult(Database.it().queryDatabase("SELECT id, base_talent_name FROM Talents WHERE id >= 3000 AND id < 3200 OR id = 663"));
 		List<IUnitSkillAttack> primaryAttacks = new List<IUnitSkillAttack>();
@@ -118,7 +122,8 @@ public class TalentsTests
 		return false;
 	}
 
-	// the warriors' inventory, get-hit and move talents register no row converter: the game builds their dictionaries itself
+	// no row converter: the warriors' inventory and get-hit talents are built from dictionaries the game writes itself
+	// (a new warrior's talents), and the abstract move skill leaves its making to its subclass (move_st)
 	private static bool MadeFromDictionariesOnly(Type type)
 	{
 		return type == typeof(UnitTalentInventory) || type == typeof(UnitTalentGetHit) || type == typeof(IUnitSkillMove);
