@@ -105,7 +105,8 @@ public class DungeonPlayTests
 	}
 
 	// A dungeon saved in the middle of a turn (the game saves with the dungeon up, e.g. on quitting with unsaved
-	// purchases) comes back when the save is continued: the same turn, the party where it stood with its wounds, the monsters.
+	// purchases), after monsters came in by an event, comes back when the save is continued: the same turn, the party
+	// where it stood with its wounds, the monsters.
 	[Fact]
 	public void ADungeonSavedMidwayLoadsAgainWhereItWas()
 	{
@@ -119,6 +120,13 @@ public class DungeonPlayTests
 		Unit monster = SpawnMonsterNextTo(warrior, 255, 30);
 		CombatManager.it().applyDamage(monster, warrior, 2);
 		CombatManager.it().applyDamage(warrior, monster, 5);
+		// wandering monsters come in through their event, as on the power phase's unexpected event
+		NSMutableDictionary wandering = EventManager.it().getEventDictionary(21);
+		wandering.setObjectforKey(NSValue.valueWithPointer(warrior.getRoom()), IEvent.s_targetRoom);
+		EventManager.it().requestEventChain(wandering);
+		StepUntilState(DungeonEventSpawnUnits.getNameStatic(), 30);
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 100);
+		int groupCount = Dungeon.it().getUnitGroupCount();
 
 		int turn = Dungeon.it().getTurnCount();
 		int roomCount = Dungeon.it().getRoomCount();
@@ -154,6 +162,7 @@ public class DungeonPlayTests
 
 		Assert.Equal(turn, Dungeon.it().getTurnCount());
 		Assert.Equal(roomCount, Dungeon.it().getRoomCount());
+		Assert.Equal(groupCount, Dungeon.it().getUnitGroupCount());
 		Unit loaded = Dungeon.it().getPlayerUnitGroup().getUnit(0);
 		Assert.Equal(name, loaded.getName());
 		Assert.Equal(wounds, loaded.getWounds());
@@ -250,7 +259,6 @@ public class DungeonPlayTests
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
 		GameRunner.Tap("m_endTurnButton");
 		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
-		Assert.Equal(DungeonStateEnemyTurn.getNameStatic(), Dungeon.it().getState().getNameDungeonState());
 		StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 600);
 		Assert.Equal(1, Dungeon.it().getTurnCount());
 	}

@@ -176,6 +176,12 @@ public class EventManager : RGSingleton
 			m_chainInsertIndex = 0;
 			newEvent.onEventBegin();
 		}
+
+		// the chain is over: the room its events were about (an object, never saved) goes from the event folder
+		if (m_currentEvent == null && m_chainEvents.count() == 0)
+		{
+			GlobalMembersBlackboard.clearBlackboardFolder(GlobalMembersBlackboard.s_eventTempFolder);
+		}
 	}
 
 	// RGSingleton
