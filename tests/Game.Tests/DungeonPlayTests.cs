@@ -171,15 +171,18 @@ public class DungeonPlayTests
 		Unit loadedMonster = null;
 		for (int g = 0; g < Dungeon.it().getUnitGroupCount(); ++g)
 		{
-			if (Dungeon.it().getUnitGroup(g).getCSID() == monsterCSID)
+			UnitGroup group = Dungeon.it().getUnitGroup(g);
+			for (int i = 0; i < group.getUnitCount(); ++i)
 			{
-				loadedMonster = Dungeon.it().getUnitGroup(g).getUnit(0);
+				DungeonTile tile = group.getUnit(i).isPlaced() ? ((StandST)group.getUnit(i).getStand()).getTile() : null;
+				if (group.getCSID() == monsterCSID && tile != null && tile.getX() == monsterX && tile.getY() == monsterY)
+				{
+					loadedMonster = group.getUnit(i);
+				}
 			}
 		}
-		Assert.True(loadedMonster != null, "the monster is gone");
+		Assert.True(loadedMonster != null, "the monster is not where it stood");
 		Assert.Equal(25, loadedMonster.getWounds());
-		Assert.Equal(monsterX, ((StandST)loadedMonster.getStand()).getTile().getX());
-		Assert.Equal(monsterY, ((StandST)loadedMonster.getStand()).getTile().getY());
 	}
 
 	// A monster killed after its side has had a turn is worth its gold: the party's wallet gains it as it dies.

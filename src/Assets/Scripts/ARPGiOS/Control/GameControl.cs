@@ -126,6 +126,19 @@ public class GameControl
 			RenderableManager.it().destroyRenderer();
 			RenderableManager.destroy(1);
 		}
+		// a dungeon up at the end: its managers go as DungeonController.unloadGameView takes them down
+		Choreographer.destroy();
+		CombatTextManager.destroy();
+		CombatManager.destroy();
+		DungeonFocus.destroy();
+		if (LightManager.isActive())
+		{
+			LightManager.destroy(1);
+		}
+		if (EffectManager.isActive())
+		{
+			EffectManager.destroy();
+		}
 		OverlayManager.destroy(1);
 		GameOrientationControl.destroy(1);
 		AudioManager.destroy(1);

@@ -88,6 +88,12 @@ public class MetaGameStateSettlementExit : IMetaGameState
 	        MapScreen.it().pushState(mapBuildRoutes);
 	        m_routesBuilt = true;
 	    }
+	    else if (!m_checkBlueQuest)
+	    {
+	        IMetaGameState checkBlueQuest = MetaGameStateFactory.it().createObject("check_blue_quest");
+	        MapScreen.it().pushState(checkBlueQuest);
+	        m_checkBlueQuest = true;
+	    }
 	    else
 	    {
 	        OverlayFadeToColour overlayFade = (OverlayFadeToColour)(
