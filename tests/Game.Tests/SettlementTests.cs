@@ -16,7 +16,7 @@ public class SettlementTests
 		Assert.Equal(new string[] { "Market", "Adventurers' guild", "Alehouse", "Training grounds", "Teleporter" }, PlaceButtons());
 
 		GameRunner.Tap("m_GoAdventuringButton");
-		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map again");
+		StepUntilTheMapAnsweringTheBlueQuestOffer("the map again");
 		Assert.False(SettlementScreen.it().isInSettlement());
 		Assert.Equal(37, Adventure.it().getMapStatus().getCurrentLocationID());
 	}
@@ -154,7 +154,7 @@ public class SettlementTests
 		BootToSettlement();
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationTeleporter);
 		GameRunner.Tap("m_teleportButton");
-		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map");
+		StepUntilTheMapAnsweringTheBlueQuestOffer("the map");
 
 		Assert.Equal(95, Adventure.it().getMapStatus().getCurrentLocationID());
 		Assert.False(SettlementScreen.it().isInSettlement());
@@ -293,6 +293,19 @@ public class SettlementTests
 		GameRunner.Tap("settlementTravelButton");
 		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
 		GameRunner.Step(10);
+	}
+
+	// leaving a settlement, the map offers a blue quest (an event) before the player is back on it: taken on
+	private static void StepUntilTheMapAnsweringTheBlueQuestOffer(string what)
+	{
+		GameRunner.StepUntil(delegate
+		{
+			if (TopState() == "new_blue_quest" && EventManager.it().getCurrentEvent() != null && GameObject.Find("m_button") != null)
+			{
+				GameObject.Find("m_button").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
+			return TopState() == "user_active";
+		}, 600, what);
 	}
 
 	// the name of the map state on top of MapScreen's stack
