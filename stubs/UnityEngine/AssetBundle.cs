@@ -5,9 +5,13 @@ using System.IO;
 
 namespace UnityEngine
 {
-	// The bundles hold art (models): each asset loads as a blank placeholder, a model as an empty GameObject template with an Animation.
+	// The bundles hold art (models): each asset loads as a blank placeholder, a model as an empty GameObject template with an Animation
+	// holding blank clips (a name and a length, no motion) for the animations a figure plays.
 	public class AssetBundle : Object
 	{
+		static readonly string[] s_placeholderClips = { "idle", "move", "attack", "gethit", "death", "critical_death", "knockdown", "knockdown_idle", "standup", "resurrect", "webbed", "cast" };
+		const float PlaceholderClipLength = 1.0f;
+
 		Dictionary<string, Object> m_loaded = new Dictionary<string, Object>();
 
 		internal AssetBundle(string url)
@@ -30,7 +34,14 @@ namespace UnityEngine
 			{
 				// a model comes with its (legacy) Animation component, as Unity imports it
 				GameObject model = new GameObject(name, true);
-				model.AddComponent<Animation>();
+				Animation animation = model.AddComponent<Animation>();
+				foreach (string clipName in s_placeholderClips)
+				{
+					AnimationClip clip = new AnimationClip();
+					clip.name = clipName;
+					clip.length = PlaceholderClipLength;
+					animation.AddClip(clip, clipName);
+				}
 				asset = model;
 			}
 			else

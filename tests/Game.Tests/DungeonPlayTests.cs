@@ -323,6 +323,30 @@ public class DungeonPlayTests
 		Assert.Equal(warrior.getName(), GameObject.Find("m_unitNameLabelArray").GetComponent<UILabel>().text);
 	}
 
+	// A warrior's attack resolves on its own: the mini's attack clip reaches its action event, which applies the hit and
+	// ends the attack, with nothing sent in its place.
+	[Fact]
+	public void AnAttackResolvesFromItsAnimationEvents()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		Unit monster = SpawnMonsterNextTo(warrior, 255, 40);
+
+		warrior.setAttacksRemaining(1);
+		warrior.stopDisplayingOptions();
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.Step(2);
+		Dungeon.it().tapWorldPos(monster.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
+		Dungeon.it().tapWorldPos(monster.getPosition());
+		GameRunner.Step(2);
+		Assert.True(warrior.getTopState() is IUnitSkillAttack, "the warrior is not attacking");
+		GameRunner.StepUntil(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the attack's end");
+		Assert.Equal(0, warrior.getAttacksRemaining());
+		Assert.False(warrior.getTopState() is IUnitSkillAttack, "the attack did not end");
+	}
+
 	// puts a monster of the character sheet on the tile beside the unit, as the dungeon's spawn event brings monsters in
 	// The enemies' turn: a monster beside a warrior attacks it, a monster out of reach moves towards the party; the turn
 	// then ends in the next power phase.
