@@ -9,7 +9,7 @@ namespace UnityEngine
 	// holding blank clips (a name and a length, no motion) for the animations a figure plays.
 	public class AssetBundle : Object
 	{
-		static readonly string[] s_placeholderClips = { "idle", "move", "attack", "gethit", "death", "critical_death", "knockdown", "knockdown_idle", "standup", "resurrect", "webbed", "cast" };
+		static readonly string[] s_placeholderClips = { "idle", "move", "attack", "gethit", "death", "critical_death", "knockdown", "knockdown_idle", "standup", "resurrect", "webbed", "web" };
 		const float PlaceholderClipLength = 1.0f;
 
 		Dictionary<string, Object> m_loaded = new Dictionary<string, Object>();

@@ -529,9 +529,9 @@ public class DungeonPlayTests
 		Assert.Equal(0, warrior.getAttacksRemaining());
 	}
 
-	// the minis are blank placeholders whose animations have no clips: the action events an attack or a death waits
-	// for, which a mini sends through the choreographer when its clip reaches them, are sent here each frame; and the
-	// player continues past the summary of monsters arriving
+	// the action events an attack or a death waits for, which a mini sends through the choreographer when its clip
+	// reaches them, are sent here each frame ahead of the clips (quicker); and the player continues past the summary
+	// of monsters arriving
 	private static void StepPlayingAnimationEvents(Func<bool> condition, int maxFrames, string what)
 	{
 		for (int frame = 0; frame < maxFrames && !condition(); ++frame)
