@@ -104,6 +104,7 @@ public class MetaGameController : OpenGLViewController, UIGestureRecognizerDeleg
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlaySettlementIntro);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayWarriorSelect);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterView);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayChangeName);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayGainAbility);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMapEventText);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayJournal);

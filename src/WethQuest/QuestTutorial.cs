@@ -108,6 +108,9 @@ public class QuestTutorial : QuestBlueprint
 		roomFinalBossEvent.addObject(eventManager.getEventDictionary(525));
 		roomFinalBossEvent.addObject ( eventManager.getEventDictionary ( 324 ) );
 		finalRoom.setObjectforKey ( roomFinalBossEvent, "multi_event_on_discover" );
+		NSMutableArray finalCompletionEvents = new NSMutableArray();
+		finalCompletionEvents.addObject(eventManager.getEventDictionary(84));
+		finalRoom.setObjectforKey(finalCompletionEvents, "completionevents2");
 		blueprintToModifierMap.setObjectforKey ( finalRoom, "final_room" );
 
 		// set current quest id and save quest dungeon data blackboard

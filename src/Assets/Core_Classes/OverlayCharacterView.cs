@@ -1,7 +1,7 @@
 using System;
 
 // the inventory and character screen: the warrior's items of each quality, the party's stash and the warrior's characteristics
-public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate, WQWarriorSlideDelegate
+public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate, WQWarriorSlideDelegate, OverlayChangeNameDelegate
 {
 	private ELROREL.UILabel m_warriorName;
 	private CharacterSheetView m_characterSheetView;
@@ -86,6 +86,25 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate, WQWarr
 	public virtual void onClosePressed()
 	{
 		m_displaying = false;
+	}
+
+	// a tap on the warrior's name lets the player rename him
+	public virtual void onWarriorNamePressed()
+	{
+		Unit warrior = Adventure.it().getParty().getWarriorUnit(GlobalMembersCharacterInventoryController.m_currentWarrior);
+		if (warrior == null)
+		{
+			return;
+		}
+
+		OverlayChangeName changeName = (OverlayChangeName)OverlayManager.it().getComponent(OverlayComponentType.eOverlayChangeName);
+		changeName.changeNameDelegate = this;
+		changeName.setupForUnit(warrior);
+	}
+
+	public void onChangeNameFinished()
+	{
+		refresh();
 	}
 
 	public virtual void setEnableTutorialHighlight(bool enable)

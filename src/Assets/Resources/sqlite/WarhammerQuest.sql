@@ -1339,3 +1339,10 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(233, 'gen_text_large', 'BLUE_QUEST_OFFER_TITLE', 'BLUE_QUEST_OFFER_TEXT', 'LOC_CONTINUE', '0'),
 	(236, 'gen_text_large', 'BLUE_QUEST_FAILED_TITLE', 'BLUE_QUEST_FAILED_TEXT', 'LOC_CONTINUE', '0'),
 	(237, 'gen_text_large', 'BLUE_QUEST_SUCCESS_TITLE', 'BLUE_QUEST_SUCCESS_TEXT', 'LOC_CONTINUE', '0');
+
+-- [resurrect] rows
+-- the resurrection talent costs its caster one power; the wounds it gives back (p3) are a plain number, as its
+-- constructor reads them
+INSERT INTO linkTalentMetadata (talent_id, magic_type, one_time_use, mana_cost) VALUES
+	(3102, 0, 0, 1);
+UPDATE Talents SET p3 = '2' WHERE id = 3102;

@@ -99,7 +99,7 @@ public class Wallet
 	
 	public void subtractMagic(int magic)
 	{
-		m_magic += magic;
+		m_magic -= magic;
 		if(m_magic < 0)
 		{
 			m_magic = 0;

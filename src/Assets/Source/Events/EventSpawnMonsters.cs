@@ -1,5 +1,6 @@
 // monsters arrive in the event's room: a party from one of the quest's monster tables on the dungeon's blackboard
-// (p1: 0 the wandering monsters, 1 a room's, 2 the objective room's) is brought in and the fight begins
+// (p1: 0 the wandering monsters, 1 a room's, 2 the objective room's), or the row the quest names for the room
+// (specific_monster_table_id), is brought in and the fight begins
 public class EventSpawnMonsters : IEvent
 {
 	private static IEventRegistrar s_registrar = new IEventRegistrar(getNameStatic(),
@@ -8,11 +9,13 @@ public class EventSpawnMonsters : IEvent
 		new EditorImportFunction(convertSQLDictionaryToGameDictionary));
 
 	private int m_table;
+	private int m_specificMonsterTableID;
 	private object m_targetRoom;
 
 	public EventSpawnMonsters(NSMutableDictionary dictionary) : base(dictionary)
 	{
 		m_table = dictionary.objectForKey("table").intValue();
+		m_specificMonsterTableID = dictionary.objectForKey("specific_monster_table_id").intValue();
 		DictionaryValueItem targetRoom = dictionary.objectForKey(IEvent.s_targetRoom);
 		m_targetRoom = (targetRoom != null) ? targetRoom.pointerValue() : null;
 	}
@@ -74,14 +77,17 @@ public class EventSpawnMonsters : IEvent
 			GlobalMembersBlackboard.s_dungeonDungeonRoomMonsterTable,
 			GlobalMembersBlackboard.s_dungeonObjectiveRoomMonsterTable };
 		NSMutableDictionary dungeonFolder = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder);
-		NSMutableArray tableIDs = (m_table >= 0 && m_table < tableKeys.Length) ? (NSMutableArray)dungeonFolder.objectForKey(tableKeys[m_table]) : null;
-		if (tableIDs == null || tableIDs.count() == 0)
+		int monsterTableID = m_specificMonsterTableID;
+		if (monsterTableID == 0)
 		{
-			requestFinishEvent();
-			return;
+			NSMutableArray tableIDs = (m_table >= 0 && m_table < tableKeys.Length) ? (NSMutableArray)dungeonFolder.objectForKey(tableKeys[m_table]) : null;
+			if (tableIDs == null || tableIDs.count() == 0)
+			{
+				requestFinishEvent();
+				return;
+			}
+			monsterTableID = new MonsterTableSubset(tableIDs).getRandomMonsterTableID();
 		}
-
-		int monsterTableID = new MonsterTableSubset(tableIDs).getRandomMonsterTableID();
 		MonsterTable monsterTable = new MonsterTable();
 		WQDenizen denizen = WQDenizen.eWQDenizenOrcsGoblins;
 		NSMutableArray groups = monsterTable.requestMonstersWithMonsterTableID(monsterTableID, ref denizen);

@@ -63,6 +63,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayTurnCounter);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayWalletCounter);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayBuyMagic);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayResurrection);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayUIAlertView);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenu);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenuButton);
@@ -71,6 +72,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterSheet);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayItemCard);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterView);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayChangeName);
 		OverlayManager.it().cleanupOverlays();
 
 		SaveGameManager.it().setDungeonLoadInProgress(false);
