@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,7 @@ using Xunit;
 public static class GameRunner
 {
 	public const float FrameTime = 1.0f / 30.0f;
+	const int Seed = 1;
 
 	public static void Boot()
 	{
@@ -16,6 +18,9 @@ public static class GameRunner
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(folder, "persistent"));
 		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(folder, "cache"));
 		PlayerLoop.Reset();
+		// the same dice every run: the game's and the engine's random numbers start from a fixed seed
+		typeof(GameControl).Assembly.GetType("RandomNumbers").GetMethod("Seed", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(int) }, null).Invoke(null, new object[] { Seed });
+		UnityEngine.Random.InitState(Seed);
 		Scenes.Start();
 	}
 
