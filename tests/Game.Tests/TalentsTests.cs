@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static DungeonRunner;
 
 // The talents and skills: every class that registers with UnitTalentFactory is made from a Talents row of the game's
 // database, as the game makes them.
@@ -127,112 +128,5 @@ public class TalentsTests
 	private static bool MadeFromDictionariesOnly(Type type)
 	{
 		return type == typeof(UnitTalentInventory) || type == typeof(UnitTalentGetHit) || type == typeof(IUnitSkillMove);
-	}
-
-	private static void EnterDungeon()
-	{
-		GameRunner.BootToOpeningScreen();
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Dungeon Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
-
-		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && MapScreen.isActive(); }, 300, "the map");
-		GameRunner.Step(30);
-		MapScreen.it().pushState(MetaGameStateFactory.it().createObject("dungeon_enter"));
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
-		GameRunner.Tap("m_readyButton");
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the dungeon");
-	}
-
-	private static Unit SpawnMonsterNextTo(Unit unit, int monsterTableID, int wounds)
-	{
-		WQDenizen denizen = WQDenizen.eWQDenizenOrcsGoblins;
-		NSMutableArray groups = new MonsterTable().requestMonstersWithMonsterTableID(monsterTableID, ref denizen);
-		if (wounds != 0)
-		{
-			NSMutableDictionary unitDict = (NSMutableDictionary)((NSMutableArray)((NSMutableDictionary)groups.objectAtIndex(0)).objectForKey("units")).objectAtIndex(0);
-			((NSMutableDictionary)unitDict.objectForKey("charactersheet")).setObjectforKey(NSNumber.numberWithInt(wounds), "6");
-			foreach (NSMutableDictionary talent in (NSMutableArray)unitDict.objectForKey("talents"))
-			{
-				if ((string)talent.objectForKey("type") == "gethit")
-				{
-					talent.setObjectforKey(NSNumber.numberWithInt(wounds), "wounds");
-				}
-			}
-		}
-		NSMutableDictionary spawn = new NSMutableDictionary();
-		spawn.setObjectforKey(DungeonEventSpawnUnits.getNameStatic(), "type");
-		spawn.setObjectforKey(groups, "units");
-		spawn.setObjectforKey(NSValue.valueWithPointer(unit.getRoom()), IEvent.s_targetRoom);
-		int groupCount = Dungeon.it().getUnitGroupCount();
-		Dungeon.it().pushState(DungeonStateFactory.it().createObject(spawn));
-		Unit monster = Dungeon.it().getUnitGroup(groupCount).getUnit(0);
-
-		DungeonTile beside = unit.getRandomAdjacentEmptyTile();
-		Assert.True(beside != null, "no empty tile beside " + unit.getName());
-		((StandST)monster.getStand()).removeFromBoard();
-		((StandST)monster.getStand()).placeOnBoard(beside);
-		GameRunner.StepUntil(delegate { return GameObject.Find("continueButton") != null || Dungeon.it().getState().getNameDungeonState() != DungeonEventSpawnUnits.getNameStatic(); }, 60, "the spawn summary");
-		if (Dungeon.it().getState().getNameDungeonState() == DungeonEventSpawnUnits.getNameStatic())
-		{
-			GameRunner.Tap("continueButton");
-		}
-		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 100);
-		GameRunner.StepUntil(delegate { return Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 100, "the dungeon idle");
-		return monster;
-	}
-
-	private static void AttackOnce(Unit warrior, Unit monster)
-	{
-		warrior.setAttacksRemaining(1);
-		warrior.stopDisplayingOptions();
-		Dungeon.it().tapWorldPos(warrior.getPosition());
-		GameRunner.Step(2);
-		Assert.True(warrior.isDisplayingOptions(), "the tapped warrior shows no options");
-		Dungeon.it().tapWorldPos(monster.getPosition());
-		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
-		Dungeon.it().tapWorldPos(monster.getPosition());
-		GameRunner.Step(2);
-		StepPlayingAnimationEvents(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the attack's end");
-		Assert.Equal(0, warrior.getAttacksRemaining());
-	}
-
-	private static void StepPlayingAnimationEvents(Func<bool> condition, int maxFrames, string what)
-	{
-		for (int frame = 0; frame < maxFrames && !condition(); ++frame)
-		{
-			for (int g = 0; g < Dungeon.it().getUnitGroupCount(); ++g)
-			{
-				UnitGroup group = Dungeon.it().getUnitGroup(g);
-				for (int i = 0; group != null && i < group.getUnitCount(); ++i)
-				{
-					Unit unit = group.getUnit(i);
-					if (unit.getTopState() is IUnitSkillAttack || unit.getTopState() is UnitStateDeath)
-					{
-						Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), unit);
-					}
-				}
-			}
-			// monsters arriving (the power phase's unexpected event) wait for the player to continue
-			GameObject continueButton = GameObject.Find("continueButton");
-			if (continueButton != null && Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == DungeonEventSpawnUnits.getNameStatic())
-			{
-				continueButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			}
-			GameRunner.Step(1);
-		}
-		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what + " (the dungeon in " + (Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "no state") + ")");
-	}
-
-	private static void StepUntilState(string stateName, int maxFrames)
-	{
-		StepPlayingAnimationEvents(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,
-			"the dungeon state " + stateName);
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static DungeonRunner;
 
 // The end of the tutorial: its last room's fight won, the way out leads to the opening intro.
 public class TutorialEndTests
@@ -78,56 +79,5 @@ public class TutorialEndTests
 	{
 		IEventWithView withView = CurrentEvent() as IEventWithView;
 		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
-	}
-
-	// the player's attack: a tap on the warrior shows its options, a first tap on the monster makes it the target, a
-	// second attacks it (the warrior is given one attack again first, and its options are shown afresh)
-	private static void AttackOnce(Unit warrior, Unit monster)
-	{
-		warrior.setAttacksRemaining(1);
-		warrior.stopDisplayingOptions();
-		Dungeon.it().tapWorldPos(warrior.getPosition());
-		GameRunner.Step(2);
-		Assert.True(warrior.isDisplayingOptions(), "the tapped warrior shows no options");
-		Dungeon.it().tapWorldPos(monster.getPosition());
-		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
-		Dungeon.it().tapWorldPos(monster.getPosition());
-		GameRunner.Step(2);
-		StepPlayingAnimationEvents(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the attack's end");
-		Assert.Equal(0, warrior.getAttacksRemaining());
-	}
-
-	// the action events an attack or a death waits for are sent each frame ahead of the clips (quicker); and the player
-	// continues past the summary of monsters arriving
-	private static void StepPlayingAnimationEvents(Func<bool> condition, int maxFrames, string what)
-	{
-		for (int frame = 0; frame < maxFrames && !condition(); ++frame)
-		{
-			for (int g = 0; g < Dungeon.it().getUnitGroupCount(); ++g)
-			{
-				UnitGroup group = Dungeon.it().getUnitGroup(g);
-				for (int i = 0; group != null && i < group.getUnitCount(); ++i)
-				{
-					Unit unit = group.getUnit(i);
-					if (unit.getTopState() is IUnitSkillAttack || unit.getTopState() is UnitStateDeath)
-					{
-						Choreographer.it().requestAnimationEvent(new AnimationEvent(eAnimationEventType.eAnimationEventStateAction, 0.0f, "hit"), unit);
-					}
-				}
-			}
-			GameObject continueButton = GameObject.Find("continueButton");
-			if (continueButton != null && Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == DungeonEventSpawnUnits.getNameStatic())
-			{
-				continueButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			}
-			GameRunner.Step(1);
-		}
-		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what + " (the dungeon in " + (Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "no state") + ")");
-	}
-
-	private static void StepUntilState(string stateName, int maxFrames)
-	{
-		StepPlayingAnimationEvents(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,
-			"the dungeon state " + stateName);
 	}
 }
