@@ -227,13 +227,6 @@ public class DungeonEntryTests
 	private static void BootToNewAdventure()
 	{
 		GameRunner.BootToOpeningScreen();
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Dungeon Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
+		GameRunner.NewAdventure("Dungeon Party");
 	}
 }

@@ -103,14 +103,7 @@ public static class DungeonRunner
 	public static void EnterDungeon()
 	{
 		GameRunner.BootToOpeningScreen();
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Dungeon Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
+		GameRunner.NewAdventure("Dungeon Party");
 
 		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && MapScreen.isActive(); }, 300, "the map");

@@ -55,6 +55,20 @@ public static class GameRunner
 		Step(1);
 	}
 
+	// A new game in the first slot as the opening screen makes it (slot chosen, OverlayCreateParty.createNewSave,
+	// then its unloadGameView)
+	public static void NewAdventure(string partyName)
+	{
+		SaveGameManager.it().setActiveSlot(0);
+		NSMutableDictionary dictionary = new NSMutableDictionary();
+		dictionary.setObjectforKey(partyName, "name");
+		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
+		AchievementManager.it().createNewGame(dictionary);
+		Adventure.initialise();
+		Adventure.it().createNewGame(dictionary, false);
+		Adventure.it().initialiseDependencies();
+	}
+
 	public static void BootToOpeningScreen()
 	{
 		Boot();

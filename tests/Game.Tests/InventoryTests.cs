@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static DungeonRunner;
 
 // The inventory screen: a warrior's items of each quality and the party's stash; items dragged between them are
 // equipped and unequipped by the slot and class rules.
@@ -172,40 +173,12 @@ public class InventoryTests
 		return units[(int)eSelectionType.eFriend];
 	}
 
-	// A new game's party sent into its first dungeon from the map, as DungeonPlayTests start it
-	private static void EnterDungeon()
-	{
-		GameRunner.BootToOpeningScreen();
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Dungeon Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
-		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && MapScreen.isActive(); }, 300, "the map");
-		GameRunner.Step(30);
-		MapScreen.it().pushState(MetaGameStateFactory.it().createObject("dungeon_enter"));
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
-		GameRunner.Tap("m_readyButton");
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the dungeon");
-	}
-
 	// A new game on the map (as MapTests starts it), then the header's inventory button
 	private static Party OpenInventory()
 	{
 		GameRunner.BootToOpeningScreen();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Pack Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
+		GameRunner.NewAdventure("Pack Party");
 		// the party the tutorial's end gives a new game before its first dungeon
 		Adventure.it().getParty().createNewWarriorSet();
 		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static MapRunner;
 
 // The world map: travel along the routes, discovery, the route rules.
 public class MapTests
@@ -92,14 +93,7 @@ public class MapTests
 	{
 		GameRunner.BootToOpeningScreen();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Map Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
+		GameRunner.NewAdventure("Map Party");
 		if (wonDungeon)
 		{
 			GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).setObjectforKey(true, "is_success");
@@ -113,28 +107,5 @@ public class MapTests
 	{
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
 		GameRunner.Step(10);
-	}
-
-	// the name of the map state on top of MapScreen's stack
-	private static string TopState()
-	{
-		System.Reflection.FieldInfo field = typeof(MapScreen).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		StateStack<IMetaGameState> stack = (StateStack<IMetaGameState>)field.GetValue(MapScreen.it());
-		return stack.getSize() > 0 ? stack.getState().getNameIMetaGameState() : null;
-	}
-
-	// A tap on the map where the location is drawn, as NGUI hands it on: the touch's screen position, then OnClick
-	// on the map's focus object, which passes it to the map's tap recogniser.
-	private static void TapMapLocation(int locationID)
-	{
-		float x = 0, y = 0;
-		MapLocationData.it().getMapLocation(locationID).getPosition(ref x, ref y);
-		Vector3 viewport = ELROREL.Camera.getActiveCamera().unityCamera.WorldToViewportPoint(new Vector3(x, y, 0));
-		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
-		touch.pos = new Vector2(viewport.x * DeviceSettings.it().getTouchWidth(), viewport.y * Screen.height);
-		UICamera.currentTouch = touch;
-		GameRunner.Tap("MapFocus");
-		UICamera.currentTouch = null;
-		GameRunner.Step(5);
 	}
 }

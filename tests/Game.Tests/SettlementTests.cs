@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static MapRunner;
 
 // The settlement: arriving from the map, the square and its places (market, training grounds, shrine, teleporter, ...).
 public class SettlementTests
@@ -8,7 +9,7 @@ public class SettlementTests
 	[Fact]
 	public void ArrivingShowsTheSquareAndGoingAdventuringLeavesToTheMap()
 	{
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		Assert.Equal("home", TopSettlementState());
 		Assert.Equal("Millbrook", GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_settlementName").GetComponent<global::UILabel>().text);
 		Assert.Equal(37, Adventure.it().getMapStatus().getLastSettlementVisited());
@@ -24,7 +25,7 @@ public class SettlementTests
 	[Fact]
 	public void BuyingAtTheMarketPutsTheItemInTheStashAndSellingPutsItUpForBuyBack()
 	{
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationMarket);
 		Party party = Adventure.it().getParty();
 		party.getWallet().setGold(200);
@@ -55,7 +56,7 @@ public class SettlementTests
 	[Fact]
 	public void BuyingWithoutEnoughGoldBuysNothingAndSaysSo()
 	{
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationMarket);
 		Party party = Adventure.it().getParty();
 		party.getWallet().setGold(100);
@@ -75,7 +76,7 @@ public class SettlementTests
 	[Fact]
 	public void TrainingAWarriorWithEnoughXPAndGoldRaisesItsLevel()
 	{
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		Party party = Adventure.it().getParty();
 		Unit warrior = party.getWarriorUnit(SettlementScreen.it().getSelectedWarrior());
 		UnitMetadata meta = warrior.getMetadata();
@@ -114,7 +115,7 @@ public class SettlementTests
 	public void TheShrineBlessesAWarriorOnceForItsOffering()
 	{
 		// the shrine is in the axeman's column: pick him on the square's warrior slide
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		Party party = Adventure.it().getParty();
 		TapWarrior(party.getFullPartyArray().IndexOf((int)WQWarriorType.eWQWarriorDwarfTrollslayer));
 		Assert.Equal(WQWarriorType.eWQWarriorDwarfTrollslayer, SettlementScreen.it().getSelectedWarrior());
@@ -137,7 +138,7 @@ public class SettlementTests
 	[Fact]
 	public void ThePlacesOfTheSquareOpenAndTheBackButtonLeadsHome()
 	{
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		foreach (WQSettlementLocation place in new WQSettlementLocation[] { WQSettlementLocation.eWQSettlementLocationAlehouse, WQSettlementLocation.eWQSettlementLocationAdventurersGuild })
 		{
 			EnterPlace(place);
@@ -151,7 +152,7 @@ public class SettlementTests
 	[Fact]
 	public void TheTeleporterTakesThePartyToTheOtherRegionsSettlement()
 	{
-		BootToSettlement();
+		BootToSettlement("Settlement Party");
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationTeleporter);
 		GameRunner.Tap("m_teleportButton");
 		StepUntilTheMapAnsweringTheBlueQuestOffer("the map");
@@ -269,32 +270,6 @@ public class SettlementTests
 		Assert.Fail("No tab " + mode);
 	}
 
-	// A new game as the opening screen makes it, the map as the code opens it, then the party travels to the
-	// village (37) and arrives: the map hands the party to the settlement.
-	private static void BootToSettlement()
-	{
-		GameRunner.BootToOpeningScreen();
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Settlement Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
-		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");
-		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", options), 0.0f);
-		GameRunner.StepUntil(delegate { return MapScreen.isActive(); }, 300, "the map");
-		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
-		GameRunner.Step(10);
-
-		TapMapLocation(37);
-		GameRunner.Tap("settlementTravelButton");
-		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
-		GameRunner.Step(10);
-	}
-
 	// leaving a settlement, the map offers a blue quest (an event) before the player is back on it: taken on
 	private static void StepUntilTheMapAnsweringTheBlueQuestOffer(string what)
 	{
@@ -306,27 +281,5 @@ public class SettlementTests
 			}
 			return TopState() == "user_active";
 		}, 600, what);
-	}
-
-	// the name of the map state on top of MapScreen's stack
-	private static string TopState()
-	{
-		System.Reflection.FieldInfo field = typeof(MapScreen).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		StateStack<IMetaGameState> stack = (StateStack<IMetaGameState>)field.GetValue(MapScreen.it());
-		return stack.getSize() > 0 ? stack.getState().getNameIMetaGameState() : null;
-	}
-
-	// A tap on the map where the location is drawn, as NGUI hands it on.
-	private static void TapMapLocation(int locationID)
-	{
-		float x = 0, y = 0;
-		MapLocationData.it().getMapLocation(locationID).getPosition(ref x, ref y);
-		Vector3 viewport = ELROREL.Camera.getActiveCamera().unityCamera.WorldToViewportPoint(new Vector3(x, y, 0));
-		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
-		touch.pos = new Vector2(viewport.x * DeviceSettings.it().getTouchWidth(), viewport.y * Screen.height);
-		UICamera.currentTouch = touch;
-		GameRunner.Tap("MapFocus");
-		UICamera.currentTouch = null;
-		GameRunner.Step(5);
 	}
 }

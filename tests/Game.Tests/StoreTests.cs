@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static MapRunner;
 
 public class StoreTests
 {
@@ -116,22 +117,6 @@ public class StoreTests
 		return stack.getSize() > 0 && stack.getState() is MetaGameStateUserActive;
 	}
 
-	// A tap on the map where the location is drawn, as NGUI hands it on: a press puts NGUI in its mouse/touch scheme,
-	// the touch's screen position, then OnClick on the map's focus object.
-	private static void TapMapLocation(int locationID)
-	{
-		UICamera.currentScheme = UICamera.ControlScheme.Mouse;
-		float x = 0, y = 0;
-		MapLocationData.it().getMapLocation(locationID).getPosition(ref x, ref y);
-		Vector3 viewport = ELROREL.Camera.getActiveCamera().unityCamera.WorldToViewportPoint(new Vector3(x, y, 0));
-		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
-		touch.pos = new Vector2(viewport.x * DeviceSettings.it().getTouchWidth(), viewport.y * Screen.height);
-		UICamera.currentTouch = touch;
-		GameRunner.Tap("MapFocus");
-		UICamera.currentTouch = null;
-		GameRunner.Step(5);
-	}
-
 	// The gold screen from the map header's gold button, once the store has listed its packs.
 	private static OverlayBuyGold OpenGoldScreen()
 	{
@@ -168,14 +153,7 @@ public class StoreTests
 	{
 		GameRunner.BootToOpeningScreen();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
-		SaveGameManager.it().setActiveSlot(0);
-		NSMutableDictionary dictionary = new NSMutableDictionary();
-		dictionary.setObjectforKey("Store Party", "name");
-		dictionary.setObjectforKey(NSNumber.numberWithInt((int)eDifficulty.eDifficultyCasual), "difficulty");
-		AchievementManager.it().createNewGame(dictionary);
-		Adventure.initialise();
-		Adventure.it().createNewGame(dictionary, false);
-		Adventure.it().initialiseDependencies();
+		GameRunner.NewAdventure("Store Party");
 		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");
 		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", options), 0.0f);
 		GameRunner.StepUntil(delegate { return MapScreen.isActive() && GameControl.it().getCurrentGameViewController().isLoaded; }, 600, "the map");

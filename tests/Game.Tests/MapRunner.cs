@@ -1,0 +1,48 @@
+using UnityEngine;
+
+// The world map as the tests drive it: its top state, a tap on a location, a new party arrived at the village.
+public static class MapRunner
+{
+	// the name of the map state on top of MapScreen's stack
+	public static string TopState()
+	{
+		System.Reflection.FieldInfo field = typeof(MapScreen).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		StateStack<IMetaGameState> stack = (StateStack<IMetaGameState>)field.GetValue(MapScreen.it());
+		return stack.getSize() > 0 ? stack.getState().getNameIMetaGameState() : null;
+	}
+
+	// A tap on the map where the location is drawn, as NGUI hands it on: a press puts NGUI in its mouse/touch scheme,
+	// the touch's screen position, then OnClick on the map's focus object.
+	public static void TapMapLocation(int locationID)
+	{
+		UICamera.currentScheme = UICamera.ControlScheme.Mouse;
+		float x = 0, y = 0;
+		MapLocationData.it().getMapLocation(locationID).getPosition(ref x, ref y);
+		Vector3 viewport = ELROREL.Camera.getActiveCamera().unityCamera.WorldToViewportPoint(new Vector3(x, y, 0));
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		touch.pos = new Vector2(viewport.x * DeviceSettings.it().getTouchWidth(), viewport.y * Screen.height);
+		UICamera.currentTouch = touch;
+		GameRunner.Tap("MapFocus");
+		UICamera.currentTouch = null;
+		GameRunner.Step(5);
+	}
+
+	// A new game as the opening screen makes it, the map as the code opens it, then the party travels to the
+	// village (37) and arrives: the map hands the party to the settlement.
+	public static void BootToSettlement(string partyName)
+	{
+		GameRunner.BootToOpeningScreen();
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
+		GameRunner.NewAdventure(partyName);
+		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");
+		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", options), 0.0f);
+		GameRunner.StepUntil(delegate { return MapScreen.isActive(); }, 300, "the map");
+		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
+		GameRunner.Step(10);
+
+		TapMapLocation(37);
+		GameRunner.Tap("settlementTravelButton");
+		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
+		GameRunner.Step(10);
+	}
+}
