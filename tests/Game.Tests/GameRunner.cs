@@ -69,6 +69,46 @@ public static class GameRunner
 		Adventure.it().initialiseDependencies();
 	}
 
+	// A restart in the same save folder: the engine reset, the launcher again, up to the opening menu
+	public static void Restart()
+	{
+		PlayerLoop.Reset();
+		Scenes.Start();
+		StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
+		StepUntilTheMenuShows();
+	}
+
+	// the opening screen's menu faded in
+	public static void StepUntilTheMenuShows()
+	{
+		StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameObject.Find("playButton") != null && MenuAlpha() >= 1.0f; }, 300, "the opening menu");
+	}
+
+	// the opening screen menu's alpha
+	public static float MenuAlpha()
+	{
+		Transform screen = ((UIPanel)GameControl.it().getCurrentGameViewController().view.unityPanel).transform;
+		return screen.Find("view/m_menuView").GetComponent<UIWidget>().alpha;
+	}
+
+	// the object of that name at or below the parent, active or not
+	public static Transform FindIn(Transform parent, string name)
+	{
+		if (parent.name == name)
+		{
+			return parent;
+		}
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform found = FindIn(parent.GetChild(i), name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
 	public static void BootToOpeningScreen()
 	{
 		Boot();

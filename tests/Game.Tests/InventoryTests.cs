@@ -174,7 +174,7 @@ public class InventoryTests
 	}
 
 	// A new game on the map (as MapTests starts it), then the header's inventory button
-	private static Party OpenInventory()
+	internal static Party OpenInventory()
 	{
 		GameRunner.BootToOpeningScreen();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");

@@ -9,15 +9,15 @@ public class OpeningTests
 	public void StartOnAFreshInstallOpensTheNewPartyScreenAndCancelBringsTheMenuBack()
 	{
 		GameRunner.BootToOpeningScreen();
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 
 		GameRunner.Tap("playButton");
 		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
-		Assert.Equal(0.0f, MenuAlpha());
+		Assert.Equal(0.0f, GameRunner.MenuAlpha());
 		Assert.Equal(0, SaveGameManager.it().getActiveSlot());
 
 		GameRunner.Tap("m_cancelButton");
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 		Assert.IsType<OpeningScreenController>(GameControl.it().getCurrentGameViewController());
 	}
 
@@ -83,7 +83,7 @@ public class OpeningTests
 		GameRunner.Tap("french");
 		GameRunner.Tap("m_OKButton");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameControl.it().getCurrentGameViewController() != before; }, 300, "the opening screen again");
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 
 		Assert.Equal(DravoNia.SupportedLanguages.eLanguageFrench, DravoNia.GetLanguage());
 		Assert.Equal("Jouer", ButtonLabel("playButton"));
@@ -126,7 +126,7 @@ public class OpeningTests
 	public void AboutShowsUntilContinueAndEscapeOnTheMenuEndsTheRun()
 	{
 		GameRunner.BootToOpeningScreen();
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 
 		GameRunner.Tap("aboutButton");
 		StepUntilShowing(OverlayComponentType.eOverlayAboutScreen);
@@ -151,8 +151,8 @@ public class OpeningTests
 		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
 		// the map's page shows, the dungeon's (with its escape) doesn't
 		Transform menu = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMainMenu).view.unityPanel.transform;
-		Assert.Equal(1.0f, FindIn(menu, "mapQuitButton").parent.GetComponent<UIWidget>().alpha);
-		Assert.Equal(0.0f, FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
+		Assert.Equal(1.0f, GameRunner.FindIn(menu, "mapQuitButton").parent.GetComponent<UIWidget>().alpha);
+		Assert.Equal(0.0f, GameRunner.FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
 
 		GameRunner.Tap("mapSettingsButton");
 		StepUntilShowing(OverlayComponentType.eOverlaySettings);
@@ -169,7 +169,7 @@ public class OpeningTests
 		Assert.Equal(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		TapMessageBoxButton("OK");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 300, "the title screen");
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 		Assert.False(Adventure.isActive());
 	}
 
@@ -177,7 +177,7 @@ public class OpeningTests
 	public void NotSignedInAndWithoutNetworkTheMenuOffersSignInAndHidesMoreGamesAndStreams()
 	{
 		GameRunner.BootToOpeningScreen();
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 		GameRunner.Step(30);
 
 		Assert.Equal("Sign In", ButtonLabel("m_achievementsButton"));
@@ -204,7 +204,7 @@ public class OpeningTests
 		GameRunner.Tap("m_optionsButton");
 		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
 		Transform menu = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMainMenu).view.unityPanel.transform;
-		Assert.Equal(1.0f, FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
+		Assert.Equal(1.0f, GameRunner.FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
 		GameRunner.Tap("m_escapeButton");
 		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
 		Party party = Adventure.it().getParty();
@@ -231,14 +231,14 @@ public class OpeningTests
 		GameRunner.Tap("playButton");
 		StepUntilShowing(OverlayComponentType.eOverlaySelectSave);
 		Transform slot = GameObject.Find("m_summaryFrame").transform.GetChild(0);
-		FindIn(slot, "m_continueButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameRunner.FindIn(slot, "m_continueButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		StepUntilShowing(OverlayComponentType.eOverlayHeaderTab);
 	}
 
 	// The create party screen with its defaults but no tutorial: the new adventure starts with the opening intro.
 	private static void StartANewGameFromTheMenu()
 	{
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 		GameRunner.Tap("playButton");
 		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
 		GameRunner.Tap("m_tutorialSwitch");
@@ -248,7 +248,7 @@ public class OpeningTests
 
 	private static void OpenSettings()
 	{
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 		GameRunner.Tap("settingsButton");
 		StepUntilShowing(OverlayComponentType.eOverlaySettings);
 		// the switches are set from the settings for two frames before taps count
@@ -259,37 +259,12 @@ public class OpeningTests
 	private static void Restart(string persistentFolder)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentFolder);
-		PlayerLoop.Reset();
-		Scenes.Start();
-		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
-		StepUntilTheMenuShows();
-	}
-
-	private static void StepUntilTheMenuShows()
-	{
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameObject.Find("playButton") != null && MenuAlpha() >= 1.0f; }, 300, "the opening menu");
+		GameRunner.Restart();
 	}
 
 	private static void StepUntilShowing(OverlayComponentType type)
 	{
 		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
-	}
-
-	private static Transform FindIn(Transform parent, string name)
-	{
-		if (parent.name == name)
-		{
-			return parent;
-		}
-		for (int i = 0; i < parent.childCount; ++i)
-		{
-			Transform found = FindIn(parent.GetChild(i), name);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
 	}
 
 	private static void TapMessageBoxButton(string title)
@@ -305,12 +280,6 @@ public class OpeningTests
 			}
 		}
 		Assert.Fail("No message box button " + title);
-	}
-
-	private static float MenuAlpha()
-	{
-		Transform screen = ((UIPanel)GameControl.it().getCurrentGameViewController().view.unityPanel).transform;
-		return screen.Find("view/m_menuView").GetComponent<UIWidget>().alpha;
 	}
 
 	private static string ButtonLabel(string button)

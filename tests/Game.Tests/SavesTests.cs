@@ -32,7 +32,7 @@ public class SavesTests
 		int partyCount = party.getPartyCount();
 		Assert.Equal("Dorrik Flintbrow", dwarfName);
 
-		RestartKeepingTheSaves();
+		GameRunner.Restart();
 		GameRunner.Tap("playButton");
 		StepUntilSelectSaveShows();
 		Assert.Equal("The Lantern Bearers", LabelText(SlotView(0), "m_partyNameLabel"));
@@ -57,7 +57,7 @@ public class SavesTests
 		GameRunner.BootToOpeningScreen();
 		CreatePartyFromTheMenu("The Late Starters");
 
-		RestartKeepingTheSaves();
+		GameRunner.Restart();
 		GameRunner.Tap("playButton");
 		StepUntilSelectSaveShows();
 		TapInSlot(0, "m_continueButton");
@@ -77,7 +77,7 @@ public class SavesTests
 		CreatePartyFromTheMenu("The Short Lived");
 		File.WriteAllText(Choreographer.getRecordingFilePath(0), "recording");
 
-		RestartKeepingTheSaves();
+		GameRunner.Restart();
 		GameRunner.Tap("playButton");
 		StepUntilSelectSaveShows();
 		TapInSlot(0, "deleteButton");
@@ -99,7 +99,7 @@ public class SavesTests
 		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(slotFile, "this is not a saved game");
 		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 
 		GameRunner.Tap("playButton");
 		StepUntilSelectSaveShows();
@@ -113,7 +113,7 @@ public class SavesTests
 	// From the menu with no saves: the create party screen, a name typed in, hardcore, no tutorial, start.
 	private static void CreatePartyFromTheMenu(string partyName)
 	{
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 		GameRunner.Tap("playButton");
 		GameRunner.StepUntil(delegate { return OverlayManager.it().getComponent(OverlayComponentType.eOverlayCreateParty).state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the create party screen");
 		GameObject.Find("m_partyNameField").GetComponent<UIInput>().value = partyName;
@@ -121,20 +121,6 @@ public class SavesTests
 		GameRunner.Tap("m_tutorialSwitch");
 		GameRunner.Tap("m_startButton");
 		GameRunner.StepUntil(delegate { return Adventure.isActive() && Adventure.it().getIsLoaded(); }, 100, "the new adventure");
-	}
-
-	// The player quits and starts the game again: the same save folder.
-	private static void RestartKeepingTheSaves()
-	{
-		PlayerLoop.Reset();
-		Scenes.Start();
-		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
-		StepUntilTheMenuShows();
-	}
-
-	private static void StepUntilTheMenuShows()
-	{
-		GameRunner.StepUntil(delegate { return GameObject.Find("playButton") != null && GameObject.Find("m_menuView").GetComponent<UIWidget>().alpha >= 1.0f; }, 300, "the opening menu");
 	}
 
 	private static void StepUntilSelectSaveShows()
@@ -154,26 +140,9 @@ public class SavesTests
 		return frame.GetChild(slot);
 	}
 
-	private static Transform Find(Transform parent, string name)
-	{
-		if (parent.name == name)
-		{
-			return parent;
-		}
-		for (int i = 0; i < parent.childCount; ++i)
-		{
-			Transform found = Find(parent.GetChild(i), name);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
-	}
-
 	private static void TapInSlot(int slot, string name)
 	{
-		Transform button = Find(SlotView(slot), name);
+		Transform button = GameRunner.FindIn(SlotView(slot), name);
 		Assert.True(button != null && button.gameObject.activeInHierarchy, "No active " + name + " in slot " + slot);
 		button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		GameRunner.Step(1);
@@ -197,11 +166,11 @@ public class SavesTests
 
 	private static string LabelText(Transform slotView, string name)
 	{
-		return Find(slotView, name).GetComponent<UILabel>().text;
+		return GameRunner.FindIn(slotView, name).GetComponent<UILabel>().text;
 	}
 
 	private static float ViewAlpha(Transform slotView, string name)
 	{
-		return Find(slotView, name).GetComponent<UIWidget>().alpha;
+		return GameRunner.FindIn(slotView, name).GetComponent<UIWidget>().alpha;
 	}
 }
