@@ -109,6 +109,43 @@ public static class GameRunner
 		return null;
 	}
 
+	// A tap on a warrior slide's icon, as NGUI hands it to the slide's scroll container
+	public static void TapWarrior(GameObject slide, int index)
+	{
+		System.Collections.Generic.List<UIWidget> icons = new System.Collections.Generic.List<UIWidget>();
+		foreach (UIWidget widget in slide.GetComponentsInChildren<UIWidget>())
+		{
+			if (widget.name == "WQWarriorView")
+			{
+				icons.Add(widget);
+			}
+		}
+		UIWidget icon = icons[index];
+		Vector3 world = icon.transform.TransformPoint(new Vector3(icon.width * 0.5f, -icon.height * 0.5f, 0.0f));
+		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
+		touch.pos = UICamera.mainCamera.WorldToScreenPoint(world);
+		UICamera.currentTouch = touch;
+		slide.GetComponentInChildren<UIScrollContainerAttachment>().SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		Step(1);
+	}
+
+	// the showing message box's button with that title
+	public static void TapMessageBoxButton(string title)
+	{
+		Transform box = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox).view.unityPanel.transform;
+		foreach (UILabel label in box.GetComponentsInChildren<UILabel>(false))
+		{
+			if (label.transform.parent.name == "m_buttonArray" && label.text == title)
+			{
+				label.transform.parent.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Step(1);
+				return;
+			}
+		}
+		Assert.Fail("No message box button " + title);
+	}
+
 	public static void BootToOpeningScreen()
 	{
 		Boot();

@@ -242,26 +242,9 @@ public class InventoryTests
 		return null;
 	}
 
-	// A tap on the warrior slide's icon, as NGUI hands it to the slide's scroll container
 	private static void TapWarrior(int index)
 	{
-		GameObject slide = GameObject.Find("m_warriorSlide");
-		System.Collections.Generic.List<UIWidget> icons = new System.Collections.Generic.List<UIWidget>();
-		foreach (UIWidget widget in slide.GetComponentsInChildren<UIWidget>())
-		{
-			if (widget.name == "WQWarriorView")
-			{
-				icons.Add(widget);
-			}
-		}
-		UIWidget icon = icons[index];
-		Vector3 world = icon.transform.TransformPoint(new Vector3(icon.width * 0.5f, -icon.height * 0.5f, 0.0f));
-		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
-		touch.pos = UICamera.mainCamera.WorldToScreenPoint(world);
-		UICamera.currentTouch = touch;
-		slide.GetComponentInChildren<UIScrollContainerAttachment>().SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		UICamera.currentTouch = null;
-		GameRunner.Step(1);
+		GameRunner.TapWarrior(GameObject.Find("m_warriorSlide"), index);
 	}
 
 	// A drag as NGUI hands it to the screen's drag area: press on the item, move over the target slot, release there

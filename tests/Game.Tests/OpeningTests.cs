@@ -167,7 +167,7 @@ public class OpeningTests
 		GameRunner.Tap("mapQuitButton");
 		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
 		Assert.Equal(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
-		TapMessageBoxButton("OK");
+		GameRunner.TapMessageBoxButton("OK");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 300, "the title screen");
 		GameRunner.StepUntilTheMenuShows();
 		Assert.False(Adventure.isActive());
@@ -209,7 +209,7 @@ public class OpeningTests
 		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
 		Party party = Adventure.it().getParty();
 		Assert.Contains(party.getWarriorUnit(party.getCurrentDungeonParty(0)).getName(), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
-		TapMessageBoxButton("OK");
+		GameRunner.TapMessageBoxButton("OK");
 		// the way out (event 84): the dungeon ends and its result screen shows
 		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStateDungeonFinished; }, 300, "the dungeon finished");
 		StepUntilShowing(OverlayComponentType.eOverlayGamesdayEnd);
@@ -265,21 +265,6 @@ public class OpeningTests
 	private static void StepUntilShowing(OverlayComponentType type)
 	{
 		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
-	}
-
-	private static void TapMessageBoxButton(string title)
-	{
-		Transform box = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox).view.unityPanel.transform;
-		foreach (UILabel label in box.GetComponentsInChildren<UILabel>(false))
-		{
-			if (label.transform.parent.name == "m_buttonArray" && label.text == title)
-			{
-				label.transform.parent.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-				GameRunner.Step(1);
-				return;
-			}
-		}
-		Assert.Fail("No message box button " + title);
 	}
 
 	private static string ButtonLabel(string button)

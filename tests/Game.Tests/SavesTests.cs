@@ -151,17 +151,7 @@ public class SavesTests
 	private static void TapMessageBoxButton(string title)
 	{
 		GameRunner.StepUntil(delegate { return OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox).state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the message box");
-		Transform box = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox).view.unityPanel.transform;
-		foreach (UILabel label in box.GetComponentsInChildren<UILabel>(false))
-		{
-			if (label.transform.parent.name == "m_buttonArray" && label.text == title)
-			{
-				label.transform.parent.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-				GameRunner.Step(1);
-				return;
-			}
-		}
-		Assert.Fail("No message box button " + title);
+		GameRunner.TapMessageBoxButton(title);
 	}
 
 	private static string LabelText(Transform slotView, string name)

@@ -178,26 +178,9 @@ public class SettlementTests
 		return titles.ToArray();
 	}
 
-	// A tap on the square's warrior slide icon, as NGUI hands it to the slide's scroll container
 	private static void TapWarrior(int index)
 	{
-		GameObject slide = GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject;
-		System.Collections.Generic.List<UIWidget> icons = new System.Collections.Generic.List<UIWidget>();
-		foreach (UIWidget widget in slide.GetComponentsInChildren<UIWidget>())
-		{
-			if (widget.name == "WQWarriorView")
-			{
-				icons.Add(widget);
-			}
-		}
-		UIWidget icon = icons[index];
-		Vector3 world = icon.transform.TransformPoint(new Vector3(icon.width * 0.5f, -icon.height * 0.5f, 0.0f));
-		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
-		touch.pos = UICamera.mainCamera.WorldToScreenPoint(world);
-		UICamera.currentTouch = touch;
-		slide.GetComponentInChildren<UIScrollContainerAttachment>().SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		UICamera.currentTouch = null;
-		GameRunner.Step(1);
+		GameRunner.TapWarrior(GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject, index);
 	}
 
 	// A tap on the square's button for the place (a button's tag is the place).
