@@ -167,6 +167,45 @@ public class InventoryTests
 		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCharacterSheet); }, 60, "the sheet put away");
 	}
 
+	// In a dungeon a wounded warrior drinks the healing draught he carries: a tap on him, on the draught in his panel's
+	// inventory talent view, then on himself to choose him and again to drink; the spent draught is thrown away when the
+	// dungeon is idle
+	[Fact]
+	public void AWoundedWarriorDrinksHisHealingDraught()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		// the raider wears the draught every new warrior is given
+		Unit warrior = Adventure.it().getParty().getWarriorUnit(WQWarriorType.eWQWarriorFirst);
+		UnitTalentInventory inventory = (UnitTalentInventory)warrior.getTalent(UnitTalentInventory.getNameStatic());
+		ItemInstance draught = inventory.getItemWithID(49);
+		Assert.True(draught.isEquipped());
+		IUnitTalent drink = draught.getTalentList()[0];
+		Assert.Same(warrior, drink.getOwner());
+		int maxWounds = warrior.getProperty(eCharacterProperty.eMaxWounds);
+		warrior.getGetHitTalent().setWounds(maxWounds - 3);
+
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		OverlaySelectedUnit selectedUnit = (OverlaySelectedUnit)OverlayManager.it().getComponent(OverlayComponentType.eOverlaySelectedUnit);
+		TappableTalentView inventoryView = ((NSArray<TappableTalentView>)typeof(OverlaySelectedUnit).GetField("m_talentViews", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(selectedUnit)).objectAtIndex(0);
+		GameObject drinkButton = inventoryView.m_gestureView.unityWidget.gameObject;
+		GameRunner.StepUntil(delegate { return inventoryView.getTalent() == drink && drinkButton.activeInHierarchy; }, 120, "the draught in the warrior's panel");
+		drinkButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameRunner.Step(1);
+		Assert.True(drink.isDisplayingOptions(), "the draught shows no target");
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior chosen");
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		StepPlayingAnimationEvents(delegate { return warrior.isIdle() && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the drink's end");
+
+		// the draught heals 2 (its talent's heal value)
+		Assert.Equal(maxWounds - 3 + 2, warrior.getWounds());
+		Assert.Equal(0, draught.getNumUsesRemaining());
+		GameRunner.Step(2);
+		Assert.False(inventory.hasItemWithID(49));
+		Assert.DoesNotContain(drink, warrior.getTalentList(WQTalentCategory.eWQTalentCategoryInventory));
+	}
+
 	private static Unit SelectedFriend(OverlaySelectedUnit selectedUnit)
 	{
 		Unit[] units = (Unit[])typeof(OverlaySelectedUnit).GetField("m_selectedUnit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(selectedUnit);

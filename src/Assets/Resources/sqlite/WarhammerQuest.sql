@@ -1179,6 +1179,15 @@ INSERT INTO Talents (id, base_talent_name, display_name, description, p6) VALUES
 INSERT INTO linkItemTalent (item_id, talent_id, talent_group) VALUES
 	(164, 2200, 0);
 
+-- the healing draught (49, a consumable every starting hero carries) is drunk through its heal talent, an inventory
+-- talent (category 2) the warrior casts on himself (healunit: p4 the heal, p8 self cast; no animation, so it heals at
+-- once); its one use spent, the dungeon throws it away
+INSERT INTO Talents (id, base_talent_name, display_name, description, talent_category_id, p4, p8) VALUES
+	(2201, 'healunit', 'TALENT_2201', 'TALENT_2201_DESCRIPTION', 2, '2', '1');
+
+INSERT INTO linkItemTalent (item_id, talent_id, talent_group) VALUES
+	(49, 2201, 0);
+
 -- [dungeon-play] rows
 -- the warriors' melee attack (179) adds the attacker's strength once (p5, the strength multiplier)
 UPDATE Talents SET p5='1' WHERE id=179;

@@ -108,6 +108,12 @@ public class Dungeon
 			CombatManager.it().loadFromDictionary(combat);
 		}
 
+		// the units made, they find their targets, and the warriors their inventories and the items they wear
+		foreach (UnitGroup group in m_unitGroups)
+		{
+			group.postLoadFixup();
+		}
+
 		// states, bottom of the stack first
 		NSArray states = (NSArray)dict.objectForKey("states");
 		if (states != null)
@@ -153,9 +159,19 @@ public class Dungeon
 
 		if (m_itemsToDestroy.Count > 0 && isIdle())
 		{
+			// a used-up consumable leaves its warrior and his inventory
 			foreach (ItemInstance item in m_itemsToDestroy)
 			{
-				item.Dispose();
+				item.unequipFromUnit();
+				ItemSlot owningSlot = item.getOwningItemSlot();
+				if (owningSlot != null)
+				{
+					owningSlot.clearSlotAndDeleteItem();
+				}
+				else
+				{
+					item.Dispose();
+				}
 			}
 			m_itemsToDestroy.Clear();
 		}

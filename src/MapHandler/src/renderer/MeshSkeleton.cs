@@ -51,7 +51,10 @@ public class MeshSkeleton
 
 	public MeshNode getNode( string name )
 	{
-		return m_skeleton[ name ];
+		MeshNode node = null;
+		if( name != null )
+			m_skeleton.TryGetValue( name, out node );
+		return node;
 	}
 
 	public void removeNode( string name ) //NSString*
