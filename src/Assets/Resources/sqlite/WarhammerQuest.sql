@@ -1427,3 +1427,12 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(1292, 'gen_text_large', 'EVENTROWS_DISCOVER_TITLE', 'EVENTROWS_DISCOVER_TEXT', 'LOC_CONTINUE', '0'),
 	(1293, 'gen_text_large', 'EVENTROWS_DISCOVER_TITLE', 'EVENTROWS_DISCOVER_TEXT', 'LOC_CONTINUE', '0'),
 	(1294, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0');
+
+-- [dungeon-play-2] rows
+-- the yew bow the waywatcher starts with shoots (3023 the bow shot); the fire dart (3094) is a learned spell (talent
+-- category 3, shown on the selected unit's talent slots) that costs its caster one power
+INSERT INTO linkItemTalent (item_id, talent_id, talent_group) VALUES
+	(386, 3023, 0);
+INSERT INTO linkTalentMetadata (talent_id, magic_type, one_time_use, mana_cost) VALUES
+	(3094, 0, 0, 1);
+UPDATE Talents SET talent_category_id = 3 WHERE id = 3094;

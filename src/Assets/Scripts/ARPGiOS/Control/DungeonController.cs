@@ -41,6 +41,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 
 		CombatManager.initialise();
 		CombatTextManager.initialise();
+		ProjectileManager.initialise();
 		Choreographer.initialise((eChoreographerType)dungeonDictionary.objectForKey("choreographer").intValue());
 		DungeonFocus.initialise();
 		Dungeon.initialise(dungeonDictionary);
@@ -85,6 +86,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		Dungeon.destroy();
 		Choreographer.destroy();
 		CombatTextManager.destroy();
+		ProjectileManager.destroy();
 		CombatManager.destroy();
 		DungeonCrawler.ReleaseInputFocus();
 		DungeonFocus.destroy();
