@@ -77,8 +77,10 @@ public class BlueQuestStatus
         AliasManager.it().setAlias("blue_quest_difficulty", DravoNia.GetLocalisedString(GlobalMembersBlueQuestStatus.s_difficultyDescription[m_difficulty]));
     }
 
+    // the gold put up is the party's pledge: it leaves the wallet, and comes back multiplied when the quest is won
     public void offerAccepted(int gold)
     {
+        Adventure.it().getParty().getWallet().subtractGold(gold);
         m_security = gold;
         m_state = BlueQuestState.eBlueQuestDiscovered;
     }

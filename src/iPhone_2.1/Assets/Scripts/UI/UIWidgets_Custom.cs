@@ -352,7 +352,7 @@ public class UIButtonAttachment : MonoBehaviour {
             if (method != null) {
                 if (method.GetParameters().Length == 0) {
                     method.Invoke(messageTarget, new object [] {});
-                } else if (method.GetParameters()[0].ParameterType == typeof(object)) {
+                } else if (method.GetParameters()[0].ParameterType.IsInstanceOfType(button)) {
                     method.Invoke(messageTarget, new object [] {button});
                 } else {
                     method.Invoke (messageTarget, new object[1]);
