@@ -52,7 +52,8 @@ public class DungeonEntryTests
 		// quest 3 at this location: QuestQ01's six rooms at least
 		Assert.True(Dungeon.it().getRoomCount() >= 6);
 
-		// the party takes its places in the first room and the first turn begins
+		// the party takes its places in the first room and, past the quest's opening page, the first turn begins
+		DungeonRunner.TapThroughTheIntro();
 		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStatePlayerTurn; }, 300, "the player's turn");
 		Assert.True(players.getUnit(0).isPlaced() && players.getUnit(1).isPlaced());
 	}

@@ -99,7 +99,8 @@ public static class DungeonRunner
 			"the dungeon state " + stateName);
 	}
 
-	// a new game, the map, and the red dungeon beside the start entered with the whole party through the party select
+	// a new game, the map, and the red dungeon beside the start entered with the whole party through the party select, past
+	// the quest's intro page
 	public static void EnterDungeon()
 	{
 		GameRunner.BootToOpeningScreen();
@@ -112,5 +113,19 @@ public static class DungeonRunner
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
 		GameRunner.Tap("m_readyButton");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the dungeon");
+		// the layout's dice came from the clock; the play's repeat from here
+		GameRunner.SeedTheDice(1);
+		TapThroughTheIntro();
+	}
+
+	// the quest's opening page (its event_intro) read and continued past, as the dungeon waits for it
+	public static void TapThroughTheIntro()
+	{
+		GameRunner.StepUntil(delegate
+		{
+			IEventWithView shown = EventManager.it().getCurrentEvent() as IEventWithView;
+			return shown != null && shown.m_view is EventViewTextLarge && shown.m_view.unityWidget.gameObject.activeInHierarchy;
+		}, 300, "the quest's intro page");
+		GameRunner.Tap("m_button");
 	}
 }

@@ -85,7 +85,7 @@ public class EventsTests
 	}
 
 	[Fact]
-	public void RiverRoadPaysItsGoldAndTheFirstDungeonsWarriorDecisionNamesTheChosenWarrior()
+	public void RiverRoadPaysItsGoldAndTheFirstDungeonsWarriorDecisionNamesTheChosenWarriorAndItsOutroEndsIt()
 	{
 		StartNewGame(false);
 		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
@@ -115,6 +115,50 @@ public class EventsTests
 		Unit leader = Adventure.it().getParty().getWarriorUnit((WQWarriorType)selected);
 		Assert.True(leader != null, "no warrior selected");
 		Assert.Equal(leader.getName() + " takes the torch and leads the way down.", ((EventViewTextLarge)ShownView()).m_body.text);
+		GameRunner.Tap("m_button");
+		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
+
+		// the lair: its page, its monsters; the fight won, its loot is found, the fight marked complete, and the way out
+		// leads back to the map, where the dungeon's outro (set by its intro) plays
+		DungeonRoom lair = null;
+		for (int r = 0; r < Dungeon.it().getRoomCount(); ++r)
+		{
+			NSArray events = (NSArray)Dungeon.it().getRoom(r).getDictionary().objectForKey("multiple_reveal");
+			if (events != null && ((NSMutableDictionary)events.objectAtIndex(0)).objectForKey("id").intValue() == 588)
+			{
+				lair = Dungeon.it().getRoom(r);
+			}
+		}
+		int groupsBefore = Dungeon.it().getUnitGroupCount();
+		Dungeon.it().revealRoom(lair);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == "The Lair"; }, 100, "the lair's page");
+		GameRunner.Tap("m_button");
+		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the lair's monsters");
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		for (int g = groupsBefore; g < Dungeon.it().getUnitGroupCount(); ++g)
+		{
+			for (int i = 0; i < Dungeon.it().getUnitGroup(g).getUnitCount(); ++i)
+			{
+				Unit monster = Dungeon.it().getUnitGroup(g).getUnit(i);
+				((StandST)monster.getStand()).removeFromBoard();
+				((StandST)monster.getStand()).placeOnBoard(warrior.getRandomAdjacentEmptyTile());
+				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
+				{
+					DungeonRunner.AttackOnce(warrior, monster);
+				}
+			}
+		}
+		gold = Adventure.it().getParty().getWallet().getGold();
+		DungeonRunner.StepPlayingAnimationEvents(delegate { return ShownView() is EventViewReceiveItem; }, 300, "the lair's loot");
+		GameRunner.Tap("m_okButton");
+		Assert.Equal(gold + 25, Adventure.it().getParty().getWallet().getGold());
+		DungeonRunner.StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 100);
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, 120, "the victory screen");
+		GameRunner.Tap("m_victoriousContinueButton");
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
+		GameRunner.Tap("m_continueButton");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && ShownView() is EventViewTextLarge; }, 600, "the outro on the map");
+		Assert.Equal("Back in the Light", ((EventViewTextLarge)ShownView()).m_head.text);
 	}
 
 	[Fact]
@@ -179,6 +223,71 @@ public class EventsTests
 			}
 		}
 		Assert.Fail("No active " + name + " in slot " + slot);
+	}
+
+	// A new party comes out of its first dungeon (85) with travel bread in its stash and takes the three weeks' road to
+	// the settlement that dungeon revealed (40). On the road (each week's dice as seed 56 rolls them) the bread goes stale
+	// (gen_consume_perishables: the stash loses it, a page tells), then the road's random chains meet the party, one
+	// of them picking a warrior (gen_warrior_random) whom its page names.
+	[Fact]
+	public void ALongRoadAwayFromADungeonSpoilsTheBreadAndPicksAWarriorForItsEvent()
+	{
+		GameRunner.BootToOpeningScreen();
+		GameRunner.NewAdventure("Road Party");
+		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).setObjectforKey(true, "is_success");
+		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);
+		GameRunner.StepUntil(delegate { return MapScreen.isActive() && MapRunner.TopState() == "user_active"; }, 900, "the map waiting for the player");
+		GameRunner.Step(10);
+		Party party = Adventure.it().getParty();
+		party.getStash().addItem(new ItemInstance(2, -1));
+		Assert.Equal(1, CountInStash(2));
+
+		MapRunner.TapMapLocation(40);
+		GameRunner.Tap("settlementTravelButton");
+		StepUntilPage("Gone Stale");
+		Assert.Equal(0, CountInStash(2));
+		Assert.False(party.doesPartyHavePerishables());
+
+		StepUntilPage("A Hare on the Road");
+		Unit picked = party.getWarriorUnit((WQWarriorType)GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).objectForKey("selected_warrior").intValue());
+		Assert.Contains((int)picked.getWarriorTypeID(), party.getFullPartyArray().ToArray());
+		Assert.Equal(picked.getName() + " spots a hare in the ditch and has it in the pot by nightfall.", ((EventViewTextLarge)ShownView()).m_body.text);
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return Adventure.it().getMapStatus().getCurrentLocationID() == 40 && CurrentEvent() == null; }, 900, "the party at the settlement");
+	}
+
+	// steps the road on, continuing past other pages, until the page with that title shows; while the party walks,
+	// the dice are set to seed 56 (each week's event rolls the same)
+	private static void StepUntilPage(string title)
+	{
+		GameRunner.StepUntil(delegate
+		{
+			if (MapRunner.TopState() == "map_travel")
+			{
+				GameRunner.SeedTheDice(56);
+			}
+			EventViewTextLarge page = ShownView() as EventViewTextLarge;
+			if (page != null && page.m_head.text != title)
+			{
+				GameRunner.Tap("m_button");
+				return false;
+			}
+			return page != null;
+		}, 900, "the page " + title);
+	}
+
+	private static int CountInStash(int itemID)
+	{
+		InventoryFixedSize stash = Adventure.it().getParty().getStash();
+		int count = 0;
+		for (int i = 0; i < stash.getTotalSlots(); ++i)
+		{
+			if (stash.getItemInSlot(i) != null && stash.getItemInSlot(i).getItemTemplateID() == itemID)
+			{
+				count++;
+			}
+		}
+		return count;
 	}
 
 	[Fact]

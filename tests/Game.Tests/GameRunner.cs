@@ -19,9 +19,15 @@ public static class GameRunner
 		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(folder, "cache"));
 		PlayerLoop.Reset();
 		// the same dice every run: the game's and the engine's random numbers start from a fixed seed
-		typeof(GameControl).Assembly.GetType("RandomNumbers").GetMethod("Seed", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(int) }, null).Invoke(null, new object[] { Seed });
+		SeedTheDice(Seed);
 		UnityEngine.Random.InitState(Seed);
 		Scenes.Start();
+	}
+
+	// the game's random numbers from this seed on (a dungeon's layout seeds them from the clock)
+	public static void SeedTheDice(int seed)
+	{
+		typeof(GameControl).Assembly.GetType("RandomNumbers").GetMethod("Seed", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(int) }, null).Invoke(null, new object[] { seed });
 	}
 
 	// Steps frames until the condition holds; fails after the given number of frames.

@@ -5,9 +5,8 @@ using Xunit;
 // The events the quests' layouts name: each has its row in the Events table.
 public class QuestEventsTests
 {
-	// QuestQ01 is left out until its intro (57) has its row: the dungeon tests enter its dungeon with no tap past an intro page
 	static readonly string[] s_generators = new string[] {
-		"QuestQ02", "QuestQ03", "QuestQ04", "QuestQ05", "QuestQ06", "QuestQ07", "QuestQ08",
+		"QuestQ01", "QuestQ02", "QuestQ03", "QuestQ04", "QuestQ05", "QuestQ06", "QuestQ07", "QuestQ08",
 		"QuestQS01", "QuestQS02", "QuestQS03", "QuestQS04", "QuestQS05", "QuestQS06", "QuestQS07", "QuestQS08",
 		"QuestQ25", "QuestBlackReikland", "QuestFirstDungeon", "QuestTutorial" };
 

@@ -6,6 +6,9 @@ using static MapRunner;
 // The settlement: arriving from the map, the square and its places (market, training grounds, shrine, teleporter, ...).
 public class SettlementTests
 {
+	// the shrine's dice from this seed: two trials, a blessing and a page without one
+	const int Seed = 4;
+
 	[Fact]
 	public void ArrivingShowsTheSquareAndGoingAdventuringLeavesToTheMap()
 	{
@@ -124,10 +127,34 @@ public class SettlementTests
 		Assert.Equal(0, meta.hasReceivedBlessing());
 
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationTrollslayerShrine);
+		GameRunner.SeedTheDice(Seed);
 		GameRunner.Tap("m_actionButton");
 		Assert.Equal(125, party.getGold());
 		Assert.NotEqual(0, meta.hasReceivedBlessing());
+
+		// the shrine's answer: its pages, and each blessing the dice give is a talent the axeman keeps
+		int blessings = 0;
 		GameRunner.StepUntil(delegate { return EventManager.it().getCurrentEvent() != null; }, 60, "the shrine's answer");
+		GameRunner.StepUntil(delegate
+		{
+			IEvent current = EventManager.it().getCurrentEvent();
+			if (current is EventApplyTalent && GameObject.Find("okButton") != null)
+			{
+				++blessings;
+				GameRunner.Tap("okButton");
+			}
+			else if (current is EventTextLarge && GameObject.Find("m_button") != null && !((EventTextLarge)current).isActionCommitted())
+			{
+				GameRunner.Tap("m_button");
+			}
+			return current == null && !EventManager.it().hasEventsInQueue();
+		}, 600, "the answer's end");
+		Assert.Equal(1, blessings);
+		Assert.Equal(blessings, meta.getLongTermTalentsArray().count());
+		foreach (NSMutableDictionary blessing in meta.getLongTermTalentsArray())
+		{
+			Assert.True(party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfTrollslayer).getTalentWithID(blessing.objectForKey("talent_id").intValue()) != null);
+		}
 
 		// a second offering is refused and costs nothing
 		GameRunner.Tap("m_actionButton");

@@ -3,11 +3,13 @@ using UnityEngine;
 using Xunit;
 using static DungeonRunner;
 
-// The end of the tutorial: its last room's fight won, the way out leads to the opening intro.
+// The tutorial's rooms and its end: its last room's fight won, the way out leads to the opening intro.
 public class TutorialEndTests
 {
-	// A new game with the tutorial: the boss room revealed (its text, its monsters, the fight begun), every monster
-	// beaten by the warrior's attacks; the room's completion events take the party out of the tutorial into the opening intro.
+	// A new game with the tutorial, its rooms revealed in turn as the warrior reaches them: the corridor is done without a
+	// fight (the number of warriors in the dungeon is kept); the goblins' room holds a wizard who joins the party once the
+	// fight begins, and a loose stone that notes who steps on it; the boss room (its text, its monsters, the fight begun)
+	// is won by the warrior's attacks, and its completion events take the party out of the tutorial into the opening intro.
 	[Fact]
 	public void WinningTheBossRoomsFightEndsTheTutorialInTheOpeningIntro()
 	{
@@ -20,6 +22,49 @@ public class TutorialEndTests
 		Assert.True(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("is_tutorial_dungeon").boolValue());
 		GameRunner.Tap("m_button");
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
+		Party party = Adventure.it().getParty();
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+
+		// the corridor: its text, then, with no fight there, its completion events
+		RevealAndReadPage(RoomWithDiscoverEvent(283), "A Narrow Way");
+		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("party_size").GetObject() != null; }, 100, "the corridor done");
+		Assert.Equal(1, GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("party_size").intValue());
+
+		// the goblins' room: its goblins come, the fight begins, and the wizard standing there (not the player's, not
+		// theirs) joins the party with his kit
+		DungeonRoom goblinRoom = RoomWithDiscoverEvent(528);
+		int groupsBefore = Dungeon.it().getUnitGroupCount();
+		Dungeon.it().revealRoom(goblinRoom);
+		Assert.Equal(ePlayerType.ePlayerNeutral, Dungeon.it().getUnitGroup(groupsBefore).getUnit(0).getPlayerType());
+		StepPlayingAnimationEvents(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the goblins' room's events");
+		Assert.True(CombatManager.it().getInCombat());
+		Unit wizard = party.getWarriorUnit(WQWarriorType.eWQWarriorGreyWizard);
+		Assert.True(wizard != null, "the wizard did not join");
+		Assert.Equal(2, Dungeon.it().getPlayerUnitGroup().getUnitCount());
+		Unit wizardInDungeon = Dungeon.it().getPlayerUnitGroup().getUnit(1);
+		Assert.Equal("Magnus Streed", wizardInDungeon.getName());
+		Assert.True(wizardInDungeon.isPlaced());
+		Assert.Contains(WQWarriorType.eWQWarriorGreyWizard, new WQWarriorType[] { party.getCurrentDungeonParty(0), party.getCurrentDungeonParty(1), party.getCurrentDungeonParty(2), party.getCurrentDungeonParty(3) });
+		Assert.Null(goblinRoom.getFirstUnitForPlayerType(ePlayerType.ePlayerNeutral));
+		BeatTheMonsters(warrior, groupsBefore);
+
+		// a loose stone in that room (its blueprint's tile event): the warrior, beside it, steps onto it
+		DungeonTile stone = goblinRoom.getLocalTile(1, 1);
+		Assert.NotEqual(0, stone.getEventID());
+		((StandST)warrior.getStand()).removeFromBoard();
+		((StandST)warrior.getStand()).placeOnBoard(goblinRoom.getLocalTile(1, 2).getUnit() == null ? goblinRoom.getLocalTile(1, 2) : goblinRoom.getLocalTile(0, 1));
+		warrior.setPosition(((StandST)warrior.getStand()).getTile().getPosition());
+		warrior.setStepsRemaining(4);
+		Dungeon.it().tapWorldPos(warrior.getPosition());
+		GameRunner.Step(2);
+		Dungeon.it().tapWorldPos(stone.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
+		Dungeon.it().tapWorldPos(stone.getPosition());
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == "A Loose Stone"; }, 200, "the stone's page");
+		Assert.Equal(stone, ((StandST)warrior.getStand()).getTile());
+		Assert.Equal((int)warrior.getWarriorTypeID(), GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).objectForKey("selected_warrior").intValue());
+		Assert.Equal(0, stone.getEventID());
+		GameRunner.Tap("m_button");
 
 		// the boss room: the room whose reveal opens with the boss text
 		DungeonRoom bossRoom = null;
@@ -32,24 +77,54 @@ public class TutorialEndTests
 			}
 		}
 		Assert.True(bossRoom != null, "no boss room");
-		int groupsBefore = Dungeon.it().getUnitGroupCount();
-		Dungeon.it().revealRoom(bossRoom);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == "The Chieftain"; }, 100, "the boss room's text");
-		GameRunner.Tap("m_button");
+		groupsBefore = Dungeon.it().getUnitGroupCount();
+		RevealAndReadPage(bossRoom, "The Chieftain");
 		StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && CombatManager.it().getInCombat() && !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the boss fight");
 
 		// the monsters the quest names for the room (its MonsterTable row 189: sheet 505)
 		Assert.Equal(505, Dungeon.it().getUnitGroup(groupsBefore).getCSID());
+		BeatTheMonsters(warrior, groupsBefore);
 
-		// each monster brought beside the warrior and attacked until it falls
-		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		for (int g = groupsBefore; g < Dungeon.it().getUnitGroupCount(); ++g)
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
+		Assert.False(Dungeon.isActive());
+		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
+	}
+
+	// the tutorial room whose discovery events include that event
+	private static DungeonRoom RoomWithDiscoverEvent(int eventID)
+	{
+		for (int r = 0; r < Dungeon.it().getRoomCount(); ++r)
+		{
+			NSArray events = (NSArray)Dungeon.it().getRoom(r).getDictionary().objectForKey("multiple_reveal");
+			for (int i = 0; events != null && i < events.count(); ++i)
+			{
+				if (((NSMutableDictionary)events.objectAtIndex(i)).objectForKey("id").intValue() == eventID)
+				{
+					return Dungeon.it().getRoom(r);
+				}
+			}
+		}
+		Assert.Fail("no room with event " + eventID);
+		return null;
+	}
+
+	private static void RevealAndReadPage(DungeonRoom room, string title)
+	{
+		Dungeon.it().revealRoom(room);
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == title; }, 100, "the page " + title);
+		GameRunner.Tap("m_button");
+	}
+
+	// each monster of the groups from that one on brought beside the warrior and attacked until it falls
+	private static void BeatTheMonsters(Unit warrior, int firstGroup)
+	{
+		for (int g = firstGroup; g < Dungeon.it().getUnitGroupCount(); ++g)
 		{
 			UnitGroup monsters = Dungeon.it().getUnitGroup(g);
 			for (int i = 0; i < monsters.getUnitCount(); ++i)
 			{
 				Unit monster = monsters.getUnit(i);
-				if (!monster.isPlaced())
+				if (!monster.isPlaced() || monster.getPlayerType() != ePlayerType.ePlayerAI)
 				{
 					continue;
 				}
@@ -64,10 +139,6 @@ public class TutorialEndTests
 				Assert.False(monster.isPlaced(), "twenty attacks and the monster still stands");
 			}
 		}
-
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
-		Assert.False(Dungeon.isActive());
-		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
 	}
 
 	private static IEvent CurrentEvent()

@@ -1059,6 +1059,42 @@ INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
 	(300, 3, 'JOURNAL_FOREST_ROAD_TEXT'),
 	(192, 3, 'JOURNAL_DUNGEON_TEXT');
 
+-- on the road (MetaGameStateMapTravelEvent): travel bread goes stale on a long trip away from a dungeon
+-- (gen_consume_perishables); 951, the other random chain of the road, picks one warrior of the party
+-- (gen_warrior_random: p1 0 the whole party, p2 the next event, p3 the alias to set, '' = selected_warrior)
+UPDATE Items SET chance_to_spoil='1' WHERE id=2;
+
+INSERT INTO Events (id, event_type, event_category, is_random_event_chain_start, p1, p2, p3, p4) VALUES
+	(951, 'gen_warrior_random', 1, 1, '0', '953', '', ''),
+	(953, 'gen_text_large', 0, 0, 'ROAD_WARRIOR_TITLE', 'ROAD_WARRIOR_TEXT', 'LOC_CONTINUE', '0');
+
+-- the tutorial's second room (og_room_03_tut.blueprint) holds a wizard (sheet 4) the goblins keep; 528 hands him to the
+-- player with the kit EventTransferNeutralUnitsToPlayer gives him (113, 150, 368)
+INSERT INTO Items (id, name, display_name, description, rp_description, mesh_name, gold, gold_sell_value, uses_size_max, is_consumed, equip_type_id, item_quality_id, is_vendor_item, is_trashable) VALUES
+	(113, 'glass_orb', 'Glass Orb', 'A clouded orb that glows at need.', 'Warm in the hand.', 'glass_orb', 80, 40, 1, 0, 12, 2, 0, 0),
+	(150, 'coil_of_rope', 'Coil of Rope', 'Good hemp rope.', 'Knotted every yard.', 'coil_of_rope', 20, 10, 1, 0, 12, 2, 0, 0),
+	(368, 'buckler', 'Buckler', 'A small round shield.', 'Its rim is notched.', 'buckler', 40, 20, 1, 0, 8, 2, 0, 0);
+
+INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
+	(113, 4),
+	(150, 4),
+	(368, 4);
+
+-- 26 (a room done without a fight) keeps the number of warriors in the dungeon in the dungeon's blackboard
+-- (dun_store_party_size: p1 the key, p2 the folder, p3 the next event); 85 (the objective room's fight won, before
+-- the way out) marks the fight complete (dun_combat_complete)
+UPDATE Events SET event_type='dun_store_party_size', p1='party_size', p2='dungeon', p3='0' WHERE id=26;
+UPDATE Events SET event_type='dun_combat_complete' WHERE id=85;
+-- 62, the objective room's loot once its fight is won: 25 gold (gen_receive_item; the quests that hand out an item
+-- through it set specific_item)
+UPDATE Events SET event_type='gen_receive_item', p1='0', p2='25', p3='0' WHERE id=62;
+
+-- a loose stone in the goblins' room (a tile event of og_room_03_tut.blueprint): 954 notes the warrior who stepped on
+-- it as the selected warrior (dun_tile_event_triggered: p1 the next event), 955 tells what lay under it
+INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
+	(954, 'dun_tile_event_triggered', '955', '', '', ''),
+	(955, 'gen_text_large', 'TUTORIAL_STONE_TITLE', 'TUTORIAL_STONE_TEXT', 'LOC_CONTINUE', '0');
+
 -- [store] rows
 -- the store's packs: ids are WQExpansionPack, store_kit_token the product ids the code names (OverlayBuyGold,
 -- OverlayBuyMagic, SKPaymentQueue); a warrior pack's expansion_info is its HeroTypes id; names starting magic_pack
@@ -1363,8 +1399,8 @@ UPDATE Talents SET p3 = '2' WHERE id = 3102;
 -- them, the event is the spawn itself (dun_spawn_monsters, p1 1 a room's monsters, 2 the objective room's); every other
 -- one is a page of text: a quest's opening (event_intro), what the party sees as a room opens (beside the spawn), or
 -- what it finds once a room is cleared (completion events).
--- QuestQ01's intro (57) has no row yet: a page there would hold its dungeon in the intro until tapped.
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
+	(57, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(7, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(24, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
 	(30, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),

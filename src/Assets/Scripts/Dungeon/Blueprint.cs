@@ -1,10 +1,11 @@
-// a room blueprint as read from its .blueprint file: size in tiles, doors and tile events
+// a room blueprint as read from its .blueprint file: size in tiles, doors, tile events and the figures standing in it
 public class Blueprint
 {
 	private int m_width;
 	private int m_height;
 	private BlueprintDoorList m_doors = new BlueprintDoorList();
 	private NSArray m_tileEvents;
+	private NSArray m_units;
 
 	public Blueprint(NSMutableDictionary dict)
 	{
@@ -37,6 +38,7 @@ public class Blueprint
 		}
 
 		m_tileEvents = (NSArray)dict.objectForKey("tile_events");
+		m_units = (NSArray)dict.objectForKey("units");
 	}
 
 	public int getWidth()
@@ -59,6 +61,12 @@ public class Blueprint
 			}
 		}
 		return null;
+	}
+
+	// each: csid (CharacterSheets id), x, y (the tile) and player (ePlayerType)
+	public NSArray getUnits()
+	{
+		return m_units;
 	}
 
 	public int getTileEventID(int x, int y)

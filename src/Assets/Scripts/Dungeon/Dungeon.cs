@@ -542,6 +542,7 @@ public class Dungeon
 			return;
 		}
 		room.setRevealed(true);
+		placeBlueprintUnits(room);
 
 		NSMutableDictionary roomDict = room.getDictionary();
 		NSMutableDictionary revealEvent = (NSMutableDictionary)roomDict.objectForKey("reveal");
@@ -565,6 +566,37 @@ public class Dungeon
 		if (revealEvent != null || multipleReveal != null)
 		{
 			m_revealedRoom = room;
+		}
+	}
+
+	// the figures the room's blueprint stands in it (someone the party finds there), each a group of its own
+	private void placeBlueprintUnits(DungeonRoom room)
+	{
+		NSArray units = room.getBlueprint().getUnits();
+		if (units == null)
+		{
+			return;
+		}
+		foreach (NSMutableDictionary blueprintUnit in units)
+		{
+			int csid = blueprintUnit.objectForKey("csid").intValue();
+			DungeonTile tile = room.getLocalTile(blueprintUnit.objectForKey("x").intValue(), blueprintUnit.objectForKey("y").intValue());
+			if (tile == null || tile.getUnit() != null)
+			{
+				tile = room.getRandomEmptyTile();
+			}
+			NSMutableDictionary unitDict = GlobalMembersDungeonHelper.createUnitDictionaryFromCSID(csid);
+			NSMutableDictionary stand = new NSMutableDictionary();
+			stand.setObjectforKey(NSNumber.numberWithFloat(tile.getPosition().x), "x");
+			stand.setObjectforKey(NSNumber.numberWithFloat(tile.getPosition().y), "y");
+			unitDict.setObjectforKey(stand, "stand");
+			unitDict.setObjectforKey(true, "mini");
+			NSMutableDictionary groupDict = new NSMutableDictionary();
+			groupDict.setObjectforKey(NSNumber.numberWithInt(csid), "csid");
+			groupDict.setObjectforKey(blueprintUnit.objectForKey("player"), "player");
+			unitDict.setObjectforKey(blueprintUnit.objectForKey("player"), "player");
+			groupDict.setObjectforKey(NSMutableArray.arrayWithObject(unitDict), "units");
+			addUnitGroup(new UnitGroup(groupDict));
 		}
 	}
 

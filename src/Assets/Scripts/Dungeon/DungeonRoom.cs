@@ -94,6 +94,11 @@ public class DungeonRoom
 		return Matrix4x4.TRS(new Vector3(m_originX, m_originY, 0), Quaternion.identity, Vector3.one);
 	}
 
+	public Blueprint getBlueprint()
+	{
+		return m_blueprint;
+	}
+
 	public DungeonTile getLocalTile(int x, int y)
 	{
 		if (x < 0 || y < 0 || x >= m_blueprint.getWidth() || y >= m_blueprint.getHeight())
