@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 using static MapRunner;
 
-// Blue quests: offered when the party leaves a settlement, the gold put up chosen on the reels, finished with the reward.
+// Blue quests: offered when the party leaves a settlement, the gold put up chosen on the reels, finished by the map with
+// the reward when the party comes back from the quest's dungeon won.
 public class BlueQuestTests
 {
 	[Fact]
@@ -15,7 +16,9 @@ public class BlueQuestTests
 
 		Adventure.it().getParty().getWallet().addGold(100); // a new party has none
 
-		// leaving the village: after the routes the map checks the blue quest and offers one, for the vault (60)
+		// leaving the village: after the routes the map checks the blue quest and offers one, for the vault (60) (the dice
+		// the settlement's loading screen took from the clock seeded again: the vault's dungeon is made from the offer's)
+		GameRunner.SeedTheDice(1);
 		GameRunner.Tap("m_GoAdventuringButton");
 		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 600, "the blue quest offer");
 		Assert.Equal("new_blue_quest", TopState());
@@ -39,16 +42,74 @@ public class BlueQuestTests
 		int reward = blueQuest.getReward();
 		Assert.True(reward >= 80, "reward " + reward);
 
-		// the vault's dungeon won (its outro set), the map finishes the blue quest: the reward is paid
+		// the party travels to the vault and enters its dungeon through the party select (the blue quest's card shows no
+		// button: setupForBlueQuest is empty; its travel action is sent as the cards' buttons send it)
+		GameRunner.Step(10);
+		TapMapLocation(60);
+		MetaGameActionManager.it().onAction(new MetaGameActionBasic("travel"));
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 900, "the party select at the vault");
+		Assert.Equal(60, Adventure.it().getMapStatus().getCurrentLocationID());
+		GameRunner.Tap("m_readyButton");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the vault's dungeon");
+		GameRunner.SeedTheDice(1);
+		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
+
+		// its objective room opened and its fight won: the way out leads back to the map, the outro plays, and the map
+		// finishes the blue quest by itself: the reward is paid
+		WinTheObjectiveRoom();
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && ShownView() is EventViewTextLarge; }, 600, "the outro on the map");
 		int gold = Adventure.it().getParty().getWallet().getGold();
-		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).setObjectforKey(1, "outro_event_id");
-		MapScreen.it().pushState(MetaGameStateFactory.it().createObject("finished_blue_quest"));
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the blue quest's end");
+		Assert.Equal("Out of the Depths", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && TopState() == "finished_blue_quest"; }, 600, "the blue quest's end");
 		Assert.Equal("The Job Done", ((EventViewTextLarge)ShownView()).m_head.text);
 		Assert.Equal(gold + reward, Adventure.it().getParty().getWallet().getGold());
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 100, "the map again");
+		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 300, "the map again");
 		Assert.Equal(BlueQuestState.eBlueQuestOutOfTime, blueQuest.getBlueQuestState());
+	}
+
+	// the room the blue quest's objective monsters come out of (its reveal is 23) opened, its monsters fought beside the
+	// first warrior until none is left, and the way out past the victory and the combat report
+	private static void WinTheObjectiveRoom()
+	{
+		DungeonRoom objective = null;
+		for (int r = 0; r < Dungeon.it().getRoomCount(); ++r)
+		{
+			NSMutableDictionary reveal = (NSMutableDictionary)Dungeon.it().getRoom(r).getDictionary().objectForKey("reveal");
+			if (reveal != null && reveal.objectForKey("id").intValue() == 23)
+			{
+				objective = Dungeon.it().getRoom(r);
+			}
+		}
+		int groupsBefore = Dungeon.it().getUnitGroupCount();
+		Dungeon.it().revealRoom(objective);
+		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && EventManager.it().getCurrentEvent() == null && !EventManager.it().hasEventsInQueue() && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the objective room's monsters");
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		for (int g = groupsBefore; g < Dungeon.it().getUnitGroupCount(); ++g)
+		{
+			for (int i = 0; i < Dungeon.it().getUnitGroup(g).getUnitCount(); ++i)
+			{
+				Unit monster = Dungeon.it().getUnitGroup(g).getUnit(i);
+				((StandST)monster.getStand()).removeFromBoard();
+				((StandST)monster.getStand()).placeOnBoard(warrior.getRandomAdjacentEmptyTile());
+				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
+				{
+					DungeonRunner.AttackOnce(warrior, monster);
+				}
+			}
+		}
+		DungeonRunner.StepPlayingAnimationEvents(delegate
+		{
+			if (ShownView() is EventViewReceiveItem)
+			{
+				GameRunner.Tap("m_okButton"); // the room's loot
+			}
+			return GameObject.Find("m_victoriousContinueButton") != null;
+		}, 400, "the victory screen");
+		GameRunner.Tap("m_victoriousContinueButton");
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
+		GameRunner.Tap("m_continueButton");
 	}
 
 	private static void TapButton(ELROREL.UIButton button)

@@ -1474,3 +1474,8 @@ INSERT INTO linkItemTalent (item_id, talent_id, talent_group) VALUES
 INSERT INTO linkTalentMetadata (talent_id, magic_type, one_time_use, mana_cost) VALUES
 	(3094, 0, 0, 1);
 UPDATE Talents SET talent_category_id = 3 WHERE id = 3094;
+
+-- [bluequest-2] rows
+-- 238 is the outro a rumour-mill dungeon (a blue quest's) sets when its objective room is won; played on the map
+INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
+	(238, 'gen_text_large', 'WHITE_QUEST_OUTRO_TITLE', 'WHITE_QUEST_OUTRO_TEXT', 'LOC_CONTINUE', '0');

@@ -33,10 +33,16 @@ public class DungeonCreator
 			}
 		}
 
-		// a dungeon the rumour mill has offered no quest for (a blue quest's) gets one made as the mill makes them
+		// a dungeon the rumour mill has offered no quest for (a blue quest's, with the quest's dice) gets one made as the
+		// mill makes them
 		NSMutableDictionary questDictionary = Adventure.it().getQuestGenerationStatus().getQuestSetupForLocation(locationID);
 		if (questDictionary == null)
 		{
+			BlueQuestStatus blueQuestStatus = Adventure.it().getMapStatus().getBlueQuestStatus();
+			if (blueQuestStatus.getBlueQuestLocationID() == locationID)
+			{
+				RandomNumbers.Seed(blueQuestStatus.getSeed());
+			}
 			questDictionary = QuestMillSetup.createQuest(locationID);
 		}
 		return dealRoomDeck(createWhiteQuestLayout(locationID, questDictionary));
@@ -61,6 +67,9 @@ public class DungeonCreator
 		WQTileSet tileSet = GlobalMembersRumourMillEnums.GetDungeonTileSet(locationID, primaryDenizens);
 		int level = GlobalMembersRumourMillEnums.GetCorrectedAverageDungeonLevel(locationID, primaryDenizens);
 
+		// no outro (a failed quest) until the objective room is won
+		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).setObjectforKey(0, "outro_event_id");
+
 		NSMutableDictionary layout = new NSMutableDictionary();
 		layout.setObjectforKey((int)tileSet, "tile_set_id");
 		layout.setObjectforKey(GlobalMembersRumourMillEnums.GetDungeonRequiredRooms((DungeonSize)questDictionary.objectForKey("dungeon_size").intValue()), "required_rooms");
@@ -82,6 +91,7 @@ public class DungeonCreator
 		finalRoom.setObjectforKey(scheme1Events, "completionevents1");
 		NSMutableArray scheme2Events = new NSMutableArray();
 		scheme2Events.addObject(EventManager.it().getEventDictionary(62));
+		scheme2Events.addObject(GlobalMembersEventHelper.createSetOutroEvent(238));
 		scheme2Events.addObject(EventManager.it().getEventDictionary(85));
 		scheme2Events.addObject(EventManager.it().getEventDictionary(84));
 		finalRoom.setObjectforKey(scheme2Events, "completionevents2");

@@ -5,11 +5,14 @@ public class MetaGameStateExitDungeonFlow : IMetaGameState
 {
 	private bool m_showDungeonOutro;
 	private bool m_showDungeonExit;
+	private bool m_showFinishedBlueQuest;
 	
 	public MetaGameStateExitDungeonFlow(NSMutableDictionary dict)
 	{
 		m_showDungeonOutro = true;
 		m_showDungeonExit = true;
+		BlueQuestStatus blueQuestStatus = Adventure.it().getMapStatus().getBlueQuestStatus();
+		m_showFinishedBlueQuest = blueQuestStatus.getBlueQuestState() == BlueQuestState.eBlueQuestDiscovered && blueQuestStatus.getBlueQuestLocationID() == Adventure.it().getMapStatus().getCurrentLocationID();
 	}
 	
 	//Start GetName Boilerplate
@@ -101,6 +104,14 @@ public class MetaGameStateExitDungeonFlow : IMetaGameState
 			MapScreen.it().pushState(dungeonExit);
 			
 			m_showDungeonExit = false;
+		}
+		else if(m_showFinishedBlueQuest == true)
+		{
+			//back from the blue quest's dungeon: won or failed
+			IMetaGameState finishedBlueQuest = MetaGameStateFactory.it().createObject("finished_blue_quest");
+			MapScreen.it().pushState(finishedBlueQuest);
+			
+			m_showFinishedBlueQuest = false;
 		}
 		else
 		{
