@@ -11,16 +11,12 @@ public class BlueQuestStatus
 
     private int m_security;
 
-    // the dice the quest's dungeon is made with: the same dungeon whenever the party comes
-    private int m_seed;
-
     public BlueQuestStatus()
     {
         m_state = BlueQuestState.eBlueQuestUndiscovered;
         m_locationID = 0;
         m_difficulty = 0;
         m_security = 0;
-        m_seed = 0;
     }
 
     public BlueQuestStatus(NSMutableDictionary dictionary)
@@ -31,7 +27,6 @@ public class BlueQuestStatus
         GlobalMembersNSNumberHelper.NSNumberToValue((ValueType)GlobalMembersSaveLoad.ObjectForKey<int>(dictionary, "m_locationID", 0), ref m_locationID);
         GlobalMembersNSNumberHelper.NSNumberToValue((ValueType)GlobalMembersSaveLoad.ObjectForKey<int>(dictionary, "m_difficulty", 0), ref m_difficulty);
         GlobalMembersNSNumberHelper.NSNumberToValue((ValueType)GlobalMembersSaveLoad.ObjectForKey<int>(dictionary, "m_security", 0), ref m_security);
-        GlobalMembersNSNumberHelper.NSNumberToValue((ValueType)GlobalMembersSaveLoad.ObjectForKey<int>(dictionary, "m_seed", 0), ref m_seed);
     }
 
     public virtual void Dispose()
@@ -44,7 +39,6 @@ public class BlueQuestStatus
         dictionary.setObjectforKey(GlobalMembersNSNumberHelper.ValueToNSNumber(m_locationID), "m_locationID");
         dictionary.setObjectforKey(GlobalMembersNSNumberHelper.ValueToNSNumber(m_difficulty), "m_difficulty");
         dictionary.setObjectforKey(GlobalMembersNSNumberHelper.ValueToNSNumber(m_security), "m_security");
-        dictionary.setObjectforKey(GlobalMembersNSNumberHelper.ValueToNSNumber(m_seed), "m_seed");
     }
 
     public BlueQuestState getBlueQuestState()
@@ -78,7 +72,6 @@ public class BlueQuestStatus
 
         m_difficulty = RandomNumbers.NextNumber() % GlobalMembersBlueQuestStatus.s_securityMultiplier.Length;
         m_security = 0;
-        m_seed = RandomNumbers.NextNumber();
         m_state = BlueQuestState.eBlueQuestUndiscovered;
 
         AliasManager.it().setAlias("blue_quest_difficulty", DravoNia.GetLocalisedString(GlobalMembersBlueQuestStatus.s_difficultyDescription[m_difficulty]));
@@ -96,11 +89,6 @@ public class BlueQuestStatus
     {
         m_security = 0;
         m_state = BlueQuestState.eBlueQuestOutOfTime;
-    }
-
-    public int getSeed()
-    {
-        return m_seed;
     }
 
     public int getReward()

@@ -17,7 +17,8 @@ public class BlueQuestTests
 		Adventure.it().getParty().getWallet().addGold(100); // a new party has none
 
 		// leaving the village: after the routes the map checks the blue quest and offers one, for the vault (60) (the dice
-		// the settlement's loading screen took from the clock seeded again: the vault's dungeon is made from the offer's)
+		// the settlement's loading screen took from the clock seeded again; the vault's dungeon, made from the clock on
+		// entry, may hold any of the mill's denizens)
 		GameRunner.SeedTheDice(1);
 		GameRunner.Tap("m_GoAdventuringButton");
 		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 600, "the blue quest offer");

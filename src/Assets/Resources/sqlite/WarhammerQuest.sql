@@ -1479,3 +1479,50 @@ UPDATE Talents SET talent_category_id = 3 WHERE id = 3094;
 -- 238 is the outro a rumour-mill dungeon (a blue quest's) sets when its objective room is won; played on the map
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(238, 'gen_text_large', 'WHITE_QUEST_OUTRO_TITLE', 'WHITE_QUEST_OUTRO_TEXT', 'LOC_CONTINUE', '0');
+
+-- [undead] rows
+-- the undead a rumour-mill dungeon may be given (denizens 4 skeletons and their necromancer, 5 zombies and their
+-- vampire; race 10 the undead), fighting with the same melee attack as the other monsters
+INSERT INTO CharacterSheets (id, display_name, kit_name, race_id, gold, xp, move, weapon_skill, ballistic_skill, strength, damage_dice, toughness, wounds, initiative, attacks, luck, willpower, wisdom, escape_pinning, ranged_attacks, is_enemy) VALUES
+	(506, 'MONSTER_506', 'skeleton_warrior', 10, 4, 12, 4, 2, 5, 3, 1, 4, '3', 2, '1', 0, 2, 0, 0, '0', 1),
+	(507, 'MONSTER_507', 'necromancer_adept', 10, 40, 90, 4, 3, 4, 3, 1, 3, '2D6+2', 3, '1', 0, 5, 0, 0, '0', 1),
+	(508, 'MONSTER_508', 'zombie_shambler', 10, 3, 10, 3, 2, 6, 3, 1, 3, '4', 1, '1', 0, 1, 0, 0, '0', 1),
+	(509, 'MONSTER_509', 'vampire_lord', 10, 50, 100, 5, 4, 4, 4, 2, 4, '2D6+4', 4, '2', 0, 5, 0, 0, '0', 1);
+INSERT INTO linkCharacterTalent (character_id, talent_id, use_weighting) VALUES
+	(506, 179, 0),
+	(507, 179, 0),
+	(508, 179, 0),
+	(509, 179, 0);
+INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, count_1, csid_2, count_2) VALUES
+	(61, 1, 0, 4, '', 506, '1D3+1', 0, ''),
+	(62, 2, 0, 4, '', 506, '1D3+1', 0, ''),
+	(63, 3, 0, 4, '', 506, '1D3+2', 0, ''),
+	(64, 4, 0, 4, '', 506, '1D3+2', 0, ''),
+	(65, 5, 0, 4, '', 506, '1D3+3', 0, ''),
+	(66, 6, 0, 4, '', 506, '1D3+3', 0, ''),
+	(67, 7, 0, 4, '', 506, '1D3+4', 0, ''),
+	(68, 8, 0, 4, '', 506, '1D3+4', 0, ''),
+	(71, 1, 1, 4, '', 507, '1', 506, '1D3+0'),
+	(72, 2, 1, 4, '', 507, '1', 506, '1D3+1'),
+	(73, 3, 1, 4, '', 507, '1', 506, '1D3+1'),
+	(74, 4, 1, 4, '', 507, '1', 506, '1D3+2'),
+	(75, 5, 1, 4, '', 507, '1', 506, '1D3+2'),
+	(76, 6, 1, 4, '', 507, '1', 506, '1D3+3'),
+	(77, 7, 1, 4, '', 507, '1', 506, '1D3+3'),
+	(78, 8, 1, 4, '', 507, '1', 506, '1D3+4'),
+	(81, 1, 0, 5, '', 508, '1D3+1', 0, ''),
+	(82, 2, 0, 5, '', 508, '1D3+1', 0, ''),
+	(83, 3, 0, 5, '', 508, '1D3+2', 0, ''),
+	(84, 4, 0, 5, '', 508, '1D3+2', 0, ''),
+	(85, 5, 0, 5, '', 508, '1D3+3', 0, ''),
+	(86, 6, 0, 5, '', 508, '1D3+3', 0, ''),
+	(87, 7, 0, 5, '', 508, '1D3+4', 0, ''),
+	(88, 8, 0, 5, '', 508, '1D3+4', 0, ''),
+	(91, 1, 1, 5, '', 509, '1', 508, '1D3+0'),
+	(92, 2, 1, 5, '', 509, '1', 508, '1D3+1'),
+	(93, 3, 1, 5, '', 509, '1', 508, '1D3+1'),
+	(94, 4, 1, 5, '', 509, '1', 508, '1D3+2'),
+	(95, 5, 1, 5, '', 509, '1', 508, '1D3+2'),
+	(96, 6, 1, 5, '', 509, '1', 508, '1D3+3'),
+	(97, 7, 1, 5, '', 509, '1', 508, '1D3+3'),
+	(98, 8, 1, 5, '', 509, '1', 508, '1D3+4');

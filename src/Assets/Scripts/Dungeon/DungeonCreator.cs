@@ -33,16 +33,10 @@ public class DungeonCreator
 			}
 		}
 
-		// a dungeon the rumour mill has offered no quest for (a blue quest's, with the quest's dice) gets one made as the
-		// mill makes them
+		// a dungeon the rumour mill has offered no quest for (a blue quest's) gets one made as the mill makes them
 		NSMutableDictionary questDictionary = Adventure.it().getQuestGenerationStatus().getQuestSetupForLocation(locationID);
 		if (questDictionary == null)
 		{
-			BlueQuestStatus blueQuestStatus = Adventure.it().getMapStatus().getBlueQuestStatus();
-			if (blueQuestStatus.getBlueQuestLocationID() == locationID)
-			{
-				RandomNumbers.Seed(blueQuestStatus.getSeed());
-			}
 			questDictionary = QuestMillSetup.createQuest(locationID);
 		}
 		return dealRoomDeck(createWhiteQuestLayout(locationID, questDictionary));
