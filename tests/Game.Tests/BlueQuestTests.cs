@@ -21,16 +21,16 @@ public class BlueQuestTests
 		// entry, may hold any of the mill's denizens)
 		GameRunner.SeedTheDice(1);
 		GameRunner.Tap("m_GoAdventuringButton");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 600, "the blue quest offer");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 600, "the blue quest offer");
 		Assert.Equal("new_blue_quest", TopState());
-		Assert.Equal("A Job at the Gate", ((EventViewTextLarge)ShownView()).m_head.text);
+		Assert.Equal("A Job at the Gate", ((EventViewStandardTextDecision)GameRunner.ShownEventView()).m_header.text);
 		Assert.Equal(60, blueQuest.getBlueQuestLocationID());
 
 		// the party takes the job and puts up 40 of its 100 gold on the reels (units, tens, hundreds): it leaves the wallet
 		int purse = Adventure.it().getParty().getWallet().getGold();
-		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewSelectGold; }, 100, "the reels");
-		EventViewSelectGold reels = (EventViewSelectGold)ShownView();
+		GameRunner.TapEventButton("m_buttonsTwo", 0);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewSelectGold; }, 100, "the reels");
+		EventViewSelectGold reels = (EventViewSelectGold)GameRunner.ShownEventView();
 		Assert.Equal(purse.ToString(), reels.m_playerGold.text);
 		for (int i = 0; i < 4; ++i)
 		{
@@ -43,11 +43,11 @@ public class BlueQuestTests
 		int reward = blueQuest.getReward();
 		Assert.True(reward >= 80, "reward " + reward);
 
-		// the party travels to the vault and enters its dungeon through the party select (the blue quest's card shows no
-		// button: setupForBlueQuest is empty; its travel action is sent as the cards' buttons send it)
+		// the party travels to the vault from the quest's card and enters its dungeon through the party select
 		GameRunner.Step(10);
 		TapMapLocation(60);
-		MetaGameActionManager.it().onAction(new MetaGameActionBasic("travel"));
+		Assert.Equal("A Job at the Gate", GameObject.Find("m_redQuestName").GetComponent<UILabel>().text);
+		GameRunner.Tap("m_redQuestButton");
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 900, "the party select at the vault");
 		Assert.Equal(60, Adventure.it().getMapStatus().getCurrentLocationID());
 		GameRunner.Tap("m_readyButton");
@@ -58,12 +58,12 @@ public class BlueQuestTests
 		// its objective room opened and its fight won: the way out leads back to the map, the outro plays, and the map
 		// finishes the blue quest by itself: the reward is paid
 		WinTheObjectiveRoom();
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && ShownView() is EventViewTextLarge; }, 600, "the outro on the map");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && GameRunner.ShownEventView() is EventViewTextLarge; }, 600, "the outro on the map");
 		int gold = Adventure.it().getParty().getWallet().getGold();
-		Assert.Equal("Out of the Depths", ((EventViewTextLarge)ShownView()).m_head.text);
+		Assert.Equal("Out of the Depths", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && TopState() == "finished_blue_quest"; }, 600, "the blue quest's end");
-		Assert.Equal("The Job Done", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && TopState() == "finished_blue_quest"; }, 600, "the blue quest's end");
+		Assert.Equal("The Job Done", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 		Assert.Equal(gold + reward, Adventure.it().getParty().getWallet().getGold());
 		GameRunner.Tap("m_button");
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 300, "the map again");
@@ -102,7 +102,7 @@ public class BlueQuestTests
 		}
 		DungeonRunner.StepPlayingAnimationEvents(delegate
 		{
-			if (ShownView() is EventViewReceiveItem)
+			if (GameRunner.ShownEventView() is EventViewReceiveItem)
 			{
 				GameRunner.Tap("m_okButton"); // the room's loot
 			}
@@ -117,11 +117,5 @@ public class BlueQuestTests
 	{
 		button.unityWidget.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		GameRunner.Step(1);
-	}
-
-	private static EventView ShownView()
-	{
-		IEventWithView withView = (EventManager.isActive() ? EventManager.it().getCurrentEvent() : null) as IEventWithView;
-		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
 	}
 }

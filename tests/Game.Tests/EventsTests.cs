@@ -28,27 +28,6 @@ public class EventsTests
 		return EventManager.isActive() ? EventManager.it().getCurrentEvent() : null;
 	}
 
-	private static EventView ShownView()
-	{
-		IEventWithView withView = CurrentEvent() as IEventWithView;
-		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
-	}
-
-	// a tap on the shown event view's button of that name and tag
-	private static void TapEventButton(string name, int tag)
-	{
-		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
-		{
-			if (button.name == name && button.tag == tag.ToString() && button.gameObject.activeInHierarchy)
-			{
-				button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-				GameRunner.Step(1);
-				return;
-			}
-		}
-		Assert.Fail("No active button " + name + " tagged " + tag);
-	}
-
 	private static string BannerText()
 	{
 		foreach (UILabel label in OverlayManager.it().getComponent(OverlayComponentType.eOverlayTutorialBanner).view.unityPanel.GetComponentsInChildren<UILabel>(true))
@@ -65,19 +44,19 @@ public class EventsTests
 	public void OpeningIntroDecisionTakesTheChosenBranch()
 	{
 		StartNewGame(false);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro's first event");
 		Assert.IsType<OpeningIntroController>(GameControl.it().getCurrentGameViewController());
-		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
+		Assert.Equal("The Road Begins", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewStandardTextDecision; }, 100, "the decision");
-		EventViewStandardTextDecision decision = (EventViewStandardTextDecision)ShownView();
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 100, "the decision");
+		EventViewStandardTextDecision decision = (EventViewStandardTextDecision)GameRunner.ShownEventView();
 		Assert.Equal(2, decision.m_numButtons);
 		Assert.Equal("A Fork in the Road", decision.m_header.text);
 
-		TapEventButton("m_buttonsTwo", 1);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the forest branch");
-		Assert.Equal("Into the Forest", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.TapEventButton("m_buttonsTwo", 1);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the forest branch");
+		Assert.Equal("Into the Forest", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 		Assert.False(Journal.it().getJournalEntryWithPageID(300).getHidden());
 
 		GameRunner.Tap("m_button");
@@ -88,15 +67,15 @@ public class EventsTests
 	public void RiverRoadPaysItsGoldAndTheFirstDungeonsWarriorDecisionNamesTheChosenWarriorAndItsOutroEndsIt()
 	{
 		StartNewGame(false);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro's first event");
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewStandardTextDecision; }, 100, "the decision");
-		TapEventButton("m_buttonsTwo", 0);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the river branch");
-		Assert.Equal("By the River", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 100, "the decision");
+		GameRunner.TapEventButton("m_buttonsTwo", 0);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the river branch");
+		Assert.Equal("By the River", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 		int gold = Adventure.it().getParty().getWallet().getGold();
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewReceiveItem; }, 100, "the purse found");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewReceiveItem; }, 100, "the purse found");
 		Assert.Equal("You have received 50 gold", GameObject.Find("m_goldAmountLabel").GetComponent<UILabel>().text);
 		GameRunner.Tap("m_okButton");
 		GameRunner.StepUntil(delegate { return CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
@@ -104,17 +83,17 @@ public class EventsTests
 		Assert.Equal(4, Adventure.it().getParty().getDungeonPartyCount());
 
 		GameRunner.Tap("m_continueButton");
-		GameRunner.StepUntil(delegate { return Dungeon.isActive() && ShownView() is EventViewTextLarge; }, 300, "the first dungeon's intro text");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the first dungeon's intro text");
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewChooseWarrior; }, 100, "the warrior decision");
-		Assert.Equal("Choose who leads", ((EventViewChooseWarrior)ShownView()).m_actionText.text);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewChooseWarrior; }, 100, "the warrior decision");
+		Assert.Equal("Choose who leads", ((EventViewChooseWarrior)GameRunner.ShownEventView()).m_actionText.text);
 
 		GameRunner.Tap("finishButton");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the leader's page");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the leader's page");
 		int selected = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).objectForKey("selected_warrior").intValue();
 		Unit leader = Adventure.it().getParty().getWarriorUnit((WQWarriorType)selected);
 		Assert.True(leader != null, "no warrior selected");
-		Assert.Equal(leader.getName() + " takes the torch and leads the way down.", ((EventViewTextLarge)ShownView()).m_body.text);
+		Assert.Equal(leader.getName() + " takes the torch and leads the way down.", ((EventViewTextLarge)GameRunner.ShownEventView()).m_body.text);
 		GameRunner.Tap("m_button");
 		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
 
@@ -131,7 +110,7 @@ public class EventsTests
 		}
 		int groupsBefore = Dungeon.it().getUnitGroupCount();
 		Dungeon.it().revealRoom(lair);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == "The Lair"; }, 100, "the lair's page");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == "The Lair"; }, 100, "the lair's page");
 		GameRunner.Tap("m_button");
 		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the lair's monsters");
 		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
@@ -149,7 +128,7 @@ public class EventsTests
 			}
 		}
 		gold = Adventure.it().getParty().getWallet().getGold();
-		DungeonRunner.StepPlayingAnimationEvents(delegate { return ShownView() is EventViewReceiveItem; }, 300, "the lair's loot");
+		DungeonRunner.StepPlayingAnimationEvents(delegate { return GameRunner.ShownEventView() is EventViewReceiveItem; }, 300, "the lair's loot");
 		GameRunner.Tap("m_okButton");
 		Assert.Equal(gold + 25, Adventure.it().getParty().getWallet().getGold());
 		DungeonRunner.StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 100);
@@ -157,20 +136,20 @@ public class EventsTests
 		GameRunner.Tap("m_victoriousContinueButton");
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
 		GameRunner.Tap("m_continueButton");
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && ShownView() is EventViewTextLarge; }, 600, "the outro on the map");
-		Assert.Equal("Back in the Light", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && GameRunner.ShownEventView() is EventViewTextLarge; }, 600, "the outro on the map");
+		Assert.Equal("Back in the Light", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 	}
 
 	[Fact]
 	public void JournalPageUnlockedByAnEventIsNotifiedAndComesBackWithTheSave()
 	{
 		StartNewGame(false);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 300, "the opening intro's first event");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro's first event");
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewStandardTextDecision; }, 100, "the decision");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 100, "the decision");
 		Assert.True(Journal.it().getJournalEntryWithPageID(300).getHidden());
-		TapEventButton("m_buttonsTwo", 1);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the forest branch");
+		GameRunner.TapEventButton("m_buttonsTwo", 1);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the forest branch");
 		JournalEntry page = Journal.it().getJournalEntryWithPageID(300);
 		Assert.False(page.getHidden());
 		Assert.False(page.getRead());
@@ -251,7 +230,7 @@ public class EventsTests
 		StepUntilPage("A Hare on the Road");
 		Unit picked = party.getWarriorUnit((WQWarriorType)GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).objectForKey("selected_warrior").intValue());
 		Assert.Contains((int)picked.getWarriorTypeID(), party.getFullPartyArray().ToArray());
-		Assert.Equal(picked.getName() + " spots a hare in the ditch and has it in the pot by nightfall.", ((EventViewTextLarge)ShownView()).m_body.text);
+		Assert.Equal(picked.getName() + " spots a hare in the ditch and has it in the pot by nightfall.", ((EventViewTextLarge)GameRunner.ShownEventView()).m_body.text);
 		GameRunner.Tap("m_button");
 		GameRunner.StepUntil(delegate { return Adventure.it().getMapStatus().getCurrentLocationID() == 40 && CurrentEvent() == null; }, 900, "the party at the settlement");
 	}
@@ -266,7 +245,7 @@ public class EventsTests
 			{
 				GameRunner.SeedTheDice(56);
 			}
-			EventViewTextLarge page = ShownView() as EventViewTextLarge;
+			EventViewTextLarge page = GameRunner.ShownEventView() as EventViewTextLarge;
 			if (page != null && page.m_head.text != title)
 			{
 				GameRunner.Tap("m_button");
@@ -299,8 +278,8 @@ public class EventsTests
 		Assert.Equal("Bolthor Gunnvarr", Adventure.it().getParty().getWarriorUnit(WQWarriorType.eWQWarriorFirst).getName());
 		Assert.Equal("Tap your warrior to select him.", BannerText());
 
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge; }, 100, "the dungeon's intro text");
-		Assert.Equal("Under the Hill", ((EventViewTextLarge)ShownView()).m_head.text);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the dungeon's intro text");
+		Assert.Equal("Under the Hill", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 		GameRunner.Tap("m_button");
 
 		// the first banner goes when the warrior is selected (a tap on him in the dungeon), and its chained banner follows
@@ -311,8 +290,8 @@ public class EventsTests
 
 		// the dungeon's way out, as the end of the tutorial's fight requests it
 		EventManager.it().requestEventChain(84);
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && GameRunner.ShownEventView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
 		Assert.False(Dungeon.isActive());
-		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
+		Assert.Equal("The Road Begins", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 	}
 }

@@ -157,4 +157,26 @@ public static class GameRunner
 		Boot();
 		StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
 	}
+
+	// the event view the current event shows, while it is up
+	public static EventView ShownEventView()
+	{
+		IEventWithView withView = (EventManager.isActive() ? EventManager.it().getCurrentEvent() : null) as IEventWithView;
+		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
+	}
+
+	// a tap on the shown event view's button of that name and tag
+	public static void TapEventButton(string name, int tag)
+	{
+		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+		{
+			if (button.name == name && button.tag == tag.ToString() && button.gameObject.activeInHierarchy)
+			{
+				button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Step(1);
+				return;
+			}
+		}
+		Assert.Fail("No active button " + name + " tagged " + tag);
+	}
 }

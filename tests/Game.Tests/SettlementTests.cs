@@ -19,10 +19,17 @@ public class SettlementTests
 		// the places for all (market, guild) and those of the selected warrior (alehouse, training grounds, teleporter)
 		Assert.Equal(new string[] { "Market", "Adventurers' guild", "Alehouse", "Training grounds", "Teleporter" }, PlaceButtons());
 
+		// leaving, the party walks on from the blue quest offered at the gate: declined, nothing put up (the stake an
+		// earlier quest left is not taken for an answer)
+		Party party = Adventure.it().getParty();
+		party.getWallet().setGold(100);
+		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).setObjectforKey(40, "player_select_gold");
 		GameRunner.Tap("m_GoAdventuringButton");
 		StepUntilTheMapAnsweringTheBlueQuestOffer("the map again");
 		Assert.False(SettlementScreen.it().isInSettlement());
 		Assert.Equal(37, Adventure.it().getMapStatus().getCurrentLocationID());
+		Assert.Equal(BlueQuestState.eBlueQuestOutOfTime, Adventure.it().getMapStatus().getBlueQuestStatus().getBlueQuestState());
+		Assert.Equal(100, party.getGold());
 	}
 
 	[Fact]
@@ -285,9 +292,9 @@ public class SettlementTests
 	{
 		GameRunner.StepUntil(delegate
 		{
-			if (TopState() == "new_blue_quest" && EventManager.it().getCurrentEvent() != null && GameObject.Find("m_button") != null)
+			if (TopState() == "new_blue_quest" && GameRunner.ShownEventView() is EventViewStandardTextDecision && !((IEventWithView)EventManager.it().getCurrentEvent()).isActionCommitted())
 			{
-				GameObject.Find("m_button").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				GameRunner.TapEventButton("m_buttonsTwo", 1);
 			}
 			return TopState() == "user_active";
 		}, 600, what);

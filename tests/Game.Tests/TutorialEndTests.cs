@@ -18,7 +18,7 @@ public class TutorialEndTests
 		GameRunner.Tap("playButton");
 		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCreateParty); }, 100, "the create party screen");
 		GameRunner.Tap("m_startButton");
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && ShownView() is EventViewTextLarge; }, 400, "the tutorial dungeon's intro text");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && GameRunner.ShownEventView() is EventViewTextLarge; }, 400, "the tutorial dungeon's intro text");
 		Assert.True(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("is_tutorial_dungeon").boolValue());
 		GameRunner.Tap("m_button");
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
@@ -60,7 +60,7 @@ public class TutorialEndTests
 		Dungeon.it().tapWorldPos(stone.getPosition());
 		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the warrior turning");
 		Dungeon.it().tapWorldPos(stone.getPosition());
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == "A Loose Stone"; }, 200, "the stone's page");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == "A Loose Stone"; }, 200, "the stone's page");
 		Assert.Equal(stone, ((StandST)warrior.getStand()).getTile());
 		Assert.Equal((int)warrior.getWarriorTypeID(), GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).objectForKey("selected_warrior").intValue());
 		Assert.Equal(0, stone.getEventID());
@@ -85,9 +85,9 @@ public class TutorialEndTests
 		Assert.Equal(505, Dungeon.it().getUnitGroup(groupsBefore).getCSID());
 		BeatTheMonsters(warrior, groupsBefore);
 
-		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && ShownView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
+		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && GameRunner.ShownEventView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
 		Assert.False(Dungeon.isActive());
-		Assert.Equal("The Road Begins", ((EventViewTextLarge)ShownView()).m_head.text);
+		Assert.Equal("The Road Begins", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 	}
 
 	// the tutorial room whose discovery events include that event
@@ -111,7 +111,7 @@ public class TutorialEndTests
 	private static void RevealAndReadPage(DungeonRoom room, string title)
 	{
 		Dungeon.it().revealRoom(room);
-		GameRunner.StepUntil(delegate { return ShownView() is EventViewTextLarge && ((EventViewTextLarge)ShownView()).m_head.text == title; }, 100, "the page " + title);
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == title; }, 100, "the page " + title);
 		GameRunner.Tap("m_button");
 	}
 
@@ -144,11 +144,5 @@ public class TutorialEndTests
 	private static IEvent CurrentEvent()
 	{
 		return EventManager.isActive() ? EventManager.it().getCurrentEvent() : null;
-	}
-
-	private static EventView ShownView()
-	{
-		IEventWithView withView = CurrentEvent() as IEventWithView;
-		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
 	}
 }

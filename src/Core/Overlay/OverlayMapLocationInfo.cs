@@ -423,6 +423,17 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 	}
 	void setupForBlueQuest()
 	{
+		// the job taken at the gate, on the quest card
+		m_redQuestName.text = DravoNia.GetLocalisedString("BLUE_QUEST_OFFER_TITLE");
+		m_redQuestRecommendedLevel.text = string.Empty;
+		m_redQuestDenizens.text = string.Empty;
+
+		m_redQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_redQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+
+		m_outerIcon.setImageDefault();
+
+		m_placard.addSubview(m_redQuestCard);
 	}
 	void setupForWhiteQuestItem()
 	{

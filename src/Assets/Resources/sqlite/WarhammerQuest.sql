@@ -1378,11 +1378,13 @@ INSERT INTO Talents (id, base_talent_name, display_name, description, p1, p2, p3
 UPDATE Talents SET p1='poisoned', p2='1', p3='2' WHERE id=32;
 
 -- [bluequest] rows
--- 233 offers the blue quest when the party leaves a settlement (MetaGameStateNewBlueQuest) and leads to 234, the gold
--- the party puts up (gen_select_gold_amount: caption, 3 reels, no next event); 236 and 237 tell how it ended
--- (MetaGameStateFinishedBlueQuest: failed, or won with <blue_quest_reward> gold)
+-- 233 offers the blue quest when the party leaves a settlement (MetaGameStateNewBlueQuest): taking it leads to 234,
+-- the gold the party puts up (gen_select_gold_amount: caption, 3 reels, no next event); walking on puts up nothing, and
+-- the offer is declined. 236 and 237 tell how it ended (MetaGameStateFinishedBlueQuest: failed, or won with
+-- <blue_quest_reward> gold)
+INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6, p7) VALUES
+	(233, 'gen_text_decision', 'BLUE_QUEST_OFFER_TITLE', 'BLUE_QUEST_OFFER_TEXT', 'BLUE_QUEST_TAKE', '234', '', 'BLUE_QUEST_WALK_ON', '0');
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
-	(233, 'gen_text_large', 'BLUE_QUEST_OFFER_TITLE', 'BLUE_QUEST_OFFER_TEXT', 'LOC_CONTINUE', '234'),
 	(234, 'gen_select_gold_amount', 'BLUE_QUEST_STAKE', '3', '0', ''),
 	(236, 'gen_text_large', 'BLUE_QUEST_FAILED_TITLE', 'BLUE_QUEST_FAILED_TEXT', 'LOC_CONTINUE', '0'),
 	(237, 'gen_text_large', 'BLUE_QUEST_SUCCESS_TITLE', 'BLUE_QUEST_SUCCESS_TEXT', 'LOC_CONTINUE', '0');

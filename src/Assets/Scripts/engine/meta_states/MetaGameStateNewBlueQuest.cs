@@ -53,6 +53,7 @@ public class MetaGameStateNewBlueQuest : IMetaGameState
 
 		BlueQuestStatus blueQuestStatus = Adventure.it().getMapStatus().getBlueQuestStatus();
 		blueQuestStatus.generateNewBlueQuest();
+		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_eventGlobals).removeObjectForKey("player_select_gold");
 		EventManager.it().requestEventChain(233);
 	}
 
