@@ -86,20 +86,7 @@ public class BlueQuestTests
 		int groupsBefore = Dungeon.it().getUnitGroupCount();
 		Dungeon.it().revealRoom(objective);
 		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && EventManager.it().getCurrentEvent() == null && !EventManager.it().hasEventsInQueue() && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the objective room's monsters");
-		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		for (int g = groupsBefore; g < Dungeon.it().getUnitGroupCount(); ++g)
-		{
-			for (int i = 0; i < Dungeon.it().getUnitGroup(g).getUnitCount(); ++i)
-			{
-				Unit monster = Dungeon.it().getUnitGroup(g).getUnit(i);
-				((StandST)monster.getStand()).removeFromBoard();
-				((StandST)monster.getStand()).placeOnBoard(warrior.getRandomAdjacentEmptyTile());
-				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
-				{
-					DungeonRunner.AttackOnce(warrior, monster);
-				}
-			}
-		}
+		DungeonRunner.BeatTheMonsters(Dungeon.it().getPlayerUnitGroup().getUnit(0), groupsBefore);
 		DungeonRunner.StepPlayingAnimationEvents(delegate
 		{
 			if (GameRunner.ShownEventView() is EventViewReceiveItem)

@@ -93,6 +93,32 @@ public static class DungeonRunner
 		Assert.True(condition(), "Not reached within " + maxFrames + " frames: " + what + " (the dungeon in " + (Dungeon.it().getState() != null ? Dungeon.it().getState().getNameDungeonState() : "no state") + ")");
 	}
 
+	// each monster of the groups from that one on brought beside the warrior and attacked until it falls
+	public static void BeatTheMonsters(Unit warrior, int firstGroup)
+	{
+		for (int g = firstGroup; g < Dungeon.it().getUnitGroupCount(); ++g)
+		{
+			UnitGroup monsters = Dungeon.it().getUnitGroup(g);
+			for (int i = 0; i < monsters.getUnitCount(); ++i)
+			{
+				Unit monster = monsters.getUnit(i);
+				if (!monster.isPlaced() || monster.getPlayerType() != ePlayerType.ePlayerAI)
+				{
+					continue;
+				}
+				DungeonTile beside = warrior.getRandomAdjacentEmptyTile();
+				Assert.True(beside != null, "no empty tile beside " + warrior.getName());
+				((StandST)monster.getStand()).removeFromBoard();
+				((StandST)monster.getStand()).placeOnBoard(beside);
+				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
+				{
+					AttackOnce(warrior, monster);
+				}
+				Assert.False(monster.isPlaced(), "twenty attacks and the monster still stands");
+			}
+		}
+	}
+
 	public static void StepUntilState(string stateName, int maxFrames)
 	{
 		StepPlayingAnimationEvents(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,

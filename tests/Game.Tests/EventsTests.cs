@@ -113,20 +113,7 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == "The Lair"; }, 100, "the lair's page");
 		GameRunner.Tap("m_button");
 		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the lair's monsters");
-		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		for (int g = groupsBefore; g < Dungeon.it().getUnitGroupCount(); ++g)
-		{
-			for (int i = 0; i < Dungeon.it().getUnitGroup(g).getUnitCount(); ++i)
-			{
-				Unit monster = Dungeon.it().getUnitGroup(g).getUnit(i);
-				((StandST)monster.getStand()).removeFromBoard();
-				((StandST)monster.getStand()).placeOnBoard(warrior.getRandomAdjacentEmptyTile());
-				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
-				{
-					DungeonRunner.AttackOnce(warrior, monster);
-				}
-			}
-		}
+		DungeonRunner.BeatTheMonsters(Dungeon.it().getPlayerUnitGroup().getUnit(0), groupsBefore);
 		gold = Adventure.it().getParty().getWallet().getGold();
 		DungeonRunner.StepPlayingAnimationEvents(delegate { return GameRunner.ShownEventView() is EventViewReceiveItem; }, 300, "the lair's loot");
 		GameRunner.Tap("m_okButton");

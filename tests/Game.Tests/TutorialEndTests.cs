@@ -46,7 +46,7 @@ public class TutorialEndTests
 		Assert.True(wizardInDungeon.isPlaced());
 		Assert.Contains(WQWarriorType.eWQWarriorGreyWizard, new WQWarriorType[] { party.getCurrentDungeonParty(0), party.getCurrentDungeonParty(1), party.getCurrentDungeonParty(2), party.getCurrentDungeonParty(3) });
 		Assert.Null(goblinRoom.getFirstUnitForPlayerType(ePlayerType.ePlayerNeutral));
-		BeatTheMonsters(warrior, groupsBefore);
+		DungeonRunner.BeatTheMonsters(warrior, groupsBefore);
 
 		// a loose stone in that room (its blueprint's tile event): the warrior, beside it, steps onto it
 		DungeonTile stone = goblinRoom.getLocalTile(1, 1);
@@ -83,7 +83,7 @@ public class TutorialEndTests
 
 		// the monsters the quest names for the room (its MonsterTable row 189: sheet 505)
 		Assert.Equal(505, Dungeon.it().getUnitGroup(groupsBefore).getCSID());
-		BeatTheMonsters(warrior, groupsBefore);
+		DungeonRunner.BeatTheMonsters(warrior, groupsBefore);
 
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningIntroController && GameRunner.ShownEventView() is EventViewTextLarge; }, 600, "the opening intro and its first event");
 		Assert.False(Dungeon.isActive());
@@ -113,32 +113,6 @@ public class TutorialEndTests
 		Dungeon.it().revealRoom(room);
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == title; }, 100, "the page " + title);
 		GameRunner.Tap("m_button");
-	}
-
-	// each monster of the groups from that one on brought beside the warrior and attacked until it falls
-	private static void BeatTheMonsters(Unit warrior, int firstGroup)
-	{
-		for (int g = firstGroup; g < Dungeon.it().getUnitGroupCount(); ++g)
-		{
-			UnitGroup monsters = Dungeon.it().getUnitGroup(g);
-			for (int i = 0; i < monsters.getUnitCount(); ++i)
-			{
-				Unit monster = monsters.getUnit(i);
-				if (!monster.isPlaced() || monster.getPlayerType() != ePlayerType.ePlayerAI)
-				{
-					continue;
-				}
-				DungeonTile beside = warrior.getRandomAdjacentEmptyTile();
-				Assert.True(beside != null, "no empty tile beside " + warrior.getName());
-				((StandST)monster.getStand()).removeFromBoard();
-				((StandST)monster.getStand()).placeOnBoard(beside);
-				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
-				{
-					AttackOnce(warrior, monster);
-				}
-				Assert.False(monster.isPlaced(), "twenty attacks and the monster still stands");
-			}
-		}
 	}
 
 	private static IEvent CurrentEvent()
