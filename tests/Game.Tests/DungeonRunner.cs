@@ -147,11 +147,7 @@ public static class DungeonRunner
 	// the quest's opening page (its event_intro) read and continued past, as the dungeon waits for it
 	public static void TapThroughTheIntro()
 	{
-		GameRunner.StepUntil(delegate
-		{
-			IEventWithView shown = EventManager.it().getCurrentEvent() as IEventWithView;
-			return shown != null && shown.m_view is EventViewTextLarge && shown.m_view.unityWidget.gameObject.activeInHierarchy;
-		}, 300, "the quest's intro page");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the quest's intro page");
 		GameRunner.Tap("m_button");
 	}
 }

@@ -23,11 +23,6 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return GameObject.Find("playButton") != null && GameObject.Find("m_menuView").GetComponent<UIWidget>().alpha >= 1.0f; }, 300, "the opening menu");
 	}
 
-	private static IEvent CurrentEvent()
-	{
-		return EventManager.isActive() ? EventManager.it().getCurrentEvent() : null;
-	}
-
 	private static string BannerText()
 	{
 		foreach (UILabel label in OverlayManager.it().getComponent(OverlayComponentType.eOverlayTutorialBanner).view.unityPanel.GetComponentsInChildren<UILabel>(true))
@@ -60,7 +55,7 @@ public class EventsTests
 		Assert.False(Journal.it().getJournalEntryWithPageID(300).getHidden());
 
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null; }, 100, "the end of the chain");
+		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && GameRunner.CurrentEvent() == null; }, 100, "the end of the chain");
 	}
 
 	[Fact]
@@ -78,7 +73,7 @@ public class EventsTests
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewReceiveItem; }, 100, "the purse found");
 		Assert.Equal("You have received 50 gold", GameObject.Find("m_goldAmountLabel").GetComponent<UILabel>().text);
 		GameRunner.Tap("m_okButton");
-		GameRunner.StepUntil(delegate { return CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
+		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
 		Assert.Equal(gold + 50, Adventure.it().getParty().getWallet().getGold());
 		Assert.Equal(4, Adventure.it().getParty().getDungeonPartyCount());
 
@@ -112,7 +107,7 @@ public class EventsTests
 		Dungeon.it().revealRoom(lair);
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == "The Lair"; }, 100, "the lair's page");
 		GameRunner.Tap("m_button");
-		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the lair's monsters");
+		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && !EventManager.it().hasEventsInQueue() && GameRunner.CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the lair's monsters");
 		DungeonRunner.BeatTheMonsters(Dungeon.it().getPlayerUnitGroup().getUnit(0), groupsBefore);
 		gold = Adventure.it().getParty().getWallet().getGold();
 		DungeonRunner.StepPlayingAnimationEvents(delegate { return GameRunner.ShownEventView() is EventViewReceiveItem; }, 300, "the lair's loot");
@@ -141,7 +136,7 @@ public class EventsTests
 		Assert.False(page.getHidden());
 		Assert.False(page.getRead());
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
+		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
 		GameRunner.Tap("m_continueButton");
 		GameRunner.StepUntil(delegate { return Dungeon.isActive() && OverlayManager.it().getComponent(OverlayComponentType.eOverlayJournal) != null; }, 300, "the first dungeon");
 
@@ -219,7 +214,7 @@ public class EventsTests
 		Assert.Contains((int)picked.getWarriorTypeID(), party.getFullPartyArray().ToArray());
 		Assert.Equal(picked.getName() + " spots a hare in the ditch and has it in the pot by nightfall.", ((EventViewTextLarge)GameRunner.ShownEventView()).m_body.text);
 		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return Adventure.it().getMapStatus().getCurrentLocationID() == 40 && CurrentEvent() == null; }, 900, "the party at the settlement");
+		GameRunner.StepUntil(delegate { return Adventure.it().getMapStatus().getCurrentLocationID() == 40 && GameRunner.CurrentEvent() == null; }, 900, "the party at the settlement");
 	}
 
 	// steps the road on, continuing past other pages, until the page with that title shows; while the party walks,

@@ -158,10 +158,16 @@ public static class GameRunner
 		StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
 	}
 
+	// the event the game is running, if any
+	public static IEvent CurrentEvent()
+	{
+		return EventManager.isActive() ? EventManager.it().getCurrentEvent() : null;
+	}
+
 	// the event view the current event shows, while it is up
 	public static EventView ShownEventView()
 	{
-		IEventWithView withView = (EventManager.isActive() ? EventManager.it().getCurrentEvent() : null) as IEventWithView;
+		IEventWithView withView = CurrentEvent() as IEventWithView;
 		return withView == null || !withView.m_view.unityWidget.gameObject.activeInHierarchy ? null : withView.m_view;
 	}
 

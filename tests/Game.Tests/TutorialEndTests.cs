@@ -27,7 +27,7 @@ public class TutorialEndTests
 
 		// the corridor: its text, then, with no fight there, its completion events
 		RevealAndReadPage(RoomWithDiscoverEvent(283), "A Narrow Way");
-		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("party_size").GetObject() != null; }, 100, "the corridor done");
+		GameRunner.StepUntil(delegate { return !EventManager.it().hasEventsInQueue() && GameRunner.CurrentEvent() == null && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("party_size").GetObject() != null; }, 100, "the corridor done");
 		Assert.Equal(1, GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("party_size").intValue());
 
 		// the goblins' room: its goblins come, the fight begins, and the wizard standing there (not the player's, not
@@ -36,7 +36,7 @@ public class TutorialEndTests
 		int groupsBefore = Dungeon.it().getUnitGroupCount();
 		Dungeon.it().revealRoom(goblinRoom);
 		Assert.Equal(ePlayerType.ePlayerNeutral, Dungeon.it().getUnitGroup(groupsBefore).getUnit(0).getPlayerType());
-		StepPlayingAnimationEvents(delegate { return !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the goblins' room's events");
+		StepPlayingAnimationEvents(delegate { return !EventManager.it().hasEventsInQueue() && GameRunner.CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the goblins' room's events");
 		Assert.True(CombatManager.it().getInCombat());
 		Unit wizard = party.getWarriorUnit(WQWarriorType.eWQWarriorGreyWizard);
 		Assert.True(wizard != null, "the wizard did not join");
@@ -79,7 +79,7 @@ public class TutorialEndTests
 		Assert.True(bossRoom != null, "no boss room");
 		groupsBefore = Dungeon.it().getUnitGroupCount();
 		RevealAndReadPage(bossRoom, "The Chieftain");
-		StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && CombatManager.it().getInCombat() && !EventManager.it().hasEventsInQueue() && CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the boss fight");
+		StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && CombatManager.it().getInCombat() && !EventManager.it().hasEventsInQueue() && GameRunner.CurrentEvent() == null && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the boss fight");
 
 		// the monsters the quest names for the room (its MonsterTable row 189: sheet 505)
 		Assert.Equal(505, Dungeon.it().getUnitGroup(groupsBefore).getCSID());
@@ -113,10 +113,5 @@ public class TutorialEndTests
 		Dungeon.it().revealRoom(room);
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge && ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text == title; }, 100, "the page " + title);
 		GameRunner.Tap("m_button");
-	}
-
-	private static IEvent CurrentEvent()
-	{
-		return EventManager.isActive() ? EventManager.it().getCurrentEvent() : null;
 	}
 }
