@@ -34,21 +34,28 @@ public class DungeonEntryTests
 		Assert.Equal(0, party.getDungeonPartyCount());
 		Assert.False(GameObject.Find("m_readyButton").GetComponent<UIButton>().isEnabled);
 
-		// tapped again, a warrior takes the first free place
-		tapWarriorCard(WQWarriorType.eWQWarriorNorseMarauder);
-		tapWarriorCard(WQWarriorType.eWQWarriorDwarfIronbreaker);
+		// every warrior of the party has a card; a tapped warrior takes the first free place (the 5th and the 11th here)
+		Assert.Equal(11, party.getPartyCount());
+		int cards = 0;
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		{
+			cards += label.name == "m_warriorName" ? 1 : 0;
+		}
+		Assert.Equal(11, cards);
+		tapWarriorCard(WQWarriorType.eWQWarriorDwarfTrollslayer);
+		tapWarriorCard(WQWarriorType.eWQWarriorWitchHunter);
 		Assert.Equal(2, party.getDungeonPartyCount());
 		Assert.True(GameObject.Find("m_readyButton").GetComponent<UIButton>().isEnabled);
-		Assert.Equal(WQWarriorType.eWQWarriorNorseMarauder, party.getCurrentDungeonParty(0));
-		Assert.Equal(WQWarriorType.eWQWarriorDwarfIronbreaker, party.getCurrentDungeonParty(1));
+		Assert.Equal(WQWarriorType.eWQWarriorDwarfTrollslayer, party.getCurrentDungeonParty(0));
+		Assert.Equal(WQWarriorType.eWQWarriorWitchHunter, party.getCurrentDungeonParty(1));
 
 		GameRunner.Tap("m_readyButton");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is DungeonController && Dungeon.isActive(); }, 300, "the dungeon");
 
 		UnitGroup players = Dungeon.it().getPlayerUnitGroup();
 		Assert.Equal(2, players.getUnitCount());
-		Assert.Equal(party.getWarriorUnit(WQWarriorType.eWQWarriorNorseMarauder).getName(), players.getUnit(0).getName());
-		Assert.Equal(party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker).getName(), players.getUnit(1).getName());
+		Assert.Equal(party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfTrollslayer).getName(), players.getUnit(0).getName());
+		Assert.Equal(party.getWarriorUnit(WQWarriorType.eWQWarriorWitchHunter).getName(), players.getUnit(1).getName());
 		// quest 3 at this location: QuestQ01's six rooms at least
 		Assert.True(Dungeon.it().getRoomCount() >= 6);
 

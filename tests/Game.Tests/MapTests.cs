@@ -16,6 +16,8 @@ public class MapTests
 		TapMapLocation(37);
 		Assert.Equal(37, mapStatus.getTargetLocationID());
 		Assert.Equal(2, mapStatus.getWeeksToTravel());
+		// the settlement's card alone, with its one Travel button
+		Assert.Null(GameObject.Find("m_redQuestButton"));
 
 		GameRunner.Tap("settlementTravelButton");
 		GameRunner.StepUntil(delegate { return mapStatus.getCurrentLocationID() == 37; }, 600, "the party at the village");
