@@ -48,6 +48,7 @@ public class UILongPressGestureRecognizer : UIGestureRecognizer {
                     actionFired = true;
                     isPressed = false;  // Need to wait for another press
                     timePressing = 0.0f;
+                    state = UIGestureRecognizerState.Began;
 
                     targetAction(this);
                 }
