@@ -67,11 +67,14 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayResurrection);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayUIAlertView);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenu);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlaySettings);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayIAP);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMainMenuButton);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayMessageBox);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayJournal);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterSheet);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayItemCard);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayTalent);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCharacterView);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayChangeName);
 		OverlayManager.it().cleanupOverlays();
