@@ -45,13 +45,7 @@ public class BlueQuestTests
 
 		// the party travels to the vault from the quest's card and enters its dungeon through the party select
 		GameRunner.Step(10);
-		TapMapLocation(60);
-		Assert.Equal("A Job at the Gate", GameObject.Find("m_redQuestName").GetComponent<UILabel>().text);
-		GameRunner.Tap("m_redQuestButton");
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 900, "the party select at the vault");
-		Assert.Equal(60, Adventure.it().getMapStatus().getCurrentLocationID());
-		GameRunner.Tap("m_readyButton");
-		GameRunner.StepUntil(delegate { return Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the vault's dungeon");
+		TravelFromTheQuestCardAndEnter(60, "A Job at the Gate");
 		GameRunner.SeedTheDice(1);
 		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
 

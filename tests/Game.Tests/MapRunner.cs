@@ -1,6 +1,8 @@
 using UnityEngine;
+using Xunit;
 
-// The world map as the tests drive it: its top state, a tap on a location, a new party arrived at the village.
+// The world map as the tests drive it: its top state, a tap on a location, a quest's dungeon entered from its card, a new
+// party arrived at the village.
 public static class MapRunner
 {
 	// the name of the map state on top of MapScreen's stack
@@ -25,6 +27,19 @@ public static class MapRunner
 		GameRunner.Tap("MapFocus");
 		UICamera.currentTouch = null;
 		GameRunner.Step(5);
+	}
+
+	// A tap on the location and on its quest card's button (the card naming the quest): the party travels there and
+	// enters the quest's dungeon through the party select, with the warriors it has ready.
+	public static void TravelFromTheQuestCardAndEnter(int locationID, string questName)
+	{
+		TapMapLocation(locationID);
+		Assert.Equal(questName, GameObject.Find("m_redQuestName").GetComponent<UILabel>().text);
+		GameRunner.Tap("m_redQuestButton");
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 900, "the party select at " + locationID);
+		Assert.Equal(locationID, Adventure.it().getMapStatus().getCurrentLocationID());
+		GameRunner.Tap("m_readyButton");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && Dungeon.it().getState() != null; }, 300, "the dungeon at " + locationID);
 	}
 
 	// A new game as the opening screen makes it, the map as the code opens it, then the party travels to the

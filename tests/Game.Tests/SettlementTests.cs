@@ -13,7 +13,8 @@ public class SettlementTests
 	public void ArrivingShowsTheSquareAndGoingAdventuringLeavesToTheMap()
 	{
 		BootToSettlement("Settlement Party");
-		Assert.Equal("home", TopSettlementState());
+		// the square, once the quest the village gives on arrival has been shown
+		GameRunner.StepUntil(delegate { return TopSettlementState() == "home"; }, 300, "the square");
 		Assert.Equal("Millbrook", GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_settlementName").GetComponent<global::UILabel>().text);
 		Assert.Equal(37, Adventure.it().getMapStatus().getLastSettlementVisited());
 		// the places for all (market, guild) and those of the selected warrior (alehouse, training grounds, teleporter)

@@ -1528,3 +1528,19 @@ INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, 
 	(96, 6, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(97, 7, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(98, 8, 1, 5, '', 509, '1', 508, '1D3+4');
+
+-- [quests-given] rows
+-- a settlement gives the story quest it hosts as the party arrives (SettlementStateGiveQuest): the quest's
+-- give_quest_event_id, a quest update (gen_quest_update: p1 the quest, p2 its new WQQuestStatus, 2 discovered), after
+-- which the map shows the quest's place. Quest 3 (Grey Hill, 85) is given at Millbrook (37), quest 1 at Ashford (40),
+-- for the cellar (45) a week's walk from Ashford.
+INSERT INTO Events (id, event_type, p1, p2) VALUES
+	(5000, 'gen_quest_update', '3', '2'),
+	(5001, 'gen_quest_update', '1', '2');
+INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_texture, reveal_size_x) VALUES
+	(45, 5, 1, 'MAP_LOCATION_45', 10.0, -6.0, 'reveal_round', 128);
+INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
+	(40, 45, 1, ''),
+	(45, 40, 1, '');
+UPDATE Quests SET give_quest_event_id = 5000 WHERE id = 3;
+UPDATE Quests SET give_quest_event_id = 5001, map_location_id = 45, associated_settlement_id = 40 WHERE id = 1;
