@@ -224,7 +224,6 @@ public class OpeningTests
 		StartANewGameFromTheMenu();
 		Adventure.it().getParty().createNewWarriorSet();
 		Adventure.it().getMapStatus().setCurrentLocation(37);
-		Adventure.it().SetIsNewSave(false);
 		SaveGameManager.it().saveGame();
 
 		Restart(folder);

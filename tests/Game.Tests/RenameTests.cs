@@ -23,7 +23,8 @@ public class RenameTests
 		Assert.Equal("Harl Ashgrove", GameObject.Find("m_warriorName").GetComponent<global::UILabel>().text);
 		Assert.True(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCharacterView));
 
-		Adventure.it().SetIsNewSave(false);
+		// saved with the party moved on from where a new one starts, as after its first dungeon
+		Adventure.it().getMapStatus().setCurrentLocation(37);
 		SaveGameManager.it().saveGame();
 		GameRunner.Restart();
 		GameRunner.Tap("playButton");

@@ -24,7 +24,6 @@ public class SavesTests
 		party.getWallet().addGold(125);
 		Adventure.it().getMapStatus().setCurrentLocation(37);
 		Adventure.it().getBlackboard().setObjectforKey(NSNumber.numberWithInt(7), "saves_test_marker");
-		Adventure.it().SetIsNewSave(false);
 		SaveGameManager.it().saveGame();
 		string dwarfName = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker).getName();
 		int wounds = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker).getWounds();

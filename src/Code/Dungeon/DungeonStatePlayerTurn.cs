@@ -43,6 +43,16 @@ public class DungeonStatePlayerTurn : DungeonState
 		return true;
 	}
 
+	// the game is saved as each of the player's turns begins (a loaded dungeon starts where its save was made)
+	public override void onPush()
+	{
+		base.onPush();
+		if (!Dungeon.it().isLoading())
+		{
+			SaveGameManager.it().saveGame();
+		}
+	}
+
 	public override void onPop()
 	{
 		deselectUnit(eSelectionType.eFriend, false);
