@@ -198,7 +198,8 @@ public class OverlayManager : RGSingleton
 				
 				case eOverlayRequired.eOverlayRequiredDeferred:
 				{
-					this.queueOverlayLoadImmediate((eOverlayComponentType)a);
+					if (this.m_components[a] == null)
+						this.queueOverlayLoadImmediate((eOverlayComponentType)a);
 				}
 				break;
 			}
