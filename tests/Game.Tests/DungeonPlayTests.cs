@@ -577,7 +577,8 @@ public class DungeonPlayTests
 		GameRunner.StepUntil(delegate { return !CombatManager.it().getInCombat(); }, 60, "the end of the fight");
 		Assert.Equal(1, CombatManager.it().getKillCountForUnit(warrior));
 
-		// the way out
+		// the objective room's completion: its fight marked complete, then the way out
+		EventManager.it().requestEventChain(85);
 		EventManager.it().requestEventChain(84);
 		StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 60);
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, 120, "the victory screen");

@@ -1,4 +1,4 @@
-// the end of the dungeon: victory or defeat is shown; continuing after a victory hands out the XP of the dungeon's fights, then the party returns to the map
+// the end of the dungeon: victory (the objective room won) or defeat is shown; continuing after a victory hands out the XP of the dungeon's fights, then the party returns to the map
 public class DungeonStateDungeonFinished : DungeonState
 {
 	private static DungeonStateRegistrar s_registrar = new DungeonStateRegistrar(DungeonStateDungeonFinished.getNameStatic(), new DungeonStateCreationFunction(DungeonStateDungeonFinished.create), null, null);
@@ -53,9 +53,11 @@ public class DungeonStateDungeonFinished : DungeonState
 	{
 		base.onPush();
 
+		// won when the objective room's completion events marked its fight complete (event 85) and a warrior still
+		// stands; an escape is a loss
 		UnitGroup playerGroup = Dungeon.it().getPlayerUnitGroup();
 		m_victorious = false;
-		if (playerGroup != null)
+		if (playerGroup != null && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("combat_complete").boolValue())
 		{
 			for (int i = 0, imax = playerGroup.getUnitCount(); i < imax; ++i)
 			{

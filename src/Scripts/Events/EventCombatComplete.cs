@@ -75,6 +75,7 @@ public class EventCombatComplete : IEvent
 
     public override void onEventBegin()
     {
+        GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).setObjectforKey(true, "combat_complete");
         requestFinishEvent();
     }
 }
