@@ -25,6 +25,8 @@ public class DungeonSavesTests
 		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
 		GameRunner.Tap("m_continueButton");
 		GameRunner.StepUntil(delegate { return Dungeon.isActive() && GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the first dungeon's intro text");
+		// the layout's dice came from the clock; the play's repeat from here
+		GameRunner.SeedTheDice(1);
 		GameRunner.Tap("m_button");
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewChooseWarrior; }, 100, "the warrior decision");
 		GameRunner.Tap("finishButton");
@@ -32,13 +34,17 @@ public class DungeonSavesTests
 		GameRunner.Tap("m_button");
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
 
-		// a monster beside a warrior, who strikes at it; the enemies' turn wounds him, and the player's next turn begins
+		// a monster beside a warrior, who strikes at it; the enemies' turns go on until one wounds him, and the player's
+		// next turn begins
 		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
 		AttackOnce(warrior, SpawnMonsterNextTo(warrior, 255, 30));
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null; }, 30, "the end turn button");
-		GameRunner.Tap("m_endTurnButton");
-		StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
-		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		for (int enemyTurns = 0; enemyTurns < 20 && warrior.getWounds() == warrior.getProperty(eCharacterProperty.eMaxWounds); ++enemyTurns)
+		{
+			GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null && GameObject.Find("m_endTurnButton").GetComponent<UIButton>().isEnabled; }, 100, "the end turn button");
+			GameRunner.Tap("m_endTurnButton");
+			StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
+			StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		}
 		int turn = Dungeon.it().getTurnCount();
 		int groupCount = Dungeon.it().getUnitGroupCount();
 		int wounds = warrior.getWounds();

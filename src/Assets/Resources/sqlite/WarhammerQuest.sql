@@ -1404,7 +1404,7 @@ UPDATE Talents SET p3 = '2' WHERE id = 3102;
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(57, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(7, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
-	(24, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
+	(24, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '85'), -- QuestQ03's objective room cleared: its fight marked complete (85) as the page is closed
 	(30, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(31, 'dun_spawn_monsters', '2', '', '', ''),
 	(213, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
