@@ -130,6 +130,12 @@ public static class DungeonRunner
 	public static void EnterDungeon()
 	{
 		GameRunner.BootToOpeningScreen();
+		EnterDungeonWithANewParty();
+	}
+
+	// the same from the opening screen
+	public static void EnterDungeonWithANewParty()
+	{
 		GameRunner.NewAdventure("Dungeon Party");
 
 		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", GameViewOptions.optionsWithName("Meta Game Controller")), 0.0f);

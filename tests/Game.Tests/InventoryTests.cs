@@ -256,7 +256,7 @@ public class InventoryTests
 		return InventoryView(viewName).getInventory().getItemInSlot(index);
 	}
 
-	private static System.Collections.Generic.List<WQItemView> Sockets(string viewName)
+	internal static System.Collections.Generic.List<WQItemView> Sockets(string viewName)
 	{
 		System.Collections.Generic.List<WQItemView> sockets = new System.Collections.Generic.List<WQItemView>();
 		foreach (UIView view in InventoryView(viewName).subviews)
@@ -308,7 +308,7 @@ public class InventoryTests
 		GameRunner.Step(1);
 	}
 
-	private static void Press(UIView socket)
+	internal static void Press(UIView socket)
 	{
 		GameObject area = GameObject.Find("m_dragArea");
 		UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();

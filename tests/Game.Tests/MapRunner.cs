@@ -32,17 +32,24 @@ public static class MapRunner
 	public static void BootToSettlement(string partyName)
 	{
 		GameRunner.BootToOpeningScreen();
+		NewPartyOnTheMap(partyName);
+
+		TapMapLocation(37);
+		GameRunner.Tap("settlementTravelButton");
+		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
+		GameRunner.Step(10);
+	}
+
+	// From the opening screen: a new game as the opening screen makes it, and the map as the code opens it, waiting for
+	// the player
+	public static void NewPartyOnTheMap(string partyName)
+	{
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController().isLoaded; }, 300, "the opening screen loaded");
 		GameRunner.NewAdventure(partyName);
 		GameViewOptions options = GameViewOptions.optionsWithName("Meta Game Controller");
 		GameControl.it().swapGameView(new GameViewInit("MetaGameController", "StandardLoadingController", options), 0.0f);
 		GameRunner.StepUntil(delegate { return MapScreen.isActive(); }, 300, "the map");
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
-		GameRunner.Step(10);
-
-		TapMapLocation(37);
-		GameRunner.Tap("settlementTravelButton");
-		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
 		GameRunner.Step(10);
 	}
 }

@@ -6,7 +6,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// The string tables: every key the code, the layouts and the data name has its text in each of the five languages.
+// The string tables: every key the code, the layouts and the data name has its text in each of the five languages, and
+// the screens of a new game show text, not keys.
 public class StringTablesTests
 {
 	const string KeyShape = "^[A-Z][A-Z0-9]*(_[A-Z0-9]+)+$";
@@ -126,6 +127,84 @@ public class StringTablesTests
 			}
 			Assert.True(missing.Count == 0, language + " has no text for " + missing.Count + " keys: " + string.Join(", ", missing));
 		}
+	}
+
+	// From the start, in English or in the language chosen on the settings screen: the opening intro of a new game; then
+	// (the game started again) the map, the village, the inventory and an item's card; then (again) the dungeon's HUD.
+	[Theory]
+	[InlineData(null)]
+	[InlineData("french")]
+	public void TheScreensOfANewGameShowTextAndNoBareKeys(string languageButton)
+	{
+		GameRunner.BootToOpeningScreen();
+		GameRunner.StepUntilTheMenuShows();
+		if (languageButton != null)
+		{
+			OpeningScreenController before = (OpeningScreenController)GameControl.it().getCurrentGameViewController();
+			GameRunner.Tap("settingsButton");
+			StepUntilShowing(OverlayComponentType.eOverlaySettings);
+			GameRunner.Step(3);
+			GameRunner.Tap(languageButton);
+			GameRunner.Tap("m_OKButton");
+			GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameControl.it().getCurrentGameViewController() != before; }, 300, "the opening screen again");
+			GameRunner.StepUntilTheMenuShows();
+		}
+		DravoNia.SupportedLanguages language = DravoNia.GetLanguage();
+		AssertNoBareKeys("the opening screen");
+		GameRunner.Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
+		GameRunner.Tap("m_tutorialSwitch");
+		GameRunner.Tap("m_startButton");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro");
+		AssertNoBareKeys("the opening intro");
+
+		GameRunner.Restart();
+		MapRunner.NewPartyOnTheMap("Reading Party");
+		Adventure.it().getParty().createNewWarriorSet();
+		AssertNoBareKeys("the map");
+		MapRunner.TapMapLocation(37);
+		AssertNoBareKeys("the village's card");
+		GameRunner.Tap("settlementTravelButton");
+		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
+		AssertNoBareKeys("the settlement");
+		GameRunner.Tap("m_inventoryButton");
+		StepUntilShowing(OverlayComponentType.eOverlayCharacterView);
+		GameRunner.Step(2);
+		InventoryTests.Press(InventoryTests.Sockets("m_greenInventoryView")[0]);
+		StepUntilShowing(OverlayComponentType.eOverlayItemCard);
+		AssertNoBareKeys("an item's card");
+
+		GameRunner.Restart();
+		DungeonRunner.EnterDungeonWithANewParty();
+		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		AssertNoBareKeys("the dungeon");
+		Assert.Equal(language, DravoNia.GetLanguage());
+	}
+
+	// the labels showing: some text, and none a string key (or holding one) in place of its text
+	static void AssertNoBareKeys(string where)
+	{
+		GameRunner.Step(10);
+		int shown = 0;
+		List<string> bare = new List<string>();
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		{
+			if (!string.IsNullOrEmpty(label.text))
+			{
+				++shown;
+				if (Regex.IsMatch(label.text, "\\b[A-Z][A-Z0-9]*(_[A-Z0-9]+)+\\b"))
+				{
+					bare.Add(label.name + ": " + label.text);
+				}
+			}
+		}
+		Assert.True(shown > 0, "no text on " + where);
+		Assert.True(bare.Count == 0, where + " shows keys: " + string.Join(" / ", bare));
+	}
+
+	static void StepUntilShowing(OverlayComponentType type)
+	{
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
 	}
 
 	static void AddIf(SortedSet<string> keys, bool condition, string key)
