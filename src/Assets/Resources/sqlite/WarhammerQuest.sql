@@ -1528,3 +1528,54 @@ INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, 
 	(96, 6, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(97, 7, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(98, 8, 1, 5, '', 509, '1', 508, '1D3+4');
+
+-- [settlement-journal-data] rows
+-- the journal's pages the code names: the settlement (26, the square's page, over the places' pages that
+-- SettlementStateHome unlocks as the party enters them) and combat (what a fight or a move unlocks: 4 a warrior left
+-- alone in a room, 11 pinned, 15 knocked down, 41 deathblow, 52 a critical, 187 poison, 191 fatigue); each page counts
+-- for the journal's 'X / Y collected'
+INSERT INTO JournalContents (id, parent_id, page_id, display_name, subpage_order, track_progress) VALUES
+	(100, 0, 26, 'JOURNAL_SETTLEMENT', 4, 1),
+	(101, 100, 31, 'SETTLEMENT_LOCATION_MARKET', 1, 1),
+	(102, 100, 179, 'SETTLEMENT_LOCATION_ADVENTURERS_GUILD', 2, 1),
+	(103, 100, 180, 'SETTLEMENT_LOCATION_TRAINING_GROUNDS', 3, 1),
+	(104, 100, 127, 'SETTLEMENT_LOCATION_TELEPORTER', 4, 1),
+	(105, 100, 28, 'SETTLEMENT_LOCATION_TEMPLE', 5, 1),
+	(106, 100, 129, 'SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE', 6, 1),
+	(107, 100, 128, 'SETTLEMENT_LOCATION_TEMPLE_OF_SIGMAR', 7, 1),
+	(110, 0, 0, 'JOURNAL_COMBAT', 5, 1),
+	(111, 110, 4, 'JOURNAL_ALONE', 1, 1),
+	(112, 110, 11, 'JOURNAL_PINNED', 2, 1),
+	(113, 110, 15, 'JOURNAL_KNOCKED_DOWN', 3, 1),
+	(114, 110, 41, 'JOURNAL_DEATHBLOW', 4, 1),
+	(115, 110, 52, 'JOURNAL_CRITICAL', 5, 1),
+	(116, 110, 187, 'JOURNAL_POISON', 6, 1),
+	(117, 110, 191, 'JOURNAL_FATIGUE', 7, 1);
+
+INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
+	(26, 3, 'JOURNAL_SETTLEMENT_TEXT'),
+	(31, 3, 'JOURNAL_MARKET_TEXT'),
+	(179, 3, 'JOURNAL_GUILD_TEXT'),
+	(180, 3, 'JOURNAL_TRAINING_TEXT'),
+	(127, 3, 'JOURNAL_TELEPORTER_TEXT'),
+	(28, 3, 'JOURNAL_TEMPLE_TEXT'),
+	(129, 3, 'JOURNAL_SHRINE_TEXT'),
+	(128, 3, 'JOURNAL_HAMMER_TEMPLE_TEXT'),
+	(4, 3, 'JOURNAL_ALONE_TEXT'),
+	(11, 3, 'JOURNAL_PINNED_TEXT'),
+	(15, 3, 'JOURNAL_KNOCKED_DOWN_TEXT'),
+	(41, 3, 'JOURNAL_DEATHBLOW_TEXT'),
+	(52, 3, 'JOURNAL_CRITICAL_TEXT'),
+	(187, 3, 'JOURNAL_POISON_TEXT'),
+	(191, 3, 'JOURNAL_FATIGUE_TEXT');
+
+-- the settlement's random chains (event_category 2), one of which may run as the party comes back from the temple,
+-- the shrines, the runesmith or the training grounds (SettlementStateEvent: <selected_warrior> is the warrior chosen on
+-- the square): a found purse, given back for 25 gold or kept for nothing (5200), and a pedlar's coil of rope (5210)
+INSERT INTO Events (id, event_type, event_category, is_random_event_chain_start, p1, p2, p3, p4, p5, p6, p7) VALUES
+	(5200, 'gen_text_decision', 2, 1, 'SETTLEMENT_PURSE_TITLE', 'SETTLEMENT_PURSE_TEXT', 'SETTLEMENT_PURSE_RETURN', '5201', '', 'SETTLEMENT_PURSE_KEEP', '5203'),
+	(5201, 'gen_text_large', 0, 0, 'SETTLEMENT_PURSE_TITLE', 'SETTLEMENT_PURSE_THANKS_TEXT', 'LOC_CONTINUE', '5202', '', '', ''),
+	(5202, 'gen_receive_item', 0, 0, '0', '25', '0', '', '', '', ''),
+	(5203, 'gen_text_large', 0, 0, 'SETTLEMENT_PURSE_TITLE', 'SETTLEMENT_PURSE_KEPT_TEXT', 'LOC_CONTINUE', '0', '', '', ''),
+	(5210, 'gen_text_large', 2, 1, 'SETTLEMENT_PEDLAR_TITLE', 'SETTLEMENT_PEDLAR_TEXT', 'LOC_CONTINUE', '5211', '', '', ''),
+	(5211, 'gen_receive_item', 0, 0, '150', '0', '0', '', '', '', '');
