@@ -64,31 +64,10 @@ public class BlueQuestTests
 		Assert.Equal(BlueQuestState.eBlueQuestOutOfTime, blueQuest.getBlueQuestState());
 	}
 
-	// the room the blue quest's objective monsters come out of (its reveal is 23) opened, its monsters fought beside the
-	// first warrior until none is left, and the way out past the victory and the combat report
+	// the objective room won, and the way out past the victory and the combat report
 	private static void WinTheObjectiveRoom()
 	{
-		DungeonRoom objective = null;
-		for (int r = 0; r < Dungeon.it().getRoomCount(); ++r)
-		{
-			NSMutableDictionary reveal = (NSMutableDictionary)Dungeon.it().getRoom(r).getDictionary().objectForKey("reveal");
-			if (reveal != null && reveal.objectForKey("id").intValue() == 23)
-			{
-				objective = Dungeon.it().getRoom(r);
-			}
-		}
-		int groupsBefore = Dungeon.it().getUnitGroupCount();
-		Dungeon.it().revealRoom(objective);
-		DungeonRunner.StepPlayingAnimationEvents(delegate { return Dungeon.it().getUnitGroupCount() > groupsBefore && EventManager.it().getCurrentEvent() == null && !EventManager.it().hasEventsInQueue() && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic(); }, 300, "the objective room's monsters");
-		DungeonRunner.BeatTheMonsters(Dungeon.it().getPlayerUnitGroup().getUnit(0), groupsBefore);
-		DungeonRunner.StepPlayingAnimationEvents(delegate
-		{
-			if (GameRunner.ShownEventView() is EventViewReceiveItem)
-			{
-				GameRunner.Tap("m_okButton"); // the room's loot
-			}
-			return GameObject.Find("m_victoriousContinueButton") != null;
-		}, 400, "the victory screen");
+		DungeonRunner.WinTheObjectiveRoom(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, "the victory screen");
 		GameRunner.Tap("m_victoriousContinueButton");
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
 		GameRunner.Tap("m_continueButton");

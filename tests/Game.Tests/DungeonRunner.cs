@@ -119,6 +119,53 @@ public static class DungeonRunner
 		}
 	}
 
+	// the room the objective monsters come out of (its reveal names 23) opened, its monsters fought beside the first
+	// warrior until none is left, and the pages and loot of its completion tapped past until the condition holds
+	public static void WinTheObjectiveRoom(Func<bool> condition, string what)
+	{
+		DungeonRoom objective = null;
+		for (int r = 0; r < Dungeon.it().getRoomCount(); ++r)
+		{
+			NSMutableDictionary room = Dungeon.it().getRoom(r).getDictionary();
+			NSMutableArray reveals = (NSMutableArray)room.objectForKey("multiple_reveal");
+			if (reveals == null)
+			{
+				reveals = new NSMutableArray();
+				reveals.addObject((NSMutableDictionary)room.objectForKey("reveal"));
+			}
+			foreach (NSMutableDictionary reveal in reveals)
+			{
+				if (reveal != null && reveal.objectForKey("id").intValue() == 23)
+				{
+					objective = Dungeon.it().getRoom(r);
+				}
+			}
+		}
+		int groupsBefore = Dungeon.it().getUnitGroupCount();
+		Dungeon.it().revealRoom(objective);
+		StepPlayingAnimationEvents(delegate
+		{
+			if (GameRunner.ShownEventView() is EventViewTextLarge)
+			{
+				GameRunner.Tap("m_button"); // what the party sees as the room opens
+			}
+			return Dungeon.it().getUnitGroupCount() > groupsBefore && EventManager.it().getCurrentEvent() == null && !EventManager.it().hasEventsInQueue() && Dungeon.it().getState().getNameDungeonState() == DungeonStatePlayerTurn.getNameStatic();
+		}, 300, "the objective room's monsters");
+		BeatTheMonsters(Dungeon.it().getPlayerUnitGroup().getUnit(0), groupsBefore);
+		StepPlayingAnimationEvents(delegate
+		{
+			if (GameRunner.ShownEventView() is EventViewReceiveItem)
+			{
+				GameRunner.Tap(GameObject.Find("m_okButton") != null ? "m_okButton" : "m_addToStashButton"); // the room's gold or item
+			}
+			else if (GameRunner.ShownEventView() is EventViewTextLarge)
+			{
+				GameRunner.Tap("m_button");
+			}
+			return condition();
+		}, 400, what);
+	}
+
 	public static void StepUntilState(string stateName, int maxFrames)
 	{
 		StepPlayingAnimationEvents(delegate { return Dungeon.it().getState() != null && Dungeon.it().getState().getNameDungeonState() == stateName; }, maxFrames,

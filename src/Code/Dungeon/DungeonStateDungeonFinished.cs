@@ -1,4 +1,4 @@
-// the end of the dungeon: victory (the objective room won) or defeat is shown; continuing after a victory hands out the XP of the dungeon's fights, then the party returns to the map
+// the end of the dungeon: victory (the objective room won) or defeat is shown, or the end of the campaign after the last quest; continuing after a victory hands out the XP of the dungeon's fights, then the party returns to the map
 public class DungeonStateDungeonFinished : DungeonState
 {
 	private static DungeonStateRegistrar s_registrar = new DungeonStateRegistrar(DungeonStateDungeonFinished.getNameStatic(), new DungeonStateCreationFunction(DungeonStateDungeonFinished.create), null, null);
@@ -68,6 +68,14 @@ public class DungeonStateDungeonFinished : DungeonState
 			}
 		}
 		m_stage = eFinishedStage.eShowResult;
+
+		// the last quest won ends the campaign: the victory screen, then the XP report, then the map
+		if (m_victorious && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_currentQuestInfo).objectForKey("current_quest_id").intValue() == 35)
+		{
+			m_stage = eFinishedStage.eRewardXP;
+			Dungeon.it().pushState(DungeonStateFactory.it().createObject(DungeonStateGameFinished.getNameStatic()));
+			return;
+		}
 
 		OverlayGamesdayEnd overlay = (OverlayGamesdayEnd)OverlayManager.it().getComponent(OverlayComponentType.eOverlayGamesdayEnd);
 		if (overlay == null)

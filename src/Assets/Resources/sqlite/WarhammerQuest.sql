@@ -1595,3 +1595,29 @@ INSERT INTO Events (id, event_type, event_category, is_random_event_chain_start,
 	(5203, 'gen_text_large', 0, 0, 'SETTLEMENT_PURSE_TITLE', 'SETTLEMENT_PURSE_KEPT_TEXT', 'LOC_CONTINUE', '0', '', '', ''),
 	(5210, 'gen_text_large', 2, 1, 'SETTLEMENT_PEDLAR_TITLE', 'SETTLEMENT_PEDLAR_TEXT', 'LOC_CONTINUE', '5211', '', '', ''),
 	(5211, 'gen_receive_item', 0, 0, '150', '0', '0', '', '', '', '');
+
+-- [victory] rows
+-- the last story quest (35, QuestQ25) is given at Southmere (15, the Southfold); its dungeon (50) is two weeks away.
+-- Its objective room's monsters are the tables the quest names for its themes (1044 fire and ice, 1029 the lair, 1042
+-- before the theme is chosen); winning it gives item 1063 and the outro page 1295, and ends the campaign.
+INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id, minimum_level, dungeon_generator, quest_tier, give_quest_event_id) VALUES
+	(35, 'QUEST_NAME_35', 50, 15, 6, 'QuestQ25', 6, 5300);
+INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_texture, reveal_size_x) VALUES
+	(50, 5, 2, 'MAP_LOCATION_50', -10.0, -5.0, 'reveal_round', 128);
+INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
+	(15, 50, 2, ''),
+	(50, 15, 2, '');
+INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
+	(5300, 'gen_quest_update', '35', '2', '', ''),
+	(1295, 'gen_text_large', 'FINAL_QUEST_OUTRO_TITLE', 'FINAL_QUEST_OUTRO_TEXT', 'LOC_CONTINUE', '0');
+INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, count_1, csid_2, count_2) VALUES
+	(1029, 0, 1, 2, '', 502, '1', 500, '1D3+2'),
+	(1042, 0, 1, 2, '', 502, '1', 501, '2'),
+	(1044, 0, 1, 2, '', 502, '1', 501, '1D3');
+INSERT INTO Items (id, name, display_name, description, rp_description, mesh_name, gold, gold_sell_value, uses_size_max, is_consumed, equip_type_id, item_quality_id, is_vendor_item, is_trashable) VALUES
+	(1063, 'victors_laurel', 'Victor''s Laurel', 'A wreath of bronze leaves, given to those who end the long road.', 'Every leaf is stamped with a name.', 'victors_laurel', 500, 250, 1, 0, 12, 3, 0, 0);
+INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
+	(1063, 1),
+	(1063, 2),
+	(1063, 3),
+	(1063, 4);

@@ -63,6 +63,8 @@ public class DungeonCreator
 
 		// no outro (a failed quest) until the objective room is won
 		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).setObjectforKey(0, "outro_event_id");
+		// no story quest (as the quest classes set theirs)
+		GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_currentQuestInfo).setObjectforKey(0, "current_quest_id");
 
 		NSMutableDictionary layout = new NSMutableDictionary();
 		layout.setObjectforKey((int)tileSet, "tile_set_id");

@@ -60,6 +60,7 @@ public class DungeonController : OpenGLViewController, UIGestureRecognizerDelega
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlaySpawnUnits);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayCombatComplete);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayGamesdayEnd);
+		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayGameVictoryScreen);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayReportXP);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayTurnCounter);
 		OverlayManager.it().queueOverlayLoad(OverlayComponentType.eOverlayWalletCounter);
