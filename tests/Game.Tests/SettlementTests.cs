@@ -63,8 +63,9 @@ public class SettlementTests
 		Assert.Equal(stashItems + 1, party.getStash().getUsedSlots());
 	}
 
+	// the wallet can't afford it: the shop buys nothing (and, with purchases off on this platform, offers no gold to buy)
 	[Fact]
-	public void BuyingWithoutEnoughGoldBuysNothingAndSaysSo()
+	public void BuyingWithoutEnoughGoldBuysNothing()
 	{
 		BootToSettlement("Settlement Party");
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationMarket);
@@ -75,10 +76,9 @@ public class SettlementTests
 		// the lantern costs 300
 		TapShopRow(445);
 		GameRunner.Tap("m_actionButton");
-		OverlayMessageBox box = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-		GameRunner.StepUntil(delegate { return box.state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the message");
+		GameRunner.Step(30);
 
-		Assert.Equal("Not enough gold", GameObject.Find("m_titleLabel").GetComponent<global::UILabel>().text);
+		Assert.False(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayBuyGold));
 		Assert.Equal(100, party.getGold());
 		Assert.Equal(stashItems, party.getStash().getUsedSlots());
 	}

@@ -84,7 +84,7 @@ public class Wallet
 
 	public static bool canAfford(int goldAmount)
 	{
-		return true;
+		return Adventure.it().getParty().getWallet().getGold() >= goldAmount;
 	}
 	
 	//
@@ -124,7 +124,7 @@ public class Wallet
 
 	public static bool canAffordMagic(int magicAmount)
 	{
-		return true;
+		return Adventure.it().getParty().getWallet().getMagic() >= magicAmount;
 	}
 
 	//
