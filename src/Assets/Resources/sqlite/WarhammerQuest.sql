@@ -1528,3 +1528,12 @@ INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, 
 	(96, 6, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(97, 7, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(98, 8, 1, 5, '', 509, '1', 508, '1D3+4');
+
+-- [magic] rows
+-- the schools of magic (OverlayBuyMagic) spend a magic point on these: 3000 raises every fallen warrior with p1 wounds
+-- (dun_resurrect_party), 3002 strikes every enemy on the board for p1 (dun_damage_enemies), 3003 multiplies the gold the
+-- dungeon's kills pay by p1 (dun_set_loot_multiplier: the dungeon blackboard's loot_multiplier); p2 the next event
+INSERT INTO Events (id, event_type, p1, p2) VALUES
+	(3000, 'dun_resurrect_party', '4', '0'),
+	(3002, 'dun_damage_enemies', '1D6', '0'),
+	(3003, 'dun_set_loot_multiplier', '2', '0');

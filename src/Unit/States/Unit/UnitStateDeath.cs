@@ -45,6 +45,7 @@ public class UnitStateDeath : IUnitState
 			UnitCombatReport report = CombatManager.it().getCombatReportForUnit ( getOwner() );
 			
 			float goldMultiplier = report.getGoldMultiplier();
+			goldMultiplier *= Math.Max(1, GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("loot_multiplier").intValue());
 			int goldToAward = (int)( GlobalMembersDungeonHelper.getUnitValue(getOwner().getOwner().getCSID()) * goldMultiplier );
 			
 			OverlayWalletCounter overlay = (OverlayWalletCounter)OverlayManager.it().getComponent(OverlayComponentType.eOverlayWalletCounter);
