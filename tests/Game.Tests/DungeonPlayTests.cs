@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static DungeonRunner;
@@ -360,18 +359,17 @@ public class DungeonPlayTests
 		Assert.True(hits > 0, "twelve shots and no hit");
 
 		Unit wizard = PartyWarrior(WQWarriorType.eWQWarriorGreyWizard);
-		GlobalMembersDungeonHelper.createTalentWithID(3093).addToUnitPermanent(wizard);
-		UnitSkillProjectileMagic dart = (UnitSkillProjectileMagic)GlobalMembersDungeonHelper.createTalentWithID(3094);
-		dart.addToUnitPermanent(wizard);
+		UnitSkillProjectileMagic dart = (UnitSkillProjectileMagic)wizard.getTalentWithID(3094);
 		UnitTalentPowerStore power = wizard.getPowerStore();
 		PlaceOutOfReach(monster, wizard);
 		hits = 0;
 		for (int attempt = 0; attempt < 12 && hits == 0; ++attempt)
 		{
 			power.setWindPower(1);
+			int powerHeld = power.getWindPower() + power.getAdditionalPower();
 			int woundsBefore = monster.getWounds();
 			UseOn(wizard, dart, monster);
-			Assert.Equal(0, power.getWindPower() + power.getAdditionalPower());
+			Assert.Equal(powerHeld - 1, power.getWindPower() + power.getAdditionalPower());
 			int lost = woundsBefore - monster.getWounds();
 			if (lost != 0)
 			{
@@ -381,66 +379,6 @@ public class DungeonPlayTests
 			}
 		}
 		Assert.True(hits > 0, "twelve casts and no hit");
-	}
-
-	private static Unit PartyWarrior(WQWarriorType type)
-	{
-		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
-		for (int i = 0; i < party.getUnitCount(); ++i)
-		{
-			if (party.getUnit(i).getMetadata().getWarriorTypeID() == type)
-			{
-				return party.getUnit(i);
-			}
-		}
-		Assert.Fail("no " + type + " in the party");
-		return null;
-	}
-
-	// the monster moved to an empty tile the unit sees, two tiles or more away
-	private static void PlaceOutOfReach(Unit monster, Unit unit)
-	{
-		DungeonTileList tiles = new DungeonTileList();
-		unit.getListOfVisibleEmptyTiles(tiles);
-		foreach (DungeonTile tile in tiles)
-		{
-			if (VectorMathHelpers.Vector4Distance(tile.getPosition(), unit.getPosition()) >= 2.0f)
-			{
-				((StandST)monster.getStand()).removeFromBoard();
-				((StandST)monster.getStand()).placeOnBoard(tile);
-				return;
-			}
-		}
-		Assert.Fail("no tile out of reach in sight of " + unit.getName());
-	}
-
-	// the player's taps: the unit (its options shown afresh), the talent's slot on the selected unit's card (when a
-	// talent is given), then the target twice (choose, act); steps till the unit and its projectile are done
-	private static void UseOn(Unit unit, IUnitTalent talent, Unit target)
-	{
-		unit.stopDisplayingOptions();
-		Dungeon.it().tapWorldPos(unit.getPosition());
-		GameRunner.Step(2);
-		if (talent != null)
-		{
-			GameObject slot = null;
-			OverlayComponent card = OverlayManager.it().getComponent(OverlayComponentType.eOverlaySelectedUnit);
-			foreach (TappableTalentView view in (NSArray<TappableTalentView>)typeof(OverlaySelectedUnit).GetField("m_talentViews", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card))
-			{
-				if (view.getTalent() == talent)
-				{
-					slot = view.m_gestureView.unityWidget.gameObject;
-				}
-			}
-			Assert.True(slot != null, talent.getDisplayName() + " is on no talent slot");
-			slot.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			Assert.True(talent.isDisplayingOptions(), "the tapped talent shows no targets");
-		}
-		Dungeon.it().tapWorldPos(target.getPosition());
-		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the unit turning");
-		Dungeon.it().tapWorldPos(target.getPosition());
-		GameRunner.Step(2);
-		StepPlayingAnimationEvents(delegate { return unit.isIdle() && ProjectileManager.it().getActiveProjectileCount() == 0 && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the shot's end");
 	}
 
 	// A warrior's attack resolves on its own: the mini's attack clip reaches its action event, which applies the hit and

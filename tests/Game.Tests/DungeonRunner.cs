@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -117,6 +118,76 @@ public static class DungeonRunner
 				Assert.False(monster.isPlaced(), "twenty attacks and the monster still stands");
 			}
 		}
+	}
+
+	public static Unit PartyWarrior(WQWarriorType type)
+	{
+		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
+		for (int i = 0; i < party.getUnitCount(); ++i)
+		{
+			if (party.getUnit(i).getMetadata().getWarriorTypeID() == type)
+			{
+				return party.getUnit(i);
+			}
+		}
+		Assert.Fail("no " + type + " in the party");
+		return null;
+	}
+
+	// the monster moved to an empty tile the unit sees, two tiles or more away
+	public static void PlaceOutOfReach(Unit monster, Unit unit)
+	{
+		DungeonTileList tiles = new DungeonTileList();
+		unit.getListOfVisibleEmptyTiles(tiles);
+		foreach (DungeonTile tile in tiles)
+		{
+			if (VectorMathHelpers.Vector4Distance(tile.getPosition(), unit.getPosition()) >= 2.0f)
+			{
+				((StandST)monster.getStand()).removeFromBoard();
+				((StandST)monster.getStand()).placeOnBoard(tile);
+				return;
+			}
+		}
+		Assert.Fail("no tile out of reach in sight of " + unit.getName());
+	}
+
+	// the player's taps: the unit (its options shown afresh), the talent's slot on the selected unit's card (when a
+	// talent is given; when the slot shows another of its talents, the slot's arrow, then the talent in the selector it
+	// opens), then the target twice (choose, act); steps till the unit and its projectile are done
+	public static void UseOn(Unit unit, IUnitTalent talent, Unit target)
+	{
+		unit.stopDisplayingOptions();
+		Dungeon.it().tapWorldPos(unit.getPosition());
+		GameRunner.Step(2);
+		if (talent != null)
+		{
+			TappableTalentView slot = null;
+			OverlayComponent card = OverlayManager.it().getComponent(OverlayComponentType.eOverlaySelectedUnit);
+			foreach (TappableTalentView view in (NSArray<TappableTalentView>)typeof(OverlaySelectedUnit).GetField("m_talentViews", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card))
+			{
+				if (view.getTalentList().Contains(talent))
+				{
+					slot = view;
+				}
+			}
+			Assert.True(slot != null, talent.getDisplayName() + " is on no talent slot");
+			Func<bool> slotShown = delegate { return slot.m_gestureView.unityWidget.gameObject.activeInHierarchy && slot.m_gestureView.enabled; };
+			GameRunner.StepUntil(slotShown, 30, "the talent's slot shown");
+			if (slot.getTalent() != talent)
+			{
+				GameRunner.FindIn(slot.unityWidget.transform, "m_expandButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				slot = ((TalentSelectionView)typeof(OverlaySelectedUnit).GetField("m_talentSelector", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card)).findSelectedViewOrDefault(talent);
+				Assert.True(slot.getTalent() == talent, talent.getDisplayName() + " is not in the slot's selector");
+				GameRunner.StepUntil(slotShown, 30, "the selector shown");
+			}
+			slot.m_gestureView.unityWidget.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Assert.True(talent.isDisplayingOptions(), "the tapped talent shows no targets");
+		}
+		Dungeon.it().tapWorldPos(target.getPosition());
+		GameRunner.StepUntil(delegate { return Choreographer.it().isIdle(); }, 60, "the unit turning");
+		Dungeon.it().tapWorldPos(target.getPosition());
+		GameRunner.Step(2);
+		StepPlayingAnimationEvents(delegate { return unit.isIdle() && ProjectileManager.it().getActiveProjectileCount() == 0 && Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 300, "the shot's end");
 	}
 
 	public static void StepUntilState(string stateName, int maxFrames)

@@ -1537,3 +1537,18 @@ INSERT INTO Events (id, event_type, p1, p2) VALUES
 	(3000, 'dun_resurrect_party', '4', '0'),
 	(3002, 'dun_damage_enemies', '1D6', '0'),
 	(3003, 'dun_set_loot_multiplier', '2', '0');
+
+-- the wizards' starting abilities (GlobalMembersWarriorHelper.GiveUnitStartingAbilities: grey wizard 24, 49, 36, high
+-- mage 75, 78, 81, fire mage 1002, 1003, 1004): the power their spells are paid from (3093) and two learned spells, the
+-- fire dart (3094) and a mending touch (3200, healunit: a wounded friend heals p4, for one power). Their spell pools
+-- (28, 1: p2..p13 the spells a roll of p14 picks) name the two.
+INSERT INTO Talents (id, base_talent_name, display_name, description, talent_category_id, p1, p2, p4) VALUES
+	(3200, 'healunit', 'TALENT_3200', 'TALENT_3200_DESCRIPTION', 3, 'target', 'targetbright', '1D6');
+INSERT INTO linkTalentMetadata (talent_id, magic_type, one_time_use, mana_cost) VALUES
+	(3200, 0, 0, 1);
+INSERT INTO Abilities (id, talent_id, display_name) VALUES
+	(24, 3093, 'Power Store'), (49, 3094, 'Fire Dart'), (36, 3200, 'TALENT_3200'),
+	(75, 3093, 'Power Store'), (78, 3094, 'Fire Dart'), (81, 3200, 'TALENT_3200'),
+	(1002, 3093, 'Power Store'), (1003, 3094, 'Fire Dart'), (1004, 3200, 'TALENT_3200');
+UPDATE Talents SET p2 = '3094', p3 = '3200', p4 = '3094', p5 = '3200', p6 = '3094', p7 = '3200', p8 = '3094',
+	p9 = '3200', p10 = '3094', p11 = '3200', p12 = '3094', p13 = '3200', p14 = '2D6' WHERE id IN (28, 1);
