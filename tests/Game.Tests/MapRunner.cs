@@ -1,6 +1,8 @@
 using UnityEngine;
+using Xunit;
 
-// The world map as the tests drive it: its top state, a tap on a location, a new party arrived at the village.
+// The world map as the tests drive it: its top state, a tap on a location, a new party arrived at the village, and the
+// village's square: its warriors and places.
 public static class MapRunner
 {
 	// the name of the map state on top of MapScreen's stack
@@ -44,5 +46,36 @@ public static class MapRunner
 		GameRunner.Tap("settlementTravelButton");
 		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
 		GameRunner.Step(10);
+	}
+
+	// a tap on the warrior of that index on the square's warrior slide
+	public static void TapWarrior(int index)
+	{
+		GameRunner.TapWarrior(GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject, index);
+	}
+
+	// A tap on the square's button for the place (a button's tag is the place).
+	public static void EnterPlace(WQSettlementLocation place)
+	{
+		GameObject button = null;
+		foreach (UIButton candidate in GameObject.FindObjectsOfType<UIButton>())
+		{
+			if (candidate.name == "m_buttons" && candidate.gameObject.activeInHierarchy && candidate.gameObject.tag == ((int)place).ToString())
+			{
+				button = candidate.gameObject;
+			}
+		}
+		Assert.True(button != null, "No button for " + place);
+		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameRunner.StepUntil(delegate { return TopSettlementState() != "home"; }, 120, "the place");
+		GameRunner.Step(20);
+	}
+
+	// the name of the settlement state on top of SettlementScreen's stack
+	public static string TopSettlementState()
+	{
+		System.Reflection.FieldInfo field = typeof(SettlementScreen).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		StateStack<ISettlementState> stack = (StateStack<ISettlementState>)field.GetValue(SettlementScreen.it());
+		return stack.getSize() > 0 ? stack.getState().getNameISettlementState() : null;
 	}
 }

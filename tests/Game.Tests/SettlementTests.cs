@@ -212,28 +212,6 @@ public class SettlementTests
 		return titles.ToArray();
 	}
 
-	private static void TapWarrior(int index)
-	{
-		GameRunner.TapWarrior(GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject, index);
-	}
-
-	// A tap on the square's button for the place (a button's tag is the place).
-	private static void EnterPlace(WQSettlementLocation place)
-	{
-		GameObject button = null;
-		foreach (UIButton candidate in GameObject.FindObjectsOfType<UIButton>())
-		{
-			if (candidate.name == "m_buttons" && candidate.gameObject.activeInHierarchy && candidate.gameObject.tag == ((int)place).ToString())
-			{
-				button = candidate.gameObject;
-			}
-		}
-		Assert.True(button != null, "No button for " + place);
-		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		GameRunner.StepUntil(delegate { return TopSettlementState() != "home"; }, 120, "the place");
-		GameRunner.Step(20);
-	}
-
 	// A tap on the first row of the shop's list that shows the item.
 	private static void TapShopRow(int itemID)
 	{
@@ -263,14 +241,6 @@ public class SettlementTests
 			}
 		}
 		return -1;
-	}
-
-	// the name of the settlement state on top of SettlementScreen's stack
-	private static string TopSettlementState()
-	{
-		System.Reflection.FieldInfo field = typeof(SettlementScreen).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		StateStack<ISettlementState> stack = (StateStack<ISettlementState>)field.GetValue(SettlementScreen.it());
-		return stack.getSize() > 0 ? stack.getState().getNameISettlementState() : null;
 	}
 
 	private static void TapShopTab(ShopMode mode)
