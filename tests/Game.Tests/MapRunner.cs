@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // The world map as the tests drive it: its top state, a tap on a location, a quest's dungeon entered from its card, a new
-// party arrived at the village, and the settlement's places entered from its square.
+// party arrived at the village, and the village's square: its warriors and places.
 public static class MapRunner
 {
 	// the name of the map state on top of MapScreen's stack
@@ -91,5 +91,36 @@ public static class MapRunner
 		System.Reflection.FieldInfo field = typeof(SettlementScreen).GetField("m_stateStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		StateStack<ISettlementState> stack = (StateStack<ISettlementState>)field.GetValue(SettlementScreen.it());
 		return stack.getSize() > 0 ? stack.getState().getNameISettlementState() : null;
+	}
+
+	// a tap on the warrior of that index on the square's warrior slide
+	public static void TapWarrior(int index)
+	{
+		GameRunner.TapWarrior(GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject, index);
+	}
+
+	// the place left by its back button; a settlement event that runs as the party comes back (from the temples, the
+	// shrine, the runesmith or the training grounds) is read, its second choice taken and its reward taken
+	public static void LeavePlace()
+	{
+		GameRunner.Tap("m_backButton");
+		GameRunner.StepUntil(delegate
+		{
+			EventView shown = GameRunner.ShownEventView();
+			if (shown is EventViewStandardTextDecision)
+			{
+				GameRunner.TapEventButton("m_buttonsTwo", 1);
+			}
+			else if (shown is EventViewTextLarge)
+			{
+				GameRunner.Tap("m_button");
+			}
+			else if (shown is EventViewReceiveItem)
+			{
+				GameRunner.Tap(GameObject.Find("m_okButton") != null ? "m_okButton" : "m_addToStashButton");
+			}
+			return TopSettlementState() == "home" && GameRunner.CurrentEvent() == null;
+		}, 300, "the square again");
+		GameRunner.Step(20);
 	}
 }

@@ -64,8 +64,9 @@ public class SettlementTests
 		Assert.Equal(stashItems + 1, party.getStash().getUsedSlots());
 	}
 
+	// the wallet can't afford it: the shop buys nothing (and, with purchases off on this platform, offers no gold to buy)
 	[Fact]
-	public void BuyingWithoutEnoughGoldBuysNothingAndSaysSo()
+	public void BuyingWithoutEnoughGoldBuysNothing()
 	{
 		BootToSettlement("Settlement Party");
 		EnterPlace(WQSettlementLocation.eWQSettlementLocationMarket);
@@ -76,10 +77,9 @@ public class SettlementTests
 		// the lantern costs 300
 		TapShopRow(445);
 		GameRunner.Tap("m_actionButton");
-		OverlayMessageBox box = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-		GameRunner.StepUntil(delegate { return box.state == OverlayComponentState.eOverlayComponentShowing; }, 100, "the message");
+		GameRunner.Step(30);
 
-		Assert.Equal("Not enough gold", GameObject.Find("m_titleLabel").GetComponent<global::UILabel>().text);
+		Assert.False(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayBuyGold));
 		Assert.Equal(100, party.getGold());
 		Assert.Equal(stashItems, party.getStash().getUsedSlots());
 	}
@@ -211,11 +211,6 @@ public class SettlementTests
 			}
 		}
 		return titles.ToArray();
-	}
-
-	private static void TapWarrior(int index)
-	{
-		GameRunner.TapWarrior(GameObject.Find("m_GoAdventuringButton").transform.parent.FindChild("m_warriorSlide").gameObject, index);
 	}
 
 	// A tap on the first row of the shop's list that shows the item.
