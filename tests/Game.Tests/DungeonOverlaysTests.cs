@@ -14,12 +14,12 @@ public class DungeonOverlaysTests
 	{
 		DungeonRunner.EnterDungeon();
 		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
-		StepUntilShowing(OverlayComponentType.eOverlayMainMenuButton);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMainMenuButton);
 		GameRunner.Tap("m_optionsButton");
-		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
 
 		GameRunner.Tap("dungeonAdditionalContentButton");
-		StepUntilShowing(OverlayComponentType.eOverlayIAP);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayIAP);
 		GameRunner.StepUntil(delegate { return Store.defaultStore().productArray().count() > 0; }, 100, "the store's packs");
 		GameRunner.Step(1);
 		OverlayIAP iap = (OverlayIAP)OverlayManager.it().getComponent(OverlayComponentType.eOverlayIAP);
@@ -37,7 +37,7 @@ public class DungeonOverlaysTests
 		Assert.Equal("Available", store.FindChild("view/m_status").GetComponent<UILabel>().text);
 		int gold = Adventure.it().getParty().getWallet().getGold();
 		store.FindChild("view/m_purchaseButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		StepUntilShowing(OverlayComponentType.eOverlayUIAlertView);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayUIAlertView);
 		Assert.Equal("Billing is not available.", GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		Assert.Equal(gold, Adventure.it().getParty().getWallet().getGold());
 		OverlayUIAlertView alert = (OverlayUIAlertView)OverlayManager.it().getComponent(OverlayComponentType.eOverlayUIAlertView);
@@ -46,7 +46,7 @@ public class DungeonOverlaysTests
 		GameRunner.StepUntil(delegate { return iap.state == OverlayComponentState.eOverlayComponentHidden; }, 100, "the store closed");
 
 		GameRunner.Tap("dungeonSettingsButton");
-		StepUntilShowing(OverlayComponentType.eOverlaySettings);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlaySettings);
 		// the switches are set from the settings for two frames before taps count
 		GameRunner.Step(3);
 		GameRunner.Tap("m_bloodSwitch");
@@ -56,10 +56,9 @@ public class DungeonOverlaysTests
 		GameRunner.Tap("m_resumeButton");
 		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu); }, 100, "the menu closed");
 
-		// the warrior has learned the fire dart (a talent of no item), and the player taps him on the board
-		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		IUnitTalent dart = GlobalMembersDungeonHelper.createTalentWithID(3094);
-		dart.addToUnitPermanent(warrior);
+		// the wizard's fire dart: the player taps him on the board
+		Unit warrior = DungeonRunner.PartyWarrior(WQWarriorType.eWQWarriorGreyWizard);
+		IUnitTalent dart = warrior.getTalentWithID(3094);
 		Dungeon.it().tapWorldPos(warrior.getPosition());
 		OverlaySelectedUnit card = (OverlaySelectedUnit)OverlayManager.it().getComponent(OverlayComponentType.eOverlaySelectedUnit);
 		TappableTalentView slot = null;
@@ -82,7 +81,7 @@ public class DungeonOverlaysTests
 		GameRunner.Step(20);
 		pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		UICamera.currentTouch = null;
-		StepUntilShowing(OverlayComponentType.eOverlayTalent);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayTalent);
 		Transform talentCard = OverlayManager.it().getComponent(OverlayComponentType.eOverlayTalent).view.unityPanel.transform;
 		Assert.Equal("Fire Dart", GameRunner.FindIn(talentCard, "m_abilityName").GetComponent<UILabel>().text);
 		Assert.Equal("Talent of type projectile_magic.", GameRunner.FindIn(talentCard, "m_abilityTextView").GetComponent<UILabel>().text);
@@ -91,8 +90,4 @@ public class DungeonOverlaysTests
 		GameRunner.StepUntil(delegate { return OverlayManager.it().getComponent(OverlayComponentType.eOverlayTalent).state == OverlayComponentState.eOverlayComponentHidden; }, 100, "the talent's card closed");
 	}
 
-	private static void StepUntilShowing(OverlayComponentType type)
-	{
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
-	}
 }

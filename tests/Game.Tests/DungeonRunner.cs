@@ -268,6 +268,33 @@ public static class DungeonRunner
 		TapThroughTheIntro();
 	}
 
+	// a new game from the opening menu without the tutorial: the opening intro by the forest road, then the first
+	// dungeon's pages and its leader chosen, until the player's first turn (the play's dice repeat from the dungeon's start)
+	public static void NewGameIntoTheFirstDungeon()
+	{
+		GameRunner.BootToOpeningScreen();
+		GameRunner.StartNewGameFromTheMenu(false);
+		ReadThePage("the opening intro's page");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 100, "the choice of roads");
+		GameRunner.TapEventButton("m_buttonsTwo", 1);
+		ReadThePage("the forest road's page");
+		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro");
+		GameRunner.Tap("m_continueButton");
+		GameRunner.StepUntil(delegate { return Dungeon.isActive() && GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the first dungeon's intro");
+		GameRunner.SeedTheDice(1);
+		GameRunner.Tap("m_button");
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewChooseWarrior; }, 100, "the warrior decision");
+		GameRunner.Tap("finishButton");
+		ReadThePage("the leader's page");
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+	}
+
+	private static void ReadThePage(string what)
+	{
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, what);
+		GameRunner.Tap("m_button");
+	}
+
 	// the quest's opening page (its event_intro) read and continued past, as the dungeon waits for it
 	public static void TapThroughTheIntro()
 	{

@@ -9,30 +9,8 @@ public class DungeonSavesTests
 	[Fact]
 	public void TheFirstDungeonLeftMidFightByQuitToTitleContinuesWithTheSameTurnUnitsAndWounds()
 	{
-		// a new game from the menu without the tutorial: the opening intro's pages, then the first dungeon's
-		GameRunner.BootToOpeningScreen();
-		GameRunner.StepUntilTheMenuShows();
-		GameRunner.Tap("playButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCreateParty); }, 100, "the create party screen");
-		GameRunner.Tap("m_tutorialSwitch");
-		GameRunner.Tap("m_startButton");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro's first event");
-		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 100, "the decision");
-		GameRunner.TapEventButton("m_buttonsTwo", 1);
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the chosen branch");
-		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro's chain");
-		GameRunner.Tap("m_continueButton");
-		GameRunner.StepUntil(delegate { return Dungeon.isActive() && GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the first dungeon's intro text");
-		// the layout's dice came from the clock; the play's repeat from here
-		GameRunner.SeedTheDice(1);
-		GameRunner.Tap("m_button");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewChooseWarrior; }, 100, "the warrior decision");
-		GameRunner.Tap("finishButton");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 100, "the leader's page");
-		GameRunner.Tap("m_button");
-		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
+		// a new game from the menu, without the tutorial, into the first dungeon
+		NewGameIntoTheFirstDungeon();
 
 		// a monster beside a warrior, who strikes at it; the enemies' turns go on until one wounds him, and the player's
 		// next turn begins

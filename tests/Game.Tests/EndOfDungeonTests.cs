@@ -13,23 +13,7 @@ public class EndOfDungeonTests
 	[Fact]
 	public void AnEscapeIsADefeatAndTheOutroOnTheMapClosesOnATap()
 	{
-		GameRunner.BootToOpeningScreen();
-		GameRunner.StepUntilTheMenuShows();
-		GameRunner.Tap("playButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCreateParty); }, 100, "the create party screen");
-		GameRunner.Tap("m_tutorialSwitch");
-		GameRunner.Tap("m_startButton");
-		ReadThePage("the opening intro's page");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 100, "the choice of roads");
-		GameRunner.TapEventButton("m_buttonsTwo", 1);
-		ReadThePage("the forest road's page");
-		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue() && GameObject.Find("m_continueButton") != null; }, 100, "the end of the intro");
-		GameRunner.Tap("m_continueButton");
-		ReadThePage("the first dungeon's intro");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewChooseWarrior; }, 100, "the warrior decision");
-		GameRunner.Tap("finishButton");
-		ReadThePage("the leader's page");
-		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		DungeonRunner.NewGameIntoTheFirstDungeon();
 
 		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenuButton); }, 100, "the menu button");
 		GameRunner.Tap("m_optionsButton");
@@ -52,11 +36,5 @@ public class EndOfDungeonTests
 		Assert.Null(GameRunner.CurrentEvent());
 		Assert.False(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).objectForKey("is_success").boolValue());
 		Assert.NotEqual(MapLocationStatus.eMapLocationDiscovered, Adventure.it().getMapStatus().getLocationStatus(40));
-	}
-
-	private static void ReadThePage(string what)
-	{
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, what);
-		GameRunner.Tap("m_button");
 	}
 }

@@ -4,23 +4,11 @@ using Xunit;
 // Events, the journal and the tutorial, reached as a new player reaches them: a new game from the opening screen.
 public class EventsTests
 {
-	// from the opening menu with no saves: the create party screen, with or without the tutorial, start
+	// a new game from the opening menu with no saves, with or without the tutorial
 	private static void StartNewGame(bool tutorial)
 	{
 		GameRunner.BootToOpeningScreen();
-		StepUntilTheMenuShows();
-		GameRunner.Tap("playButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayCreateParty); }, 100, "the create party screen");
-		if (!tutorial)
-		{
-			GameRunner.Tap("m_tutorialSwitch");
-		}
-		GameRunner.Tap("m_startButton");
-	}
-
-	private static void StepUntilTheMenuShows()
-	{
-		GameRunner.StepUntil(delegate { return GameObject.Find("playButton") != null && GameObject.Find("m_menuView").GetComponent<UIWidget>().alpha >= 1.0f; }, 300, "the opening menu");
+		GameRunner.StartNewGameFromTheMenu(tutorial);
 	}
 
 	private static string BannerText()
@@ -167,7 +155,7 @@ public class EventsTests
 		PlayerLoop.Reset();
 		Scenes.Start();
 		GameRunner.StepUntil(delegate { return GameControl.isActive() && GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 600, "the opening screen");
-		StepUntilTheMenuShows();
+		GameRunner.StepUntilTheMenuShows();
 	}
 
 	// a tap on the named button of the save slot's view (the summary frame's children are the slots in order)

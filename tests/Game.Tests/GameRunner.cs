@@ -90,6 +90,25 @@ public static class GameRunner
 		StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameObject.Find("playButton") != null && MenuAlpha() >= 1.0f; }, 300, "the opening menu");
 	}
 
+	// until the overlay shows
+	public static void StepUntilShowing(OverlayComponentType type)
+	{
+		StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
+	}
+
+	// from the opening menu with no saves: the create party screen with its defaults, with or without the tutorial, start
+	public static void StartNewGameFromTheMenu(bool tutorial)
+	{
+		StepUntilTheMenuShows();
+		Tap("playButton");
+		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
+		if (!tutorial)
+		{
+			Tap("m_tutorialSwitch");
+		}
+		Tap("m_startButton");
+	}
+
 	// the opening screen menu's alpha
 	public static float MenuAlpha()
 	{

@@ -12,7 +12,7 @@ public class OpeningTests
 		GameRunner.StepUntilTheMenuShows();
 
 		GameRunner.Tap("playButton");
-		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
 		Assert.Equal(0.0f, GameRunner.MenuAlpha());
 		Assert.Equal(0, SaveGameManager.it().getActiveSlot());
 
@@ -129,7 +129,7 @@ public class OpeningTests
 		GameRunner.StepUntilTheMenuShows();
 
 		GameRunner.Tap("aboutButton");
-		StepUntilShowing(OverlayComponentType.eOverlayAboutScreen);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayAboutScreen);
 		GameRunner.Tap("m_continueButton");
 		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayAboutScreen); }, 60, "the about screen closed");
 
@@ -148,24 +148,24 @@ public class OpeningTests
 		Assert.IsType<MetaGameController>(GameControl.it().getCurrentGameViewController());
 
 		GameRunner.Tap("m_optionsButton");
-		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
 		// the map's page shows, the dungeon's (with its escape) doesn't
 		Transform menu = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMainMenu).view.unityPanel.transform;
 		Assert.Equal(1.0f, GameRunner.FindIn(menu, "mapQuitButton").parent.GetComponent<UIWidget>().alpha);
 		Assert.Equal(0.0f, GameRunner.FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
 
 		GameRunner.Tap("mapSettingsButton");
-		StepUntilShowing(OverlayComponentType.eOverlaySettings);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlaySettings);
 		GameRunner.Tap("m_OKButton");
 		GameRunner.StepUntil(delegate { return !OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlaySettings); }, 60, "the settings closed");
 		Assert.True(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu));
 
 		GameRunner.Tap("mapJournalButton");
-		StepUntilShowing(OverlayComponentType.eOverlayJournal);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayJournal);
 		Assert.Equal(DravoNia.GetLocalisedString("JOURNAL_DUNGEON_TEXT"), GameObject.Find("m_mechanicDescriptionLabel").GetComponent<UILabel>().text);
 
 		GameRunner.Tap("mapQuitButton");
-		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
 		Assert.Equal(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		GameRunner.TapMessageBoxButton("OK");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 300, "the title screen");
@@ -198,21 +198,21 @@ public class OpeningTests
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_readyButton") != null; }, 100, "the party select");
 		GameRunner.Tap("m_readyButton");
 		GameRunner.StepUntil(delegate { return Dungeon.isActive() && Dungeon.it().getState() is DungeonStatePlayerTurn; }, 600, "the player's turn");
-		StepUntilShowing(OverlayComponentType.eOverlayMainMenuButton);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMainMenuButton);
 		Assert.IsType<DungeonController>(GameControl.it().getCurrentGameViewController());
 
 		GameRunner.Tap("m_optionsButton");
-		StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMainMenu);
 		Transform menu = OverlayManager.it().getComponent(OverlayComponentType.eOverlayMainMenu).view.unityPanel.transform;
 		Assert.Equal(1.0f, GameRunner.FindIn(menu, "m_escapeButton").parent.GetComponent<UIWidget>().alpha);
 		GameRunner.Tap("m_escapeButton");
-		StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
 		Party party = Adventure.it().getParty();
 		Assert.Contains(party.getWarriorUnit(party.getCurrentDungeonParty(0)).getName(), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		GameRunner.TapMessageBoxButton("OK");
 		// the way out (event 84): the dungeon ends and its result screen shows
 		GameRunner.StepUntil(delegate { return Dungeon.it().getState() is DungeonStateDungeonFinished; }, 300, "the dungeon finished");
-		StepUntilShowing(OverlayComponentType.eOverlayGamesdayEnd);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayGamesdayEnd);
 		Assert.False(OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu));
 	}
 
@@ -228,20 +228,16 @@ public class OpeningTests
 
 		Restart(folder);
 		GameRunner.Tap("playButton");
-		StepUntilShowing(OverlayComponentType.eOverlaySelectSave);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlaySelectSave);
 		Transform slot = GameObject.Find("m_summaryFrame").transform.GetChild(0);
 		GameRunner.FindIn(slot, "m_continueButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		StepUntilShowing(OverlayComponentType.eOverlayHeaderTab);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayHeaderTab);
 	}
 
 	// The create party screen with its defaults but no tutorial: the new adventure starts with the opening intro.
 	private static void StartANewGameFromTheMenu()
 	{
-		GameRunner.StepUntilTheMenuShows();
-		GameRunner.Tap("playButton");
-		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
-		GameRunner.Tap("m_tutorialSwitch");
-		GameRunner.Tap("m_startButton");
+		GameRunner.StartNewGameFromTheMenu(false);
 		GameRunner.StepUntil(delegate { return Adventure.isActive() && Adventure.it().getIsLoaded(); }, 100, "the new adventure");
 	}
 
@@ -249,7 +245,7 @@ public class OpeningTests
 	{
 		GameRunner.StepUntilTheMenuShows();
 		GameRunner.Tap("settingsButton");
-		StepUntilShowing(OverlayComponentType.eOverlaySettings);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlaySettings);
 		// the switches are set from the settings for two frames before taps count
 		GameRunner.Step(3);
 	}
@@ -261,10 +257,6 @@ public class OpeningTests
 		GameRunner.Restart();
 	}
 
-	private static void StepUntilShowing(OverlayComponentType type)
-	{
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
-	}
 
 	private static string ButtonLabel(string button)
 	{

@@ -142,7 +142,7 @@ public class StringTablesTests
 		{
 			OpeningScreenController before = (OpeningScreenController)GameControl.it().getCurrentGameViewController();
 			GameRunner.Tap("settingsButton");
-			StepUntilShowing(OverlayComponentType.eOverlaySettings);
+			GameRunner.StepUntilShowing(OverlayComponentType.eOverlaySettings);
 			GameRunner.Step(3);
 			GameRunner.Tap(languageButton);
 			GameRunner.Tap("m_OKButton");
@@ -151,10 +151,7 @@ public class StringTablesTests
 		}
 		DravoNia.SupportedLanguages language = DravoNia.GetLanguage();
 		AssertNoBareKeys("the opening screen");
-		GameRunner.Tap("playButton");
-		StepUntilShowing(OverlayComponentType.eOverlayCreateParty);
-		GameRunner.Tap("m_tutorialSwitch");
-		GameRunner.Tap("m_startButton");
+		GameRunner.StartNewGameFromTheMenu(false);
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro");
 		AssertNoBareKeys("the opening intro");
 
@@ -168,10 +165,10 @@ public class StringTablesTests
 		GameRunner.StepUntil(delegate { return SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
 		AssertNoBareKeys("the settlement");
 		GameRunner.Tap("m_inventoryButton");
-		StepUntilShowing(OverlayComponentType.eOverlayCharacterView);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayCharacterView);
 		GameRunner.Step(2);
 		InventoryTests.Press(InventoryTests.Sockets("m_greenInventoryView")[0]);
-		StepUntilShowing(OverlayComponentType.eOverlayItemCard);
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayItemCard);
 		AssertNoBareKeys("an item's card");
 
 		GameRunner.Restart();
@@ -202,10 +199,6 @@ public class StringTablesTests
 		Assert.True(bare.Count == 0, where + " shows keys: " + string.Join(" / ", bare));
 	}
 
-	static void StepUntilShowing(OverlayComponentType type)
-	{
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(type); }, 100, type.ToString());
-	}
 
 	static void AddIf(SortedSet<string> keys, bool condition, string key)
 	{
