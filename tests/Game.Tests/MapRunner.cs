@@ -123,4 +123,17 @@ public static class MapRunner
 		}, 300, "the square again");
 		GameRunner.Step(20);
 	}
+
+	// leaving a settlement, the map offers a blue quest (an event) before the player is back on it: walked on from
+	public static void StepUntilTheMapAnsweringTheBlueQuestOffer(string what)
+	{
+		GameRunner.StepUntil(delegate
+		{
+			if (TopState() == "new_blue_quest" && GameRunner.ShownEventView() is EventViewStandardTextDecision && !((IEventWithView)EventManager.it().getCurrentEvent()).isActionCommitted())
+			{
+				GameRunner.TapEventButton("m_buttonsTwo", 1);
+			}
+			return TopState() == "user_active";
+		}, 600, what);
+	}
 }

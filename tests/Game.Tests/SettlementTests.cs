@@ -257,17 +257,4 @@ public class SettlementTests
 		}
 		Assert.Fail("No tab " + mode);
 	}
-
-	// leaving a settlement, the map offers a blue quest (an event) before the player is back on it: taken on
-	private static void StepUntilTheMapAnsweringTheBlueQuestOffer(string what)
-	{
-		GameRunner.StepUntil(delegate
-		{
-			if (TopState() == "new_blue_quest" && GameRunner.ShownEventView() is EventViewStandardTextDecision && !((IEventWithView)EventManager.it().getCurrentEvent()).isActionCommitted())
-			{
-				GameRunner.TapEventButton("m_buttonsTwo", 1);
-			}
-			return TopState() == "user_active";
-		}, 600, what);
-	}
 }

@@ -18,12 +18,7 @@ public class VictoryTests
 		Assert.Equal("The Last Descent", ((EventViewQuestUpdate)GameRunner.ShownEventView()).m_questName.text);
 		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && GameObject.Find("m_GoAdventuringButton") != null; }, 300, "the square");
 		GameRunner.Tap("m_GoAdventuringButton");
-		GameRunner.StepUntil(delegate { return TopState() == "user_active" || GameRunner.ShownEventView() is EventViewStandardTextDecision; }, 600, "the map or the blue quest offered at the gate");
-		if (GameRunner.ShownEventView() is EventViewStandardTextDecision)
-		{
-			GameRunner.TapEventButton("m_buttonsTwo", 1);
-		}
-		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map again");
+		StepUntilTheMapAnsweringTheBlueQuestOffer("the map again");
 		GameRunner.Step(10);
 
 		// its dungeon entered, its final room won: the campaign's end instead of the dungeon's victory page
