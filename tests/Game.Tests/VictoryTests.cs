@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 using static MapRunner;
 
-// The end of the campaign: the last quest won shows the victory screen, then the combat report, then the map.
+// The end of the campaign: the last quest won shows the victory screen, then the combat report, then the map; the quest
+// is complete.
 public class VictoryTests
 {
 	[Fact]
@@ -47,5 +48,8 @@ public class VictoryTests
 		GameRunner.Tap("m_button");
 		GameRunner.StepUntil(delegate { return TopState() == "user_active"; }, 600, "the map waiting for the player");
 		Assert.True(GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonTransitionTempFolder).objectForKey("is_success").boolValue());
+		Assert.Equal(WQQuestStatus.eQuestCompleted, GlobalMembersQuestHelper.getQuestStatus(35));
+		GameRunner.Step(10);
+		Assert.Equal("1/13", GameObject.Find("m_averlandQuestsCompleted").GetComponent<UILabel>().text);
 	}
 }

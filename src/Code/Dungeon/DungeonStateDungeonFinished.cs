@@ -69,8 +69,15 @@ public class DungeonStateDungeonFinished : DungeonState
 		}
 		m_stage = eFinishedStage.eShowResult;
 
-		// the last quest won ends the campaign: the victory screen, then the XP report, then the map
-		if (m_victorious && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_currentQuestInfo).objectForKey("current_quest_id").intValue() == 35)
+		// the story quest the dungeon was made for is complete once won; the last quest won ends the campaign: the victory
+		// screen, then the XP report, then the map
+		int questID = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_currentQuestInfo).objectForKey("current_quest_id").intValue();
+		if (m_victorious && questID > 0)
+		{
+			GlobalMembersQuestHelper.setQuestStatus(questID, WQQuestStatus.eQuestCompleted);
+			GlobalMembersQuestHelper.setQuestCompleteFlag(questID, true);
+		}
+		if (m_victorious && questID == 35)
 		{
 			m_stage = eFinishedStage.eRewardXP;
 			Dungeon.it().pushState(DungeonStateFactory.it().createObject(DungeonStateGameFinished.getNameStatic()));

@@ -1531,12 +1531,12 @@ INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, 
 
 -- [quests-given] rows
 -- a settlement gives the story quest it hosts as the party arrives (SettlementStateGiveQuest): the quest's
--- give_quest_event_id, a quest update (gen_quest_update: p1 the quest, p2 its new WQQuestStatus, 2 discovered), after
--- which the map shows the quest's place. Quest 3 (Grey Hill, 85) is given at Millbrook (37), quest 1 at Ashford (40),
+-- give_quest_event_id, a quest update (gen_quest_update: p1 the quest, p2 its new WQQuestStatus, 3 started: the quest is
+-- taken, and given only once), after which the map shows the quest's place. Quest 3 (Grey Hill, 85) is given at Millbrook (37), quest 1 at Ashford (40),
 -- for the cellar (45) a week's walk from Ashford.
 INSERT INTO Events (id, event_type, p1, p2) VALUES
-	(5000, 'gen_quest_update', '3', '2'),
-	(5001, 'gen_quest_update', '1', '2');
+	(5000, 'gen_quest_update', '3', '3'),
+	(5001, 'gen_quest_update', '1', '3');
 INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_texture, reveal_size_x) VALUES
 	(45, 5, 1, 'MAP_LOCATION_45', 10.0, -6.0, 'reveal_round', 128);
 INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
@@ -1608,7 +1608,7 @@ INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, s
 	(15, 50, 2, ''),
 	(50, 15, 2, '');
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
-	(5300, 'gen_quest_update', '35', '2', '', ''),
+	(5300, 'gen_quest_update', '35', '3', '', ''),
 	(1295, 'gen_text_large', 'FINAL_QUEST_OUTRO_TITLE', 'FINAL_QUEST_OUTRO_TEXT', 'LOC_CONTINUE', '0');
 INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, count_1, csid_2, count_2) VALUES
 	(1029, 0, 1, 2, '', 502, '1', 500, '1D3+2'),

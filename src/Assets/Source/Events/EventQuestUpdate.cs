@@ -1,4 +1,4 @@
-// a story quest's status changes (a settlement gives it: discovered), shown on the event overlay's quest view, which
+// a story quest's status changes (a settlement gives it: started), shown on the event overlay's quest view, which
 // finishes by itself
 public class EventQuestUpdate : IEventWithView
 {
