@@ -51,18 +51,35 @@ public class Choreographer
 		m_queue.Add(action);
 	}
 
-	// an action the player asked for: taken only when nothing else is going on
+	// an action the player asked for: taken only when no other such action is going on (a unit turning to face its target
+	// may go first)
 	public void requestChoreographedAction(IChoreographedAction action)
 	{
 		if (action == null || !action.isValid())
 		{
 			return;
 		}
-		if (!action.isTrivial() && !isIdle())
+		if (!action.isTrivial() && isBusy())
 		{
 			return;
 		}
 		m_queue.Add(action);
+	}
+
+	private bool isBusy()
+	{
+		if (m_currentAction != null && !m_currentAction.isTrivial())
+		{
+			return true;
+		}
+		foreach (IChoreographedAction queued in m_queue)
+		{
+			if (!queued.isTrivial())
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public bool isIdle()
