@@ -29,41 +29,43 @@ public class DungeonPlayTests
 	[Fact]
 	public void WalkingToTheNextRoomRevealsItAndItsMonsters()
 	{
-		// no room is revealed by walking during a fight: a dungeon whose first room is quiet
-		for (int attempt = 0; attempt < 5 && (attempt == 0 || CombatManager.it().getInCombat()); ++attempt)
-		{
-			EnterDungeon();
-			StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
-		}
-		Assert.False(CombatManager.it().getInCombat());
-		int groupsBefore = Dungeon.it().getUnitGroupCount();
-
-		// the warrior nearest to a tile of its room beside a room not yet revealed, and that tile
+		// no room is revealed by walking during a fight, and the warrior walks there this turn: a dungeon whose first room
+		// is quiet, with a way out within a warrior's steps
 		Unit warrior = null;
 		DungeonTile edge = null;
 		DungeonRoom nextRoom = null;
-		int nearest = int.MaxValue;
-		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
-		for (int w = 0; w < party.getUnitCount(); ++w)
+		int groupsBefore = 0;
+		for (int attempt = 0; attempt < 10 && (edge == null || CombatManager.it().getInCombat()); ++attempt)
 		{
-			DungeonTile start = ((StandST)party.getUnit(w).getStand()).getTile();
-			foreach (DungeonTile tile in start.getRoom().getTiles())
+			EnterDungeon();
+			StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+			groupsBefore = Dungeon.it().getUnitGroupCount();
+
+			// the warrior nearest to a tile of its room beside a room not yet revealed, and that tile
+			edge = null;
+			int nearest = int.MaxValue;
+			UnitGroup party = Dungeon.it().getPlayerUnitGroup();
+			for (int w = 0; w < party.getUnitCount(); ++w)
 			{
-				for (int d = 0; d < (int)eDirection.eDirectionMax; ++d)
+				DungeonTile start = ((StandST)party.getUnit(w).getStand()).getTile();
+				foreach (DungeonTile tile in start.getRoom().getTiles())
 				{
-					DungeonTile beyond = tile.getNeighbour((eDirection)d);
-					if (beyond != null && beyond.getRoom() != start.getRoom() && !beyond.getRoom().getRevealed() && tile.getUnit() == null && Distance(tile, start) < nearest)
+					for (int d = 0; d < (int)eDirection.eDirectionMax; ++d)
 					{
-						warrior = party.getUnit(w);
-						edge = tile;
-						nextRoom = beyond.getRoom();
-						nearest = Distance(tile, start);
+						DungeonTile beyond = tile.getNeighbour((eDirection)d);
+						if (beyond != null && beyond.getRoom() != start.getRoom() && !beyond.getRoom().getRevealed() && tile.getUnit() == null && Distance(tile, start) < nearest && Distance(tile, start) <= party.getUnit(w).getStepsRemaining())
+						{
+							warrior = party.getUnit(w);
+							edge = tile;
+							nextRoom = beyond.getRoom();
+							nearest = Distance(tile, start);
+						}
 					}
 				}
 			}
 		}
-		Assert.True(edge != null, "no way out of the first room");
-		Assert.True(nearest <= warrior.getStepsRemaining(), "the way out is " + nearest + " steps away");
+		Assert.False(CombatManager.it().getInCombat());
+		Assert.True(edge != null, "no way out of the first room within a warrior's steps");
 
 		Dungeon.it().tapWorldPos(warrior.getPosition());
 		GameRunner.Step(2);

@@ -33,8 +33,7 @@ public static class DungeonRunner
 		Dungeon.it().pushState(DungeonStateFactory.it().createObject(spawn));
 		Unit monster = Dungeon.it().getUnitGroup(groupCount).getUnit(0);
 
-		DungeonTile beside = unit.getRandomAdjacentEmptyTile();
-		Assert.True(beside != null, "no empty tile beside " + unit.getName());
+		DungeonTile beside = TileBeside(unit);
 		((StandST)monster.getStand()).removeFromBoard();
 		((StandST)monster.getStand()).placeOnBoard(beside);
 		GameRunner.StepUntil(delegate { return GameObject.Find("continueButton") != null || Dungeon.it().getState().getNameDungeonState() != DungeonEventSpawnUnits.getNameStatic(); }, 60, "the spawn summary");
@@ -45,6 +44,28 @@ public static class DungeonRunner
 		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 100);
 		GameRunner.StepUntil(delegate { return Dungeon.it().isIdle() && Choreographer.it().isIdle(); }, 100, "the dungeon idle");
 		return monster;
+	}
+
+	// an empty tile beside the unit; a unit hemmed in (by walls and the party) is first moved to a tile of its room that
+	// has one
+	public static DungeonTile TileBeside(Unit unit)
+	{
+		DungeonTile beside = unit.getRandomAdjacentEmptyTile();
+		foreach (DungeonTile tile in unit.getRoom().getTiles())
+		{
+			if (beside != null)
+			{
+				break;
+			}
+			if (tile.getUnit() == null)
+			{
+				((StandST)unit.getStand()).removeFromBoard();
+				((StandST)unit.getStand()).placeOnBoard(tile);
+				beside = unit.getRandomAdjacentEmptyTile();
+			}
+		}
+		Assert.True(beside != null, "no empty tile beside " + unit.getName());
+		return beside;
 	}
 
 	// the player's attack: a tap on the warrior shows its options, a first tap on the monster makes it the target, a
@@ -107,8 +128,7 @@ public static class DungeonRunner
 				{
 					continue;
 				}
-				DungeonTile beside = warrior.getRandomAdjacentEmptyTile();
-				Assert.True(beside != null, "no empty tile beside " + warrior.getName());
+				DungeonTile beside = TileBeside(warrior);
 				((StandST)monster.getStand()).removeFromBoard();
 				((StandST)monster.getStand()).placeOnBoard(beside);
 				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)

@@ -12,22 +12,21 @@ public class DungeonSavesTests
 		// a new game from the menu, without the tutorial, into the first dungeon
 		NewGameIntoTheFirstDungeon();
 
-		// a monster beside a warrior, who strikes at it; the enemies' turns go on until one wounds him, and the player's
-		// next turn begins
+		// a monster beside a warrior, who strikes at it; the enemies' turns go on until it wounds one of the party, and the
+		// player's next turn begins
 		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
 		AttackOnce(warrior, SpawnMonsterNextTo(warrior, 255, 30));
-		for (int enemyTurns = 0; enemyTurns < 20 && warrior.getWounds() == warrior.getProperty(eCharacterProperty.eMaxWounds); ++enemyTurns)
+		for (int enemyTurns = 0; enemyTurns < 20 && !APartyWarriorIsWounded(); ++enemyTurns)
 		{
 			GameRunner.StepUntil(delegate { return GameObject.Find("m_endTurnButton") != null && GameObject.Find("m_endTurnButton").GetComponent<UIButton>().isEnabled; }, 100, "the end turn button");
 			GameRunner.Tap("m_endTurnButton");
 			StepUntilState(DungeonStateEnemyTurn.getNameStatic(), 100);
 			StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
 		}
+		Assert.True(APartyWarriorIsWounded(), "the monster's blows missed");
 		int turn = Dungeon.it().getTurnCount();
 		int groupCount = Dungeon.it().getUnitGroupCount();
-		int wounds = warrior.getWounds();
-		Assert.True(wounds < warrior.getProperty(eCharacterProperty.eMaxWounds), "the monster's blows missed");
-		int x = ((StandST)warrior.getStand()).getTile().getX(), y = ((StandST)warrior.getStand()).getTile().getY();
+		string party = PartyWoundsAndTiles();
 
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_optionsButton") != null; }, 30, "the in-game menu's button");
 		GameRunner.Tap("m_optionsButton");
@@ -45,11 +44,34 @@ public class DungeonSavesTests
 
 		Assert.Equal(turn, Dungeon.it().getTurnCount());
 		Assert.Equal(groupCount, Dungeon.it().getUnitGroupCount());
-		Unit loaded = Dungeon.it().getPlayerUnitGroup().getUnit(0);
-		Assert.Equal(wounds, loaded.getWounds());
-		Assert.Equal(x, ((StandST)loaded.getStand()).getTile().getX());
-		Assert.Equal(y, ((StandST)loaded.getStand()).getTile().getY());
+		Assert.Equal(party, PartyWoundsAndTiles());
 		// the first dungeon is played: once it is left, Continue opens the map instead of the opening intro
 		Assert.True(SaveGameManager.it().loadGame(0).objectForKey("LoadedFirstDungeon").boolValue());
+	}
+
+	private static bool APartyWarriorIsWounded()
+	{
+		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
+		for (int i = 0; i < party.getUnitCount(); ++i)
+		{
+			if (party.getUnit(i).getWounds() < party.getUnit(i).getProperty(eCharacterProperty.eMaxWounds))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// each warrior's name, wounds and tile
+	private static string PartyWoundsAndTiles()
+	{
+		string text = "";
+		UnitGroup party = Dungeon.it().getPlayerUnitGroup();
+		for (int i = 0; i < party.getUnitCount(); ++i)
+		{
+			DungeonTile tile = ((StandST)party.getUnit(i).getStand()).getTile();
+			text += party.getUnit(i).getName() + " " + party.getUnit(i).getWounds() + (tile != null ? " at " + tile.getX() + "," + tile.getY() : " off the board") + "; ";
+		}
+		return text;
 	}
 }
