@@ -837,24 +837,24 @@ INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, 
 	(1040, 0, 1, 2, '', 502, '1', 501, '2'),
 	(1046, 0, 1, 2, '', 502, '1', 501, '1D3+1');
 
--- the story quests the quest classes name (minimum_level is 1-based); quest 3 is offered at the red dungeon 85
-INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id, minimum_level, dungeon_generator, quest_tier) VALUES
-	(3, 'QUEST_NAME_3', 85, 37, 1, 'QuestQ01', 1),
-	(9, 'QUEST_NAME_9', 0, 0, 2, 'QuestQ02', 2),
-	(1, 'QUEST_NAME_1', 0, 0, 1, 'QuestQ03', 1),
-	(10, 'QUEST_NAME_10', 0, 0, 3, 'QuestQ04', 3),
-	(2, 'QUEST_NAME_2', 0, 0, 2, 'QuestQ05', 2),
-	(11, 'QUEST_NAME_11', 0, 0, 4, 'QuestQ06', 4),
-	(12, 'QUEST_NAME_12', 0, 0, 5, 'QuestQ07', 5),
-	(14, 'QUEST_NAME_14', 0, 0, 6, 'QuestQ08', 6),
-	(26, 'QUEST_NAME_26', 0, 0, 4, 'QuestQS01', 2),
-	(27, 'QUEST_NAME_27', 0, 0, 3, 'QuestQS02', 3),
-	(25, 'QUEST_NAME_25', 0, 0, 4, 'QuestQS03', 1),
-	(29, 'QUEST_NAME_29', 0, 0, 5, 'QuestQS04', 3),
-	(30, 'QUEST_NAME_30', 0, 0, 6, 'QuestQS05', 4),
-	(28, 'QUEST_NAME_28', 0, 0, 5, 'QuestQS06', 3),
-	(31, 'QUEST_NAME_31', 0, 0, 7, 'QuestQS07', 5),
-	(32, 'QUEST_NAME_32', 0, 0, 8, 'QuestQS08', 6);
+-- the story quests the quest classes name (minimum_level is 1-based). A settlement reads the quests it hosts in row
+-- order (SettlementStateGiveQuest), so its rows stand in descending quest_tier: it gives the lowest tier first, and the
+-- next once the one before is taken. Millbrook (37) hosts 3, 9 and 10, Ashford (40) 1 and 2, Westgate (95) 25 to 32,
+-- Southmere (15) 11, 12, 14 and the last quest, 35 (their rows follow 35's, below)
+INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id, minimum_level, dungeon_generator, quest_tier, give_quest_event_id) VALUES
+	(10, 'QUEST_NAME_10', 47, 37, 3, 'QuestQ04', 3, 5410),
+	(9, 'QUEST_NAME_9', 46, 37, 2, 'QuestQ02', 2, 5409),
+	(3, 'QUEST_NAME_3', 85, 37, 1, 'QuestQ01', 1, 5000),
+	(2, 'QUEST_NAME_2', 48, 40, 2, 'QuestQ05', 2, 5402),
+	(1, 'QUEST_NAME_1', 45, 40, 1, 'QuestQ03', 1, 5001),
+	(32, 'QUEST_NAME_32', 103, 95, 8, 'QuestQS08', 8, 5432),
+	(31, 'QUEST_NAME_31', 102, 95, 7, 'QuestQS07', 7, 5431),
+	(30, 'QUEST_NAME_30', 101, 95, 6, 'QuestQS05', 6, 5430),
+	(28, 'QUEST_NAME_28', 100, 95, 5, 'QuestQS06', 5, 5428),
+	(29, 'QUEST_NAME_29', 99, 95, 5, 'QuestQS04', 4, 5429),
+	(27, 'QUEST_NAME_27', 98, 95, 3, 'QuestQS02', 3, 5427),
+	(26, 'QUEST_NAME_26', 97, 95, 4, 'QuestQS01', 2, 5426),
+	(25, 'QUEST_NAME_25', 96, 95, 4, 'QuestQS03', 1, 5425);
 
 -- the bar drawn around a figure on the board; every character sheet so far uses healthbar 0
 INSERT INTO Healthbars (id, angle, bar_speed, colour, decrease_colour, increase_colour, distance, effect_template, pause_length, thickness) VALUES
@@ -1409,7 +1409,7 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(31, 'dun_spawn_monsters', '2', '', '', ''),
 	(213, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(214, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
-	(218, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
+	(218, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '85'), -- QuestQ02's objective room cleared: its fight marked complete (85); the party may leave
 	(240, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(242, 'dun_spawn_monsters', '1', '', '', ''),
 	(244, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
@@ -1417,7 +1417,7 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(362, 'gen_text_large', 'EVENTROWS_DISCOVER_TITLE', 'EVENTROWS_DISCOVER_TEXT', 'LOC_CONTINUE', '0'),
 	(366, 'gen_text_large', 'EVENTROWS_DISCOVER_TITLE', 'EVENTROWS_DISCOVER_TEXT', 'LOC_CONTINUE', '0'),
 	(368, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
-	(369, 'dun_spawn_monsters', '2', '', '', ''),
+	(369, 'dun_spawn_monsters', '1', '', '', ''), -- QuestQ07's and QuestQS01's bosses (1040, 369): their quests name no objective table, so a room's
 	(383, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(384, 'gen_text_large', 'EVENTROWS_DISCOVER_TITLE', 'EVENTROWS_DISCOVER_TEXT', 'LOC_CONTINUE', '0'),
 	(385, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
@@ -1458,7 +1458,7 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(1025, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(1027, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
 	(1030, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
-	(1040, 'dun_spawn_monsters', '2', '', '', ''),
+	(1040, 'dun_spawn_monsters', '1', '', '', ''),
 	(1209, 'gen_text_large', 'EVENTROWS_INTRO_TITLE', 'EVENTROWS_INTRO_TEXT', 'LOC_CONTINUE', '0'),
 	(1211, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
 	(1212, 'gen_text_large', 'EVENTROWS_CLEARED_TITLE', 'EVENTROWS_CLEARED_TEXT', 'LOC_CONTINUE', '0'),
@@ -1542,8 +1542,6 @@ INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_tex
 INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
 	(40, 45, 1, ''),
 	(45, 40, 1, '');
-UPDATE Quests SET give_quest_event_id = 5000 WHERE id = 3;
-UPDATE Quests SET give_quest_event_id = 5001, map_location_id = 45, associated_settlement_id = 40 WHERE id = 1;
 
 -- [settlement-journal-data] rows
 -- the journal's pages the code names: the settlement (26, the square's page, over the places' pages that
@@ -1597,11 +1595,12 @@ INSERT INTO Events (id, event_type, event_category, is_random_event_chain_start,
 	(5211, 'gen_receive_item', 0, 0, '150', '0', '0', '', '', '', '');
 
 -- [victory] rows
--- the last story quest (35, QuestQ25) is given at Southmere (15, the Southfold); its dungeon (50) is two weeks away.
+-- the last story quest (35, QuestQ25) is given at Southmere (15, the Southfold) after the town's other quests; its
+-- dungeon (50) is two weeks away.
 -- Its objective room's monsters are the tables the quest names for its themes (1044 fire and ice, 1029 the lair, 1042
 -- before the theme is chosen); winning it gives item 1063 and the outro page 1295, and ends the campaign.
 INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id, minimum_level, dungeon_generator, quest_tier, give_quest_event_id) VALUES
-	(35, 'QUEST_NAME_35', 50, 15, 6, 'QuestQ25', 6, 5300);
+	(35, 'QUEST_NAME_35', 50, 15, 6, 'QuestQ25', 7, 5300);
 INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_texture, reveal_size_x) VALUES
 	(50, 5, 2, 'MAP_LOCATION_50', -10.0, -5.0, 'reveal_round', 128);
 INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
@@ -1645,3 +1644,57 @@ INSERT INTO Abilities (id, talent_id, display_name) VALUES
 	(1002, 3093, 'Power Store'), (1003, 3094, 'Fire Dart'), (1004, 3200, 'TALENT_3200');
 UPDATE Talents SET p2 = '3094', p3 = '3200', p4 = '3094', p5 = '3200', p6 = '3094', p7 = '3200', p8 = '3094',
 	p9 = '3200', p10 = '3094', p11 = '3200', p12 = '3094', p13 = '3200', p14 = '2D6' WHERE id IN (28, 1);
+
+-- [story-quests] rows
+-- every story quest has its dungeon in its region, a road or two from the settlement that gives it (a quest update,
+-- 5400 + the quest's id, marking it started): the Lowmarch's 9 and 10 (46, 47) from Millbrook and 2 (48) from Ashford,
+-- the Westvale's 25 to 32 (96 to 103) from Westgate, the Southfold's 11, 12 and 14 (51 to 53) from Southmere..
+INSERT INTO Quests (id, display_name, map_location_id, associated_settlement_id, minimum_level, dungeon_generator, quest_tier, give_quest_event_id) VALUES
+	(14, 'QUEST_NAME_14', 53, 15, 6, 'QuestQ08', 6, 5414),
+	(12, 'QUEST_NAME_12', 52, 15, 5, 'QuestQ07', 5, 5412),
+	(11, 'QUEST_NAME_11', 51, 15, 4, 'QuestQ06', 4, 5411);
+INSERT INTO MapLocation (id, Type, map_region_id, display_name, x, y, reveal_texture, reveal_size_x) VALUES
+	(46, 5, 1, 'MAP_LOCATION_46', -6.0, 3.0, 'reveal_round', 128),
+	(47, 5, 1, 'MAP_LOCATION_47', -6.0, 1.0, 'reveal_round', 128),
+	(48, 5, 1, 'MAP_LOCATION_48', 7.0, -1.0, 'reveal_round', 128),
+	(96, 5, 4, 'MAP_LOCATION_96', 11.0, 12.0, 'reveal_round', 128),
+	(97, 5, 4, 'MAP_LOCATION_97', 10.0, 13.0, 'reveal_round', 128),
+	(98, 5, 4, 'MAP_LOCATION_98', 8.0, 13.0, 'reveal_round', 128),
+	(99, 5, 4, 'MAP_LOCATION_99', 7.0, 12.0, 'reveal_round', 128),
+	(100, 5, 4, 'MAP_LOCATION_100', 7.0, 10.0, 'reveal_round', 128),
+	(101, 5, 4, 'MAP_LOCATION_101', 8.0, 9.0, 'reveal_round', 128),
+	(102, 5, 4, 'MAP_LOCATION_102', 10.0, 9.0, 'reveal_round', 128),
+	(103, 5, 4, 'MAP_LOCATION_103', 11.0, 10.0, 'reveal_round', 128),
+	(51, 5, 2, 'MAP_LOCATION_51', -14.0, -3.0, 'reveal_round', 128),
+	(52, 5, 2, 'MAP_LOCATION_52', -14.0, -5.0, 'reveal_round', 128),
+	(53, 5, 2, 'MAP_LOCATION_53', -12.0, -6.0, 'reveal_round', 128);
+INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, spline_point_1) VALUES
+	(37, 46, 1, ''), (46, 37, 1, ''),
+	(37, 47, 2, ''), (47, 37, 2, ''),
+	(40, 48, 1, ''), (48, 40, 1, ''),
+	(95, 96, 1, ''), (96, 95, 1, ''),
+	(95, 97, 1, ''), (97, 95, 1, ''),
+	(95, 98, 1, ''), (98, 95, 1, ''),
+	(95, 99, 2, ''), (99, 95, 2, ''),
+	(95, 100, 1, ''), (100, 95, 1, ''),
+	(95, 101, 2, ''), (101, 95, 2, ''),
+	(95, 102, 1, ''), (102, 95, 1, ''),
+	(95, 103, 2, ''), (103, 95, 2, ''),
+	(15, 51, 1, ''), (51, 15, 1, ''),
+	(15, 52, 1, ''), (52, 15, 1, ''),
+	(15, 53, 2, ''), (53, 15, 2, '');
+INSERT INTO Events (id, event_type, p1, p2) VALUES
+	(5402, 'gen_quest_update', '2', '3'),
+	(5409, 'gen_quest_update', '9', '3'),
+	(5410, 'gen_quest_update', '10', '3'),
+	(5411, 'gen_quest_update', '11', '3'),
+	(5412, 'gen_quest_update', '12', '3'),
+	(5414, 'gen_quest_update', '14', '3'),
+	(5425, 'gen_quest_update', '25', '3'),
+	(5426, 'gen_quest_update', '26', '3'),
+	(5427, 'gen_quest_update', '27', '3'),
+	(5428, 'gen_quest_update', '28', '3'),
+	(5429, 'gen_quest_update', '29', '3'),
+	(5430, 'gen_quest_update', '30', '3'),
+	(5431, 'gen_quest_update', '31', '3'),
+	(5432, 'gen_quest_update', '32', '3');
