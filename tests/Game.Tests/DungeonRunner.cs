@@ -140,28 +140,11 @@ public static class DungeonRunner
 		}
 	}
 
-	// the room the objective monsters come out of (its reveal names 23) opened, its monsters fought beside the first
-	// warrior until none is left, and the pages and loot of its completion tapped past until the condition holds
+	// the quest's final room (dealt last), where the objective monsters come out, opened, its monsters fought beside the
+	// first warrior until none is left, and the pages and loot of its completion tapped past until the condition holds
 	public static void WinTheObjectiveRoom(Func<bool> condition, string what)
 	{
-		DungeonRoom objective = null;
-		for (int r = 0; r < Dungeon.it().getRoomCount(); ++r)
-		{
-			NSMutableDictionary room = Dungeon.it().getRoom(r).getDictionary();
-			NSMutableArray reveals = (NSMutableArray)room.objectForKey("multiple_reveal");
-			if (reveals == null)
-			{
-				reveals = new NSMutableArray();
-				reveals.addObject((NSMutableDictionary)room.objectForKey("reveal"));
-			}
-			foreach (NSMutableDictionary reveal in reveals)
-			{
-				if (reveal != null && reveal.objectForKey("id").intValue() == 23)
-				{
-					objective = Dungeon.it().getRoom(r);
-				}
-			}
-		}
+		DungeonRoom objective = Dungeon.it().getRoom(Dungeon.it().getRoomCount() - 1);
 		int groupsBefore = Dungeon.it().getUnitGroupCount();
 		Dungeon.it().revealRoom(objective);
 		StepPlayingAnimationEvents(delegate
@@ -185,6 +168,18 @@ public static class DungeonRunner
 			}
 			return condition();
 		}, 400, what);
+	}
+
+	// the in-game menu's escape, confirmed: the dungeon ends (won only when its objective room's fight was marked complete)
+	public static void EscapeByTheMenu()
+	{
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_optionsButton") != null; }, 300, "the menu button");
+		GameRunner.Tap("m_optionsButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu); }, 100, "the in-game menu");
+		GameRunner.Tap("m_escapeButton");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMessageBox); }, 100, "the escape's question");
+		GameRunner.TapMessageBoxButton("OK");
+		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayGamesdayEnd); }, 300, "the result");
 	}
 
 	public static Unit PartyWarrior(WQWarriorType type)

@@ -15,13 +15,7 @@ public class EndOfDungeonTests
 	{
 		DungeonRunner.NewGameIntoTheFirstDungeon();
 
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenuButton); }, 100, "the menu button");
-		GameRunner.Tap("m_optionsButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu); }, 100, "the in-game menu");
-		GameRunner.Tap("m_escapeButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMessageBox); }, 100, "the escape's question");
-		GameRunner.TapMessageBoxButton("OK");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayGamesdayEnd); }, 300, "the result");
+		DungeonRunner.EscapeByTheMenu();
 		Assert.NotNull(GameObject.Find("m_defeatedContinueButton"));
 		Assert.Null(GameObject.Find("m_victoriousContinueButton"));
 		GameRunner.Tap("m_defeatedContinueButton");

@@ -33,6 +33,8 @@ public static class MapRunner
 	// enters the quest's dungeon through the party select, with the warriors it has ready.
 	public static void TravelFromTheQuestCardAndEnter(int locationID, string questName)
 	{
+		MapLocationRepresentation place = (MapLocationRepresentation)MapScreen.it().getMapLocationRepresentations().objectForKey(locationID.ToString()).pointerValue();
+		GameRunner.StepUntil(delegate { return place.getState() == MapLocationState.eMapLocationVisible; }, 300, "the place " + locationID + " shown");
 		TapMapLocation(locationID);
 		Assert.Equal(questName, GameObject.Find("m_redQuestName").GetComponent<UILabel>().text);
 		GameRunner.Tap("m_redQuestButton");
@@ -135,5 +137,73 @@ public static class MapRunner
 			}
 			return TopState() == "user_active";
 		}, 600, what);
+	}
+
+	// the square left by its gate, past the blue quest the map offers
+	public static void LeaveTheSettlement()
+	{
+		GameRunner.Tap("m_GoAdventuringButton");
+		StepUntilTheMapAnsweringTheBlueQuestOffer("the map again");
+		GameRunner.Step(10);
+	}
+
+	// a tap on the settlement and on its card's travel button: the party goes there (or in, when it is there) and arrives
+	// on the square
+	public static void ArriveAt(int settlementID)
+	{
+		TapMapLocation(settlementID);
+		GameRunner.Tap("settlementTravelButton");
+		GameRunner.StepUntil(delegate { return SettlementScreen.isActive() && SettlementScreen.it().isInSettlement(); }, 900, "the square of " + settlementID);
+	}
+
+	// the quest update the settlement shows as the party arrives, read until it is gone
+	public static void ReadTheQuestGiven(string questName)
+	{
+		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewQuestUpdate; }, 300, "the quest update for " + questName);
+		Assert.Equal(questName, ((EventViewQuestUpdate)GameRunner.ShownEventView()).m_questName.text);
+		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null; }, 300, "the quest update gone");
+	}
+
+	// the pages the map shows as the party comes out of a dungeon (its outro, a place discovered) read
+	public static void StepUntilTheMapReadingItsPages()
+	{
+		GameRunner.StepUntil(delegate
+		{
+			if (GameRunner.ShownEventView() is EventViewTextLarge)
+			{
+				GameRunner.Tap("m_button");
+			}
+			return GameControl.it().getCurrentGameViewController() is MetaGameController && TopState() == "user_active";
+		}, 900, "the map waiting for the player");
+		GameRunner.Step(10);
+	}
+
+	// the quest's place travelled to and its dungeon entered from the quest's card, its pages read, its objective room won
+	// and the way out taken (or, when its last page leaves the party in the dungeon, the escape from the menu), past the
+	// victory and the combat report, back to the map
+	public static void WinTheQuestAt(int locationID, string questName)
+	{
+		TravelFromTheQuestCardAndEnter(locationID, questName);
+		GameRunner.SeedTheDice(1);
+		GameRunner.StepUntil(delegate
+		{
+			if (GameRunner.ShownEventView() is EventViewTextLarge)
+			{
+				GameRunner.Tap("m_button");
+			}
+			return Dungeon.it().getState() is DungeonStatePlayerTurn && GameRunner.CurrentEvent() == null;
+		}, 600, "the player's turn");
+		DungeonRunner.WinTheObjectiveRoom(delegate
+		{
+			return GameObject.Find("m_victoriousContinueButton") != null || (Dungeon.it().getState() is DungeonStatePlayerTurn && GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("combat_complete").boolValue() && GameRunner.CurrentEvent() == null && !EventManager.it().hasEventsInQueue());
+		}, "the victory");
+		if (GameObject.Find("m_victoriousContinueButton") == null)
+		{
+			DungeonRunner.EscapeByTheMenu();
+		}
+		GameRunner.Tap("m_victoriousContinueButton");
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
+		GameRunner.Tap("m_continueButton");
+		StepUntilTheMapReadingItsPages();
 	}
 }

@@ -23,70 +23,35 @@ public class QuestsGivenTests
 		TravelFromTheQuestCardAndEnter(85, "The Broken Gate");
 		Assert.IsType<DungeonController>(GameControl.it().getCurrentGameViewController());
 		DungeonRunner.TapThroughTheIntro();
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_optionsButton") != null; }, 300, "the menu button");
-		GameRunner.Tap("m_optionsButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMainMenu); }, 100, "the in-game menu");
-		GameRunner.Tap("m_escapeButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayMessageBox); }, 100, "the escape's question");
-		GameRunner.TapMessageBoxButton("OK");
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_defeatedContinueButton") != null; }, 300, "the defeat");
+		DungeonRunner.EscapeByTheMenu();
 		GameRunner.Tap("m_defeatedContinueButton");
 		StepUntilTheMapReadingItsPages();
 		Assert.Equal(WQQuestStatus.eQuestAccepted, GlobalMembersQuestHelper.getQuestStatus(3));
 		Assert.False(GlobalMembersQuestHelper.isQuestComplete(3));
 
-		// arriving at Millbrook again gives nothing
-		ArriveAtMillbrookWithNoQuestUpdate();
+		// arriving at Millbrook again does not give it again (the town's next quest instead)
+		ArriveAt(37);
+		StepAssertingNotGivenAgain("The Broken Gate");
 
 		// Grey Hill's dungeon won: the quest is complete, the Lowmarch counts it, and from Millbrook Grey Hill is hidden
 		LeaveTheSettlement();
-		TravelFromTheQuestCardAndEnter(85, "The Broken Gate");
-		GameRunner.SeedTheDice(1);
-		DungeonRunner.TapThroughTheIntro();
-		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 300);
-		DungeonRunner.WinTheObjectiveRoom(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, "the victory screen");
-		GameRunner.Tap("m_victoriousContinueButton");
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
-		GameRunner.Tap("m_continueButton");
-		StepUntilTheMapReadingItsPages();
+		WinTheQuestAt(85, "The Broken Gate");
 		Assert.Equal(WQQuestStatus.eQuestCompleted, GlobalMembersQuestHelper.getQuestStatus(3));
 		Assert.Equal("1/9", GameObject.Find("m_stirlandQuestsCompleted").GetComponent<UILabel>().text);
-		ArriveAtMillbrookWithNoQuestUpdate();
+		ArriveAt(37);
+		StepAssertingNotGivenAgain("The Broken Gate");
 		LeaveTheSettlement();
 		MapLocationRepresentation greyHill = (MapLocationRepresentation)MapScreen.it().getMapLocationRepresentations().objectForKey("85").pointerValue();
 		Assert.Equal(MapLocationState.eMapLocationDisabled, greyHill.getState());
 	}
 
-	private static void LeaveTheSettlement()
+	private static void StepAssertingNotGivenAgain(string questName)
 	{
-		GameRunner.Tap("m_GoAdventuringButton");
-		StepUntilTheMapAnsweringTheBlueQuestOffer("the map again");
-		GameRunner.Step(10);
-	}
-
-	// the pages the map shows as the party comes out of a dungeon (its outro, a place discovered) read
-	private static void StepUntilTheMapReadingItsPages()
-	{
-		GameRunner.StepUntil(delegate
-		{
-			if (GameRunner.ShownEventView() is EventViewTextLarge)
-			{
-				GameRunner.Tap("m_button");
-			}
-			return GameControl.it().getCurrentGameViewController() is MetaGameController && TopState() == "user_active";
-		}, 900, "the map waiting for the player");
-		GameRunner.Step(10);
-	}
-
-	private static void ArriveAtMillbrookWithNoQuestUpdate()
-	{
-		TapMapLocation(37);
-		GameRunner.Tap("settlementTravelButton");
-		GameRunner.StepUntil(delegate { return SettlementScreen.isActive() && SettlementScreen.it().isInSettlement(); }, 900, "the settlement's square");
 		for (int frame = 0; frame < 200; ++frame)
 		{
-			Assert.False(GameRunner.CurrentEvent() is EventQuestUpdate, "the quest is given again");
+			Assert.False(GameRunner.ShownEventView() is EventViewQuestUpdate && ((EventViewQuestUpdate)GameRunner.ShownEventView()).m_questName.text == questName, questName + " is given again");
 			GameRunner.Step(1);
 		}
+		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null; }, 300, "the square");
 	}
 }

@@ -9,18 +9,21 @@ public class VictoryTests
 	[Fact]
 	public void WinningTheLastQuestShowsTheVictoryScreenAndReturnsToTheMap()
 	{
-		// the party goes to Southmere (15) by fast travel; the town gives the last quest (35, at 50)
+		// the party goes to Southmere (15) by fast travel; the town gives its quests one an arrival, the last quest (35, at
+		// 50) after the other three are taken
 		GameRunner.BootToOpeningScreen();
 		NewPartyOnTheMap("The Last Lanterns");
 		GameRunner.Tap("fastTravelButton");
 		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayFastTravel); }, 60, "the fast travel overlay");
 		GameRunner.Tap("m_averlandButton");
-		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewQuestUpdate; }, 900, "the quest update at Southmere");
-		Assert.Equal("The Last Descent", ((EventViewQuestUpdate)GameRunner.ShownEventView()).m_questName.text);
-		GameRunner.StepUntil(delegate { return GameRunner.CurrentEvent() == null && GameObject.Find("m_GoAdventuringButton") != null; }, 300, "the square");
-		GameRunner.Tap("m_GoAdventuringButton");
-		StepUntilTheMapAnsweringTheBlueQuestOffer("the map again");
-		GameRunner.Step(10);
+		foreach (string quest in new string[] { "Lanterns Below", "The Sunken Chapel", "Into the Furnace" })
+		{
+			ReadTheQuestGiven(quest);
+			LeaveTheSettlement();
+			ArriveAt(15);
+		}
+		ReadTheQuestGiven("The Last Descent");
+		LeaveTheSettlement();
 
 		// its dungeon entered, its final room won: the campaign's end instead of the dungeon's victory page
 		TravelFromTheQuestCardAndEnter(50, "The Last Descent");
