@@ -33,7 +33,8 @@ public class StoryQuestsTests
 	}
 
 	// each Quests row with a dungeon generator: its place, a red dungeon of the quest's region (GlobalMembersQuestHelper's
-	// region lists); a settlement of that region hosts it, a road joins the two, and its give event starts the quest
+	// region lists); a settlement of that region hosts it (among its other quests, in its tier order), a road joins the
+	// two, and its give event starts the quest
 	[Fact]
 	public void EveryStoryQuestHasAPlaceInItsRegionAndASettlementThereThatGivesIt()
 	{
@@ -53,7 +54,13 @@ public class StoryQuestsTests
 
 			int settlement = new SQLResult(Database.it().queryDatabase("SELECT associated_settlement_id FROM Quests WHERE id=" + questID)).intForColumnIndex(0, 0);
 			Assert.Equal("1 " + region, TypeAndRegion(settlement));
-			Assert.Contains(questID, GlobalMembersQuestHelper.getQuestsHostedAtSettlement(settlement));
+			// read in row order, a settlement's quests go down in tier, so that each is given once the one before is taken
+			NSMutableArray hosted = GlobalMembersQuestHelper.getQuestsHostedAtSettlement(settlement);
+			Assert.Contains(questID, hosted);
+			for (int i = 1; i < hosted.count(); ++i)
+			{
+				Assert.True(GlobalMembersQuestHelper.getQuestTier((int)hosted.objectAtIndex(i - 1)) > GlobalMembersQuestHelper.getQuestTier((int)hosted.objectAtIndex(i)), "the quests of " + settlement + " are not in descending tiers");
+			}
 			Assert.Equal(2, new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT * FROM linkLocationNetwork WHERE (start_location_id=%i AND end_location_id=%i) OR (start_location_id=%i AND end_location_id=%i)", settlement, place, place, settlement))).getRowCount());
 
 			NSMutableDictionary give = EventManager.it().getEventDictionary(GlobalMembersQuestHelper.getGiveQuestEventID(questID));
