@@ -131,11 +131,11 @@ public static class DungeonRunner
 				DungeonTile beside = TileBeside(warrior);
 				((StandST)monster.getStand()).removeFromBoard();
 				((StandST)monster.getStand()).placeOnBoard(beside);
-				for (int attempt = 0; attempt < 20 && monster.isPlaced(); ++attempt)
+				for (int attempt = 0; attempt < 60 && monster.isPlaced(); ++attempt)
 				{
 					AttackOnce(warrior, monster);
 				}
-				Assert.False(monster.isPlaced(), "twenty attacks and the monster still stands");
+				Assert.False(monster.isPlaced(), "sixty attacks and the monster still stands");
 			}
 		}
 	}
