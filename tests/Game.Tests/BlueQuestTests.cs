@@ -68,9 +68,7 @@ public class BlueQuestTests
 	private static void WinTheObjectiveRoom()
 	{
 		DungeonRunner.WinTheObjectiveRoom(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, "the victory screen");
-		GameRunner.Tap("m_victoriousContinueButton");
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
-		GameRunner.Tap("m_continueButton");
+		DungeonRunner.ContinuePastTheVictoryAndTheReport();
 	}
 
 	private static void TapButton(ELROREL.UIButton button)

@@ -170,6 +170,14 @@ public static class DungeonRunner
 		}, 400, what);
 	}
 
+	// the victory page's continue, then the combat report's once it shows
+	public static void ContinuePastTheVictoryAndTheReport()
+	{
+		GameRunner.Tap("m_victoriousContinueButton");
+		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
+		GameRunner.Tap("m_continueButton");
+	}
+
 	// the in-game menu's escape, confirmed: the dungeon ends (won only when its objective room's fight was marked complete)
 	public static void EscapeByTheMenu()
 	{

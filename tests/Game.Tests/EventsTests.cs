@@ -103,9 +103,7 @@ public class EventsTests
 		Assert.Equal(gold + 25, Adventure.it().getParty().getWallet().getGold());
 		DungeonRunner.StepUntilState(DungeonStateDungeonFinished.getNameStatic(), 100);
 		GameRunner.StepUntil(delegate { return GameObject.Find("m_victoriousContinueButton") != null; }, 120, "the victory screen");
-		GameRunner.Tap("m_victoriousContinueButton");
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
-		GameRunner.Tap("m_continueButton");
+		DungeonRunner.ContinuePastTheVictoryAndTheReport();
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is MetaGameController && GameRunner.ShownEventView() is EventViewTextLarge; }, 600, "the outro on the map");
 		Assert.Equal("Back in the Light", ((EventViewTextLarge)GameRunner.ShownEventView()).m_head.text);
 	}

@@ -139,6 +139,15 @@ public static class MapRunner
 		}, 600, what);
 	}
 
+	// the map's fast travel to the settlement of the region the overlay's button names: the party arrives on its square
+	public static void FastTravelTo(string regionButton)
+	{
+		GameRunner.Tap("fastTravelButton");
+		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayFastTravel);
+		GameRunner.Tap(regionButton);
+		GameRunner.StepUntil(delegate { return SettlementScreen.isActive() && SettlementScreen.it().isInSettlement(); }, 900, "the square");
+	}
+
 	// the square left by its gate, past the blue quest the map offers
 	public static void LeaveTheSettlement()
 	{
@@ -201,9 +210,7 @@ public static class MapRunner
 		{
 			DungeonRunner.EscapeByTheMenu();
 		}
-		GameRunner.Tap("m_victoriousContinueButton");
-		GameRunner.StepUntil(delegate { return GameObject.Find("m_continueButton") != null && GameObject.Find("m_continueButton").GetComponent<UIWidget>().alpha > 0; }, 300, "the combat report's continue");
-		GameRunner.Tap("m_continueButton");
+		DungeonRunner.ContinuePastTheVictoryAndTheReport();
 		StepUntilTheMapReadingItsPages();
 	}
 }

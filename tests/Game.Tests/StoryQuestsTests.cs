@@ -70,14 +70,6 @@ public class StoryQuestsTests
 		}
 	}
 
-	private static void FastTravelTo(string regionButton)
-	{
-		GameRunner.Tap("fastTravelButton");
-		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayFastTravel);
-		GameRunner.Tap(regionButton);
-		GameRunner.StepUntil(delegate { return SettlementScreen.isActive() && SettlementScreen.it().isInSettlement(); }, 900, "the square");
-	}
-
 	private static int RegionOf(int questID)
 	{
 		for (WQMapRegion region = WQMapRegion.eWQMapRegionFirst; region < WQMapRegion.eWQMapRegionMax; ++region)

@@ -13,9 +13,7 @@ public class VictoryTests
 		// 50) after the other three are taken
 		GameRunner.BootToOpeningScreen();
 		NewPartyOnTheMap("The Last Lanterns");
-		GameRunner.Tap("fastTravelButton");
-		GameRunner.StepUntil(delegate { return OverlayManager.it().isComponentShowing(OverlayComponentType.eOverlayFastTravel); }, 60, "the fast travel overlay");
-		GameRunner.Tap("m_averlandButton");
+		FastTravelTo("m_averlandButton");
 		foreach (string quest in new string[] { "Lanterns Below", "The Sunken Chapel", "Into the Furnace" })
 		{
 			ReadTheQuestGiven(quest);
