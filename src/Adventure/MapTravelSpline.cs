@@ -71,6 +71,7 @@ public class MapTravelSpline
 
 		if(this.m_timeElapsed >= this.m_timeEnd)
 		{
+			this.m_currentT = this.m_targetT;
 			return;
 		}
 
@@ -248,7 +249,7 @@ public class MapTravelSpline
 
 		//Create instances for each point in the spline
 		var i = 0;
-		for(var t = 0.0F; t < this.m_spline.getMaxTCatmullrom(); t += 0.25F)
+		for(var t = 0.0F; t < this.m_spline.getMaxTCatmullrom() && i < kMaxControlPoints; t += 0.25F)
 		{
 			var instPos = new Vector2();
 			this.m_spline.getCatmullrom(t, out instPos);
