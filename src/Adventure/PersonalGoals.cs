@@ -124,7 +124,7 @@ public class PersonalGoalManager : RGSingleton
 
 		var ag = actingUnit.getMetadata();
 
-		var pgs = new SQLResult((Database.it().queryDatabase(NSString.stringWithFormat("SELECT id FROM PersonalGoals WHERE event_type=%i AND custom_data=%", personalGoalEvent, (data != null ? data.Replace("'", "''") : data)))));
+		var pgs = new SQLResult((Database.it().queryDatabase(NSString.stringWithFormat("SELECT id FROM PersonalGoals WHERE event_type=%i AND custom_data='%s'", personalGoalEvent, (data != null ? data.Replace("'", "''") : data)))));
 		if(pgs.getRowCount() < 1)
 		{
 			return;
