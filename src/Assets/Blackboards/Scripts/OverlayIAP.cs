@@ -585,26 +585,26 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
     public UITableViewCell tableViewcellForRowAtIndexPath(UITableView tableView, NSIndexPath indexPath)
     {
         IAPCell cell = (IAPCell)tableView.dequeueReusableCellWithIdentifier("IAPCell");
+        int row = indexPath.row;
+        int sec = indexPath.section;
+
+        SKProduct product = m_productCollection.objectAtIndex(sec).objectAtIndex(row);
+
         if (cell == null)
         {
-            int row = indexPath.row;
-            int sec = indexPath.section;
-
-            SKProduct product = m_productCollection.objectAtIndex(sec).objectAtIndex(row);
-
             NSArray cellnibs = NSBundle.mainBundle().loadNibNamedowneroptions("IAPCell", null, null);
             foreach (UIView ownview in cellnibs)
             {
                 cell = (IAPCell)ownview;
-                cell.setupForProduct(product);
-
-
-                while (sec >= cells.Count)
-                    cells.addObject(new NSMutableArray<IAPCell>());
-
-                cells[sec].setObjectatIndexedSubscript(cell, row);
             }
         }
+
+        cell.setupForProduct(product);
+
+        while (sec >= cells.Count)
+            cells.addObject(new NSMutableArray<IAPCell>());
+
+        cells[sec].setObjectatIndexedSubscript(cell, row);
 
         cell.setBackgroundColor(UIColor.clearColor);
 
