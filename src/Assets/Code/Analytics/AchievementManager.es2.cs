@@ -44,7 +44,7 @@ public class GKAchievement {
 			}
 			bool found = false;
 			foreach(KeyValuePair<string, string> pair in AchievementManager.GoogleAchievementIDs) {
-				if(pair.Value == newAch.identifier) {
+				if(SA_Singleton<GooglePlayManager>.instance.achievements.ContainsKey(pair.Value) && SA_Singleton<GooglePlayManager>.instance.achievements[pair.Value] == ach) {
 					newAch.identifier = pair.Key;
 					found=true;
 				}
