@@ -278,6 +278,11 @@ public class UnitSkillMassProjectiles : IUnitSkillWithTarget
             }
         }
 
+        if(getTarget() == null && selected != null)
+        {
+            setTarget(selected);
+        }
+
         if(getTarget() != null)
         {
             getOwner().setTargetFacing(GlobalMembersDungeonHelper.getFacing(getOwner(), getTarget()));
