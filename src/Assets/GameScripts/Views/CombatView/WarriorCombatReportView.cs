@@ -142,7 +142,7 @@ public class WarriorCombatReportView : UIView
 
 	public virtual int getGold()
 	{
-		if(m_report.getUnit().getPlayerType() == ePlayerType.eAlly)
+		if(m_report != null && m_report.getUnit().getPlayerType() == ePlayerType.eAlly)
 		{
 			return m_gold;
 		}
@@ -151,7 +151,7 @@ public class WarriorCombatReportView : UIView
 
 	public virtual int getXP()
 	{
-		if(m_report.getUnit().getPlayerType() == ePlayerType.eAlly)
+		if(m_report != null && m_report.getUnit().getPlayerType() == ePlayerType.eAlly)
 		{
 			return m_xp;
 		}
