@@ -25,6 +25,7 @@ public class ProjectileData
         for (int i = 0; i < 9; i++)
         {
             m_combatResults[i] = null;
+            m_talentApplicators[i] = new TalentApplication();
         }
     }
 
