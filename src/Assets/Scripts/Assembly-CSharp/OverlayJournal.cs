@@ -148,9 +148,9 @@ public class OverlayJournal : OverlayComponent, UITableViewDataSource, UITableVi
             {
                 JournalEntry[] entries = new JournalEntry[6];
                 int entryCount = 0;
-                for (; viewingEntry != null; viewingEntry = viewingEntry.getParent())
+                for (JournalEntry parentEntry = viewingEntry; parentEntry != null; parentEntry = parentEntry.getParent())
                 {
-                    entries[entryCount] = viewingEntry;
+                    entries[entryCount] = parentEntry;
                     entryCount++;
                 }
                 for (int i = entryCount - 1; i >= 0; i--)
