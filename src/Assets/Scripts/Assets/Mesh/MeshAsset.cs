@@ -66,12 +66,12 @@ public class MeshAsset : Asset
                         buildNode = true;
                     }
                 }
-                kitPartNodes[m_name] = nodes;
+                kitPartNodes[refMeshName] = nodes;
             }
         }
 
         mNodeNames = kitPartNodes[refMeshName];
-		if (m_name != refMeshName && kitPartNodes[m_name] != null)
+		if (m_name != refMeshName && kitPartNodes.ContainsKey(m_name) && kitPartNodes[m_name] != null)
         {
             // remove any nodes that would be duplicated
             mNodeNames = new List<string>(mNodeNames);
