@@ -397,7 +397,8 @@ public abstract class IUnitSkillAttack: IUnitSkillWithTarget
 				                                           1.0f,
 				                                           DravoNia.GetLocalisedString("LOC_IMMUNE"));
 			}
-			else if(combat.getTarget().getOwner().getTalentWithID(TalentIDs.eTalentIDPoisoned) == null)
+			else if(combat.getTarget().getOwner() != null &&
+			        combat.getTarget().getOwner().getTalentWithID(TalentIDs.eTalentIDPoisoned) == null)
 			{
 				//first poisoning hit
 				GlobalMembersDungeonHelper.createAndAddTalentToUnit(combat.getTarget().getOwner(), TalentIDs.eTalentIDPoisoned); //target is poisoned
