@@ -406,7 +406,7 @@ public class AssetManager
                 }
 
                 m_assets[i].create();
-                break;
+                continue;
             }
         }
 
@@ -435,7 +435,7 @@ public class AssetManager
                 }
 
                 m_assets[i].destroy();
-                break;
+                continue;
             }
         }
 
