@@ -118,6 +118,7 @@ public class AudioManager : RGSingleton
 		if (musicName == m_currentMusic && m_requestedMusic == null)
 		{
 			m_currentMusicVolume = volume;
+			if (m_musicFadeRate < 0.0f) m_musicFadeRate = fadeTime > 0.0f ? 1.0f / fadeTime : 1000.0f;
 			return;
 		}
 		m_requestedMusic = musicName;
