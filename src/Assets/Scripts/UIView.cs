@@ -196,7 +196,7 @@ public class UIView
 				}
 			}
 		}
-		animationContexts.RemoveAll((UIAnimationContext context) => context.duplicate || (context.animationProgress >= 1f && !((context.options & UIViewAnimationOption.Repeat) == UIViewAnimationOption.Repeat)));
+		animationContexts.RemoveAll((UIAnimationContext context) => context.duplicate || (((context.animationProgress >= 1f && !context.backwards) || (context.animationProgress <= 0f && context.backwards)) && !((context.options & UIViewAnimationOption.Repeat) == UIViewAnimationOption.Repeat)));
 		currentAnimationContext = null;
 	}
 
