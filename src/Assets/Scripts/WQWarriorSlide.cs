@@ -168,7 +168,14 @@ public class WQWarriorSlide : UIView, UIScrollViewDelegate
         }
         if (index >= this.m_warriorTypeIDs.count())
         {
-            this.m_scroll.contentSize = CGSize.Make(this.m_contentSize, 0);
+            if (this.frame.size.width > this.frame.size.height)
+            {
+                this.m_scroll.contentSize = CGSize.Make(this.m_contentSize, 0);
+            }
+            else
+            {
+                this.m_scroll.contentSize = CGSize.Make(0, this.m_contentSize);
+            }
             return;
         }
         if (this.frame.size.width > this.frame.size.height)
@@ -322,7 +329,14 @@ public class WQWarriorSlide : UIView, UIScrollViewDelegate
 
             if (this.slideDelegate != null)
             {
-                slideDelegate.onWarriorChanged((WQWarriorType)this.m_warriorTypeIDs.objectAtIndex(clickIndex));
+                if (clickIndex >= this.m_warriorTypeIDs.count())
+                {
+                    slideDelegate.onGameCenterSelected();
+                }
+                else
+                {
+                    slideDelegate.onWarriorChanged((WQWarriorType)this.m_warriorTypeIDs.objectAtIndex(clickIndex));
+                }
             }
             this.m_selectedPage = clickIndex;
 
