@@ -47,7 +47,7 @@ public class Vendor
 		{
 		case VendorFilterType.eVendorFilterNone:
 			//select all
-			result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat(@"SELECT * FROM Items WHERE % %", itemBounds, sortOrder)));
+			result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat(@"SELECT * FROM Items % %", (filtersOn ? "WHERE " + itemBounds : string.Empty), sortOrder)));
 			break;
 		case VendorFilterType.eVendorFilterWarrior:
 			//select where character id
