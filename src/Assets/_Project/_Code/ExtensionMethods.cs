@@ -131,8 +131,9 @@ public class MathsUtils {
             readerSettings.ProhibitDtd = false;
             readerSettings.XmlResolver = null;
             readerSettings.ValidationType = ValidationType.None;
-            XmlReader reader = XmlReader.Create(path, readerSettings);
-            XDocument doc = XDocument.Load(reader);
+            XDocument doc;
+            using (XmlReader reader = XmlReader.Create(path, readerSettings))
+                doc = XDocument.Load(reader);
 
             XElement plist = doc.Element("plist");
             XElement topElement = plist.Element("array");
@@ -439,8 +440,9 @@ public class MathsUtils {
             readerSettings.ProhibitDtd = false;
             readerSettings.XmlResolver = null;
             readerSettings.ValidationType = ValidationType.None;
-            XmlReader reader = XmlReader.Create(path, readerSettings);
-            XDocument doc = XDocument.Load(reader);
+            XDocument doc;
+            using (XmlReader reader = XmlReader.Create(path, readerSettings))
+                doc = XDocument.Load(reader);
 
             XElement plist = doc.Element("plist");
             XElement topElement = plist.Element("dict");
