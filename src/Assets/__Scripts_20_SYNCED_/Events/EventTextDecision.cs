@@ -499,6 +499,7 @@ public class EventTextDecision : IEventWithView
 		string[] eventKeys = {"button_event_1", "button_event_2", "button_event_3"};
 		string[] gotoKeys = {"button_event_dictionary_1", "button_event_dictionary_2", "button_event_dictionary_3"};
 		int numButtons = 0; //How Many Buttons We Should Actually Display
+		int lastButton = -1; //Highest Slot That Has A Button
 		for (int ii = 0; ii < kNumButtons; ++ii)
 		{
 			string buttonTextId = (string)dictionary.objectForKey(textKeys[ii]);
@@ -506,11 +507,12 @@ public class EventTextDecision : IEventWithView
 			if (buttonTextId != null && !(buttonTextId.Equals(string.Empty)) && buttonEventId != null)
 			{
 				++numButtons;
+				lastButton = ii;
 			}
 		}
 		NSArray<ELROREL.UIButton> buttonsToDisplay = null;
 		NSArray<ELROREL.UIButton> buttonsToHide = null;
-		if (numButtons == 2)
+		if (numButtons == 2 && lastButton == 1)
 		{
 			buttonsToDisplay = theView.m_buttonsTwo;
 			buttonsToHide = theView.m_buttons;
