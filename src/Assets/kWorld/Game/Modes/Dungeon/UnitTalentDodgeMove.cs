@@ -247,7 +247,7 @@ public class UnitTalentDodgeMove : UnitTalentDodge
 			return;
 		}
 		
-		if(m_visualEffectName.Length > 0)
+		if(!string.IsNullOrEmpty(m_visualEffectName))
 		{
 			Matrix4x4 mat = Matrix4x4.identity;
 			mat.SetColumn(3, getOwner().getPosition());
