@@ -105,9 +105,11 @@ public class UnitTalentGetHit : IUnitTalent
 		
 		int actualDamageTaken     = m_damageTakenFromLastHit;
 		m_wounds                 -= m_damageTakenFromLastHit;
+		int woundsAfterHit        = m_wounds;
 		
 		checkForMinHealthTalent(woundsBeforeAttack, actualDamageTaken);
 
+		actualDamageTaken -= m_wounds - woundsAfterHit;
 		if(attacker != null && getOwner().getPlayerType() == ePlayerType.ePlayerAI)
 		{
 			getOwner().setTarget(attacker);
