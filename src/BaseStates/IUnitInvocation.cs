@@ -10,7 +10,7 @@ public abstract class IUnitInvocation : IUnitSkillWithTarget
 		
 		setMagicType(WQMagicType.eWQMagicTypeFaith);
 		
-		if (m_audioName.Length == 0)
+		if (m_audioName != null && m_audioName.Length == 0)
 		{
 			m_audioName = null;
 		}
