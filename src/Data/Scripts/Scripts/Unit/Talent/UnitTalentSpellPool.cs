@@ -315,6 +315,8 @@ public class UnitTalentSpellPool : IUnitTalent ///#index_start
 
                     ++i;
                 }
+                else
+                    m_power--;
             }
         }
         
