@@ -626,7 +626,7 @@ public class CloudManager
         }
 
         var currentTime = DateTime.UtcNow;
-        var totalTime = currentTime - new DateTime(2000, 1, 1).ToUniversalTime();
+        var totalTime = currentTime - new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
 
         try
