@@ -160,19 +160,27 @@ public class UnitSkillTeleport : IUnitSkill
 	DungeonTile newTargetTile = Dungeon.it().getTileFromWorldPosition(worldPos);
 	if (newTargetTile == null)
 	{
+	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
+	{
+	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
+	}
 	m_targetTile = null;
 	return false;
 	}
 
 	if (!m_viableTargets.Contains(newTargetTile))
 	{
+	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
+	{
+	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
+	}
 	m_targetTile = null;
 	return false;
 	}
 
 	if (newTargetTile != m_targetTile)
 	{
-	if (m_targetTile != null)
+	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
 	{
 	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
 	}
