@@ -75,7 +75,7 @@ public class MonsterParty
         }
         if (groupStrength < 1.0f && m_groups.count() >= 3)
         {
-            int numberToRemove = UnityEngine.Mathf.CeilToInt(m_groups.count() * groupStrength);
+            int numberToRemove = m_groups.count() - UnityEngine.Mathf.CeilToInt(m_groups.count() * groupStrength);
             groupStrength = 1.0f;
             for (int i = 0; i < numberToRemove; ++i)
             {
@@ -259,6 +259,8 @@ public class MonsterTable
             m_internalDice.setSeed((int)dictionary.objectForKey("m_internalDice.seed").unsignedIntValue());
             m_dice = m_internalDice;
         }
+        string sql = "SELECT * FROM MonsterTable";
+        m_monsterTable = new SQLResult(Database.it().queryDatabase(sql));
     }
 
     public virtual void Dispose()
