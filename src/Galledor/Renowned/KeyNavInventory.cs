@@ -108,7 +108,7 @@ public class KeyNavInventory : KeyNavColourChange
 
     void Update()
     {
-        if ( !active && is_pressed && down_time > 0f && RealTime.time > down_time + LONG_HOLD_TIME )
+        if ( !active && is_pressed && down_time > 0f && RealTime.time > down_time + LONG_HOLD_TIME && GestureClickThrough != null )
         {
             down_time = -1;
 
