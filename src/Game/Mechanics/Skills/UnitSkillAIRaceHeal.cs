@@ -188,7 +188,7 @@ public UnitSkillAIRaceHeal(NSMutableDictionary dict) : base(dict)
 			for(int j = 0; j < group.getUnitCount(); j ++)
 			{
 				Unit unit = group.getUnit(j);
-				if(!unit.isAlive() && !unit.isPlaced())
+				if(!unit.isAlive() || !unit.isPlaced())
 				{
 					continue;
 				}
@@ -235,7 +235,7 @@ public UnitSkillAIRaceHeal(NSMutableDictionary dict) : base(dict)
 			for(int j = 0; j < group.getUnitCount(); j ++)
 			{
 				Unit unit = group.getUnit(j);
-				if(!unit.isAlive() && !unit.isPlaced())
+				if(!unit.isAlive() || !unit.isPlaced())
 				{
 					continue;
 				}
