@@ -239,6 +239,10 @@ public class UnitTalentNecromancerSpellPool : UnitTalentSpellPool
 					m_castList[i] = tal1;
 					i ++;
 				}
+				else
+				{
+					m_power --;
+				}
 			}
 		}
 		
