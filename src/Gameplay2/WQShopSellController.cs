@@ -150,6 +150,10 @@ public class WQShopSellController : WQShopViewController, UITableViewDataSource,
 			refreshList();
 			AudioManager.it().playSFX(GlobalMembersMetaGameEnums.s_hud_gold, eAudioChannel.eAudioChannelUI);
 		}
+		else
+		{
+			actionLocked = false;
+		}
 	}
 		
 	public override void onActionPressed(int actionID)
