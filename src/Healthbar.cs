@@ -127,6 +127,10 @@ public class Healthbar
                 m_alpha = m_targetAlpha;
             }
         }
+        if (m_effectInstance == null)
+        {
+            return;
+        }
         if (m_alpha == lastRenderedAlpha && m_health == lastRenderedHealth && m_targetHealth == lastRenderedTargetHealth && (m_owner.getTransform().GetColumn(2) - lastOwnerForward).sqrMagnitude < float.Epsilon && (m_owner.getTransform().GetColumn(3) - lastOwnerPosition).sqrMagnitude < float.Epsilon)
         {
             return;
@@ -253,7 +257,7 @@ public class Healthbar
             }
             update(0f);
         }
-        float wounds = m_getHitTalent.getWounds();
+        float wounds = ((m_getHitTalent != null) ? m_getHitTalent.getWounds() : 1f);
         if (wounds != m_targetHealth)
         {
             m_healthTimer = mc_pauseLength;
