@@ -448,7 +448,7 @@ public class UnitSkillProjectileMagic : IUnitSkillWithTarget
 				{
 					if (m_appliedTalentID != 0)
 					{
-						GlobalMembersDungeonHelper.createAndAddTalentToUnitTemporary(getTarget(), m_appliedTalentID, "enemyturn", 1);
+						GlobalMembersDungeonHelper.createAndAddTalentToUnitTemporary(getTarget(), m_appliedTalentID, "enemyturn", m_appliedTalentNoTurns);
 					}
 					SQLResult sqlt = null;
 					if (m_splashTalentID != 0)
