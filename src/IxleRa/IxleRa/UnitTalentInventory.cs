@@ -98,13 +98,6 @@ public class UnitTalentInventory : IUnitTalent //this is used to house a unit's 
                 if (nextFreeStashSlot != null)
                 {   ItemSlot.swapItems(alreadyEquippedItem.getOwningItemSlot(), nextFreeStashSlot);
                 }
-                else
-                {
-                    ItemSlot itemSlotFrom = itemToEquip.getOwningItemSlot();
-                    if (itemSlotFrom != null)
-                    {   itemSlotFrom.clearSlotAndDeleteItem();
-                    }
-                }
             }
 
             ItemInstance alreadyEquippedExtraSlotItem = getItemEquipped(itemSlotExtra);
@@ -117,13 +110,6 @@ public class UnitTalentInventory : IUnitTalent //this is used to house a unit's 
                 if (nextFreeStashSlot != null)
                 {   ItemSlot.swapItems(alreadyEquippedExtraSlotItem.getOwningItemSlot(), nextFreeStashSlot);
                 }
-                else
-                {
-                    ItemSlot itemSlotFrom = itemToEquip.getOwningItemSlot();
-                    if(itemSlotFrom != null)
-                    {   itemSlotFrom.clearSlotAndDeleteItem();
-                    }
-                }
             }
 
             m_equippedItems[(int)itemSlot] = itemToEquip;
@@ -135,8 +121,12 @@ public class UnitTalentInventory : IUnitTalent //this is used to house a unit's 
 
     public void unequipItem(ItemInstance itemToUnequip)
     {
-        m_equippedItems[(int)itemToUnequip.getItemSlot()] = null;
-        m_equippedItems[(int)itemToUnequip.getItemSlotExtra()] = null;
+        if (m_equippedItems[(int)itemToUnequip.getItemSlot()] == itemToUnequip)
+        {   m_equippedItems[(int)itemToUnequip.getItemSlot()] = null;
+        }
+        if (m_equippedItems[(int)itemToUnequip.getItemSlotExtra()] == itemToUnequip)
+        {   m_equippedItems[(int)itemToUnequip.getItemSlotExtra()] = null;
+        }
         itemToUnequip.unequipFromUnit();
     }
 
