@@ -478,7 +478,7 @@ public class UnitSkillAttackMeleeSTGreatAxe : UnitSkillAttackMeleeST
 		{
 			res.m_hit = true;
 		}
-		else if (getGuaranteedMissRoll() != 0 && res.m_hitRoll < getGuaranteedMissRoll())
+		else if (getGuaranteedMissRoll() != 0 && res.m_hitRoll <= getGuaranteedMissRoll())
 		{
 			res.m_hit = false;
 		}
