@@ -327,15 +327,19 @@ public class Journal
             return;
         }
 
-        int journalContentID = result.intForColumnIndex(0, 0);
-
-        JournalEntry entry = m_allEntriesArray[journalContentID];
-        if (entry != null && entry.getHidden())
+        int count = result.getRowCount();
+        for (int i = 0; i < count; ++i)
         {
-            entry.unlock();	//but do not mark as unread
-            if (entry.getChildCount() == 0 && entry.getShowProgress()) //Update the progress counter if its a leaf with unlockable progress
+            int journalContentID = result.intForColumnIndex(i, 0);
+
+            JournalEntry entry = m_allEntriesArray[journalContentID];
+            if (entry != null && entry.getHidden())
             {
-                ++m_unlockedEntryCount;
+                entry.unlock();	//but do not mark as unread
+                if (entry.getChildCount() == 0 && entry.getShowProgress()) //Update the progress counter if its a leaf with unlockable progress
+                {
+                    ++m_unlockedEntryCount;
+                }
             }
         }
     }
