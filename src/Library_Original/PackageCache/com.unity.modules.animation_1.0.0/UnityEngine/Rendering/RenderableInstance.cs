@@ -77,14 +77,14 @@ public class RenderableInstance
 
     public virtual void Dispose()
     {
-        m_material.onInstanceDestroyed();
+        if( m_material != null ) m_material.onInstanceDestroyed();
         UnityEngine.Object.Destroy(unityGameObject);
         RenderableInstance.mInstances.Remove(this);
     }
 
     public void changeToMaterial( MaterialType materialType )
     {
-        m_material.onInstanceDestroyed();
+        if( m_material != null ) m_material.onInstanceDestroyed();
         m_material = RenderableManager.it().getMaterial( materialType );
         if( m_material != null )
         {
@@ -224,7 +224,7 @@ public class RenderableInstance
             if (unityGameObject == null)
             {
                 unityGameObject = createUnityGameObject("RenderableInstance", m_material.getMeshStream());
-		        materialSetupPending = true;
+		        materialSetupPending = m_material.unityMaterial != null;
             }
 
             if (materialSetupPending)
