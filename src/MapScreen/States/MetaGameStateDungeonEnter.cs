@@ -166,7 +166,7 @@ public class MetaGameStateDungeonEnter : IMetaGameState
        
         NSMutableDictionary introState = new NSMutableDictionary();
         introState.setObjectforKey(DungeonStateIntro.getNameStatic(), "type");
-        NSDictionary introArray = (NSMutableDictionary)layoutDict.objectForKey("event_intro");
+        NSArray introArray = (NSArray)layoutDict.objectForKey("event_intro");
         if (introArray != null)
         {
             introState.setObjectforKey(introArray, "event_intro");
