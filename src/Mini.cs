@@ -16,7 +16,7 @@ public class Mini
 		m_turnSpeed = dict.objectForKey("turnspeed").floatValue();
 		m_dictionary = dict;
 		m_currentAnimationSet = null;
-		m_kitName = null;
+		m_kitName = ( string )dict.objectForKey("kit");
 		m_projectileNode = null;
 		m_staticLit = false;
 		m_dynamicLit = false;
