@@ -153,7 +153,7 @@ public class SettlementScreen : RGSingleton
         float videoWidth = 1024f * aspect / imageAspect;
         float videoHeight = videoWidth / imageAspect;
 
-        CGRect videoRect = CGRect.Make(-(videoWidth - 1024f) * 0.5f, -(videoHeight - 768f) * 0.5f, videoWidth, 768);
+        CGRect videoRect = CGRect.Make(-(videoWidth - 1024f) * 0.5f, -(videoHeight - 768f) * 0.5f, videoWidth, videoHeight);
 
         m_videoBackground = new WQAVPlayer().initWithFrame(videoRect) as WQAVPlayer;
         m_videoBackground.isLooping = true;
