@@ -245,7 +245,7 @@ public class UnitSkillAIOverwhelm : IUnitSkillAI {
 	
 	public override void onDungeonStateChangedTo(string stateName)
 	{
-		base.onDungeonStateChangedFrom(stateName);
+		base.onDungeonStateChangedTo(stateName);
 		if ( stateName == DungeonStatePlayerTurn.getNameStatic() )
 		{
 			removeAppliedTalent();
