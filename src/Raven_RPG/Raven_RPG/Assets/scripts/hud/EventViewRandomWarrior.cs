@@ -58,7 +58,10 @@ public class EventViewRandomWarrior : EventView
     
     public override void dealloc()
     {
-    	m_availableWarriors.release();
+    	if (m_availableWarriors != null)
+    	{
+    		m_availableWarriors.release();
+    	}
     	
         this.m_warriorView.release();
         
