@@ -343,7 +343,7 @@ public class UnitSkillBarrage : IUnitSkillWithTarget
         {
             int lDamage = DiceMaths.it().getResultFromStringForUnit(getOwner(), m_damage, DiceRollMode.eDiceRollResult);
 
-            if (lDamage > 0)
+            if (lDamage > 0 && Dungeon.it().rollD6() >= m_hitRollRequired)
             {
                 m_combatResults[i] = CombatManager.it().registerMagicAttack(this, f.getGetHitTalent(), lDamage);
             }
