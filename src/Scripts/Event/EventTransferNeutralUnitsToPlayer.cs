@@ -95,7 +95,7 @@ public class EventTransferNeutralUnitsToPlayer : IEvent
 						{
 							CombatManager.it().addUnit( dungeonUnit );
 						}
-						j = 0;
+						j = -1;
 					}
 				}
 				++i;
