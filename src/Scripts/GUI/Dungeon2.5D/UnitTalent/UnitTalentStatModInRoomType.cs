@@ -183,7 +183,14 @@ public class UnitTalentStatModInRoomType:IUnitTalent, IStandSTListener
         return 0;
     }
 
-    if (!this.m_affectedInRoomType[(int)room.getRoomType()])
+    WQTileType roomType = room.getRoomType();
+
+    if (room.getDoorFromWorldPosition(this.m_stand.getPosition(), 0.6f) != null)
+    {
+        roomType = WQTileType.eWQTileTypeCorridor;
+    }
+
+    if (!this.m_affectedInRoomType[(int)roomType])
     {
         return 0;
     }
