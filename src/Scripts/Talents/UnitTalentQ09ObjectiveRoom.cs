@@ -217,6 +217,10 @@ public class UnitTalentQ09ObjectiveRoom : IUnitTalent
 		UnityEngine.Matrix4x4 worldTrans = UnityEngine.Matrix4x4.identity;
 		for(uint i = 0; i < (uint)EConstants.eTileCount; ++i)
 		{
+			if(m_targetTiles[i] == null)
+			{
+				continue;
+			}
 			Unit unitOnTile = m_targetTiles[i].getUnit();
 			worldTrans.SetColumn(3, m_targetTiles[i].getPosition());
 			if(unitOnTile != null && (int)(unitOnTile.getPlayerType()) < c_firstNonPlayerColour && m_effects[i] == null)
