@@ -428,7 +428,6 @@ public class UnitSkillSelfAoE : IUnitSkillWithTarget
         {
             CombatResult result = CombatManager.it().registerMagicMiss(this, getOwner().getGetHitTalent(), DravoNia.GetLocalisedString("LOC_FAILED"), UIColor.whiteColor);
             CombatManager.it().applyAttack(ref result);
-            return;
         }
         else
         {
