@@ -84,10 +84,10 @@ public class ScrollViewKeyControls : MonoBehaviour
 				} else if (innerMostScrollView.movement == UIScrollView.Movement.Horizontal) {
 					if (pos2x.x > aspect || pos1x.x < -aspect) {
 						if (pos1x.x < -aspect) {
-							innerMostScrollView.MoveRelative(new Vector3(-(pos1x.x + aspect) * root.activeHeight * aspect * 0.5f, 0, 0));
+							innerMostScrollView.MoveRelative(new Vector3(-(pos1x.x + aspect) * root.activeHeight * 0.5f, 0, 0));
 						}
 						else {
-							innerMostScrollView.MoveRelative(new Vector3((aspect - pos2x.x) * root.activeHeight * aspect * 0.5f, 0, 0));
+							innerMostScrollView.MoveRelative(new Vector3((aspect - pos2x.x) * root.activeHeight * 0.5f, 0, 0));
 						}
 					}
 				}
