@@ -59,9 +59,21 @@ public class OverlayPowerPhase: OverlayComponent
 		}	
 	}
 	
+	private PowerPhaseNotificationView getFreeNotificationView()
+	{
+		foreach(PowerPhaseNotificationView notificationView in m_notificationViewArray)
+		{
+			if(notificationView.state != PowerPhaseNotificationView.PowerPhaseNotificationViewState.ePPNShowing && notificationView.alpha <= 0)
+				return notificationView;
+		}
+		return null;
+	}
+	
 	public virtual void showNotificationForStore( UnitTalentPowerStore store)
 	{
-		PowerPhaseNotificationView notificationView = (PowerPhaseNotificationView) m_notificationViewArray.objectAtIndex(m_activeViewCount);	
+		PowerPhaseNotificationView notificationView = getFreeNotificationView();
+		if(notificationView == null)
+			return;
 		notificationView.showStore(store);
 		
 		m_activeViewCount++;
@@ -71,7 +83,9 @@ public class OverlayPowerPhase: OverlayComponent
 
 	public virtual void showNotificationForBerserk(UnitTalentBerserk berserk)
 	{
-		PowerPhaseNotificationView notificationView = (PowerPhaseNotificationView) m_notificationViewArray.objectAtIndex(m_activeViewCount);	
+		PowerPhaseNotificationView notificationView = getFreeNotificationView();
+		if(notificationView == null)
+			return;
 		notificationView.showBerserk(berserk);
 		
 		m_activeViewCount++;
