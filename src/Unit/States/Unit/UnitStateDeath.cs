@@ -44,7 +44,7 @@ public class UnitStateDeath : IUnitState
 		{
 			UnitCombatReport report = CombatManager.it().getCombatReportForUnit ( getOwner() );
 			
-			float goldMultiplier = report.getGoldMultiplier();
+			float goldMultiplier = ( report != null ) ? report.getGoldMultiplier() : 1.0f;
 			goldMultiplier *= Math.Max(1, GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_dungeonFolder).objectForKey("loot_multiplier").intValue());
 			int goldToAward = (int)( GlobalMembersDungeonHelper.getUnitValue(getOwner().getOwner().getCSID()) * goldMultiplier );
 			
