@@ -101,6 +101,22 @@ public class UnitGroupAIController
 				continue;
 			}
 			
+			// if the unit is a multiple melee attacker, there is a special case
+			IUnitTalent talentMeleePool = unit.getTalent(UnitTalentMeleePool.getNameStatic());
+			if (talentMeleePool != null)
+			{
+				m_units[(int)eUnitType.eUnitTypeMultipleMelee].remove(unit);
+				continue;
+			}
+			
+			// if the unit is a archer with multiple attacks, there is a special case
+			IUnitTalent talentRangedPool = unit.getTalent(UnitTalentRangedPool.getNameStatic());
+			if (talentRangedPool != null)
+			{
+				m_units[(int)eUnitType.eUnitTypeMultipleRanged].remove(unit);
+				continue;
+			}
+			
 			// if the unit is a archer, there is a special case
 			IUnitTalent talentRangedSpell = unit.getTalent(UnitSkillAttackRanged.getNameStatic());
 			if (talentRangedSpell != null)
@@ -135,13 +151,13 @@ public class UnitGroupAIController
 		}
 		
 		//if there is an available group, compress the groups array
-		if (newIndex >= 0)
+		if (newIndex > index)
 		{
 			m_groups[index] = m_groups[newIndex];
 			m_groups[newIndex] = null;
 		}
 		//else if group is empty, dispose of this class
-		else if (this != null)
+		else if (newIndex < 0 && this != null)
 		{
 			Dispose();
 		}
