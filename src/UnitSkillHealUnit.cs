@@ -24,7 +24,7 @@ public class UnitSkillHealUnit : IUnitSkillWithTarget
 		m_animation = (String)dict.objectForKey("animation");
 		m_soundEffectOnTarget = (String)dict.objectForKey("soundeffectontarget");
 		m_failChance = dict.objectForKey("failchance").intValue();
-		m_oncePerTurnPerWarrior = dict.objectForKey("onceptptw").intValue();
+		m_oncePerTurnPerWarrior = dict.objectForKey("onceptpw").intValue();
 		m_maxDistance = dict.objectForKey("maxdistance").floatValue();
 		m_canFailIfTargetDown = dict.objectForKey("canfailifdown").boolValue();
 		m_appliedTalentID = dict.objectForKey("talent_id").intValue();
@@ -610,7 +610,7 @@ public class UnitSkillHealUnit : IUnitSkillWithTarget
 		if (failChance != 0)
 		{
 			int roll = Dungeon.it().rollDice(1, 100) - 1;
-			if (roll < m_failChance)
+			if (roll < failChance)
 			{
 				healFailed = true;
 			}
