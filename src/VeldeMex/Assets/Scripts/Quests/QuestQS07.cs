@@ -49,7 +49,6 @@ public class QuestQS07 : QuestBlueprint
 		
 		NSMutableArray completionEvents1 = new NSMutableArray();
 		completionEvents1.addObject(EventManager.it().getEventDictionary(26));				// clear the set room outro event for the next room
-		multieventOnDiscoverArray1.addObject(GlobalMembersEventHelper.createSetPrerequisite("QS07_Completed", true));
 		completionEvents1.addObject(EventManager.it().getEventDictionary(405));
 		room1.setObjectforKey(completionEvents1, "completionevents1");
 
@@ -176,6 +175,7 @@ public class QuestQS07 : QuestBlueprint
 		
 		NSMutableArray completionEvents10 = new NSMutableArray();
 		completionEvents10.addObject(GlobalMembersEventHelper.createSetOutroEvent(404));
+		completionEvents10.addObject(GlobalMembersEventHelper.createSetPrerequisite("QS07_Completed", true));
 		completionEvents10.addObject(EventManager.it().getEventDictionary(85));
 		completionEvents10.addObject(EventManager.it().getEventDictionary(84));
 		room9.setObjectforKey(completionEvents10, "completionevents2");
