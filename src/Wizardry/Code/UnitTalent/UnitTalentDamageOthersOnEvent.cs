@@ -188,7 +188,7 @@ public class UnitTalentDamageOthersOnEvent : IUnitTalent
 
                 //it is possible to have a mechanic set to casters only
                 if( m_castersOnly && unit.getTalent( UnitTalentSpellPool.getNameStatic() ) == null )
-                    break;
+                    continue;
 
                 if( !unit.isAlive() || !unit.isPlaced() )
                     continue;
