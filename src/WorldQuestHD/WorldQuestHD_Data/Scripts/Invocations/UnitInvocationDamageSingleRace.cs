@@ -187,7 +187,7 @@ public class UnitInvocationDamageSingleRace : IUnitInvocation
                     for (int cUnit = 0; cUnit < group.getUnitCount(); ++cUnit)
                     {
                         Unit unitInGroup = group.getUnit(cUnit);
-                        if (!unitInGroup.isAlive() && !unitInGroup.isPlaced()) continue;
+                        if (!unitInGroup.isAlive() || !unitInGroup.isPlaced()) continue;
                         UnitTalentGetHit gh = (UnitTalentGetHit)unitInGroup.getGetHitTalent();
                         if (gh == null) continue;
                         CombatResult result = CombatManager.it().registerMagicAttack(this, gh, damage);
