@@ -57,7 +57,7 @@ public class SQLResult
 				}
 				else if (type == typeof(bool))
 				{
-					rowData.insertObjectatIndex(statement.GetBoolean(columnIndex), columnIndex);
+					rowData.insertObjectatIndex(statement.IsDBNull(columnIndex) ? false : statement.GetBoolean(columnIndex), columnIndex);
 				}
 				else
 				{
@@ -119,7 +119,7 @@ public class SQLResult
 
 	public int getAutoIncID()
 	{
-		int lastID = intForColumn(getRowCount() - 1, "id");
+		int lastID = getRowCount() > 0 ? intForColumn(getRowCount() - 1, "id") : 0;
 		return lastID + 1;
 	}
 
