@@ -270,6 +270,8 @@ public class SaveGameManager
 		if (!Adventure.it().getIsLoaded())
 			return;
 		NSMutableDictionary save = loadGame(m_activeSlot);
+		if (save == null || save.Count == 0)
+			return;
 		
 		NSMutableDictionary party = (NSMutableDictionary)save.objectForKey(GlobalMembersMetaGameEnums.c_metaSaveKey[1]);
 		NSMutableDictionary wallet = (NSMutableDictionary)party.objectForKey("m_wallet");
