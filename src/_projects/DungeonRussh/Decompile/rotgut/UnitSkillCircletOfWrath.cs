@@ -277,6 +277,7 @@ public class UnitSkillCircletOfWrath : IUnitSkillWithTarget
 		}
 		if (unit == null)
 		{
+			unitSkillMoveST.setStepsRemaining(this.m_stepsRemainingAfterMovement);
 			return false;
 		}
 		this.setTarget(unit);
@@ -302,6 +303,7 @@ public class UnitSkillCircletOfWrath : IUnitSkillWithTarget
 		}
 		else if (num != 0 && !unitSkillMoveST.getPath().front().hasAdjacentFriendsForPlayer(this.getOwner().getPlayerType()))
 		{
+			unitSkillMoveST.setStepsRemaining(this.m_stepsRemainingAfterMovement);
 			return false;
 		}
 		unitSkillMoveST.setActiveMovementOverride();
