@@ -243,6 +243,10 @@ public class UnitSkillEadButt : UnitSkillProjectileMagic
 				num2 -= 1L;
 			}
 		}
+		if (this.getTarget() == null && unit != null)
+		{
+			this.setTarget(unit);
+		}
 		if (this.getTarget() != null)
 		{
 			this.getOwner().setTargetFacing(GlobalMembersDungeonHelper.getFacing(this.getOwner(), this.getTarget()));
