@@ -263,7 +263,7 @@ public class UnitTalentMeleePool : IUnitTalent
     public override void performMechanic()
     {
         m_attacksToPerform = 0;
-        for (int i = 0; i < m_maxAttacks; ++i)
+        for (int i = 0; i < m_maxAttacks && m_attacksToPerform < m_attackList.Length; ++i)
         {
             int diceRoll = DiceMaths.it().getResultFromString(m_selectionRoll, DiceRollMode.eDiceRollResult);
             int nextAttackIndex = diceRoll - 1;
