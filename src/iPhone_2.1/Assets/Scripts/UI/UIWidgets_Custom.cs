@@ -271,7 +271,7 @@ public class UIButton : UIView
         unityWidget = new GameObject().AddComponent<UIWidget>();
         unityWidget.gameObject.layer =LayerMask.NameToLayer("UI"); //the layer mask in NGUI for UI items
         unityWidget.pivot = UIWidget.Pivot.TopLeft;
-        unityWidget.gameObject.AddComponent<global::UIButton>();
+        unityButton = unityWidget.gameObject.AddComponent<global::UIButton>();
         unityWidget.gameObject.AddComponent<BoxCollider>();
         unityWidget.autoResizeBoxCollider = true;
         base.initWithFrame(frame);
