@@ -66,6 +66,7 @@ public abstract class IUnitSkillAI : IUnitSkill
 
     public override void onPush()
     {
+        base.onPush();
         m_completedTransfer = false;
     }
 }
