@@ -13,7 +13,7 @@ public class UnitTalentAttackerStatModifier : IUnitTalent
     m_levelMultiplier = dict.objectForKey("levelmultiplier").intValue();
     for (int i = 0; i < 17; ++i)
     {
-      m_modifiers[i] = 0;
+      m_modifiers[i] = dict.objectForKey(NSNumber.numberWithInt(i).stringValue()).intValue();
     }
 
     bool invisibleStatusType = dict.objectForKey("invisiblestatus").boolValue();
