@@ -311,7 +311,7 @@ public class UnitSkillCarefulMove : UnitSkillMoveST
                     {
                         Unit unit = group.getUnit(unitIter);
 
-                        if (!unit.isAlive() || !isWithinRange(unit))
+                        if (unit == getOwner() || !unit.isAlive() || !isWithinRange(unit))
                         {
                             continue;
                         }
