@@ -261,7 +261,7 @@ public class UnitTalentRangedPool : IUnitTalent
         if (m_attacksToPerform <= 0)
             return false;
 
-        IUnitTalent attackPattern = m_attackList[m_maxAttacks-1];
+        IUnitTalent attackPattern = m_attackList[m_attacksToPerform-1];
         return attackPattern.canBeTriggered();
     }
 
@@ -300,14 +300,14 @@ public class UnitTalentRangedPool : IUnitTalent
             if (!attackTalent.canBeTriggered())
                 continue;
 
-            m_attackList[i] = attackTalent;
+            m_attackList[m_attacksToPerform] = attackTalent;
             m_attacksToPerform++;
         }
     }
 
     public void performAttack()
     {
-        IUnitTalent attackPattern = m_attackList[m_maxAttacks-1];
+        IUnitTalent attackPattern = m_attackList[m_attacksToPerform-1];
         attackPattern.performMechanic();
 
         getOwner().setRangedAttacksRemaining(getOwner().getRangedAttacksRemaining()-1);
