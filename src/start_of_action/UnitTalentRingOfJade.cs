@@ -238,7 +238,7 @@ public class UnitTalentRingOfJade : IUnitTalent
                 float hScale = 1.0f;
                 foreach (Unit otherUnit in units)
                 {
-                    float scale = (float)otherUnit.getWounds() / otherUnit.getProperty(eCharacterProperty.eMaxWounds);
+                    float scale = (float)(otherUnit.getWounds() + ((object)otherUnit == (object)healTargets[0] ? healAmount[0] : 0)) / otherUnit.getProperty(eCharacterProperty.eMaxWounds);
                     if (scale < hScale)
                     {
                         hScale = scale;
