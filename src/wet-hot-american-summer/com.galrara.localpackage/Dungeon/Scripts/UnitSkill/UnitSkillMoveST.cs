@@ -268,6 +268,9 @@ public class UnitSkillMoveST : IUnitSkillMove
             }
         }
 
+        if (startTile_iterator == null)
+            return;
+
         UnitTalentWithValue firstattackTalent = (UnitTalentWithValue)getOwner().getTalent("firstattack");
         bool isGreedy = false;
         if (firstattackTalent != null && firstattackTalent.getValue() == 1.0f)
