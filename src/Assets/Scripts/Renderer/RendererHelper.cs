@@ -34,9 +34,9 @@ public static class GlobalMembersRendererHelper
     // Load SceneGraph From XML ...
     internal static void loadLayersFromFile(string filename)
     {
-        XmlReader reader = AssetManager.LoadXmlFile(filename);
-        
-        XDocument doc = XDocument.Load(reader);
+        XDocument doc;
+        using (XmlReader reader = AssetManager.LoadXmlFile(filename))
+            doc = XDocument.Load(reader);
         XElement rootEl = doc.Elements().First();
 
         int drawOrder = 0;
@@ -77,9 +77,9 @@ public static class GlobalMembersRendererHelper
 
     internal static void loadLayerSetsFromFile(string filename)
     {
-        XmlReader reader = AssetManager.LoadXmlFile(filename);
-        
-        XDocument doc = XDocument.Load(reader);
+        XDocument doc;
+        using (XmlReader reader = AssetManager.LoadXmlFile(filename))
+            doc = XDocument.Load(reader);
         XElement rootEl = doc.Elements().First();
 
         foreach (var a in rootEl.Elements("set"))
