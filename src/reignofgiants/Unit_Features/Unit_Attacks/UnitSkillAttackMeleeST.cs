@@ -516,7 +516,7 @@ public class UnitSkillAttackMeleeST : IUnitSkillAttack
 			res.m_hit = true;
 		}
 		
-		else if(m_guaranteedMissRoll != 0 && res.m_hitRoll < m_guaranteedMissRoll)
+		else if(m_guaranteedMissRoll != 0 && res.m_hitRoll <= m_guaranteedMissRoll)
 		{
 			res.m_hit = false;
 		}
