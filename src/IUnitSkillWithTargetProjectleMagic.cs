@@ -573,6 +573,11 @@ public class UnitSkillProjectileMagic : IUnitSkillWithTarget
 			targetidx--;
 		}
 
+		if (getTarget() == null && target != null)
+		{
+			setTarget(target);
+		}
+
 		if (getTarget() != null)
 		{
 			getOwner().setTargetFacing(GlobalMembersDungeonHelper.getFacing(getOwner(), getTarget()));
