@@ -99,6 +99,38 @@ public class InventoryTests
 	}
 
 	[Fact]
+	public void WithTheStashFullTheItemTakenOffStaysWithTheWarriorAndNothingIsLost()
+	{
+		// the raider wears the war maul in his blue slot, then the stash is filled: the helm dropped on the maul is worn,
+		// the maul takes the helm's stash slot, and the felt cap the helm displaces stays, unworn, in its own slot
+		Party party = OpenInventory();
+		Unit raider = party.getWarriorUnit(WQWarriorType.eWQWarriorFirst);
+		UnitTalentInventory inventory = (UnitTalentInventory)raider.getTalent(UnitTalentInventory.getNameStatic());
+		ItemInstance cap = inventory.getItemEquipped(WQItemSlot.eWQItemSlotHelmet);
+		DragItem("m_stashView", StashIndexOf(party, 309), "m_blueInventoryView", 1);
+		ItemInstance maul = ItemIn("m_blueInventoryView", 1);
+		while (party.getStash().getNextFreeSlot() != null)
+		{
+			party.getStash().addItem(new ItemInstance(1, -1));
+		}
+
+		DragItem("m_stashView", StashIndexOf(party, 164), "m_blueInventoryView", 1);
+		ItemInstance helm = ItemIn("m_blueInventoryView", 1);
+		Assert.Equal(164, helm.getItemTemplateID());
+		Assert.True(helm.isEquipped());
+		Assert.Same(helm, inventory.getItemEquipped(WQItemSlot.eWQItemSlotHelmet));
+		Assert.Same(party.getStash(), maul.getOwningItemSlot().getOwnerInventory());
+		Assert.False(maul.isEquipped());
+		Assert.Same(inventory.getInventory(WQItemQuality.eWQItemQualityCommon), cap.getOwningItemSlot().getOwnerInventory());
+		Assert.False(cap.isEquipped());
+
+		// throwing the cap away leaves the helm worn
+		Drag(Sockets("m_greenInventoryView")[cap.getOwningItemSlot().getIndex()], (UIView)GameObject.Find("m_trashSocket").GetComponent<UIOutletAssignment>().assignedTo);
+		Assert.False(inventory.hasItemWithID(123));
+		Assert.Same(helm, inventory.getItemEquipped(WQItemSlot.eWQItemSlotHelmet));
+	}
+
+	[Fact]
 	public void AnItemDroppedOnTheBinIsThrownAwayUnlessItCannotBe()
 	{
 		Party party = OpenInventory();
