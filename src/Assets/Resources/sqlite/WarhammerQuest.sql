@@ -676,7 +676,7 @@ INSERT INTO Blueprints (tileset_id, tiletype_id, filename) VALUES
 INSERT INTO Talents (id, base_talent_name, display_name, description) VALUES
 	(32, 'poisoned', 'Poisoned', 'Poison is in the blood.');
 
--- [map] rows
+-- The world map
 -- 37 is the starting village (eMetaLocation_Village), 85 the first dungeon where a new party starts; 37, 95 and 15
 -- are the settlements fast travel goes between (regions 1, 4 and 2); 95 is discovered from the start, 15 when a game
 -- is loaded; 40 is found when the party comes out of 85; 60 is the vault a blue quest sends the party to.
@@ -723,7 +723,7 @@ INSERT INTO JournalContents (id, parent_id, page_id, display_name, subpage_order
 INSERT INTO JournalPages (id, page_type, journal_entry) VALUES
 	(182, 3, 'JOURNAL_MAP_TEXT');
 
--- [dungeon-entry] rows
+-- Entering a dungeon
 -- Room pieces the deck deals from for every tile set (1 classic, 2 snow, 3 moss, 4 fire, 5 rat warrens, 6 crypts):
 -- tiletype 1 corner, 2 corridor, 3 junction, 4 room; objective rooms are named by the quests. Set 1 is above.
 INSERT INTO Blueprints (tileset_id, tiletype_id, filename) VALUES
@@ -870,7 +870,7 @@ INSERT INTO Events (id, event_category) VALUES
 	(84, 0),
 	(85, 0);
 
--- [saves] rows
+-- A new party and its saves
 -- A new party (Party.createNewWarriorSet): the four starting heroes and, as the store answers every pack owned, the
 -- seven pack heroes. HeroTypes.id is WQWarriorType, csID the CharacterSheets row the code names; race 1 human, 2 elf,
 -- 3 dwarf, 9 ogre. One name each, the talents heroes are made with (179 unarmed attack, 147 moving, 28 and 1 spells,
@@ -974,7 +974,7 @@ INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
 	(2013, 11),
 	(2016, 11);
 
--- [events] rows
+-- Events
 -- 323 is the chain the opening intro starts (and the tutorial's outro): a page of text, then a choice of two roads;
 -- the forest road unlocks the journal page 300 before its own page of text, the river road finds 50 gold (608,
 -- gen_receive_item: p1 an item id or 0, p2 the gold, p3 the next event). Both roads end in 606, which gives the
@@ -1018,7 +1018,7 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 INSERT INTO Events (id, event_type, p1, p2, p3, p4, p5, p6) VALUES
 	(586, 'gen_warrior_decision', 'FIRST_DUNGEON_TITLE', 'FIRST_DUNGEON_TEXT', 'FIRST_DUNGEON_ACTION', '1', '', '607');
 
--- 84, the dungeon's way out (its row is in the [dungeon-entry] block), leaves the dungeon: to the map, or from the
+-- 84, the dungeon's way out (its row is with the rows for entering a dungeon), leaves the dungeon: to the map, or from the
 -- tutorial to the opening intro
 UPDATE Events SET event_type='dun_leave_dungeon' WHERE id=84;
 
@@ -1095,7 +1095,7 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(954, 'dun_tile_event_triggered', '955', '', '', ''),
 	(955, 'gen_text_large', 'TUTORIAL_STONE_TITLE', 'TUTORIAL_STONE_TEXT', 'LOC_CONTINUE', '0');
 
--- [store] rows
+-- The store
 -- the store's packs: ids are WQExpansionPack, store_kit_token the product ids the code names (OverlayBuyGold,
 -- OverlayBuyMagic, SKPaymentQueue); a warrior pack's expansion_info is its HeroTypes id; names starting magic_pack
 -- are left out of the billing goods (GameStoreAssets); an item pack's expansion_info is its Items id (a new game puts
@@ -1125,7 +1125,7 @@ INSERT INTO ExpansionPacks (id, name, store_kit_token, expansion_type_id, expans
 	(22, 'magic_pack_b', 'uk.co.evmemex.wq.magicb', 5, '', 'A handful of magic points', 2, '', '', '', ''),
 	(23, 'magic_pack_c', 'uk.co.evmemex.wq.magicc', 5, '', 'A store of magic points', 2, '', '', '', '');
 
--- [settlement] rows
+-- Settlements
 -- The places of a settlement: id is WQSettlementLocation; filter picks the warriors (HeroTypes) a place is listed for
 -- in the warrior's column of the square ('' every warrior); market and guild are in the column for all
 -- (WQLocationsPanel.setupForNonSpecific), so they and the two non-places (exit, enter) match no warrior.
@@ -1206,7 +1206,7 @@ INSERT INTO Talents (id, base_talent_name, display_name, description, p1, p2, p3
 	(275, 'value', 'TALENT_275', 'TALENT_275_DESCRIPTION', 'value', '1', '0'),
 	(276, 'value', 'TALENT_276', 'TALENT_276_DESCRIPTION', 'value', '1', '0');
 
--- [inventory] rows
+-- The inventory
 -- the iron helm (164, in every new party's stash) toughens its wearer by one while worn: a stat_modifier talent
 -- (p1..p17 are the eCharacterProperty modifiers, p6 toughness)
 INSERT INTO Talents (id, base_talent_name, display_name, description, p6) VALUES
@@ -1224,7 +1224,7 @@ INSERT INTO Talents (id, base_talent_name, display_name, description, talent_cat
 INSERT INTO linkItemTalent (item_id, talent_id, talent_group) VALUES
 	(49, 2201, 0);
 
--- [dungeon-play] rows
+-- Playing a dungeon
 -- the warriors' melee attack (179) adds the attacker's strength once (p5, the strength multiplier)
 UPDATE Talents SET p5='1' WHERE id=179;
 
@@ -1244,7 +1244,7 @@ INSERT INTO Events (id, event_type, p1) VALUES
 UPDATE Events SET event_type='dun_spawn_monsters', p1='1' WHERE id=22;
 UPDATE Events SET event_type='dun_spawn_monsters', p1='2' WHERE id=23;
 
--- [talents] rows
+-- Talents
 -- one row for every talent class the game registers with UnitTalentFactory (base_talent_name = its type name, p1..p20
 -- its parameters in the order its converter reads them); 3000 is the stat modifier the others hand out, 663 the
 -- webbed state the web skills hand out (UnitSkillWeb.s_webbedEffectID). The
@@ -1377,7 +1377,7 @@ INSERT INTO Talents (id, base_talent_name, display_name, description, p1, p2, p3
 -- the poisoned state the poison talents hand out names its responder
 UPDATE Talents SET p1='poisoned', p2='1', p3='2' WHERE id=32;
 
--- [bluequest] rows
+-- Blue quests
 -- 233 offers the blue quest when the party leaves a settlement (MetaGameStateNewBlueQuest): taking it leads to 234,
 -- the gold the party puts up (gen_select_gold_amount: caption, 3 reels, no next event); walking on puts up nothing, and
 -- the offer is declined. 236 and 237 tell how it ended (MetaGameStateFinishedBlueQuest: failed, or won with
@@ -1389,14 +1389,14 @@ INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(236, 'gen_text_large', 'BLUE_QUEST_FAILED_TITLE', 'BLUE_QUEST_FAILED_TEXT', 'LOC_CONTINUE', '0'),
 	(237, 'gen_text_large', 'BLUE_QUEST_SUCCESS_TITLE', 'BLUE_QUEST_SUCCESS_TEXT', 'LOC_CONTINUE', '0');
 
--- [resurrect] rows
+-- Resurrection
 -- the resurrection talent costs its caster one power; the wounds it gives back (p3) are a plain number, as its
 -- constructor reads them
 INSERT INTO linkTalentMetadata (talent_id, magic_type, one_time_use, mana_cost) VALUES
 	(3102, 0, 0, 1);
 UPDATE Talents SET p3 = '2' WHERE id = 3102;
 
--- [eventrows] rows
+-- The quests' events
 -- the rest of the events the quests' layouts name. Where a room's monsters appear on discovery with no 22/23 beside
 -- them, the event is the spawn itself (dun_spawn_monsters, p1 1 a room's monsters, 2 the objective room's); every other
 -- one is a page of text: a quest's opening (event_intro), what the party sees as a room opens (beside the spawn), or
@@ -1482,7 +1482,7 @@ UPDATE Talents SET talent_category_id = 3 WHERE id = 3094;
 INSERT INTO Events (id, event_type, p1, p2, p3, p4) VALUES
 	(238, 'gen_text_large', 'WHITE_QUEST_OUTRO_TITLE', 'WHITE_QUEST_OUTRO_TEXT', 'LOC_CONTINUE', '0');
 
--- [undead] rows
+-- The undead
 -- the undead a rumour-mill dungeon may be given (denizens 4 skeletons and their necromancer, 5 zombies and their
 -- vampire; race 10 the undead), fighting with the same melee attack as the other monsters
 INSERT INTO CharacterSheets (id, display_name, kit_name, race_id, gold, xp, move, weapon_skill, ballistic_skill, strength, damage_dice, toughness, wounds, initiative, attacks, luck, willpower, wisdom, escape_pinning, ranged_attacks, is_enemy) VALUES
@@ -1529,7 +1529,7 @@ INSERT INTO MonsterTable (id, level, is_objective, denizens_id, filter, csid_1, 
 	(97, 7, 1, 5, '', 509, '1', 508, '1D3+3'),
 	(98, 8, 1, 5, '', 509, '1', 508, '1D3+4');
 
--- [quests-given] rows
+-- Quests given at settlements
 -- a settlement gives the story quest it hosts as the party arrives (SettlementStateGiveQuest): the quest's
 -- give_quest_event_id, a quest update (gen_quest_update: p1 the quest, p2 its new WQQuestStatus, 3 started: the quest is
 -- taken, and given only once), after which the map shows the quest's place. Quest 3 (Grey Hill, 85) is given at Millbrook (37), quest 1 at Ashford (40),
@@ -1543,7 +1543,7 @@ INSERT INTO linkLocationNetwork (start_location_id, end_location_id, distance, s
 	(40, 45, 1, ''),
 	(45, 40, 1, '');
 
--- [settlement-journal-data] rows
+-- The journal's pages
 -- the journal's pages the code names: the settlement (26, the square's page, over the places' pages that
 -- SettlementStateHome unlocks as the party enters them) and combat (what a fight or a move unlocks: 4 a warrior left
 -- alone in a room, 11 pinned, 15 knocked down, 41 deathblow, 52 a critical, 187 poison, 191 fatigue); each page counts
@@ -1594,7 +1594,7 @@ INSERT INTO Events (id, event_type, event_category, is_random_event_chain_start,
 	(5210, 'gen_text_large', 2, 1, 'SETTLEMENT_PEDLAR_TITLE', 'SETTLEMENT_PEDLAR_TEXT', 'LOC_CONTINUE', '5211', '', '', ''),
 	(5211, 'gen_receive_item', 0, 0, '150', '0', '0', '', '', '', '');
 
--- [victory] rows
+-- The last quest and victory
 -- the last story quest (35, QuestQ25) is given at Southmere (15, the Southfold) after the town's other quests; its
 -- dungeon (50) is two weeks away.
 -- Its objective room's monsters are the tables the quest names for its themes (1044 fire and ice, 1029 the lair, 1042
@@ -1621,7 +1621,7 @@ INSERT INTO linkItemCanEquip (item_id, hero_type_id) VALUES
 	(1063, 3),
 	(1063, 4);
 
--- [magic] rows
+-- Magic
 -- the schools of magic (OverlayBuyMagic) spend a magic point on these: 3000 raises every fallen warrior with p1 wounds
 -- (dun_resurrect_party), 3002 strikes every enemy on the board for p1 (dun_damage_enemies), 3003 multiplies the gold the
 -- dungeon's kills pay by p1 (dun_set_loot_multiplier: the dungeon blackboard's loot_multiplier); p2 the next event
@@ -1645,7 +1645,7 @@ INSERT INTO Abilities (id, talent_id, display_name) VALUES
 UPDATE Talents SET p2 = '3094', p3 = '3200', p4 = '3094', p5 = '3200', p6 = '3094', p7 = '3200', p8 = '3094',
 	p9 = '3200', p10 = '3094', p11 = '3200', p12 = '3094', p13 = '3200', p14 = '2D6' WHERE id IN (28, 1);
 
--- [story-quests] rows
+-- Story quests
 -- every story quest has its dungeon in its region, a road or two from the settlement that gives it (a quest update,
 -- 5400 + the quest's id, marking it started): the Lowmarch's 9 and 10 (46, 47) from Millbrook and 2 (48) from Ashford,
 -- the Westvale's 25 to 32 (96 to 103) from Westgate, the Southfold's 11, 12 and 14 (51 to 53) from Southmere..
