@@ -391,7 +391,7 @@ public class UnitSkillProjectileMagic : IUnitSkillWithTarget
 			}
 			else if (m_shotsRemaining == 1 && !m_anyHits)
 			{
-				res = CombatManager.it().registerMagicMiss(this, getHitTalent, DravoNia.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
+				res = CombatManager.it().registerMagicMiss(this, getHitTalent, Localisation.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
 			}
 			
 			
@@ -423,7 +423,7 @@ public class UnitSkillProjectileMagic : IUnitSkillWithTarget
 						var splashHit = Dungeon.it().rollD6();
 						if (splashHit < m_splashHitRollRequired)
 						{
-							res = CombatManager.it().registerMagicMiss(this, it.getGetHitTalent(), DravoNia.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
+							res = CombatManager.it().registerMagicMiss(this, it.getGetHitTalent(), Localisation.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
 							retval.addCombatResult(res);
 						}
 						else
@@ -471,7 +471,7 @@ public class UnitSkillProjectileMagic : IUnitSkillWithTarget
 						var splashHit = Dungeon.it().rollD6();
 						if (splashHit < m_splashHitRollRequired)
 						{
-							CombatTextManager.it().triggerCombatTextUp(it.getPosition(), 1, UIColor.whiteColor, 1f, DravoNia.GetLocalisedString("LOC_MISS"));
+							CombatTextManager.it().triggerCombatTextUp(it.getPosition(), 1, UIColor.whiteColor, 1f, Localisation.GetLocalisedString("LOC_MISS"));
 						}
 						else
 						{

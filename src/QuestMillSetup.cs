@@ -47,7 +47,7 @@ public class QuestMillSetup
 
 	public string getQuestTitle()
 	{
-		string title = DravoNia.GetLocalisedString(s_rumourTitles[(int)getQuestRumourType()]);
+		string title = Localisation.GetLocalisedString(s_rumourTitles[(int)getQuestRumourType()]);
 		MapLocation location = MapLocationData.it().getMapLocation(m_dictionary.objectForKey("location_id").intValue());
 		if (location == null)
 		{
@@ -68,7 +68,7 @@ public class QuestMillSetup
 		{
 			return string.Empty;
 		}
-		return DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 0));
+		return Localisation.GetLocalisedString(result.stringForColumnIndex(0, 0));
 	}
 
 	public NSMutableDictionary getQuestDetails()

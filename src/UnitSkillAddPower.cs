@@ -226,7 +226,7 @@ public class UnitSkillAddPower : IUnitSkillWithTarget
 		
 		getOwner().setDirty();
 		
-		CombatTextManager.it().triggerCombatTextUp(getOwner().getTransform().GetColumn(3), 1.0f, UIColor.blueColor, 1.0f, NSString.stringWithFormat("+%i %", amount, DravoNia.GetLocalisedString("LOC_POWER")));
+		CombatTextManager.it().triggerCombatTextUp(getOwner().getTransform().GetColumn(3), 1.0f, UIColor.blueColor, 1.0f, NSString.stringWithFormat("+%i %", amount, Localisation.GetLocalisedString("LOC_POWER")));
 		
 		_powerCollected = 0;
 	}
@@ -273,7 +273,7 @@ public class UnitSkillAddPower : IUnitSkillWithTarget
 
 		if(wind != 0)
 		{
-			CombatTextManager.it().triggerCombatTextUp(getOwner().getTransform().GetColumn(3), 1.0f, UIColor.blueColor, 1.0f, NSString.stringWithFormat("%i %", wind, DravoNia.GetLocalisedString("LOC_POWER_COLLECTED")));
+			CombatTextManager.it().triggerCombatTextUp(getOwner().getTransform().GetColumn(3), 1.0f, UIColor.blueColor, 1.0f, NSString.stringWithFormat("%i %", wind, Localisation.GetLocalisedString("LOC_POWER_COLLECTED")));
 			TalentInstance iteminstance = getItemInstance();
 			if(iteminstance != null)
 				iteminstance.setNumUsesRemaining(1);

@@ -655,7 +655,7 @@ public class UnitSkillHealUnit : IUnitSkillWithTarget
 			                                           1.0f,
 			                                           UIColor.redColor,
 			                                           1.0f,
-			                                           DravoNia.GetLocalisedString("LOC_FAILED"));
+			                                           Localisation.GetLocalisedString("LOC_FAILED"));
 		}
 		else
 		{

@@ -336,7 +336,7 @@ public class UnitSkillHerblore : IUnitSkillWithTarget
 			                                           0.0f,
 			                                           UIColor.redColor,
 			                                           1.0f,
-			                                           DravoNia.GetLocalisedString("LOC_FAILED"));
+			                                           Localisation.GetLocalisedString("LOC_FAILED"));
 			break;
 			
 		case 4:

@@ -336,7 +336,7 @@ public class UnitSkillAITargetApplyEffect : IUnitSkill
 		if(roll <= _missRoll)
 		{
 			// load data into combat registration
-			_combatResult = CombatManager.it().registerMagicMiss(this, target.getGetHitTalent(), DravoNia.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
+			_combatResult = CombatManager.it().registerMagicMiss(this, target.getGetHitTalent(), Localisation.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
 		}
 		else
 		{

@@ -292,14 +292,14 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 		{
 			int id = result.intForColumn(i, "id");
 			output += NSString.stringWithFormat("%i\t", result.intForColumn(i, "id"));
-			output += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(result.stringForColumn(i, "display_name")));
+			output += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(result.stringForColumn(i, "display_name")));
 			output += NSString.stringWithFormat("%i\t", result.intForColumn(i, "gold"));
 			output += NSString.stringWithFormat("%i\t", result.intForColumn(i, "gold_sell_value"));
 			
 			// Resolve equip type, which is stored in the data as an integer referring to the ItemEquippableTypes table
 			int equipID = result.intForColumn(i, "equip_type_id");
 			SQLResult itemType = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT name FROM ItemEquippableTypes WHERE id=%i", equipID)));
-			output += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(itemType.stringForColumn(0, "name")));
+			output += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(itemType.stringForColumn(0, "name")));
 			
 			// Resolve the item quality, which is stored in the data as an integer referring to the ItemQuality table
 			int itemQuality = result.intForColumn(i, "item_quality_id");
@@ -350,7 +350,7 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 			description = description.Replace("\n", "  ");
 			output += NSString.stringWithFormat("%\t", description);
 			
-			string rpDesc = DravoNia.GetLocalisedString(item.getRoleplayDescription());
+			string rpDesc = Localisation.GetLocalisedString(item.getRoleplayDescription());
 			rpDesc = rpDesc.Replace("\t", "  ");
 			rpDesc = rpDesc.Replace("\n", "  ");
 			output += NSString.stringWithFormat("%\n", rpDesc);
@@ -368,10 +368,10 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 		for (int i =0; i<abilityResult.getRowCount(); i++ )
 		{
 			
-			abilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(abilityResult.stringForColumnIndex(i, 0)));
-			abilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(abilityResult.stringForColumnIndex(i, 1)));
+			abilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(abilityResult.stringForColumnIndex(i, 0)));
+			abilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(abilityResult.stringForColumnIndex(i, 1)));
 			abilityOutput += NSString.stringWithFormat("%i\t", abilityResult.intForColumnIndex(i, 3));
-			abilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(abilityResult.stringForColumnIndex(i, 2)));
+			abilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(abilityResult.stringForColumnIndex(i, 2)));
 			abilityOutput += "\n";
 		}
 		string abilityPath = AssetManager.it().getSavePath("Abilities", "csv");
@@ -383,10 +383,10 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 
 		for (int i =0; i<enemyAbilityResult.getRowCount(); i++ )
 		{
-			enemyAbilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(enemyAbilityResult.stringForColumnIndex(i, 0)));
-			enemyAbilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(enemyAbilityResult.stringForColumnIndex(i, 1)));
+			enemyAbilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(enemyAbilityResult.stringForColumnIndex(i, 0)));
+			enemyAbilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(enemyAbilityResult.stringForColumnIndex(i, 1)));
 			enemyAbilityOutput += NSString.stringWithFormat("%i\t", enemyAbilityResult.intForColumnIndex(i, 3));
-			enemyAbilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(enemyAbilityResult.stringForColumnIndex(i, 2)));
+			enemyAbilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(enemyAbilityResult.stringForColumnIndex(i, 2)));
 			enemyAbilityOutput += "\n";
 		}
 		string EnemyAbilityPath = AssetManager.it().getSavePath("EnemyAbilities", "csv");
@@ -398,9 +398,9 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 
 		for (int i =0; i<monsterAbilityResult.getRowCount(); i++ )
 		{
-			monsterAbilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(monsterAbilityResult.stringForColumnIndex(i, 0)));
-			monsterAbilityOutput += NSString.stringWithFormat("%\t", DravoNia.GetLocalisedString(monsterAbilityResult.stringForColumnIndex(i, 1)));
-			monsterAbilityOutput += NSString.stringWithFormat("%", DravoNia.GetLocalisedString(monsterAbilityResult.stringForColumnIndex(i, 2)));
+			monsterAbilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(monsterAbilityResult.stringForColumnIndex(i, 0)));
+			monsterAbilityOutput += NSString.stringWithFormat("%\t", Localisation.GetLocalisedString(monsterAbilityResult.stringForColumnIndex(i, 1)));
+			monsterAbilityOutput += NSString.stringWithFormat("%", Localisation.GetLocalisedString(monsterAbilityResult.stringForColumnIndex(i, 2)));
 			monsterAbilityOutput += "\n";
 		}
 		string monsterAbilityPath = AssetManager.it().getSavePath("EnemyAbilities", "csv");
@@ -511,8 +511,8 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 	
 	private void refreshBuy()
 	{
-		m_actionButton.setTitleforState(DravoNia.GetLocalisedString("LOC_BUY"), UIControlState.Normal);
-		m_actionButton.setTitleforState(DravoNia.GetLocalisedString("LOC_BUY"), UIControlState.Highlighted);
+		m_actionButton.setTitleforState(Localisation.GetLocalisedString("LOC_BUY"), UIControlState.Normal);
+		m_actionButton.setTitleforState(Localisation.GetLocalisedString("LOC_BUY"), UIControlState.Highlighted);
 		m_actionButton.userInteractionEnabled = true;
 		m_actionButton.enabled = !(m_selectedItem == null);
 		m_itemCard.setShowSellValue(false);
@@ -527,13 +527,13 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 	{
 		if (m_selectedItem != null)
 		{
-			m_actionButton.setTitleforState(DravoNia.GetLocalisedString("LOC_SELL"), UIControlState.Normal);
-			m_actionButton.setTitleforState(DravoNia.GetLocalisedString("LOC_SELL"), UIControlState.Highlighted);
+			m_actionButton.setTitleforState(Localisation.GetLocalisedString("LOC_SELL"), UIControlState.Normal);
+			m_actionButton.setTitleforState(Localisation.GetLocalisedString("LOC_SELL"), UIControlState.Highlighted);
 		}
 		else 
 		{
-			m_actionButton.setTitleforState(DravoNia.GetLocalisedString("LOC_SELL_JUNK"), UIControlState.Normal);
-			m_actionButton.setTitleforState(DravoNia.GetLocalisedString("LOC_SELL_JUNK"), UIControlState.Highlighted);
+			m_actionButton.setTitleforState(Localisation.GetLocalisedString("LOC_SELL_JUNK"), UIControlState.Normal);
+			m_actionButton.setTitleforState(Localisation.GetLocalisedString("LOC_SELL_JUNK"), UIControlState.Highlighted);
 		}
 		m_actionButton.userInteractionEnabled = true;
 		m_actionButton.enabled = m_selectedItem != null || ((WQShopSellController)m_shopController).getSellItemCount() != 0;
@@ -547,8 +547,8 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 	
 	private void refreshBuyback()
 	{
-		m_actionButton.setTitleforState(DravoNia.GetLocalisedString("BUY_BACK"), UIControlState.Normal);
-		m_actionButton.setTitleforState(DravoNia.GetLocalisedString("BUY_BACK"), UIControlState.Highlighted);
+		m_actionButton.setTitleforState(Localisation.GetLocalisedString("BUY_BACK"), UIControlState.Normal);
+		m_actionButton.setTitleforState(Localisation.GetLocalisedString("BUY_BACK"), UIControlState.Highlighted);
 		m_actionButton.userInteractionEnabled = true;
 		m_actionButton.enabled = !(m_selectedItem == null);
 		m_itemCard.setShowSellValue(true);
@@ -576,7 +576,7 @@ public class WQShopController : UIViewController, WQShopViewDelegate
 		}
 		if (m_filter == 2)
 		{
-			m_filterValue.text = DravoNia.GetLocalisedString(Database.it().getItem(WQCachedTables.eWQTableEquipType, m_filterIndex).stringValue());
+			m_filterValue.text = Localisation.GetLocalisedString(Database.it().getItem(WQCachedTables.eWQTableEquipType, m_filterIndex).stringValue());
 		}
 	}
 

@@ -14,11 +14,11 @@ public class WQShopHeaderCell : UITableViewCell
 	{
 		if (vendor == null)
 		{
-			m_headerLabel.text = DravoNia.GetLocalisedString("BUY_BACK");
+			m_headerLabel.text = Localisation.GetLocalisedString("BUY_BACK");
 		}
 		else 
 		{
-			m_headerLabel.text = DravoNia.GetLocalisedString(vendor.getVendorName());
+			m_headerLabel.text = Localisation.GetLocalisedString(vendor.getVendorName());
 		}
 	}
 		

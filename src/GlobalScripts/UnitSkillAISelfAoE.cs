@@ -180,7 +180,7 @@ public class UnitSkillAISelfAoE : IUnitSkill {
             m_averageDistance += VectorMathHelpers.Vector4Distance(casterUnitPosition, targetUnit.getPosition());
             int roll = Dungeon.it().rollD6();
             if (roll >= m_resistChance) {
-                m_combatResults[index] = CombatManager.it().registerMagicMiss(this, targetUnit.getGetHitTalent(), DravoNia.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
+                m_combatResults[index] = CombatManager.it().registerMagicMiss(this, targetUnit.getGetHitTalent(), Localisation.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
             } else {
                 int damage = DiceMaths.it().getResultFromStringForUnit(getOwner(), m_damage, DiceRollMode.eDiceRollResult);
                 m_combatResults[index] = CombatManager.it().registerMagicAttack(this, targetUnit.getGetHitTalent(), damage);

@@ -595,7 +595,7 @@ public class UnitSkillAttackMeleeSTGreatAxe : UnitSkillAttackMeleeST
 				// indicates active with talent text from talent source
 				if (getItemInstance() != null)
 				{
-					res.setSourcePopupTextWithColour(DravoNia.GetLocalisedString(getItemInstance().getDisplayName()), UIColor.whiteColor);
+					res.setSourcePopupTextWithColour(Localisation.GetLocalisedString(getItemInstance().getDisplayName()), UIColor.whiteColor);
 				}
 				res.m_heartseekerTriggered = true;
 			}
@@ -628,7 +628,7 @@ public class UnitSkillAttackMeleeSTGreatAxe : UnitSkillAttackMeleeST
 			// critical without a hit - the attacker trips and is stunned
 			if (!m_combatResult.getHit())
 			{
-				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0.5f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_TRIP"));
+				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0.5f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_TRIP"));
 				m_isStunned = true;
 				getOwner().setStepsRemaining(0);
 				getOwner().setAttacksRemaining(0);

@@ -317,7 +317,7 @@ public class UnitSkillSleep : IUnitSkillWithTarget
 		
 		if(hitRoll < m_hitRollRequired)
 		{
-			CombatTextManager.it().triggerCombatTextUp(getTarget().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_RESIST"));
+			CombatTextManager.it().triggerCombatTextUp(getTarget().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_RESIST"));
 			return;
 		}
 		

@@ -45,7 +45,7 @@ public class SKPaymentQueue
 					{
 						foreach (SKPaymentTransactionObserver observer in observers.Clone())
 						{
-							observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, DravoNia.GetLocalisedString("LOC_FAILED") + "\nInvalid code?");
+							observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, Localisation.GetLocalisedString("LOC_FAILED") + "\nInvalid code?");
 						}
 					}
 					else
@@ -108,7 +108,7 @@ public class SKPaymentQueue
 				{
 					foreach (SKPaymentTransactionObserver observer in observers.Clone())
 					{
-						observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, DravoNia.GetLocalisedString("LOC_FAILED") + "\nInvalid code?");
+						observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, Localisation.GetLocalisedString("LOC_FAILED") + "\nInvalid code?");
 					}
 				}
 				parseRedeemTask = null;
@@ -184,7 +184,7 @@ public class SKPaymentQueue
 	{
 		foreach (SKPaymentTransactionObserver observer in observers.Clone())
 		{
-			observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, DravoNia.GetLocalisedString("TRANSACTION_CANCELLED"));
+			observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, Localisation.GetLocalisedString("TRANSACTION_CANCELLED"));
 		}
 	}
 	public void CheckForRestoredTransactions()
@@ -240,7 +240,7 @@ public class SKPaymentQueue
 						}
 						foreach (SKPaymentTransactionObserver observer in observers.Clone())
 						{
-							observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, DravoNia.GetLocalisedString("TRANSACTION_CANCELLED"));
+							observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, Localisation.GetLocalisedString("TRANSACTION_CANCELLED"));
 						}
 					}
 					else if (parseRestoreTask.Result != null && parseRestoreTask.Result is IList)
@@ -290,7 +290,7 @@ public class SKPaymentQueue
 				{
 					foreach (SKPaymentTransactionObserver observer in observers.Clone())
 					{
-						observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, DravoNia.GetLocalisedString("TRANSACTION_CANCELLED"));
+						observer.paymentQueuerestoreCompletedTransactionsFailedWithError(this, Localisation.GetLocalisedString("TRANSACTION_CANCELLED"));
 					}
 				}
 				parseRestoreTask = null;

@@ -14,6 +14,6 @@ public class UIAlertView {
 	
 	public void show () {
 		OverlayUIAlertView overlayUIAlertViewView = (OverlayUIAlertView)OverlayManager.it().getComponent(OverlayComponentType.eOverlayUIAlertView);
-		overlayUIAlertViewView.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+		overlayUIAlertViewView.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
 	}
 }

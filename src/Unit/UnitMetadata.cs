@@ -58,14 +58,14 @@ public class UnitMetadata
 	{
 		string query = NSString.stringWithFormat("SELECT architype FROM HeroTypes WHERE id=%i", m_warriorTypeID);
 		SQLResult result = new SQLResult(Database.it().queryDatabase(query));
-		return DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 0));
+		return Localisation.GetLocalisedString(result.stringForColumnIndex(0, 0));
 	}
 	
 	public string getDescription()
 	{
 		string query = NSString.stringWithFormat("SELECT description FROM HeroTypes WHERE id=%i", m_warriorTypeID);
 		SQLResult result = new SQLResult(Database.it().queryDatabase(query));
-		return DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 0));
+		return Localisation.GetLocalisedString(result.stringForColumnIndex(0, 0));
 	}
 
 	public WQRace getRace()

@@ -74,7 +74,7 @@ public class BlueQuestStatus
         m_security = 0;
         m_state = BlueQuestState.eBlueQuestUndiscovered;
 
-        AliasManager.it().setAlias("blue_quest_difficulty", DravoNia.GetLocalisedString(GlobalMembersBlueQuestStatus.s_difficultyDescription[m_difficulty]));
+        AliasManager.it().setAlias("blue_quest_difficulty", Localisation.GetLocalisedString(GlobalMembersBlueQuestStatus.s_difficultyDescription[m_difficulty]));
     }
 
     // the gold put up is the party's pledge: it leaves the wallet, and comes back multiplied when the quest is won

@@ -229,11 +229,11 @@ public class DungeonPlayTests
 
 		GameRunner.Tap("m_use1");
 		GameRunner.StepUntil(delegate { return messageBox.isDisplaying(); }, 30, "the resurrection's refusal");
-		Assert.Equal(DravoNia.GetLocalisedString("MASS_RESURRECT_ERROR"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		Assert.Equal(Localisation.GetLocalisedString("MASS_RESURRECT_ERROR"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		TapMessageBoxButton(1);
 		GameRunner.Tap("m_use2");
 		GameRunner.StepUntil(delegate { return messageBox.isDisplaying(); }, 30, "the smart bomb's refusal");
-		Assert.Equal(DravoNia.GetLocalisedString("SMART_BOMB_ERROR"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		Assert.Equal(Localisation.GetLocalisedString("SMART_BOMB_ERROR"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		TapMessageBoxButton(1);
 
 		GameRunner.Tap("buyButton1");

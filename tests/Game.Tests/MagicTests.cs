@@ -81,7 +81,7 @@ public class MagicTests
 		GameRunner.Tap("m_use1");
 		OverlayMessageBox box = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
 		GameRunner.StepUntil(delegate { return box.state == OverlayComponentState.eOverlayComponentShowing; }, 30, "the refusal");
-		Assert.Equal(DravoNia.GetLocalisedString("NOT_ENOUGH_MAGIC_POINTS"), GameRunner.FindIn(box.view.unityPanel.transform, "m_mainTextLabel").GetComponent<UILabel>().text);
+		Assert.Equal(Localisation.GetLocalisedString("NOT_ENOUGH_MAGIC_POINTS"), GameRunner.FindIn(box.view.unityPanel.transform, "m_mainTextLabel").GetComponent<UILabel>().text);
 		Assert.Equal(0, wallet.getMagic());
 		GameRunner.TapMessageBoxButton("OK");
 		GameRunner.Tap("cancelButton");
@@ -120,7 +120,7 @@ public class MagicTests
 		meta.addXP(100);
 		party.getWallet().setGold(149);
 		MapRunner.EnterPlace(WQSettlementLocation.eWQSettlementLocationTrainingGrounds);
-		Assert.Equal(DravoNia.GetLocalisedString("NEED_MORE_GOLD_TO_LEVEL_UP"), GameObject.Find("m_levelUp").GetComponent<UILabel>().text);
+		Assert.Equal(Localisation.GetLocalisedString("NEED_MORE_GOLD_TO_LEVEL_UP"), GameObject.Find("m_levelUp").GetComponent<UILabel>().text);
 		GameRunner.Tap("m_trainButton");
 		Assert.Equal(0, meta.getLevel());
 		Assert.Equal(149, party.getGold());

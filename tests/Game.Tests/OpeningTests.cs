@@ -67,7 +67,7 @@ public class OpeningTests
 		Assert.True(GameSettings.it().getFeature(eFeature.eFeatureBlood));
 		Assert.Equal(music, GameSettings.it().getVolume(eAudioType.eAudioTypeMusic));
 		Assert.Equal(music, PlayerPrefs.GetFloat("Volume0"));
-		Assert.Equal(DravoNia.SupportedLanguages.eLanguageEnglish, DravoNia.GetLanguage());
+		Assert.Equal(Localisation.SupportedLanguages.eLanguageEnglish, Localisation.GetLanguage());
 		Assert.Equal("en-GB", PlayerPrefs.GetString("language"));
 		Assert.Equal("Play", ButtonLabel("playButton"));
 	}
@@ -85,12 +85,12 @@ public class OpeningTests
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameControl.it().getCurrentGameViewController() != before; }, 300, "the opening screen again");
 		GameRunner.StepUntilTheMenuShows();
 
-		Assert.Equal(DravoNia.SupportedLanguages.eLanguageFrench, DravoNia.GetLanguage());
+		Assert.Equal(Localisation.SupportedLanguages.eLanguageFrench, Localisation.GetLanguage());
 		Assert.Equal("Jouer", ButtonLabel("playButton"));
 		Assert.Equal("Paramètres", ButtonLabel("settingsButton"));
 
 		Restart(folder);
-		Assert.Equal(DravoNia.SupportedLanguages.eLanguageFrench, DravoNia.GetLanguage());
+		Assert.Equal(Localisation.SupportedLanguages.eLanguageFrench, Localisation.GetLanguage());
 		Assert.Equal("Jouer", ButtonLabel("playButton"));
 	}
 
@@ -99,10 +99,10 @@ public class OpeningTests
 	{
 		GameRunner.BootToOpeningScreen();
 
-		Assert.Equal("Play", DravoNia.GetLocalisedString("MENU_START"));
-		Assert.Equal("NO_SUCH_TEXT", DravoNia.GetLocalisedString("NO_SUCH_TEXT"));
-		Assert.Equal("", DravoNia.GetLocalisedString(""));
-		Assert.Null(DravoNia.GetLocalisedString(null));
+		Assert.Equal("Play", Localisation.GetLocalisedString("MENU_START"));
+		Assert.Equal("NO_SUCH_TEXT", Localisation.GetLocalisedString("NO_SUCH_TEXT"));
+		Assert.Equal("", Localisation.GetLocalisedString(""));
+		Assert.Null(Localisation.GetLocalisedString(null));
 	}
 
 	[Fact]
@@ -110,7 +110,7 @@ public class OpeningTests
 	{
 		GameRunner.BootToOpeningScreen();
 		// no adventure yet: nothing names the alias, the token stays
-		Assert.Contains("<party_leader>", DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE"));
+		Assert.Contains("<party_leader>", Localisation.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE"));
 
 		StartANewGameFromTheMenu();
 		Party party = Adventure.it().getParty();
@@ -118,7 +118,7 @@ public class OpeningTests
 		party.setCurrentDungeonParty(0, WQWarriorType.eWQWarriorDwarfIronbreaker);
 		string leader = party.getWarriorUnit(WQWarriorType.eWQWarriorDwarfIronbreaker).getName();
 
-		string text = DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE");
+		string text = Localisation.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE");
 		Assert.Equal("Escape from the dungeon? " + leader + " leads the party out and the quest is lost.", text);
 	}
 
@@ -162,11 +162,11 @@ public class OpeningTests
 
 		GameRunner.Tap("mapJournalButton");
 		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayJournal);
-		Assert.Equal(DravoNia.GetLocalisedString("JOURNAL_DUNGEON_TEXT"), GameObject.Find("m_mechanicDescriptionLabel").GetComponent<UILabel>().text);
+		Assert.Equal(Localisation.GetLocalisedString("JOURNAL_DUNGEON_TEXT"), GameObject.Find("m_mechanicDescriptionLabel").GetComponent<UILabel>().text);
 
 		GameRunner.Tap("mapQuitButton");
 		GameRunner.StepUntilShowing(OverlayComponentType.eOverlayMessageBox);
-		Assert.Equal(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
+		Assert.Equal(Localisation.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), GameObject.Find("m_mainTextLabel").GetComponent<UILabel>().text);
 		GameRunner.TapMessageBoxButton("OK");
 		GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController; }, 300, "the title screen");
 		GameRunner.StepUntilTheMenuShows();

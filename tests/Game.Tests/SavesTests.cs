@@ -81,7 +81,7 @@ public class SavesTests
 		StepUntilSelectSaveShows();
 		TapInSlot(0, "deleteButton");
 		TapInSlot(0, "yesButton");
-		TapMessageBoxButton(DravoNia.GetLocalisedString("LOC_OK"));
+		TapMessageBoxButton(Localisation.GetLocalisedString("LOC_OK"));
 
 		Assert.False(File.Exists(SlotFile(0)));
 		Assert.False(File.Exists(Choreographer.getRecordingFilePath(0)));

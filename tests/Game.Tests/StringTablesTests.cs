@@ -12,7 +12,7 @@ public class StringTablesTests
 {
 	const string KeyShape = "^[A-Z][A-Z0-9]*(_[A-Z0-9]+)+$";
 
-	// the columns of the data that the code hands to DravoNia.GetLocalisedString (a value not shaped as a key is plain text)
+	// the columns of the data that the code hands to Localisation.GetLocalisedString (a value not shaped as a key is plain text)
 	static readonly string[] s_keyColumns = {
 		"SELECT architype, description FROM HeroTypes",
 		"SELECT display_name FROM CharacterSheets",
@@ -113,9 +113,9 @@ public class StringTablesTests
 		}
 
 		StringTable table = GameObject.Find("StringTable").GetComponent<StringTable>();
-		foreach (DravoNia.SupportedLanguages language in new DravoNia.SupportedLanguages[] { DravoNia.SupportedLanguages.eLanguageEnglish, DravoNia.SupportedLanguages.eLanguageFrench, DravoNia.SupportedLanguages.eLanguageGerman, DravoNia.SupportedLanguages.eLanguageItalian, DravoNia.SupportedLanguages.eLanguageSpanish })
+		foreach (Localisation.SupportedLanguages language in new Localisation.SupportedLanguages[] { Localisation.SupportedLanguages.eLanguageEnglish, Localisation.SupportedLanguages.eLanguageFrench, Localisation.SupportedLanguages.eLanguageGerman, Localisation.SupportedLanguages.eLanguageItalian, Localisation.SupportedLanguages.eLanguageSpanish })
 		{
-			DravoNia.SetLanguage(language);
+			Localisation.SetLanguage(language);
 			table.ReloadStrings();
 			List<string> missing = new List<string>();
 			foreach (string key in keys)
@@ -149,7 +149,7 @@ public class StringTablesTests
 			GameRunner.StepUntil(delegate { return GameControl.it().getCurrentGameViewController() is OpeningScreenController && GameControl.it().getCurrentGameViewController() != before; }, 300, "the opening screen again");
 			GameRunner.StepUntilTheMenuShows();
 		}
-		DravoNia.SupportedLanguages language = DravoNia.GetLanguage();
+		Localisation.SupportedLanguages language = Localisation.GetLanguage();
 		AssertNoBareKeys("the opening screen");
 		GameRunner.StartNewGameFromTheMenu(false);
 		GameRunner.StepUntil(delegate { return GameRunner.ShownEventView() is EventViewTextLarge; }, 300, "the opening intro");
@@ -175,7 +175,7 @@ public class StringTablesTests
 		DungeonRunner.EnterDungeonWithANewParty();
 		DungeonRunner.StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
 		AssertNoBareKeys("the dungeon");
-		Assert.Equal(language, DravoNia.GetLanguage());
+		Assert.Equal(language, Localisation.GetLanguage());
 	}
 
 	// the labels showing: some text, and none a string key (or holding one) in place of its text

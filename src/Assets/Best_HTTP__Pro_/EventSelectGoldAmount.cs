@@ -55,7 +55,7 @@ public class EventSelectGoldAmount : IEventWithView
 		base.setupView(dictionary);
 
 		EventViewSelectGold view = (EventViewSelectGold)m_view;
-		view.m_caption.text = AliasManager.it().replaceAliases(DravoNia.GetLocalisedString(m_caption));
+		view.m_caption.text = AliasManager.it().replaceAliases(Localisation.GetLocalisedString(m_caption));
 		view.setNumReels(m_numReels);
 		view.setGold(0);
 	}

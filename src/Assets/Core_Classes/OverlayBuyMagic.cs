@@ -68,7 +68,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 	{
 		if (m_products.count() < 3)
 		{
-			UIAlertView alert = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
+			UIAlertView alert = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
 
 			alert.show();
 		}
@@ -83,7 +83,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 	{
 		if (!Wallet.canAffordMagic(1))
 		{
-			spawnMessageBoxwithTitle(DravoNia.GetLocalisedString("NOT_ENOUGH_MAGIC_POINTS"), DravoNia.GetLocalisedString("SCHOOLS_OF_MAGIC"));
+			spawnMessageBoxwithTitle(Localisation.GetLocalisedString("NOT_ENOUGH_MAGIC_POINTS"), Localisation.GetLocalisedString("SCHOOLS_OF_MAGIC"));
 
 			return;
 		}
@@ -97,7 +97,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 			
 			if (isCasual)
 			{
-				spawnMessageBoxwithTitle(DravoNia.GetLocalisedString("MASS_RESURRECT_ERROR"), DravoNia.GetLocalisedString("SCHOOLS_OF_MAGIC"));
+				spawnMessageBoxwithTitle(Localisation.GetLocalisedString("MASS_RESURRECT_ERROR"), Localisation.GetLocalisedString("SCHOOLS_OF_MAGIC"));
 				
 				break;
 			}
@@ -106,7 +106,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 			
 			if (everyoneAlive)
 			{
-				spawnMessageBoxwithTitle(DravoNia.GetLocalisedString("MASS_RESURRECT_ERROR_2"), DravoNia.GetLocalisedString("SCHOOLS_OF_MAGIC"));
+				spawnMessageBoxwithTitle(Localisation.GetLocalisedString("MASS_RESURRECT_ERROR_2"), Localisation.GetLocalisedString("SCHOOLS_OF_MAGIC"));
 				
 				break;
 			}
@@ -125,7 +125,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 			
 			if (!inCombat)
 			{
-				spawnMessageBoxwithTitle(DravoNia.GetLocalisedString("SMART_BOMB_ERROR"), DravoNia.GetLocalisedString("SCHOOLS_OF_MAGIC"));
+				spawnMessageBoxwithTitle(Localisation.GetLocalisedString("SMART_BOMB_ERROR"), Localisation.GetLocalisedString("SCHOOLS_OF_MAGIC"));
 				
 				break;
 			}
@@ -144,7 +144,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 
 			if (lootDoubled)
 			{
-				spawnMessageBoxwithTitle(DravoNia.GetLocalisedString("DOUBLE_LOOT_ERROR"), DravoNia.GetLocalisedString("SCHOOLS_OF_MAGIC"));
+				spawnMessageBoxwithTitle(Localisation.GetLocalisedString("DOUBLE_LOOT_ERROR"), Localisation.GetLocalisedString("SCHOOLS_OF_MAGIC"));
 				
 				break;
 			}
@@ -227,7 +227,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 		
 		Store.defaultStore().requestRefresh();
 
-		m_appStoreConnectionLabel.text = DravoNia.GetLocalisedString("LOC_CONNECTING");
+		m_appStoreConnectionLabel.text = Localisation.GetLocalisedString("LOC_CONNECTING");
 		
 		m_buttonLabel1.setText(NSString.stringWithFormat("%i", GlobalMembersStore.s_magicAmounts[0]));
 		
@@ -235,13 +235,13 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 		
 		m_buttonLabel3.setText(NSString.stringWithFormat("%i", GlobalMembersStore.s_magicAmounts[2]));
 
-		m_useLabel1.setText(NSString.stringWithFormat("%: 1", DravoNia.GetLocalisedString("LOC_COST")));
+		m_useLabel1.setText(NSString.stringWithFormat("%: 1", Localisation.GetLocalisedString("LOC_COST")));
 		
-		m_useLabel2.setText(NSString.stringWithFormat("%: 1", DravoNia.GetLocalisedString("LOC_COST")));
+		m_useLabel2.setText(NSString.stringWithFormat("%: 1", Localisation.GetLocalisedString("LOC_COST")));
 		
-		m_useLabel3.setText(NSString.stringWithFormat("%: 1", DravoNia.GetLocalisedString("LOC_COST")));
+		m_useLabel3.setText(NSString.stringWithFormat("%: 1", Localisation.GetLocalisedString("LOC_COST")));
 		
-		m_doubleLootActive.text = DravoNia.GetLocalisedString("LOC_ACTIVE").ToUpper();
+		m_doubleLootActive.text = Localisation.GetLocalisedString("LOC_ACTIVE").ToUpper();
 
 		DictionaryValueItem tutorialShown = GlobalMembersBlackboard.getBlackboard().objectForKey("magic_points_tutorial_shown");
 		
@@ -249,7 +249,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 		{
 			GlobalMembersBlackboard.getBlackboard().setObjectforKey(true, "magic_points_tutorial_shown");
 			
-			spawnMessageBoxwithTitle(DravoNia.GetLocalisedString("MAGIC_POINTS_FIRST_TIME"), DravoNia.GetLocalisedString("SCHOOLS_OF_MAGIC"));
+			spawnMessageBoxwithTitle(Localisation.GetLocalisedString("MAGIC_POINTS_FIRST_TIME"), Localisation.GetLocalisedString("SCHOOLS_OF_MAGIC"));
 		}
 	}
 
@@ -401,7 +401,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 			return;
 		}
 
-		UIAlertView alert = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
+		UIAlertView alert = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
 
 		alert.show();
 
@@ -410,7 +410,7 @@ public class OverlayBuyMagic : OverlayComponent, MessageBoxDelegate, StoreDelega
 
 	public void onProductDataFailed()
 	{
-		m_appStoreConnectionLabel.text = DravoNia.GetLocalisedString("LOC_FAILED_TO_CONNECT");
+		m_appStoreConnectionLabel.text = Localisation.GetLocalisedString("LOC_FAILED_TO_CONNECT");
 	}
 
 	public void onTransactionFinished()

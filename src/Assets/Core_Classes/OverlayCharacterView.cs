@@ -302,8 +302,8 @@ public class OverlayCharacterView : OverlayComponent, RGDragAreaDelegate, WQWarr
 		if (!item.getItemTemplate().isTrashable())
 		{
 			OverlayMessageBox messageBox = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-			messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("YOU_CANNOT_DISCARD"), DravoNia.GetLocalisedString("YOU_CANNOT_DISCARD_TITLE"), null);
-			messageBox.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+			messageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("YOU_CANNOT_DISCARD"), Localisation.GetLocalisedString("YOU_CANNOT_DISCARD_TITLE"), null);
+			messageBox.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
 			return;
 		}
 

@@ -178,30 +178,30 @@ public class OverlayFastTravel : OverlayComponent, OverlayIAPDelegate
 		
 		if (skavenPurchased)
 		{
-			m_reiklandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_TRAVEL"), UIControlState.Normal);
+			m_reiklandButton.setTitleforState(Localisation.GetLocalisedString("LOC_TRAVEL"), UIControlState.Normal);
 
-			m_reiklandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_TRAVEL"), UIControlState.Highlighted);
+			m_reiklandButton.setTitleforState(Localisation.GetLocalisedString("LOC_TRAVEL"), UIControlState.Highlighted);
 		}
 		else
 		{
-			m_reiklandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_PURCHASE"), UIControlState.Normal);
+			m_reiklandButton.setTitleforState(Localisation.GetLocalisedString("LOC_PURCHASE"), UIControlState.Normal);
 
-			m_reiklandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_PURCHASE"), UIControlState.Highlighted);
+			m_reiklandButton.setTitleforState(Localisation.GetLocalisedString("LOC_PURCHASE"), UIControlState.Highlighted);
 		}
 
 		bool averlandPurchased = Store.defaultStore().isProductPurchased(WQExpansionPack.eWQExpansionPackAverlandRegion);
 		
 		if (averlandPurchased)
 		{
-			m_averlandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_TRAVEL"), UIControlState.Normal);
+			m_averlandButton.setTitleforState(Localisation.GetLocalisedString("LOC_TRAVEL"), UIControlState.Normal);
 
-			m_averlandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_TRAVEL"), UIControlState.Highlighted);
+			m_averlandButton.setTitleforState(Localisation.GetLocalisedString("LOC_TRAVEL"), UIControlState.Highlighted);
 		}
 		else
 		{
-			m_averlandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_PURCHASE"), UIControlState.Normal);
+			m_averlandButton.setTitleforState(Localisation.GetLocalisedString("LOC_PURCHASE"), UIControlState.Normal);
 
-			m_averlandButton.setTitleforState(DravoNia.GetLocalisedString("LOC_PURCHASE"), UIControlState.Highlighted);
+			m_averlandButton.setTitleforState(Localisation.GetLocalisedString("LOC_PURCHASE"), UIControlState.Highlighted);
 		}
 	}
 

@@ -35,7 +35,7 @@ public class OverlayGainAbility : OverlayComponent
 		
 		talentID = abilityResult.intForColumn(0, "talent_id");
 		
-		m_abilityName.text = DravoNia.GetLocalisedString(abilityResult.stringForColumn(0, "display_name"));
+		m_abilityName.text = Localisation.GetLocalisedString(abilityResult.stringForColumn(0, "display_name"));
 		
 		m_abilityImage.setImageID(iconID);
 
@@ -47,7 +47,7 @@ public class OverlayGainAbility : OverlayComponent
 			
 			SQLResult talentResult = new SQLResult(Database.it().queryDatabase(talentQuery));
 			
-			m_abilityDescription.text = DravoNia.GetLocalisedString(talentResult.stringForColumn(0, "description"));
+			m_abilityDescription.text = Localisation.GetLocalisedString(talentResult.stringForColumn(0, "description"));
 		}
 		else
 		{

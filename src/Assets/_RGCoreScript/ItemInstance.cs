@@ -165,7 +165,7 @@ public class ItemInstance
 				string naturalCriticalBonus = talentMeleeST.getNatural6HitBonusDamage();
 				if (naturalCriticalBonus != null && naturalCriticalBonus.Length > 0)
 				{
-					retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("CRITICAL_CHANCE") });
+					retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("CRITICAL_CHANCE") });
 				}
 
 				int ignoreArmourChance = talentMeleeST.getChanceToIgnoreArmour();
@@ -173,41 +173,41 @@ public class ItemInstance
 
 				if (ignoreToughnessChance > 0)
 				{
-					retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("CHANCE_TO_IGNORE_TOUGHNESS") });
+					retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("CHANCE_TO_IGNORE_TOUGHNESS") });
 				}
 				else if (ignoreArmourChance > 0)
 				{
-					retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("CHANCE_TO_IGNORE_ARMOUR") });
+					retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("CHANCE_TO_IGNORE_ARMOUR") });
 				}
 				else
 				{
 					ignoreArmourChance = talentMeleeST.getIgnoresArmour();
 					if (ignoreArmourChance > 100)
 					{
-						retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("ALWAYS_IGNORE_ALL_ARMOUR") });
+						retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("ALWAYS_IGNORE_ALL_ARMOUR") });
 					}
 					else if (ignoreArmourChance != 0)
 					{
-						retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("ALWAYS_IGNORE_SOME_ARMOUR") });
+						retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("ALWAYS_IGNORE_SOME_ARMOUR") });
 					}
 				}
 
 				int chanceToAttackTwice = talentMeleeST.getBonusAttackChance();
 				if (chanceToAttackTwice > 0)
 				{
-					retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("CHANCE_BONUS_ATTACK") });
+					retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("CHANCE_BONUS_ATTACK") });
 				}
 
 				int toughnessTrigger = talentMeleeST.getHighToughnessTrigger();
 				if (toughnessTrigger != 1000)
 				{
-					retText += NSString.stringWithFormat("% %i\n", new object[] { DravoNia.GetLocalisedString("HIGH_TOUGHNESS_TRIGGER"),toughnessTrigger });
+					retText += NSString.stringWithFormat("% %i\n", new object[] { Localisation.GetLocalisedString("HIGH_TOUGHNESS_TRIGGER"),toughnessTrigger });
 				}
 
 				float goldMultiplier = talentMeleeST.getGoldFromKillsMultiplier();
 				if (goldMultiplier > 1)
 				{
-                    langString = DravoNia.GetLocalisedString("GOLD_MULTIPLIER");
+                    langString = Localisation.GetLocalisedString("GOLD_MULTIPLIER");
 					retText = retText + langString + " x" + goldMultiplier.ToString("f1") + "\n";
 				}
 
@@ -215,7 +215,7 @@ public class ItemInstance
 				int strengthMultiplier = talentMeleeST.getStrengthMultiplier();
 				if (strengthMultiplier == 0)
 				{
-					retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("IGNORES_STRENGTH") });
+					retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("IGNORES_STRENGTH") });
 				}
 
 			}
@@ -230,7 +230,7 @@ public class ItemInstance
 			{
 				UnitSkillAttackMeleeSTGreatAxe talentMeleeST = (UnitSkillAttackMeleeSTGreatAxe)talent;
 				talentMeleeST.getDamageBounds(ref minDamage, ref maxDamage);
-				retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("CHANCE_TO_SLAM") });
+				retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("CHANCE_TO_SLAM") });
 			}
 
 			if (talent.respondsToIUnitTalent(UnitSkillAttackRanged.getNameStatic()))
@@ -246,18 +246,18 @@ public class ItemInstance
 			{
 				if (minDamage != maxDamage)
 				{
-					retDamage = NSString.stringWithFormat("%i - %i %", new object[] { minDamage, maxDamage, DravoNia.GetLocalisedString("TALENT_DAMAGE") });
+					retDamage = NSString.stringWithFormat("%i - %i %", new object[] { minDamage, maxDamage, Localisation.GetLocalisedString("TALENT_DAMAGE") });
 				}
 				else
 				{
-					retDamage = NSString.stringWithFormat("%i %", new object[] { minDamage, DravoNia.GetLocalisedString("TALENT_DAMAGE") });
+					retDamage = NSString.stringWithFormat("%i %", new object[] { minDamage, Localisation.GetLocalisedString("TALENT_DAMAGE") });
 				}
 			}
 		}
 
 		if (m_template.isVendorItem())
 		{
-			retText += NSString.stringWithFormat("%\n", new object[] { DravoNia.GetLocalisedString("ITEM_VENDOR_DESC") });
+			retText += NSString.stringWithFormat("%\n", new object[] { Localisation.GetLocalisedString("ITEM_VENDOR_DESC") });
 		}
 
 		string retVal = string.Empty;
@@ -280,14 +280,14 @@ public class ItemInstance
 			case WQEquipType.eWQEquipAccessory:
 				if (getNumUsesRemaining() == 1)
 				{
-					retVal += NSString.stringWithFormat("%", new object[] { DravoNia.GetLocalisedString("WHEN_CONSUMED") });
+					retVal += NSString.stringWithFormat("%", new object[] { Localisation.GetLocalisedString("WHEN_CONSUMED") });
 				}
 				break;
 
 			case WQEquipType.eWQEquipConsumable:
 				if (getNumUsesRemaining() > 1)
 				{
-					retVal += NSString.stringWithFormat("%i %", new object[] { getNumUsesRemaining(), DravoNia.GetLocalisedString("USES_REMAINING")});
+					retVal += NSString.stringWithFormat("%i %", new object[] { getNumUsesRemaining(), Localisation.GetLocalisedString("USES_REMAINING")});
 				}
 				break;
 

@@ -87,15 +87,15 @@ public class SaveSummaryView : UITouchlessView, MessageBoxDelegate
 
         m_timePlayedLabel.setText(NSString.stringWithFormat("%02i:%02i", hours, mins));
 
-        string[] difficultyNames = new string[]{DravoNia.GetLocalisedString("DIFFICULTY_EASY"), 
-                                                DravoNia.GetLocalisedString("DIFFICULTY_NORMAL"), 
-                                                DravoNia.GetLocalisedString("DIFFICULTY_HARD")};
+        string[] difficultyNames = new string[]{Localisation.GetLocalisedString("DIFFICULTY_EASY"), 
+                                                Localisation.GetLocalisedString("DIFFICULTY_NORMAL"), 
+                                                Localisation.GetLocalisedString("DIFFICULTY_HARD")};
         m_difficultyLabel.setText(difficultyNames[(int)header.getDifficulty()]);
 
-        string[] regionNames = new string[]{"", DravoNia.GetLocalisedString("REGION_STIRLAND"), 
-                                            DravoNia.GetLocalisedString("REGION_AVERLAND"), 
-                                            DravoNia.GetLocalisedString("REGION_WISSENLAND"), 
-                                            DravoNia.GetLocalisedString("REGION_REIKLAND")};
+        string[] regionNames = new string[]{"", Localisation.GetLocalisedString("REGION_STIRLAND"), 
+                                            Localisation.GetLocalisedString("REGION_AVERLAND"), 
+                                            Localisation.GetLocalisedString("REGION_WISSENLAND"), 
+                                            Localisation.GetLocalisedString("REGION_REIKLAND")};
         m_regionLabel.setText(regionNames[(int)header.getMapRegion()]);
 
         m_dateLabel.text = header.getSaveDate().internalDate.ToString("d MMM yyyy HH:mm");
@@ -107,7 +107,7 @@ public class SaveSummaryView : UITouchlessView, MessageBoxDelegate
         if (versionNumber > 3)
         {
             m_invalidVersion = true;
-            m_gameDescriptionLabel.setText(DravoNia.GetLocalisedString("DOWNLOAD_LATEST"));
+            m_gameDescriptionLabel.setText(Localisation.GetLocalisedString("DOWNLOAD_LATEST"));
         }
         else
         {
@@ -115,7 +115,7 @@ public class SaveSummaryView : UITouchlessView, MessageBoxDelegate
 
             if (AssetManager.shouldUsePhoneUI())
             {
-                description = description.Replace(DravoNia.GetLocalisedString("ON_A_QUEST")+": ", string.Empty);
+                description = description.Replace(Localisation.GetLocalisedString("ON_A_QUEST")+": ", string.Empty);
             }
 
             m_gameDescriptionLabel.setText(description);
@@ -180,14 +180,14 @@ public class SaveSummaryView : UITouchlessView, MessageBoxDelegate
                 return;
             }
 
-            string message = NSString.stringWithFormat("%\n\n", DravoNia.GetLocalisedString("DLC_NOT_ENABLED_A"));
+            string message = NSString.stringWithFormat("%\n\n", Localisation.GetLocalisedString("DLC_NOT_ENABLED_A"));
 
             int dlcIndex = 0;
             foreach (object dlcNumber in m_mismatchedPurchases)
             {
                 WQExpansionPack productName = (WQExpansionPack)dlcNumber.intValue();
                 string storeString = Store.defaultStore().getDisplayString(productName);
-                string productString = DravoNia.GetLocalisedString(storeString);
+                string productString = Localisation.GetLocalisedString(storeString);
                 
                 message += NSString.stringWithFormat("%", productString);
                 
@@ -198,10 +198,10 @@ public class SaveSummaryView : UITouchlessView, MessageBoxDelegate
                 }
             }
 
-            message += NSString.stringWithFormat("\n\n%", DravoNia.GetLocalisedString("DLC_NOT_ENABLED_B"));
+            message += NSString.stringWithFormat("\n\n%", Localisation.GetLocalisedString("DLC_NOT_ENABLED_B"));
 
-            messageBox.prepareToDisplayMessagewithTitledelegate(message, DravoNia.GetLocalisedString("RESTORE_PURCHASES"), this);
-            messageBox.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+            messageBox.prepareToDisplayMessagewithTitledelegate(message, Localisation.GetLocalisedString("RESTORE_PURCHASES"), this);
+            messageBox.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
 
             return;
         }
@@ -227,13 +227,13 @@ public class SaveSummaryView : UITouchlessView, MessageBoxDelegate
 
         if (GameSettings.it().getFeature(eFeature.eFeatureCloud))
         {
-        messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("SAVE_GAME_DELETE_ICLOUD"), DravoNia.GetLocalisedString("ARE_YOU_SURE"), this);
+        messageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("SAVE_GAME_DELETE_ICLOUD"), Localisation.GetLocalisedString("ARE_YOU_SURE"), this);
         }
         else
         {
-            messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("SAVE_GAME_DELETE"), DravoNia.GetLocalisedString("ARE_YOU_SURE"), this);
+            messageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("SAVE_GAME_DELETE"), Localisation.GetLocalisedString("ARE_YOU_SURE"), this);
         }
-        messageBox.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_OK"), DravoNia.GetLocalisedString("LOC_CANCEL"));
+        messageBox.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_OK"), Localisation.GetLocalisedString("LOC_CANCEL"));
 
         AudioManager.it().playSFX(GlobalMembersMetaGameEnums.s_hud_back, eAudioChannel.eAudioChannelUI, false);
     }

@@ -292,7 +292,7 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 		{
 			SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT * FROM Quests WHERE id=%i", activeQuest)));
 
-			m_settlementQuestName.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "display_name"));
+			m_settlementQuestName.text = Localisation.GetLocalisedString(result.stringForColumn(0, "display_name"));
 
 			// Set the state info
 			WQQuestStatus status = GlobalMembersQuestHelper.getQuestStatus(activeQuest);
@@ -300,17 +300,17 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 			switch(status)
 			{
 			case WQQuestStatus.eWQQuestStatusCompleted:
-				m_settlementQuestStatus.text = DravoNia.GetLocalisedString("QUEST_STATE_COMPLETED");
+				m_settlementQuestStatus.text = Localisation.GetLocalisedString("QUEST_STATE_COMPLETED");
 				m_settlementQuestStatus.textColor = GlobalMembersMetaGameEnums.s_colourHighlightGreen;
 				break;
 
 			case WQQuestStatus.eWQQuestStatusFailed:
-				m_settlementQuestStatus.text = DravoNia.GetLocalisedString("QUEST_STATE_FAILED");
+				m_settlementQuestStatus.text = Localisation.GetLocalisedString("QUEST_STATE_FAILED");
 				m_settlementQuestStatus.textColor = GlobalMembersMetaGameEnums.s_colourHighlightRed;
 				break;
 
 			case WQQuestStatus.eWQQuestStatusDiscovered:
-				m_settlementQuestStatus.text = DravoNia.GetLocalisedString("QUEST_STATE_DISCOVERED");
+				m_settlementQuestStatus.text = Localisation.GetLocalisedString("QUEST_STATE_DISCOVERED");
 				m_settlementQuestStatus.textColor = UIColor.blackColor;
 				break;
 
@@ -349,45 +349,45 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 
 		if(m_selectedMapLocation.getRegionID() == WQMapRegion.eWQMapRegionReikland)
 		{
-			box.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("UNLOCK_REGION"), DravoNia.GetLocalisedString("REGION_REIKLAND"), this);
-			box.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_PURCHASE"), DravoNia.GetLocalisedString("LOC_CANCEL"));
+			box.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("UNLOCK_REGION"), Localisation.GetLocalisedString("REGION_REIKLAND"), this);
+			box.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_PURCHASE"), Localisation.GetLocalisedString("LOC_CANCEL"));
 		}
 		else if(m_selectedMapLocation.getRegionID() == WQMapRegion.eWQMapRegionAverland)
 		{
-			box.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("UNLOCK_REGION_AVERLAND"), DravoNia.GetLocalisedString("REGION_AVERLAND"), this);
-			box.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_PURCHASE"), DravoNia.GetLocalisedString("LOC_CANCEL"));
+			box.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("UNLOCK_REGION_AVERLAND"), Localisation.GetLocalisedString("REGION_AVERLAND"), this);
+			box.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_PURCHASE"), Localisation.GetLocalisedString("LOC_CANCEL"));
 		}
 	}
 	void setupForBlackQuest()
 	{
 		WQMapRegion regionID = m_selectedMapLocation.getRegionID();
 
-		m_blackQuestName.text = NSString.stringWithFormat("%", DravoNia.GetLocalisedString(GlobalMembersQuestHelper.getBlackQuestName(regionID)));
-		m_blackQuestRecommendedLevel.text = NSString.stringWithFormat("%: %i", DravoNia.GetLocalisedString("LOC_REQUIRES_LEVEL"), GlobalMembersQuestHelper.getMinimumLevelForBlackQuest(regionID));
+		m_blackQuestName.text = NSString.stringWithFormat("%", Localisation.GetLocalisedString(GlobalMembersQuestHelper.getBlackQuestName(regionID)));
+		m_blackQuestRecommendedLevel.text = NSString.stringWithFormat("%: %i", Localisation.GetLocalisedString("LOC_REQUIRES_LEVEL"), GlobalMembersQuestHelper.getMinimumLevelForBlackQuest(regionID));
 
 		MapLocation associatedMapLocation = MapLocationData.it().getMapLocation(GlobalMembersQuestHelper.getBlackQuestAssociatedSettlementMapLocation(regionID));
 
-		m_blackQuestRelatedSettlementName.text = DravoNia.GetLocalisedString(associatedMapLocation.getDisplayName());
+		m_blackQuestRelatedSettlementName.text = Localisation.GetLocalisedString(associatedMapLocation.getDisplayName());
 
-		m_blackQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
-		m_blackQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+		m_blackQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_blackQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
 
 		WQQuestStatus status = GlobalMembersQuestHelper.getBlackQuestStatus(regionID);
 
 		switch(status)
 		{
 		case WQQuestStatus.eWQQuestStatusCompleted:
-			m_blackQuestDenizens.text = DravoNia.GetLocalisedString("QUEST_STATE_COMPLETED");
+			m_blackQuestDenizens.text = Localisation.GetLocalisedString("QUEST_STATE_COMPLETED");
 			m_blackQuestDenizens.textColor = UIColor.greenColor;
 			break;
 
 		case WQQuestStatus.eWQQuestStatusFailed:
-			m_blackQuestDenizens.text = DravoNia.GetLocalisedString("QUEST_STATE_FAILED");
+			m_blackQuestDenizens.text = Localisation.GetLocalisedString("QUEST_STATE_FAILED");
 			m_blackQuestDenizens.textColor = UIColor.redColor;
 			break;
 
 		case WQQuestStatus.eWQQuestStatusDiscovered:
-			m_blackQuestDenizens.text = DravoNia.GetLocalisedString("QUEST_STATE_NEW");
+			m_blackQuestDenizens.text = Localisation.GetLocalisedString("QUEST_STATE_NEW");
 			m_blackQuestDenizens.textColor = UIColor.yellowColor;
 			break;
 
@@ -408,13 +408,13 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 		SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT * FROM Quests WHERE id=%i", questID)));
 
 		// Set the text
-		m_redQuestName.text = NSString.stringWithFormat("%", DravoNia.GetLocalisedString(result.stringForColumn(0, "display_name")));
-		m_redQuestRecommendedLevel.text = NSString.stringWithFormat("%: %i", DravoNia.GetLocalisedString("LOC_REQUIRES_LEVEL"), recommendedLevel);
+		m_redQuestName.text = NSString.stringWithFormat("%", Localisation.GetLocalisedString(result.stringForColumn(0, "display_name")));
+		m_redQuestRecommendedLevel.text = NSString.stringWithFormat("%: %i", Localisation.GetLocalisedString("LOC_REQUIRES_LEVEL"), recommendedLevel);
 
-		m_redQuestDenizens.text = DravoNia.GetLocalisedString("DENIZENS_ORCS_AND_GOBLINS");
+		m_redQuestDenizens.text = Localisation.GetLocalisedString("DENIZENS_ORCS_AND_GOBLINS");
 
-		m_redQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
-		m_redQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+		m_redQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_redQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
 
 		// Finish up
 		m_outerIcon.setImageDefault();
@@ -424,12 +424,12 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 	void setupForBlueQuest()
 	{
 		// the job taken at the gate, on the quest card
-		m_redQuestName.text = DravoNia.GetLocalisedString("BLUE_QUEST_OFFER_TITLE");
+		m_redQuestName.text = Localisation.GetLocalisedString("BLUE_QUEST_OFFER_TITLE");
 		m_redQuestRecommendedLevel.text = string.Empty;
 		m_redQuestDenizens.text = string.Empty;
 
-		m_redQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
-		m_redQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+		m_redQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_redQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
 
 		m_outerIcon.setImageDefault();
 
@@ -451,8 +451,8 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 		
 		m_itemQuestItemView.setForItemInstance(instance);
 		
-		m_itemQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
-		m_itemQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+		m_itemQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_itemQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
 		
 		m_outerIcon.setImageDefault();
 
@@ -492,8 +492,8 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 			m_rescueQuestImage.setImageDefault();
 		}
 
-		m_rescueQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
-		m_rescueQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+		m_rescueQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_rescueQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
 
 		m_outerIcon.setImageDefault();
 
@@ -532,8 +532,8 @@ public class OverlayMapLocationInfo : OverlayComponent, MessageBoxDelegate, Over
 			break;
 		}
 
-		m_killQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
-		m_killQuestButton.setTitleforState(DravoNia.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
+		m_killQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Normal);
+		m_killQuestButton.setTitleforState(Localisation.GetLocalisedString(isSelectedLocationCurrentLocation() ? "LOC_REPLAY" : "LOC_TRAVEL"), UIControlState.Highlighted);
 
 		m_outerIcon.setImageDefault();
 

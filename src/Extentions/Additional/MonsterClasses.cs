@@ -97,7 +97,7 @@ public class MonsterParty
             MonsterGroupInstance inst = (MonsterGroupInstance)val.pointerValue();
             string sql = NSString.stringWithFormat("SELECT * FROM CharacterSheets WHERE id=%i", inst.m_csid);
             SQLResult res = new SQLResult(Database.it().queryDatabase(sql));
-            string unitType = DravoNia.GetLocalisedString(res.stringForColumn(0, "display_name"));
+            string unitType = Localisation.GetLocalisedString(res.stringForColumn(0, "display_name"));
 
             groupDictionary.setObjectforKey(NSNumber.numberWithInt(inst.m_csid), "csid");
             groupDictionary.setObjectforKey(NSNumber.numberWithInt(2), "player");
@@ -390,7 +390,7 @@ public class MonsterTable
         {
             return string.Empty;
         }
-        string unitType = StringFunctions.initWithString(DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 0)));
+        string unitType = StringFunctions.initWithString(Localisation.GetLocalisedString(result.stringForColumnIndex(0, 0)));
 
         return unitType;
     }
@@ -434,7 +434,7 @@ public class MonsterTable
 
         NSMutableDictionary monsterTableRow = m_monsterTable.getSQLRow(index);
 
-        string res = DravoNia.GetLocalisedString((string)monsterTableRow.objectForKey("name"));
+        string res = Localisation.GetLocalisedString((string)monsterTableRow.objectForKey("name"));
 
         return res;
     }

@@ -97,7 +97,7 @@ public class UnitTalentLeaveDungeon : IUnitTalent, CMessageBoxDelegate
 
     public override void performMechanic()
     {
-        CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LEAVE_DUNGEON"));
+        CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LEAVE_DUNGEON"));
         
         getOwner().removeFromBoard();
     

@@ -117,7 +117,7 @@ public class Adventure : RGSingleton
 
         m_adventureHeader = new AdventureHeader();
         m_adventureHeader.setDifficulty((eDifficulty)dictionary.objectForKey("difficulty").intValue());
-        m_adventureHeader.setDescription(DravoNia.GetLocalisedString("PREPARING_FOR_ADVENTURE"));
+        m_adventureHeader.setDescription(Localisation.GetLocalisedString("PREPARING_FOR_ADVENTURE"));
         string partyName = (string)dictionary.objectForKey("name");
         m_adventureHeader.setPartyName(partyName);
 

@@ -146,9 +146,9 @@ public class EventTextLarge : IEventWithView
 		base.setupView( dictionary );
 		EventViewTextLarge theView = (EventViewTextLarge)m_view;
 		
-		string head = DravoNia.GetLocalisedString( (string)dictionary.objectForKey( "text_header" ) );
-		string body = DravoNia.GetLocalisedString( (string)dictionary.objectForKey( "text_body" ) );
-		string button_text = DravoNia.GetLocalisedString( (string)dictionary.objectForKey( "button_text" ) );
+		string head = Localisation.GetLocalisedString( (string)dictionary.objectForKey( "text_header" ) );
+		string body = Localisation.GetLocalisedString( (string)dictionary.objectForKey( "text_body" ) );
+		string button_text = Localisation.GetLocalisedString( (string)dictionary.objectForKey( "button_text" ) );
 		
 		m_bodyLength = body.Length;
 

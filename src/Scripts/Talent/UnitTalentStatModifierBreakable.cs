@@ -474,7 +474,7 @@ public class UnitTalentStatModifierBreakable : UnitTalentStatModifier
 		getOwner().setRangedAttacksRemaining(getOwner().getProperty(eCharacterProperty.eRangedAttacks));
 		getOwner().setStepsRemaining(getOwner().getProperty(eCharacterProperty.eMovement));
 
-		CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString(m_breakFreeText));
+		CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString(m_breakFreeText));
 		this.removeFromUnitPermanent();
 		if (this != null)
 			this.Dispose();

@@ -239,11 +239,11 @@ public class UnitTalentPowerStore : IUnitTalent
 		switch(this.getMagicType())
 		{
 		case WQMagicType.eWQMagicTypeWinds:
-			return NSString.stringWithFormat("%: %i", DravoNia.GetLocalisedString("WIND_MAGIC"), m_windPower);
+			return NSString.stringWithFormat("%: %i", Localisation.GetLocalisedString("WIND_MAGIC"), m_windPower);
 		case WQMagicType.eWQMagicTypeDefensive:
-			return NSString.stringWithFormat("%: %i", DravoNia.GetLocalisedString("DEFENSIVE_MAGIC"), m_windPower);
+			return NSString.stringWithFormat("%: %i", Localisation.GetLocalisedString("DEFENSIVE_MAGIC"), m_windPower);
 		case WQMagicType.eWQMagicTypeOffensive:
-			return NSString.stringWithFormat("%: %i", DravoNia.GetLocalisedString("OFFENSIVE_MAGIC"), m_windPower);
+			return NSString.stringWithFormat("%: %i", Localisation.GetLocalisedString("OFFENSIVE_MAGIC"), m_windPower);
 		default:
 			break;
 		}

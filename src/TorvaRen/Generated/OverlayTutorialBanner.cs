@@ -54,7 +54,7 @@ public class OverlayTutorialBanner: OverlayComponent
 		string sql = NSString.stringWithFormat("SELECT * FROM Tutorials WHERE ID=%i", tutorialID);
 		SQLResult results = new SQLResult(Database.it().queryDatabase(sql));
 		string locId = results.stringForColumn(0, "display_text");
-		string display_text = DravoNia.GetLocalisedString(locId);
+		string display_text = Localisation.GetLocalisedString(locId);
 		userDismissed = false;
 
 		if (GameStartup.tvMode)
@@ -62,26 +62,26 @@ public class OverlayTutorialBanner: OverlayComponent
 			AliasManager.it().setAlias("drag", "long press and move");
 			if(GameStartup.remoteFound && !GameStartup.nonRemoteFound)
 			{
-				AliasManager.it().setAlias("A or Select", DravoNia.GetLocalisedString("CONTROLLER_SELECT"));
-				AliasManager.it().setAlias("Back button", DravoNia.GetLocalisedString("CONTROLLER_BACK_BUTTON"));
+				AliasManager.it().setAlias("A or Select", Localisation.GetLocalisedString("CONTROLLER_SELECT"));
+				AliasManager.it().setAlias("Back button", Localisation.GetLocalisedString("CONTROLLER_BACK_BUTTON"));
 			}
 			else
 			{
-				AliasManager.it().setAlias("A or Select", DravoNia.GetLocalisedString("CONTROLLER_A_OR_SELECT"));
-				AliasManager.it().setAlias("Back button", DravoNia.GetLocalisedString("CONTROLLER_BACK_OR_B_BUTTON"));
+				AliasManager.it().setAlias("A or Select", Localisation.GetLocalisedString("CONTROLLER_A_OR_SELECT"));
+				AliasManager.it().setAlias("Back button", Localisation.GetLocalisedString("CONTROLLER_BACK_OR_B_BUTTON"));
 			}
 			if(GameStartup.remoteFound && !GameStartup.nonRemoteFound)
-				AliasManager.it().setAlias("Back or X button", DravoNia.GetLocalisedString("CONTROLLER_BACK_BUTTON"));
+				AliasManager.it().setAlias("Back or X button", Localisation.GetLocalisedString("CONTROLLER_BACK_BUTTON"));
 			else if(GameStartup.nonRemoteFound && !GameStartup.remoteFound)
-				AliasManager.it().setAlias("Back or X button", DravoNia.GetLocalisedString("CONTROLLER_X_BUTTON"));
+				AliasManager.it().setAlias("Back or X button", Localisation.GetLocalisedString("CONTROLLER_X_BUTTON"));
 			else
-				AliasManager.it().setAlias("Back or X button", DravoNia.GetLocalisedString("CONTROLLER_BACK_OR_X_BUTTON"));
+				AliasManager.it().setAlias("Back or X button", Localisation.GetLocalisedString("CONTROLLER_BACK_OR_X_BUTTON"));
 			if(StringTable.ContainsKey(locId+"_CONTROLLER"))
-				display_text = DravoNia.GetLocalisedString(locId+"_CONTROLLER");
+				display_text = Localisation.GetLocalisedString(locId+"_CONTROLLER");
 			if(tutorialID == 25 && GameStartup.nonRemoteFound)
-				display_text += DravoNia.GetLocalisedString(locId+"_CONTROLLER_HOLD");
+				display_text += Localisation.GetLocalisedString(locId+"_CONTROLLER_HOLD");
 			if(tutorialID == 22 && GameStartup.nonRemoteFound)
-				display_text = DravoNia.GetLocalisedString(locId+"_CONTROLLER_X");
+				display_text = Localisation.GetLocalisedString(locId+"_CONTROLLER_X");
 		}
 		else
 			AliasManager.it().setAlias("drag", "drag");
@@ -607,9 +607,9 @@ public class OverlayTutorialBanner: OverlayComponent
 						hasShownBackMessage = true;
 					else
 						hasShownInventoryMessage = true;
-					string msg = AliasManager.replaceAliasesStatic(DravoNia.GetLocalisedString("TUTORIAL_INVENTORY_CONTROLLER_"+(DungeonCrawler.Active ? "2" : "3")));
+					string msg = AliasManager.replaceAliasesStatic(Localisation.GetLocalisedString("TUTORIAL_INVENTORY_CONTROLLER_"+(DungeonCrawler.Active ? "2" : "3")));
 					if(!DungeonCrawler.Active && GameStartup.nonRemoteFound)
-						msg += DravoNia.GetLocalisedString("TUTORIAL_INVENTORY_CONTROLLER_4");
+						msg += Localisation.GetLocalisedString("TUTORIAL_INVENTORY_CONTROLLER_4");
 					m_tutorialLandscapeBannerText.setText(msg);
 					if(accessInventoryStage != previousStage)
 					{

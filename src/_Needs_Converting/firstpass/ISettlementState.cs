@@ -60,7 +60,7 @@ public class SettlementStateHome : ISettlementState
 		public override void onPush()
 		{
 			base.onPush();
-			Adventure.it().getAdventureHeader().setDescription(NSString.stringWithFormat("% %", DravoNia.GetLocalisedString("WAITING_OUTSIDE"), Adventure.it().getMapStatus().getCurrentLocation().getDisplayName()));
+			Adventure.it().getAdventureHeader().setDescription(NSString.stringWithFormat("% %", Localisation.GetLocalisedString("WAITING_OUTSIDE"), Adventure.it().getMapStatus().getCurrentLocation().getDisplayName()));
 			
 			if (GameSettings.it().getFeature(eFeature.eFeatureVideoMenus))
 			{

@@ -61,14 +61,14 @@ public class SettlementTrainingGrounds : SettlementLocationController
         //magics
         if (m_currentWarrior == WQWarriorType.eWQWarriorArchMage && newLevel == 1)
         {
-            NSMutableDictionary evt = GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("JOURNAL_ENTRY_AM_POWER_NAME"), DravoNia.GetLocalisedString("JOURNAL_AM_POWER_DESC"), DravoNia.GetLocalisedString("LOC_OK"), 0);
+            NSMutableDictionary evt = GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("JOURNAL_ENTRY_AM_POWER_NAME"), Localisation.GetLocalisedString("JOURNAL_AM_POWER_DESC"), Localisation.GetLocalisedString("LOC_OK"), 0);
             EventManager.it().requestEventChain(evt);
         }
         else if (m_currentWarrior == WQWarriorType.eWQWarriorGreyWizard || m_currentWarrior == WQWarriorType.eWQWarriorBrightWizard)
         {
             if (newLevel == 1)
             {
-                NSMutableDictionary evt = GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("JOURNAL_ENTRY_GW_POWER_NAME"), DravoNia.GetLocalisedString("JOURNAL_GW_POWER_DESC"), DravoNia.GetLocalisedString("LOC_OK"), 0);
+                NSMutableDictionary evt = GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("JOURNAL_ENTRY_GW_POWER_NAME"), Localisation.GetLocalisedString("JOURNAL_GW_POWER_DESC"), Localisation.GetLocalisedString("LOC_OK"), 0);
                 EventManager.it().requestEventChain(evt);
             }
         }
@@ -234,7 +234,7 @@ public class SettlementTrainingGrounds : SettlementLocationController
 
 
         m_warriorName.text = warrior.getName();
-        m_warriorArchetype.text = NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("LOC_LEVEL"), meta.getLevel() + 1, meta.getArchetype());
+        m_warriorArchetype.text = NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("LOC_LEVEL"), meta.getLevel() + 1, meta.getArchetype());
         m_warriorProgressView.setForUnit(warrior);
         m_warriorPortrait.setImageID(meta.getCharacterIconID());
 
@@ -250,7 +250,7 @@ public class SettlementTrainingGrounds : SettlementLocationController
         }
 
         if (m_goldRequired == 0)
-            m_goldRequiredLabel.text = DravoNia.GetLocalisedString("LOC_FREE_EXC");
+            m_goldRequiredLabel.text = Localisation.GetLocalisedString("LOC_FREE_EXC");
         else
             m_goldRequiredLabel.text = m_goldRequired.stringValue();
 
@@ -264,7 +264,7 @@ public class SettlementTrainingGrounds : SettlementLocationController
         if (isMaxLevel)
         {
             //max/last level
-            m_levelUp.text = DravoNia.GetLocalisedString("WARRIOR_IS_AT_MAX_LEVEL");
+            m_levelUp.text = Localisation.GetLocalisedString("WARRIOR_IS_AT_MAX_LEVEL");
             m_trainButton.enabled = false;
             m_trainButton.alpha = 0.5f;
 
@@ -274,19 +274,19 @@ public class SettlementTrainingGrounds : SettlementLocationController
         else if (!hasEnoughXP)
         {
             int required = GlobalMembersLevelHelper.getMaxXPForLevel(meta.getLevel()) - meta.getXP();
-            m_levelUp.text = NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("LOC_REQUIRES"), required, DravoNia.GetLocalisedString("XP_TO_LEVEL_UP"));
+            m_levelUp.text = NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("LOC_REQUIRES"), required, Localisation.GetLocalisedString("XP_TO_LEVEL_UP"));
             m_trainButton.enabled = false;
             m_trainButton.alpha = 0.5f;
         }
         else if (!canAfford)
         {
-            m_levelUp.text = DravoNia.GetLocalisedString("NEED_MORE_GOLD_TO_LEVEL_UP");
+            m_levelUp.text = Localisation.GetLocalisedString("NEED_MORE_GOLD_TO_LEVEL_UP");
             m_trainButton.enabled = false;
             m_trainButton.alpha = 0.5f;
         }
         else
         {
-            m_levelUp.text = DravoNia.GetLocalisedString("LEVEL_UP");
+            m_levelUp.text = Localisation.GetLocalisedString("LEVEL_UP");
             m_trainButton.enabled = true;
             m_trainButton.alpha = 1.0f;
         }
@@ -366,7 +366,7 @@ public class SettlementTrainingGrounds : SettlementLocationController
                 NSMutableDictionary powerStoreDisplay = new NSMutableDictionary();
                 string powerStoreDisplayName = powerStoreTalent.getBaseDisplayName();
                 if (powerStoreDisplayName == null || powerStoreDisplayName.Length == 0)
-                    powerStoreDisplayName = DravoNia.GetLocalisedString("LOC_POWER_STORE");
+                    powerStoreDisplayName = Localisation.GetLocalisedString("LOC_POWER_STORE");
 
                 powerStoreDisplay.setObjectforKey(powerStoreDisplayName, "property_name");
                 powerStoreDisplay.setObjectforKey((NSObject)originalPower, "starting_value");
@@ -562,23 +562,23 @@ public class SettlementTrainingGrounds : SettlementLocationController
         switch ((eCharacterProperty)propertyID)
         {
             case eCharacterProperty.eMovement:
-                return DravoNia.GetLocalisedString("STAT_MOVE");
+                return Localisation.GetLocalisedString("STAT_MOVE");
             case eCharacterProperty.eWeaponSkill:
-                return DravoNia.GetLocalisedString("STAT_WS");
+                return Localisation.GetLocalisedString("STAT_WS");
             case eCharacterProperty.eBallisticSkill:
-                return DravoNia.GetLocalisedString("STAT_BS");
+                return Localisation.GetLocalisedString("STAT_BS");
             case eCharacterProperty.eStrength:
-                return DravoNia.GetLocalisedString("STAT_STRENGTH");
+                return Localisation.GetLocalisedString("STAT_STRENGTH");
             case eCharacterProperty.eToughness:
-                return DravoNia.GetLocalisedString("STAT_TOUGHNESS");
+                return Localisation.GetLocalisedString("STAT_TOUGHNESS");
             case eCharacterProperty.eMaxWounds:
-                return DravoNia.GetLocalisedString("STAT_WOUNDS");
+                return Localisation.GetLocalisedString("STAT_WOUNDS");
             case eCharacterProperty.eAttacks:
-                return DravoNia.GetLocalisedString("STAT_MELEE_ATTACKS");
+                return Localisation.GetLocalisedString("STAT_MELEE_ATTACKS");
             case eCharacterProperty.eRangedAttacks:
-                return DravoNia.GetLocalisedString("STAT_RANGED_ATTACKS");
+                return Localisation.GetLocalisedString("STAT_RANGED_ATTACKS");
             case eCharacterProperty.eUnpin:
-                return DravoNia.GetLocalisedString("STAT_PINNING");
+                return Localisation.GetLocalisedString("STAT_PINNING");
             default:
                 break;
         }

@@ -25,7 +25,7 @@ public class SettlementTrollslayerShrine : SettlementLocationController
 
         if (meta.hasReceivedBlessing() != 0)
         {
-            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), NSString.stringWithFormat("% % %", DravoNia.GetLocalisedString("TROLLSLAYER_SHRINE_01"), warrior.getName(), DravoNia.GetLocalisedString("TROLLSLAYER_SHRINE_02")), DravoNia.GetLocalisedString("LOC_OK"), 0));
+            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), NSString.stringWithFormat("% % %", Localisation.GetLocalisedString("TROLLSLAYER_SHRINE_01"), warrior.getName(), Localisation.GetLocalisedString("TROLLSLAYER_SHRINE_02")), Localisation.GetLocalisedString("LOC_OK"), 0));
             return;
         }
 
@@ -38,16 +38,16 @@ public class SettlementTrollslayerShrine : SettlementLocationController
         int roll = RandomNumbers.NextNumber() % 6;
         if (roll == 0)
         {
-            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), DravoNia.GetLocalisedString("TROLLSLAYER_SHRINE_03"), DravoNia.GetLocalisedString("LOC_OK"), 0));
+            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), Localisation.GetLocalisedString("TROLLSLAYER_SHRINE_03"), Localisation.GetLocalisedString("LOC_OK"), 0));
         }
         else if (roll == 1)
         {
-            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), DravoNia.GetLocalisedString("TROLLSLAYER_SHRINE_04"), DravoNia.GetLocalisedString("LOC_OK"), 0));
+            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), Localisation.GetLocalisedString("TROLLSLAYER_SHRINE_04"), Localisation.GetLocalisedString("LOC_OK"), 0));
             qualityTest = 1;
         }
         else if (roll > 1)
         {
-            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), DravoNia.GetLocalisedString("TROLLSLAYER_SHRINE_05"), DravoNia.GetLocalisedString("LOC_OK"), 0));
+            EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), Localisation.GetLocalisedString("TROLLSLAYER_SHRINE_05"), Localisation.GetLocalisedString("LOC_OK"), 0));
             qualityTest = 2;
         }
 
@@ -87,7 +87,7 @@ public class SettlementTrollslayerShrine : SettlementLocationController
             }
             else
             {
-                EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(DravoNia.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), DravoNia.GetLocalisedString("TROLLSLAYER_SHRINE_06"), DravoNia.GetLocalisedString("LOC_OK"), 0));
+                EventManager.it().requestEventChain(GlobalMembersEventHelper.createShowTextLarge(Localisation.GetLocalisedString("SETTLEMENT_LOCATION_TROLLSLAYER_SHRINE"), Localisation.GetLocalisedString("TROLLSLAYER_SHRINE_06"), Localisation.GetLocalisedString("LOC_OK"), 0));
             }
 
         }

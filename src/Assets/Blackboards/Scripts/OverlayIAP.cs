@@ -70,7 +70,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         Store.defaultStore().requestPurchase(product);
 
         m_waitSpinner.alpha = 1.0f;
-        m_actionLabel.text = DravoNia.GetLocalisedString(NSString.stringWithFormat("% %", DravoNia.GetLocalisedString("LOC_PURCHASING"), product.localizedTitle));
+        m_actionLabel.text = Localisation.GetLocalisedString(NSString.stringWithFormat("% %", Localisation.GetLocalisedString("LOC_PURCHASING"), product.localizedTitle));
         m_waitingForAppStore = true;
         refresh();
     }
@@ -81,14 +81,14 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         Store.defaultStore().requestRestorePurchases(true);
 
         m_waitSpinner.alpha = 1.0f;
-        m_actionLabel.text = DravoNia.GetLocalisedString("RESTORING_PURCHASES");
+        m_actionLabel.text = Localisation.GetLocalisedString("RESTORING_PURCHASES");
         m_waitingForAppStore = true;
     }
 
     public void onRedeem()
     {
         m_waitSpinner.alpha = 1.0f;
-        m_actionLabel.text = DravoNia.GetLocalisedString("LOC_PURCHASING");
+        m_actionLabel.text = Localisation.GetLocalisedString("LOC_PURCHASING");
         m_waitingForAppStore = true;
         SKPaymentQueue.defaultQueue().useRedeemCode(m_redeemCodeField.text.Trim());
 
@@ -264,7 +264,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         Store.defaultStore().setDelegate(this);
         Store.defaultStore().requestRefresh();
         m_waitSpinner.alpha = 1.0f;
-        m_actionLabel.text = DravoNia.GetLocalisedString("LOC_CONNECTING");
+        m_actionLabel.text = Localisation.GetLocalisedString("LOC_CONNECTING");
         m_waitingForAppStore = true;
 
         m_addToStashButton.alpha = 0.0f;
@@ -416,11 +416,11 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT subtitle,description_a,description_b,description_c,promo_image_id FROM ExpansionPacks WHERE store_kit_token=\"%\"", safeIdentifier)));
 
         // Set it on the view
-        m_title.text = NSString.stringWithFormat("% - %", product.localizedTitle, DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 0)));
+        m_title.text = NSString.stringWithFormat("% - %", product.localizedTitle, Localisation.GetLocalisedString(result.stringForColumnIndex(0, 0)));
         m_smallDescription.text = product.localizedDescription;
-        m_descriptionA.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 1)).Replace("\n", " ");
-        m_descriptionB.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 2)).Replace("\n", " ");
-        m_descriptionC.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0, 3)).Replace("\n", " ");
+        m_descriptionA.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0, 1)).Replace("\n", " ");
+        m_descriptionB.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0, 2)).Replace("\n", " ");
+        m_descriptionC.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0, 3)).Replace("\n", " ");
 
         m_whatYouGet.alpha = 1.0f;
 
@@ -452,13 +452,13 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
             if (Adventure.isActive() && Adventure.it().getIsLoaded() && !is_tutorial_dungeon)
             {
 
-                m_status.text = DravoNia.GetLocalisedString("LOC_AVAILABLE");
+                m_status.text = Localisation.GetLocalisedString("LOC_AVAILABLE");
                 m_status.textColor = UIColor.yellowColor;
                 m_purchaseButton.enabled = true;
             }
             else
             {
-                m_status.text = DravoNia.GetLocalisedString("CANNOT_PURCHASE");
+                m_status.text = Localisation.GetLocalisedString("CANNOT_PURCHASE");
                 m_status.textColor = UIColor.redColor;
                 m_purchaseButton.enabled = false;
             }
@@ -468,7 +468,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         else
         {
             bool isPurchased = Store.defaultStore().isProductPurchasedFromIdentifier(product.productIdentifier);
-            m_status.text = isPurchased ? DravoNia.GetLocalisedString("LOC_PURCHASED") : DravoNia.GetLocalisedString("LOC_AVAILABLE");
+            m_status.text = isPurchased ? Localisation.GetLocalisedString("LOC_PURCHASED") : Localisation.GetLocalisedString("LOC_AVAILABLE");
             m_status.textColor = isPurchased ? GlobalMembersMetaGameEnums.s_colourHighlightGreen : UIColor.yellowColor;
             m_purchaseButton.enabled = !isPurchased;
 
@@ -540,7 +540,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         else
         {
             m_waitSpinner.alpha = 0.0f;
-            m_actionLabel.text = DravoNia.GetLocalisedString("LOC_CONNECTING");
+            m_actionLabel.text = Localisation.GetLocalisedString("LOC_CONNECTING");
             m_waitingForAppStore = false;
         }
     }
@@ -551,7 +551,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
         m_tableView.reloadData();
 
         m_waitSpinner.alpha = 0.0f;
-        m_actionLabel.text = DravoNia.GetLocalisedString("LOC_CONNECTING");
+        m_actionLabel.text = Localisation.GetLocalisedString("LOC_CONNECTING");
         m_waitingForAppStore = false;
         onLeavePressed();
     }
@@ -559,7 +559,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
     public void onTransactionFinished()
     {
         m_waitSpinner.alpha = 0.0f;
-        m_actionLabel.text = DravoNia.GetLocalisedString("LOC_CONNECTING");
+        m_actionLabel.text = Localisation.GetLocalisedString("LOC_CONNECTING");
         m_waitingForAppStore = false;
         refresh();
     }
@@ -620,7 +620,7 @@ public class OverlayIAP : OverlayComponent, StoreDelegate, UITableViewDataSource
             foreach (UIView ownview in cellnibs)
             {
                 cell = (IAPHeaderCell)ownview;
-                cell.setHeader(DravoNia.GetLocalisedString(Store.defaultStore().getExpansionTypeDisplayName((WQExpansionPackTypes)(section + 1))));
+                cell.setHeader(Localisation.GetLocalisedString(Store.defaultStore().getExpansionTypeDisplayName((WQExpansionPackTypes)(section + 1))));
             }
         }
 

@@ -301,7 +301,7 @@ public class GameStoreAssets : Soomla.Store.IStoreAssets
 					goodList.Add(
 						new Soomla.Store.SingleUseVG(
 							rs.stringForColumn(i, "name"), 	// name
-							DravoNia.GetLocalisedString(rs.stringForColumn(i, "basic_description")), 	// description
+							Localisation.GetLocalisedString(rs.stringForColumn(i, "basic_description")), 	// description
 							rs.stringForColumn(i, "store_kit_token"), 	// item id
 							new Soomla.Store.PurchaseWithMarket(
 								new Soomla.Store.MarketItem(
@@ -315,7 +315,7 @@ public class GameStoreAssets : Soomla.Store.IStoreAssets
 					goodList.Add(
 						new Soomla.Store.LifetimeVG(
 							rs.stringForColumn(i, "name"), 	// name
-							DravoNia.GetLocalisedString(rs.stringForColumn(i, "basic_description")), 	// description
+							Localisation.GetLocalisedString(rs.stringForColumn(i, "basic_description")), 	// description
 							rs.stringForColumn(i, "store_kit_token"), 	// item id
 							new Soomla.Store.PurchaseWithMarket(
 								new Soomla.Store.MarketItem(

@@ -119,8 +119,8 @@ public class OpeningScreenController : GameViewController, MessageBoxDelegate, O
 				CloudManager.manager().saveSlotRefreshTime[slotName] < Time.timeSinceLevelLoad - 60.0f)
 			{
 				OverlayMessageBox messageBox = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-				messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("SYNCING_CLOUD_SAVES"), DravoNia.GetLocalisedString("PLEASE_WAIT"), this);
-				messageBox.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_CANCEL"));
+				messageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("SYNCING_CLOUD_SAVES"), Localisation.GetLocalisedString("PLEASE_WAIT"), this);
+				messageBox.displayWithCenterButton(Localisation.GetLocalisedString("LOC_CANCEL"));
 				Action completionDelegate = () => {
 					newGameSyncPending = false;
 					messageBox.stopDisplaying();
@@ -493,8 +493,8 @@ public class OpeningScreenController : GameViewController, MessageBoxDelegate, O
 		m_sandboxButton.alpha = 0;
 		m_editorButton.alpha = 0;
 
-		m_moreGamesButton.text = DravoNia.GetLocalisedString("MORE_GAMES");
-		m_streamsButton.text = DravoNia.GetLocalisedString("FEEDS");
+		m_moreGamesButton.text = Localisation.GetLocalisedString("MORE_GAMES");
+		m_streamsButton.text = Localisation.GetLocalisedString("FEEDS");
 
 		SaveGameManager.it().setActiveSlot(-1);
 
@@ -675,13 +675,13 @@ public class OpeningScreenController : GameViewController, MessageBoxDelegate, O
 
 		if (GKLocalPlayer.androidSigninSuccessful)
 		{
-			m_achievementsButton.setTitleforState(DravoNia.GetLocalisedString("LOC_ACHIEVEMENTS"), UIControlState.Normal);
-			m_achievementsButton.setTitleforState(DravoNia.GetLocalisedString("LOC_ACHIEVEMENTS"), UIControlState.Highlighted);
+			m_achievementsButton.setTitleforState(Localisation.GetLocalisedString("LOC_ACHIEVEMENTS"), UIControlState.Normal);
+			m_achievementsButton.setTitleforState(Localisation.GetLocalisedString("LOC_ACHIEVEMENTS"), UIControlState.Highlighted);
 		}
 		else
 		{
-			m_achievementsButton.setTitleforState(DravoNia.GetLocalisedString("LOC_SIGNIN"), UIControlState.Normal);
-			m_achievementsButton.setTitleforState(DravoNia.GetLocalisedString("LOC_SIGNIN"), UIControlState.Highlighted);
+			m_achievementsButton.setTitleforState(Localisation.GetLocalisedString("LOC_SIGNIN"), UIControlState.Normal);
+			m_achievementsButton.setTitleforState(Localisation.GetLocalisedString("LOC_SIGNIN"), UIControlState.Highlighted);
 		}
 			
 		// align background to top-left if letterboxing
@@ -746,7 +746,7 @@ public class OpeningScreenController : GameViewController, MessageBoxDelegate, O
 					OverlayUIAlertView overlay = (OverlayUIAlertView)OverlayManager.it().getComponent(OverlayComponentType.eOverlayUIAlertView);
 					if (overlay != null && !overlay.isDisplaying())
 					{
-						UIAlertView alert = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("ICLOUD_SYNC"), CloudManager.manager().cloudErrorMessage, null, DravoNia.GetLocalisedString("LOC_OK"), null);
+						UIAlertView alert = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("ICLOUD_SYNC"), CloudManager.manager().cloudErrorMessage, null, Localisation.GetLocalisedString("LOC_OK"), null);
 						alert.show();
 					}
 				}
@@ -827,8 +827,8 @@ public class OpeningScreenController : GameViewController, MessageBoxDelegate, O
 				if (GameSettings.it().getFeature(eFeature.eFeatureCloud) && CloudManager.manager().cloudAvailable() && !m_isNewGame)
 				{	// ok to sync - show progress box
 					OverlayMessageBox messageBox = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-					messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("SYNCING_CLOUD_SAVES"), DravoNia.GetLocalisedString("PLEASE_WAIT"), this);
-					messageBox.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_CANCEL"));
+					messageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("SYNCING_CLOUD_SAVES"), Localisation.GetLocalisedString("PLEASE_WAIT"), this);
+					messageBox.displayWithCenterButton(Localisation.GetLocalisedString("LOC_CANCEL"));
 					CloudManager.manager().synchroniseFileWithReadcompletion(SaveGameManager.it().getSlotNameCloud(m_continuationSlot), continueGame, false);
 				}
 				else

@@ -51,7 +51,7 @@ public class OverlayCreateParty : OverlayComponent
 
 		m_displaying = true;
 		m_startButton.enabled = true;
-		m_partyNameField.setText(DravoNia.GetLocalisedString("DEFAULT_PARTY_NAME"));
+		m_partyNameField.setText(Localisation.GetLocalisedString("DEFAULT_PARTY_NAME"));
 		m_difficultyControl.selectedSegmentIndex = (int)eDifficulty.eDifficultyCasual;
 		m_tutorialSwitch.setOn(true);
 	}
@@ -101,7 +101,7 @@ public class OverlayCreateParty : OverlayComponent
 			}
 			else
 			{
-				m_partyName = DravoNia.GetLocalisedString("DEFAULT_PARTY_NAME");
+				m_partyName = Localisation.GetLocalisedString("DEFAULT_PARTY_NAME");
 			}
 		}
 

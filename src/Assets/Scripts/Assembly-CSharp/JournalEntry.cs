@@ -27,7 +27,7 @@ public class JournalEntry
 
         SQLResult contentsResult = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT * FROM JournalContents WHERE id=%i",entryID)));
         m_dictionary = contentsResult.getSQLRow(0);
-        m_name = DravoNia.GetLocalisedString(((string)m_dictionary.objectForKey("display_name")));
+        m_name = Localisation.GetLocalisedString(((string)m_dictionary.objectForKey("display_name")));
         
         if(m_dictionary.objectForKey("auto_award").intValue() != 0)
         {
@@ -91,7 +91,7 @@ public class JournalEntry
         {
             case WQJournalPage.eWQJournalPageCharacterSheet:
                 SQLResult sheetQuery = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT display_name FROM CharacterSheets WHERE id=%i", pageContentID)));
-                return DravoNia.GetLocalisedString(sheetQuery.stringForColumnIndex(0, 0));
+                return Localisation.GetLocalisedString(sheetQuery.stringForColumnIndex(0, 0));
             default:
                 break;
         }

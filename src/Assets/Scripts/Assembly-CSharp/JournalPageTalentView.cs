@@ -88,12 +88,12 @@ public class JournalPageTalentView : UIView
             m_icon.setAlpha(1.0f);
         }
         m_spellCostLabel.setAlpha(0.0f);
-        m_titleLabel.setText(DravoNia.GetLocalisedString(((string)talentData.objectForKey("display_name"))));
+        m_titleLabel.setText(Localisation.GetLocalisedString(((string)talentData.objectForKey("display_name"))));
 
         if(AssetManager.shouldUsePhoneUI()){
             m_mechanicDescriptionLabel.unityWidget.GetComponent<UILabel>().fontSize = 22;
         }
-        m_mechanicDescriptionLabel.setText(DravoNia.GetLocalisedString(((string)talentData.objectForKey("description"))));
+        m_mechanicDescriptionLabel.setText(Localisation.GetLocalisedString(((string)talentData.objectForKey("description"))));
         m_mechanicDescriptionLabel.scrollRangeToVisible(0, 0);
         alpha = 1.0f;
     }
@@ -105,13 +105,13 @@ public class JournalPageTalentView : UIView
             m_icon.setAlpha(0.0f);
         }
         m_spellCostLabel.setAlpha(0.0f);
-        m_titleLabel.setText(DravoNia.GetLocalisedString(mechanicName));
+        m_titleLabel.setText(Localisation.GetLocalisedString(mechanicName));
 
         if (AssetManager.shouldUsePhoneUI())
         {
             m_mechanicDescriptionLabel.unityWidget.GetComponent<UILabel>().fontSize = 22;
         }
-        m_mechanicDescriptionLabel.setText(DravoNia.GetLocalisedString(description));
+        m_mechanicDescriptionLabel.setText(Localisation.GetLocalisedString(description));
         m_mechanicDescriptionLabel.scrollRangeToVisible(0, 0);
         alpha = 1.0f;
     }
@@ -124,12 +124,12 @@ public class JournalPageTalentView : UIView
             m_icon.setClearImageID(iconID);
         }
         m_spellCostLabel.setAlpha(0.0f);
-        m_titleLabel.setText(DravoNia.GetLocalisedString(warriorName));
+        m_titleLabel.setText(Localisation.GetLocalisedString(warriorName));
 
         if(AssetManager.shouldUsePhoneUI()){
             m_mechanicDescriptionLabel.unityWidget.GetComponent<UILabel>().fontSize = 22;
         }
-        m_mechanicDescriptionLabel.setText(DravoNia.GetLocalisedString(description));
+        m_mechanicDescriptionLabel.setText(Localisation.GetLocalisedString(description));
         m_mechanicDescriptionLabel.scrollRangeToVisible(0, 0);
         alpha = 1.0f;
     }
@@ -146,10 +146,10 @@ public class JournalPageTalentView : UIView
             {
                 int manaType = spellResult.intForColumn(0, "magic_type");
                 if(manaType != 3){
-                    m_spellCostLabel.setText(NSString.stringWithFormat("%: %i %", new object[]{DravoNia.GetLocalisedString("LOC_COST"), cost, DravoNia.GetLocalisedString(GlobalMembersMetaGameEnums.s_magicTypeNames[manaType])}));
+                    m_spellCostLabel.setText(NSString.stringWithFormat("%: %i %", new object[]{Localisation.GetLocalisedString("LOC_COST"), cost, Localisation.GetLocalisedString(GlobalMembersMetaGameEnums.s_magicTypeNames[manaType])}));
                     costAlpha = 1.0f;
                 }else{
-                    m_spellCostLabel.setText(NSString.stringWithFormat("%: %i", new object[]{DravoNia.GetLocalisedString("WARRIORS_BLESSED"), cost}));
+                    m_spellCostLabel.setText(NSString.stringWithFormat("%: %i", new object[]{Localisation.GetLocalisedString("WARRIORS_BLESSED"), cost}));
                 }
             }
         }

@@ -21,7 +21,7 @@ public class LongTermTalentCell : UITableViewCell
 		
 		SQLResult sqlResult = new SQLResult( Database.it().queryDatabase( NSString.stringWithFormat( "SELECT display_name,iconID FROM Talents WHERE id=%i", talentId ) ) );
 		
-		m_talentName.text = DravoNia.GetLocalisedString( sqlResult.stringForColumnIndex( 0,0 ) );
+		m_talentName.text = Localisation.GetLocalisedString( sqlResult.stringForColumnIndex( 0,0 ) );
 		
 		m_talentImage.setImageID( sqlResult.intForColumnIndex( 0,1 ) );
 		

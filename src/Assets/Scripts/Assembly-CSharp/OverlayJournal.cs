@@ -214,7 +214,7 @@ public class OverlayJournal : OverlayComponent, UITableViewDataSource, UITableVi
         if(Journal.it().getUnlockedEntryCount() == Journal.it().getUnlockableEntryCount()){
             m_completionLabel.setAlpha(0.0f);
         }else{
-            m_completionLabel.setText(NSString.stringWithFormat("%i / %i %",new object[]{Journal.it().getUnlockedEntryCount(), Journal.it().getUnlockableEntryCount(), DravoNia.GetLocalisedString("LOC_COLLECTED")}));
+            m_completionLabel.setText(NSString.stringWithFormat("%i / %i %",new object[]{Journal.it().getUnlockedEntryCount(), Journal.it().getUnlockableEntryCount(), Localisation.GetLocalisedString("LOC_COLLECTED")}));
             m_completionLabel.setAlpha(1.0f);
         }
         CGPoint point = new CGPoint();

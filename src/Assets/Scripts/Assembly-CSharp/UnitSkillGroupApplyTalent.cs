@@ -224,7 +224,7 @@ public class UnitSkillGroupApplyTalent : IUnitSkillWithTarget
 		int num = Dungeon.it().rollD6();
 		if (num < m_hitRollRequired)
 		{
-			CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0f, UIColor.redColor, 1f, DravoNia.GetLocalisedString("LOC_FAILED"));
+			CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0f, UIColor.redColor, 1f, Localisation.GetLocalisedString("LOC_FAILED"));
 			return;
 		}
 		NSDictionary dictionaryForTalentWithID = TalentManager.it().getDictionaryForTalentWithID(m_appliedTalentID1);

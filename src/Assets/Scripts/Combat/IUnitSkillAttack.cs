@@ -63,7 +63,7 @@ public abstract class IUnitSkillAttack: IUnitSkillWithTarget
 		}
 
 		setDisplayAutomatically(true);
-		setDeflectText(DravoNia.GetLocalisedString("LOC_DEFLECT"));
+		setDeflectText(Localisation.GetLocalisedString("LOC_DEFLECT"));
 	}
 
 	//-------------------------------------------------------------------------
@@ -395,7 +395,7 @@ public abstract class IUnitSkillAttack: IUnitSkillWithTarget
 				                                           1.0f, 
 				                                           UIColor.whiteColor,
 				                                           1.0f,
-				                                           DravoNia.GetLocalisedString("LOC_IMMUNE"));
+				                                           Localisation.GetLocalisedString("LOC_IMMUNE"));
 			}
 			else if(combat.getTarget().getOwner() != null &&
 			        combat.getTarget().getOwner().getTalentWithID(TalentIDs.eTalentIDPoisoned) == null)

@@ -726,7 +726,7 @@ public static NSMutableArray createPartyUnitArray(Party party, ePlayerType playe
 			return "Monster";
 		}
 
-		string nameString = DravoNia.GetLocalisedString(queryResult.stringForColumnIndex(0, 0));
+		string nameString = Localisation.GetLocalisedString(queryResult.stringForColumnIndex(0, 0));
 
 		return nameString;
 	}

@@ -27,7 +27,7 @@ public class CharacterSheetView : UIView
 		UnitMetadata meta = unit.getMetadata();
 		if (meta != null)
 		{
-			m_archetypeLabel.text = NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("LOC_LEVEL"), meta.getLevel() + 1, DravoNia.GetLocalisedString(meta.getArchetype()));
+			m_archetypeLabel.text = NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("LOC_LEVEL"), meta.getLevel() + 1, Localisation.GetLocalisedString(meta.getArchetype()));
 			m_portrait.setImageID(meta.getCharacterIconID());
 		}
 		else

@@ -93,13 +93,13 @@ public class PartyWarriorSelect : UIViewController
 			{
 				SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT architype, character_icon_disabled_id FROM HeroTypes WHERE id=%i", m_warriorType)));
 
-				m_warriorName.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0));
+				m_warriorName.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0));
 				m_portraitImageView.setImageID(result.intForColumnIndex(0, 1));
 				m_warriorArchetype.text = string.Empty;
 				m_xpBar.alpha = 0;
 
 				m_readyForBattleView.alpha = 1;
-				m_readyForBattleLabel.text = DravoNia.GetLocalisedString("UNLOCK_WARRIOR");
+				m_readyForBattleLabel.text = Localisation.GetLocalisedString("UNLOCK_WARRIOR");
 				m_backingImageView.image = m_desaturatedBacking.getAsset<UIImageAsset>().getImage();
 				m_readyForBattleImage.image = m_readySignDesaturated.getAsset<UIImageAsset>().getImage();
 			}
@@ -111,13 +111,13 @@ public class PartyWarriorSelect : UIViewController
 				{
 					SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT architype, character_icon_disabled_id FROM HeroTypes WHERE id=%i", m_warriorType)));
 
-					m_warriorName.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0));
+					m_warriorName.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0));
 					m_portraitImageView.setImageID(result.intForColumnIndex(0, 1));
 					m_warriorArchetype.text = string.Empty;
 					m_xpBar.alpha = 0;
 
 					m_readyForBattleView.alpha = 1;
-					m_readyForBattleLabel.text = DravoNia.GetLocalisedString("RECRUIT_WARRIOR");
+					m_readyForBattleLabel.text = Localisation.GetLocalisedString("RECRUIT_WARRIOR");
 					m_backingImageView.image = m_desaturatedBacking.getAsset<UIImageAsset>().getImage();
 					m_readyForBattleImage.image = m_readySignDesaturated.getAsset<UIImageAsset>().getImage();
 				}
@@ -129,7 +129,7 @@ public class PartyWarriorSelect : UIViewController
 					UnitMetadata md = warriorUnit.getMetadata();
 					if (md != null)
 					{
-						m_warriorArchetype.text = NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("LOC_LEVEL"), (md.getLevel() + 1), DravoNia.GetLocalisedString(md.getArchetype()));
+						m_warriorArchetype.text = NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("LOC_LEVEL"), (md.getLevel() + 1), Localisation.GetLocalisedString(md.getArchetype()));
 						m_portraitImageView.setImageID(md.getCharacterIconID());
 
 						m_xpBar.setProgresstotaloverSeconds(md.getXP(), GlobalMembersLevelHelper.getMaxXPForLevel(md.getLevel()));
@@ -139,7 +139,7 @@ public class PartyWarriorSelect : UIViewController
 						}
 
 						m_readyForBattleView.alpha = 1;
-						m_readyForBattleLabel.text = DravoNia.GetLocalisedString("READY_FOR_BATTLE");
+						m_readyForBattleLabel.text = Localisation.GetLocalisedString("READY_FOR_BATTLE");
 					}
 
 					m_warriorName.text = warriorUnit.getName();
@@ -158,13 +158,13 @@ public class PartyWarriorSelect : UIViewController
 			{
 				SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT architype, character_icon_disabled_id FROM HeroTypes WHERE id=%i", m_warriorType)));
 
-				m_warriorName.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0));
+				m_warriorName.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0));
 				m_portraitImageView.setImageID(result.intForColumnIndex(0, 1));
 				m_warriorArchetype.text = string.Empty;
 				m_xpBar.alpha = 0;
 
 				m_readyForBattleView.alpha = 1;
-				m_readyForBattleLabel.text = DravoNia.GetLocalisedString("UNLOCK_WARRIOR");
+				m_readyForBattleLabel.text = Localisation.GetLocalisedString("UNLOCK_WARRIOR");
 				m_backingImageView.image = m_desaturatedBacking.getAsset<UIImageAsset>().getImage();
 				m_readyForBattleImage.image = m_readySignDesaturated.getAsset<UIImageAsset>().getImage();
 			}
@@ -177,13 +177,13 @@ public class PartyWarriorSelect : UIViewController
 					// you don't have this warrior in your party but you may recruit them
 					SQLResult result = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT architype, character_icon_disabled_id FROM HeroTypes WHERE id=%i", m_warriorType)));
 
-					m_warriorName.text = DravoNia.GetLocalisedString(result.stringForColumnIndex(0));
+					m_warriorName.text = Localisation.GetLocalisedString(result.stringForColumnIndex(0));
 					m_portraitImageView.setImageID(result.intForColumnIndex(0, 1));
 					m_warriorArchetype.text = string.Empty;
 					m_xpBar.alpha = 0;
 
 					m_readyForBattleView.alpha = 1;
-					m_readyForBattleLabel.text = DravoNia.GetLocalisedString("RECRUIT_WARRIOR");
+					m_readyForBattleLabel.text = Localisation.GetLocalisedString("RECRUIT_WARRIOR");
 					m_backingImageView.image = m_desaturatedBacking.getAsset<UIImageAsset>().getImage();
 					m_readyForBattleImage.image = m_readySignDesaturated.getAsset<UIImageAsset>().getImage();
 				}
@@ -192,7 +192,7 @@ public class PartyWarriorSelect : UIViewController
 					UnitMetadata md = warriorUnit.getMetadata();
 					if (md != null)
 					{
-						m_warriorArchetype.text = NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("LOC_LEVEL"), (md.getLevel() + 1), DravoNia.GetLocalisedString(md.getArchetype()));
+						m_warriorArchetype.text = NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("LOC_LEVEL"), (md.getLevel() + 1), Localisation.GetLocalisedString(md.getArchetype()));
 						m_portraitImageView.setImageID(md.getCharacterIconID());
 
 						m_xpBar.setProgresstotaloverSeconds(md.getXP(), GlobalMembersLevelHelper.getMaxXPForLevel(md.getLevel()));
@@ -205,7 +205,7 @@ public class PartyWarriorSelect : UIViewController
 					m_xpBar.setAlpha(1);
 					m_xpBar.setProgressFontSizeiPhone((AssetManager.shouldUsePhoneUI()) ? 18 : 14, 10);
 					m_readyForBattleView.alpha = ((warriorUnit.getLevel() > 0) ? 1 : 0);
-					m_readyForBattleLabel.text = DravoNia.GetLocalisedString("TAP_TO_RETIRE");
+					m_readyForBattleLabel.text = Localisation.GetLocalisedString("TAP_TO_RETIRE");
 					m_backingImageView.image = m_selectedBacking.getAsset<UIImageAsset>().getImage();
 					m_readyForBattleImage.image = m_readySign.getAsset<UIImageAsset>().getImage();
 				}

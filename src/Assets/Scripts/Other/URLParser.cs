@@ -178,20 +178,20 @@ public class URLParser : MonoBehaviour
 
         string c_lang_param = string.Empty;
 
-        switch (DravoNia.GetLanguage()) {
-            case DravoNia.SupportedLanguages.eLanguageEnglish:
+        switch (Localisation.GetLanguage()) {
+            case Localisation.SupportedLanguages.eLanguageEnglish:
                 c_lang_param = "&lang=EN";
                 break;
-            case DravoNia.SupportedLanguages.eLanguageFrench:
+            case Localisation.SupportedLanguages.eLanguageFrench:
                 c_lang_param = "&lang=FR";
                 break;
-            case DravoNia.SupportedLanguages.eLanguageGerman:
+            case Localisation.SupportedLanguages.eLanguageGerman:
                 c_lang_param = "&lang=DE";
                 break;
-            case DravoNia.SupportedLanguages.eLanguageItalian:
+            case Localisation.SupportedLanguages.eLanguageItalian:
                 c_lang_param = "&lang=IT";
                 break;
-            case DravoNia.SupportedLanguages.eLanguageSpanish:
+            case Localisation.SupportedLanguages.eLanguageSpanish:
                 c_lang_param = "&lang=ES";
                 break;
             default:

@@ -55,20 +55,20 @@ public class StringTable : MonoBehaviour {
     }
 
     public void ReloadStrings() {
-        switch (DravoNia.GetLanguage()) {
+        switch (Localisation.GetLanguage()) {
             default:
                 UpdateStrings(instanceStringsEnglish);
                 break;
-            case DravoNia.SupportedLanguages.eLanguageFrench:
+            case Localisation.SupportedLanguages.eLanguageFrench:
                 UpdateStrings(instanceStringsFrench);
                 break;
-            case DravoNia.SupportedLanguages.eLanguageGerman:
+            case Localisation.SupportedLanguages.eLanguageGerman:
                 UpdateStrings(instanceStringsGerman);
                 break;
-            case DravoNia.SupportedLanguages.eLanguageSpanish:
+            case Localisation.SupportedLanguages.eLanguageSpanish:
                 UpdateStrings(instanceStringsSpanish);
                 break;
-            case DravoNia.SupportedLanguages.eLanguageItalian:
+            case Localisation.SupportedLanguages.eLanguageItalian:
                 UpdateStrings(instanceStringsItalian);
                 break;
         }

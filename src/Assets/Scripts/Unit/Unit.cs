@@ -1692,7 +1692,7 @@ public class Unit
 			string action = talent.getActionForTile(worldPos);
 			if (action != null)
 			{
-				return DravoNia.GetLocalisedString(action);
+				return Localisation.GetLocalisedString(action);
 			}
 		}
 		return null;

@@ -52,8 +52,8 @@ public class EventQuestUpdate : IEventWithView
 		GlobalMembersQuestHelper.setQuestStatus(m_questID, m_questStatus);
 
 		EventViewQuestUpdate theView = (EventViewQuestUpdate)m_view;
-		theView.m_questName.text = DravoNia.GetLocalisedString(GlobalMembersQuestHelper.getQuestName(m_questID));
-		theView.m_questStatus.text = DravoNia.GetLocalisedString(GlobalMembersQuestHelper.getQuestStatusString(m_questID));
+		theView.m_questName.text = Localisation.GetLocalisedString(GlobalMembersQuestHelper.getQuestName(m_questID));
+		theView.m_questStatus.text = Localisation.GetLocalisedString(GlobalMembersQuestHelper.getQuestStatusString(m_questID));
 
 		base.onEventBegin();
 	}

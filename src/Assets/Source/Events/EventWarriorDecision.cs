@@ -228,9 +228,9 @@ public class EventWarriorDecision : IEventWithView
 
         EventViewChooseWarrior theView = ((EventViewChooseWarrior)(m_view));
 
-        theView.m_header.text = AliasManager.it().replaceAliases(DravoNia.GetLocalisedString((string)dictionary.objectForKey("text_header")));
-        theView.m_mainBody.text = AliasManager.it().replaceAliases(DravoNia.GetLocalisedString((string)dictionary.objectForKey("text_body")));
-        theView.m_actionText.text = AliasManager.it().replaceAliases(DravoNia.GetLocalisedString((string)dictionary.objectForKey("text_action")));
+        theView.m_header.text = AliasManager.it().replaceAliases(Localisation.GetLocalisedString((string)dictionary.objectForKey("text_header")));
+        theView.m_mainBody.text = AliasManager.it().replaceAliases(Localisation.GetLocalisedString((string)dictionary.objectForKey("text_body")));
+        theView.m_actionText.text = AliasManager.it().replaceAliases(Localisation.GetLocalisedString((string)dictionary.objectForKey("text_action")));
 
         bool isItDungeon = (dictionary.objectForKey("select_mode").boolValue());
 

@@ -475,9 +475,9 @@ public class EventTextDecision : IEventWithView
 		EventViewStandardTextDecision theView = (EventViewStandardTextDecision)m_view;
 		
 		//Configure Text
-		string headerText = DravoNia.GetLocalisedString((string)dictionary.objectForKey("text_header"));
-		string bodyText = DravoNia.GetLocalisedString((string)dictionary.objectForKey("text_body"));
-		string actionText = DravoNia.GetLocalisedString((string)dictionary.objectForKey("action_text"));
+		string headerText = Localisation.GetLocalisedString((string)dictionary.objectForKey("text_header"));
+		string bodyText = Localisation.GetLocalisedString((string)dictionary.objectForKey("text_body"));
+		string actionText = Localisation.GetLocalisedString((string)dictionary.objectForKey("action_text"));
 		m_bodyLength = bodyText.Length;
 		
 		//Set Text
@@ -559,8 +559,8 @@ public class EventTextDecision : IEventWithView
 			else //Otherwise Show Button!
 			{
 				//Localise!
-				button.setTitleforState(AliasManager.it().replaceAliases(DravoNia.GetLocalisedString(buttonText)), UIControlState.Normal);
-				button.setTitleforState(AliasManager.it().replaceAliases(DravoNia.GetLocalisedString(buttonText)), UIControlState.Highlighted);
+				button.setTitleforState(AliasManager.it().replaceAliases(Localisation.GetLocalisedString(buttonText)), UIControlState.Normal);
+				button.setTitleforState(AliasManager.it().replaceAliases(Localisation.GetLocalisedString(buttonText)), UIControlState.Highlighted);
 				button.alpha = 1.0f;
 				button.enabled = true;
 				m_eventID[index] = buttonEventId.intValue();

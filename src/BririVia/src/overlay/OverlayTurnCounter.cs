@@ -108,7 +108,7 @@ public class OverlayTurnCounter : OverlayComponent {
 
 		if (DeviceSettings.it().getInterfaceIdiom() != TargetIdiom.iPhone) 
 		{
-			m_turnsRemaining.text = NSString.stringWithFormat("%i %", turnsRemaining, DravoNia.GetLocalisedString("LOC_TURNS"));
+			m_turnsRemaining.text = NSString.stringWithFormat("%i %", turnsRemaining, Localisation.GetLocalisedString("LOC_TURNS"));
 		} else {
 			m_turnsRemaining.text = NSString.stringWithFormat("%i", turnsRemaining);
 		}

@@ -181,18 +181,18 @@ public class OverlaySelectedUnit : OverlayComponent, UIGestureRecognizerDelegate
                 {
                     if (GameStartup.remoteFound && !GameStartup.nonRemoteFound)
                     {
-                        AliasManager.it().setAlias("Back or X button", DravoNia.GetLocalisedString("CONTROLLER_BACK_BUTTON"));
+                        AliasManager.it().setAlias("Back or X button", Localisation.GetLocalisedString("CONTROLLER_BACK_BUTTON"));
                     }
                     else if (GameStartup.nonRemoteFound && !GameStartup.remoteFound)
                     {
-                        AliasManager.it().setAlias("Back or X button", DravoNia.GetLocalisedString("CONTROLLER_X_BUTTON"));
+                        AliasManager.it().setAlias("Back or X button", Localisation.GetLocalisedString("CONTROLLER_X_BUTTON"));
                     }
                     else
                     {
-                        AliasManager.it().setAlias("Back or X button", DravoNia.GetLocalisedString("CONTROLLER_BACK_OR_X_BUTTON"));
+                        AliasManager.it().setAlias("Back or X button", Localisation.GetLocalisedString("CONTROLLER_BACK_OR_X_BUTTON"));
                     }
 
-                    m_controllerBackText.text = DravoNia.GetLocalisedString("CONTROLLER_ACCESS_SKILLS_BAR");
+                    m_controllerBackText.text = Localisation.GetLocalisedString("CONTROLLER_ACCESS_SKILLS_BAR");
                 }
             }
 
@@ -353,11 +353,11 @@ public class OverlaySelectedUnit : OverlayComponent, UIGestureRecognizerDelegate
                     Unit unitInhabitingSpace = Dungeon.it().getUnitFromWorldPosition(dungeonCrawlerTarget);
                     if (unitInhabitingSpace != null && (unitInhabitingSpace.getPlayerType() == ePlayerType.ePlayer) && unitInhabitingSpace != m_selectedUnit[0])
                     {
-                        actionTooltip = DravoNia.GetLocalisedString("LOC_ACTION_SELECT");
+                        actionTooltip = Localisation.GetLocalisedString("LOC_ACTION_SELECT");
                     }
                     else if (unitInhabitingSpace != null && (unitInhabitingSpace.getPlayerType() == ePlayerType.ePlayerAI) && unitInhabitingSpace != m_selectedUnit[1])
                     {
-                        actionTooltip = DravoNia.GetLocalisedString("LOC_ACTION_INFO");
+                        actionTooltip = Localisation.GetLocalisedString("LOC_ACTION_INFO");
                     }
                 }
 
@@ -602,12 +602,12 @@ public class OverlaySelectedUnit : OverlayComponent, UIGestureRecognizerDelegate
                 unit.setPinningShown();
                 if (!unit.isPinned() && unit.getStepsRemaining() != 0 && unit.hasAdjacentEnemies())
                 {
-                    CombatTextManager.it().triggerCombatTextUp(unit.getTransform().GetColumn(3), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_UNPIN"));
+                    CombatTextManager.it().triggerCombatTextUp(unit.getTransform().GetColumn(3), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_UNPIN"));
                 }
                 else if (unit.isPinned())
                 {
                     Journal.it().unlockWithPageID(11, true, false, false);                        Journal.it().showUnlockNotification();
-                    CombatTextManager.it().triggerCombatTextUp(unit.getTransform().GetColumn(3), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_PINNED"));
+                    CombatTextManager.it().triggerCombatTextUp(unit.getTransform().GetColumn(3), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_PINNED"));
                 }
             }
             m_unitNameLabelArray.objectAtIndex(0).setText(unit.getName());
@@ -771,7 +771,7 @@ public class OverlaySelectedUnit : OverlayComponent, UIGestureRecognizerDelegate
                 m_rangedLabels.objectAtIndex(1).setText(NSString.stringWithFormat("%i", unit.getRangedAttacksRemaining()));
                 m_rangedIcons.objectAtIndex(1).setClearImageID(285);
             }
-            m_unitNameLabelArray.objectAtIndex(1).setText(DravoNia.GetLocalisedString(unit.getName()));
+            m_unitNameLabelArray.objectAtIndex(1).setText(Localisation.GetLocalisedString(unit.getName()));
             
             //status effect views
             int i = 0;

@@ -177,8 +177,8 @@ public class WQShopBuyController : WQShopViewController, MessageBoxDelegate, UIT
 		{
 			// can't buy
 			OverlayMessageBox box = (OverlayMessageBox)(object)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-			box.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("CANT_AFFORD_BODY"), DravoNia.GetLocalisedString("CANT_AFFORD_TITLE"), this);
-			box.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+			box.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("CANT_AFFORD_BODY"), Localisation.GetLocalisedString("CANT_AFFORD_TITLE"), this);
+			box.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
 
 			return;
 		}
@@ -188,8 +188,8 @@ public class WQShopBuyController : WQShopViewController, MessageBoxDelegate, UIT
 		{
 			// full stash
 			OverlayMessageBox box = (OverlayMessageBox)(object)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-			box.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("CANT_BUY_FULL_STASH_BODY"), DravoNia.GetLocalisedString("CANT_BUY_FULL_STASH_TITLE"), this);
-			box.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+			box.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("CANT_BUY_FULL_STASH_BODY"), Localisation.GetLocalisedString("CANT_BUY_FULL_STASH_TITLE"), this);
+			box.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
 
 			return;
 		}
@@ -455,8 +455,8 @@ public class WQShopBuybackController : WQShopViewController, MessageBoxDelegate,
 		{
 			// full stash
 			OverlayMessageBox box = (OverlayMessageBox)(object)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-			box.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("CANT_BUY_FULL_STASH_BODY"), DravoNia.GetLocalisedString("CANT_BUY_FULL_STASH_TITLE"), this);
-			box.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+			box.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("CANT_BUY_FULL_STASH_BODY"), Localisation.GetLocalisedString("CANT_BUY_FULL_STASH_TITLE"), this);
+			box.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
 
 			return;
 		}

@@ -19,7 +19,7 @@ public class WQShopCell : UITableViewCell
 		ItemTemplate template = item.getItemTemplate();
 
 		this.m_itemName.text = template.getDisplayName();
-		this.m_itemEquipType.text = DravoNia.GetLocalisedString((string)Database.it().getItem(WQCachedTables.eWQTableEquipType, (int)item.getEquipType()));
+		this.m_itemEquipType.text = Localisation.GetLocalisedString((string)Database.it().getItem(WQCachedTables.eWQTableEquipType, (int)item.getEquipType()));
 
 		this.m_itemView.setForItemInstance(item);
 

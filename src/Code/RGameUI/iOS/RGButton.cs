@@ -12,7 +12,7 @@ public class RGButtonLocalised : RGButton
     public override void awakeFromNib()
     {
         base.awakeFromNib();
-        string localisedtext = DravoNia.GetLocalisedString(titleLabel.text);
+        string localisedtext = Localisation.GetLocalisedString(titleLabel.text);
 
         setTitleforState(localisedtext, UIControlState.Normal);
         setTitleforState(localisedtext, UIControlState.Highlighted);

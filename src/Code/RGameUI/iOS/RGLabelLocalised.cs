@@ -4,6 +4,6 @@ public class RGLabelLocalised : RGLabel
 	public override void awakeFromNib()
 	{
 		base.awakeFromNib();
-		setText(DravoNia.GetLocalisedString(text));
+		setText(Localisation.GetLocalisedString(text));
 	}
 }

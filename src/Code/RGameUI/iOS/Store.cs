@@ -178,14 +178,14 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
                     if (isMagic)
                     {
                         Adventure.it().getParty().getWallet().addMagic(amount);
-                        UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("YOU_HAVE_RECEIVED"), amount, DravoNia.GetLocalisedString("LOC_MAGIC_LOWER")), this, DravoNia.GetLocalisedString("LOC_OK"), null);
+                        UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("YOU_HAVE_RECEIVED"), amount, Localisation.GetLocalisedString("LOC_MAGIC_LOWER")), this, Localisation.GetLocalisedString("LOC_OK"), null);
                         tdialog.show();
                         SaveGameManager.it().saveMagicPoints();
                     }
                     else
                     {
                         Adventure.it().getParty().getWallet().addGold(amount);
-                        UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), NSString.stringWithFormat("% %i %", DravoNia.GetLocalisedString("YOU_HAVE_RECEIVED"), amount, DravoNia.GetLocalisedString("LOC_GOLD_LOWER")), this, DravoNia.GetLocalisedString("LOC_OK"), null);
+                        UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), NSString.stringWithFormat("% %i %", Localisation.GetLocalisedString("YOU_HAVE_RECEIVED"), amount, Localisation.GetLocalisedString("LOC_GOLD_LOWER")), this, Localisation.GetLocalisedString("LOC_OK"), null);
                         tdialog.show();
                     }
 
@@ -272,7 +272,7 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
 
                 if (stashFull)
                 {
-                    UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("NO_ROOM_IN_STASH_FOR_ITEM_PACK"), this, DravoNia.GetLocalisedString("LOC_OK"), null);
+                    UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("NO_ROOM_IN_STASH_FOR_ITEM_PACK"), this, Localisation.GetLocalisedString("LOC_OK"), null);
                     tdialog.show();
                 }
                 else
@@ -423,7 +423,7 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
     {
         if (!SKPaymentQueue.canMakePayments())
         {
-            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("PURCHASES_DISABLED"), this, "OK", null);
+            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("PURCHASES_DISABLED"), this, "OK", null);
             tdialog.show();
             return;
         }
@@ -477,7 +477,7 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
     {
         if (!suppressUI)
         {
-            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
+            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
             tdialog.show();
         }
 
@@ -523,7 +523,7 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
             OverlayUIAlertView tdialog2 = (OverlayUIAlertView)OverlayManager.it().getComponent(OverlayComponentType.eOverlayUIAlertView);
             if (tdialog2 != null && !tdialog2.isDisplaying())
             {
-                UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("RESTORE_PURCHASES_COMPLETED"), null, DravoNia.GetLocalisedString("LOC_OK"), null);
+                UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("RESTORE_PURCHASES_COMPLETED"), null, Localisation.GetLocalisedString("LOC_OK"), null);
                 tdialog.show();
             }
         }
@@ -546,13 +546,13 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
     {
         if (!suppressUI)
         {
-            string error = DravoNia.GetLocalisedString("TRANSACTION_CANCELLED");
+            string error = Localisation.GetLocalisedString("TRANSACTION_CANCELLED");
             if (!string.IsNullOrEmpty(transaction.errorMessage))
             {
                 error = transaction.errorMessage;
             }
 
-            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), error, this, "OK", null);
+            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), error, this, "OK", null);
             tdialog.show();
         }
 
@@ -605,7 +605,7 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
     {
         if (!suppressUI)
         {
-            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("RESTORE_PURCHASES_COMPLETED"), null, DravoNia.GetLocalisedString("LOC_OK"), null);
+            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("RESTORE_PURCHASES_COMPLETED"), null, Localisation.GetLocalisedString("LOC_OK"), null);
             tdialog.show();
         }
         if (delegateVar != null)
@@ -620,7 +620,7 @@ public class Store : SKPaymentTransactionObserver, SKProductsRequestDelegate
     {
         if (!suppressUI)
         {
-            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), localizedErrorMessage, null, DravoNia.GetLocalisedString("LOC_OK"), null);
+            UIAlertView tdialog = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), localizedErrorMessage, null, Localisation.GetLocalisedString("LOC_OK"), null);
             tdialog.show();
         }
         if (delegateVar != null)

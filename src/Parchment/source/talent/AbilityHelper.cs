@@ -92,47 +92,47 @@ public static class GlobalMembersAbilityHelper
                 if ((eCharacterProperty)i == eCharacterProperty.eCharacter_toHitMelee)
                 {
                     if (value <= -2)
-                        statString += DravoNia.GetLocalisedString("TALENT_MINUS_2_TO_HIT_MELEE") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_MINUS_2_TO_HIT_MELEE") + "\n";
                     else if (value <= -1)
-                        statString += DravoNia.GetLocalisedString("TALENT_MINUS_1_TO_HIT_MELEE") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_MINUS_1_TO_HIT_MELEE") + "\n";
                     else if (value >= 2)
-                        statString += DravoNia.GetLocalisedString("TALENT_PLUS_2_TO_HIT_MELEE") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_PLUS_2_TO_HIT_MELEE") + "\n";
                     else if (value >= 1)
-                        statString += DravoNia.GetLocalisedString("TALENT_PLUS_1_TO_HIT_MELEE") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_PLUS_1_TO_HIT_MELEE") + "\n";
                 }
                 if ((eCharacterProperty)i == eCharacterProperty.eCharacter_toHitRanged)
                 {
                     if (value <= -2)
-                        statString += DravoNia.GetLocalisedString("TALENT_MINUS_2_TO_HIT_RANGED") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_MINUS_2_TO_HIT_RANGED") + "\n";
                     else if (value <= -1)
-                        statString += DravoNia.GetLocalisedString("TALENT_MINUS_1_TO_HIT_RANGED") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_MINUS_1_TO_HIT_RANGED") + "\n";
                     else if (value >= 2)
-                        statString += DravoNia.GetLocalisedString("TALENT_PLUS_2_TO_HIT_RANGED") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_PLUS_2_TO_HIT_RANGED") + "\n";
                     else if (value >= 1)
-                        statString += DravoNia.GetLocalisedString("TALENT_PLUS_1_TO_HIT_RANGED") + "\n";
+                        statString += Localisation.GetLocalisedString("TALENT_PLUS_1_TO_HIT_RANGED") + "\n";
                 }
                 if (GlobalMembersBoardColourAsset.s_characterPropertyNames[i].Length > 0)
                 {
                     if ((eCharacterProperty)i == eCharacterProperty.eCharacter_speed || (eCharacterProperty)i == eCharacterProperty.eCharacter_acTotal)
                     {
                         if (value > 0)
-                            statString += "-" + value + " " + DravoNia.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
+                            statString += "-" + value + " " + Localisation.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
                         else if (value < 0)
-                            statString += "+" + (-value) + " " + DravoNia.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
+                            statString += "+" + (-value) + " " + Localisation.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
                         continue;
                     }
 
                     if (value > 0)
-                        statString += "+" + value + " " + DravoNia.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
+                        statString += "+" + value + " " + Localisation.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
                     else if (value < 0)
-                        statString += value + " " + DravoNia.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
+                        statString += value + " " + Localisation.GetLocalisedString(GlobalMembersBoardColourAsset.s_characterPropertyNames[i]) + "\n";
                 }
             }
 
             if (statString.Length > 0)
             {
                 if (berserkerOnly)
-                    statModifier += DravoNia.GetLocalisedString("WHEN_BERSERK") + ":\n " + statString;
+                    statModifier += Localisation.GetLocalisedString("WHEN_BERSERK") + ":\n " + statString;
                 else
                     statModifier += statString;
             }
@@ -148,25 +148,25 @@ public static class GlobalMembersAbilityHelper
                 if ((eCharacterProperty)i == eCharacterProperty.eCharacter_toHitMelee)
                 {
                     if (value <= -2)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_MINUS_2_TO_BE_HIT_MELEE") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_MINUS_2_TO_BE_HIT_MELEE") + "\n";
                     else if (value <= -1)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_MINUS_1_TO_BE_HIT_MELEE") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_MINUS_1_TO_BE_HIT_MELEE") + "\n";
                     else if (value >= 2)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_PLUS_2_TO_BE_HIT_MELEE") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_PLUS_2_TO_BE_HIT_MELEE") + "\n";
                     else if (value >= 1)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_PLUS_1_TO_BE_HIT_MELEE") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_PLUS_1_TO_BE_HIT_MELEE") + "\n";
                     continue;
                 }
                 if ((eCharacterProperty)i == eCharacterProperty.eCharacter_toHitRanged)
                 {
                     if (value <= -2)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_MINUS_2_TO_BE_HIT_RANGED") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_MINUS_2_TO_BE_HIT_RANGED") + "\n";
                     else if (value <= -1)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_MINUS_1_TO_BE_HIT_RANGED") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_MINUS_1_TO_BE_HIT_RANGED") + "\n";
                     else if (value >= 2)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_PLUS_2_TO_BE_HIT_RANGED") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_PLUS_2_TO_BE_HIT_RANGED") + "\n";
                     else if (value >= 1)
-                        statModifier += DravoNia.GetLocalisedString("TALENT_PLUS_1_TO_BE_HIT_RANGED") + "\n";
+                        statModifier += Localisation.GetLocalisedString("TALENT_PLUS_1_TO_BE_HIT_RANGED") + "\n";
                     continue;
                 }
             }
@@ -189,13 +189,13 @@ public static class GlobalMembersAbilityHelper
             if (amtLow == amtHigh)
             {
                 if (amtLow == 0)
-                    talentString += DravoNia.GetLocalisedString("LOC_REPLENISHING") + " " + DravoNia.GetLocalisedString("LOC_POWER_STORE") + "\n";
+                    talentString += Localisation.GetLocalisedString("LOC_REPLENISHING") + " " + Localisation.GetLocalisedString("LOC_POWER_STORE") + "\n";
                 else
-                    talentString += DravoNia.GetLocalisedString("LOC_POWER_STORE") + " " + amtLow + "\n";
+                    talentString += Localisation.GetLocalisedString("LOC_POWER_STORE") + " " + amtLow + "\n";
             }
             else
             {
-                talentString += DravoNia.GetLocalisedString("LOC_POWER_STORE") + " " + amtLow + " - " + amtHigh + "\n";
+                talentString += Localisation.GetLocalisedString("LOC_POWER_STORE") + " " + amtLow + " - " + amtHigh + "\n";
             }
         }
 
@@ -203,20 +203,20 @@ public static class GlobalMembersAbilityHelper
         {
             UnitTalentWithValue talentValue = (UnitTalentWithValue)talent;
             if (talentValue.isHeartseeker())
-                talentString += DravoNia.GetLocalisedString("HEARTSEEKER_DESC") + "\n";
+                talentString += Localisation.GetLocalisedString("HEARTSEEKER_DESC") + "\n";
             if (talentValue.isAlterPowerRoll())
-                talentString += "+" + ((int)talentValue.getValue()) + " " + DravoNia.GetLocalisedString("LOC_POWER") + "\n";
+                talentString += "+" + ((int)talentValue.getValue()) + " " + Localisation.GetLocalisedString("LOC_POWER") + "\n";
             if (talentValue.isAlterPowerCost())
             {
                 if (talentValue.getValue() > 0.0f)
-                    talentString += DravoNia.GetLocalisedString("INCREASES_SPELL_COST_BY") + " " + Math.Abs((int)talentValue.getValue()) + "\n";
+                    talentString += Localisation.GetLocalisedString("INCREASES_SPELL_COST_BY") + " " + Math.Abs((int)talentValue.getValue()) + "\n";
                 else
-                    talentString += DravoNia.GetLocalisedString("DECREASES_SPELL_COST_BY") + " " + Math.Abs((int)talentValue.getValue()) + "\n";
+                    talentString += Localisation.GetLocalisedString("DECREASES_SPELL_COST_BY") + " " + Math.Abs((int)talentValue.getValue()) + "\n";
             }
             if (talentValue.isAlterBurnDamage())
-                talentString += "+" + ((int)talentValue.getValue()) + " " + DravoNia.GetLocalisedString("BURN_DAMAGE") + "\n";
+                talentString += "+" + ((int)talentValue.getValue()) + " " + Localisation.GetLocalisedString("BURN_DAMAGE") + "\n";
             if (talentValue.isAlterBurnDuration())
-                talentString += "+" + ((int)talentValue.getValue()) + " " + DravoNia.GetLocalisedString("BURN_DURATION") + "\n";
+                talentString += "+" + ((int)talentValue.getValue()) + " " + Localisation.GetLocalisedString("BURN_DURATION") + "\n";
         }
 
         talentString = processStatModTalents(talent, talentString);
@@ -227,7 +227,7 @@ public static class GlobalMembersAbilityHelper
             if (str != null && !string.IsNullOrEmpty(str))
                 talentString += str + "\n";
             else if (talent.getDisplayName() != null && talent.getDisplayName().Length > 0)
-                talentString += DravoNia.GetLocalisedString("CHANCE_TO") + " " + talent.getDisplayName() + "\n";
+                talentString += Localisation.GetLocalisedString("CHANCE_TO") + " " + talent.getDisplayName() + "\n";
         }
 
         if (talent.getNameIUnitTalent() == UnitTalentHealOnEvent.getNameStatic())
@@ -238,11 +238,11 @@ public static class GlobalMembersAbilityHelper
             DiceMaths.it().getResultBoundsFromString(amtDiceString, ref amtLow, ref amtHigh);
             if (amtLow == amtHigh)
             {
-                talentString += amtLow + " " + DravoNia.GetLocalisedString("LOC_REGENERATE") + "\n";
+                talentString += amtLow + " " + Localisation.GetLocalisedString("LOC_REGENERATE") + "\n";
             }
             else
             {
-                talentString += amtLow + " - " + amtHigh + " " + DravoNia.GetLocalisedString("LOC_REGENERATE") + "\n";
+                talentString += amtLow + " - " + amtHigh + " " + Localisation.GetLocalisedString("LOC_REGENERATE") + "\n";
             }
         }
 
@@ -253,19 +253,19 @@ public static class GlobalMembersAbilityHelper
             healing.getHealBounds(ref amtLow, ref amtHigh);
             if (amtLow > 700)
             {
-                talentString += DravoNia.GetLocalisedString("HEALS_ALL_WOUNDS") + "\n";
+                talentString += Localisation.GetLocalisedString("HEALS_ALL_WOUNDS") + "\n";
             }
             else if (amtLow == amtHigh)
             {
-                talentString += DravoNia.GetLocalisedString("HEALS_FOR") + " " + amtLow + " " + DravoNia.GetLocalisedString("STAT_WOUNDS") + "\n";
+                talentString += Localisation.GetLocalisedString("HEALS_FOR") + " " + amtLow + " " + Localisation.GetLocalisedString("STAT_WOUNDS") + "\n";
             }
             else
             {
-                talentString += DravoNia.GetLocalisedString("HEALS_FOR") + " " + amtLow + " - " + amtHigh + " " + DravoNia.GetLocalisedString("STAT_WOUNDS") + "\n";
+                talentString += Localisation.GetLocalisedString("HEALS_FOR") + " " + amtLow + " - " + amtHigh + " " + Localisation.GetLocalisedString("STAT_WOUNDS") + "\n";
             }
 
             if (healing.isSelfCast())
-                talentString += DravoNia.GetLocalisedString("ON_SELF_ONLY") + "\n";
+                talentString += Localisation.GetLocalisedString("ON_SELF_ONLY") + "\n";
         }
 
         if (talent.getNameIUnitTalent() == UnitSkillProjectileMagic.getNameStatic())
@@ -276,11 +276,11 @@ public static class GlobalMembersAbilityHelper
             DiceMaths.it().getResultBoundsFromString(amtDiceString, ref amtLow, ref amtHigh);
             if (amtLow != amtHigh)
             {
-                talentString += amtLow + " - " + amtHigh + " " + DravoNia.GetLocalisedString("TALENT_DAMAGE") + "\n";
+                talentString += amtLow + " - " + amtHigh + " " + Localisation.GetLocalisedString("TALENT_DAMAGE") + "\n";
             }
             else
             {
-                talentString += amtLow + " " + DravoNia.GetLocalisedString("TALENT_DAMAGE") + "\n";
+                talentString += amtLow + " " + Localisation.GetLocalisedString("TALENT_DAMAGE") + "\n";
             }
         }
 
@@ -292,11 +292,11 @@ public static class GlobalMembersAbilityHelper
             DiceMaths.it().getResultBoundsFromString(amtDiceString, ref amtLow, ref amtHigh);
             if (amtLow != amtHigh)
             {
-                talentString += amtLow + " - " + amtHigh + " " + DravoNia.GetLocalisedString("TALENT_DAMAGE") + "\n";
+                talentString += amtLow + " - " + amtHigh + " " + Localisation.GetLocalisedString("TALENT_DAMAGE") + "\n";
             }
             else
             {
-                talentString += amtLow + " " + DravoNia.GetLocalisedString("TALENT_DAMAGE") + "\n";
+                talentString += amtLow + " " + Localisation.GetLocalisedString("TALENT_DAMAGE") + "\n";
             }
         }
 
@@ -313,8 +313,8 @@ public static class GlobalMembersAbilityHelper
 
             if (talent.getID() == 165)
             {
-                talentString += DravoNia.GetLocalisedString("HEALS_FOR") + " 1 - 6\n";
-                talentString += DravoNia.GetLocalisedString("TAKES_WHOLE_TURN") + "\n";
+                talentString += Localisation.GetLocalisedString("HEALS_FOR") + " 1 - 6\n";
+                talentString += Localisation.GetLocalisedString("TAKES_WHOLE_TURN") + "\n";
             }
 
             if (proxyTalent != null)

@@ -56,7 +56,7 @@ public class OverlayBuyGold : OverlayComponent, StoreDelegate
     {
         if (m_products.count() < 3)
         {
-            UIAlertView products_error = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(DravoNia.GetLocalisedString("TITLE_STORE"), DravoNia.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
+            UIAlertView products_error = new UIAlertView().initWithTitlemessagedelegatecancelButtonTitleotherButtonTitles(Localisation.GetLocalisedString("TITLE_STORE"), Localisation.GetLocalisedString("APP_STORE_UNAVAILABLE"), this, "OK", null);
             products_error.show();
             return;
         }

@@ -426,7 +426,7 @@ public class UnitSkillSelfAoE : IUnitSkillWithTarget
 
         if (abilityFailRoll < m_abilityFailChance)
         {
-            CombatResult result = CombatManager.it().registerMagicMiss(this, getOwner().getGetHitTalent(), DravoNia.GetLocalisedString("LOC_FAILED"), UIColor.whiteColor);
+            CombatResult result = CombatManager.it().registerMagicMiss(this, getOwner().getGetHitTalent(), Localisation.GetLocalisedString("LOC_FAILED"), UIColor.whiteColor);
             CombatManager.it().applyAttack(ref result);
         }
         else
@@ -460,7 +460,7 @@ public class UnitSkillSelfAoE : IUnitSkillWithTarget
                 
                 if (targetFailRoll < m_targetFailChance)
                 {
-                     combatResult = CombatManager.it().registerMagicMiss(this, target.getGetHitTalent(), DravoNia.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
+                     combatResult = CombatManager.it().registerMagicMiss(this, target.getGetHitTalent(), Localisation.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
                 }
                 else
                 {

@@ -199,7 +199,7 @@ public class UnitSkillWaaagh : IUnitSkill
       int roll = Dungeon.it().rollDice ( 2, 6 );
       if ( roll <= unit.getMetadata().getLevel() )
       {
-        CombatTextManager.it().triggerCombatTextUp ( unit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_RESIST") );
+        CombatTextManager.it().triggerCombatTextUp ( unit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_RESIST") );
       }
       else
       {

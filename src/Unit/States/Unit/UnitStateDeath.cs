@@ -51,7 +51,7 @@ public class UnitStateDeath : IUnitState
 			OverlayWalletCounter overlay = (OverlayWalletCounter)OverlayManager.it().getComponent(OverlayComponentType.eOverlayWalletCounter);
 			overlay.displayGoldGiveoverSeconds(goldToAward, 1.0f);
 			AudioManager.it().playSFX ( GlobalMembersMetaGameEnums.s_hud_gold, eAudioChannel.eAudioChannelUI, false );
-			CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.yellowColor, 1.0f, NSString.stringWithFormat("+%i %", goldToAward, DravoNia.GetLocalisedString("LOC_GOLD")));
+			CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.yellowColor, 1.0f, NSString.stringWithFormat("+%i %", goldToAward, Localisation.GetLocalisedString("LOC_GOLD")));
 			
 			m_hasAwardedGold = true;
 			return;

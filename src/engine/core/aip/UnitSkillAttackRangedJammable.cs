@@ -193,7 +193,7 @@ public class UnitSkillAttackRangedJammable : UnitSkillAttackRanged
 		{
 			m_isJammed = true;
 			m_canUnjam = false;
-			CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, DravoNia.GetLocalisedString("LOC_JAMMED"));
+			CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, Localisation.GetLocalisedString("LOC_JAMMED"));
 			if(m_jammedTalentID > 0)
 			{
 				GlobalMembersDungeonHelper.createAndAddTalentToUnitTemporary(getOwner(), m_jammedTalentID, DungeonStatePlayerTurn.getNameStatic(), 1);
@@ -229,7 +229,7 @@ public class UnitSkillAttackRangedJammable : UnitSkillAttackRanged
 			{
 				if(m_canUnjam == true)
 				{
-					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, DravoNia.GetLocalisedString("LOC_UNJAMMED"));
+					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, Localisation.GetLocalisedString("LOC_UNJAMMED"));
 					m_isJammed = false;
 				}
 			

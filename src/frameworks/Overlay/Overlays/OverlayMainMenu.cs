@@ -63,8 +63,8 @@ public class OverlayMainMenu : OverlayComponent, MessageBoxDelegate, OverlayIAPD
     {
         this.m_reasonForLeaving = OverlayMainMenu.eReasonForLeaving.eReasonOpeningScreen;
         OverlayMessageBox overlayMessageBox = (OverlayMessageBox)OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
-        overlayMessageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), DravoNia.GetLocalisedString("ARE_YOU_SURE"), this);
-        overlayMessageBox.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_OK"), DravoNia.GetLocalisedString("LOC_CANCEL"));
+        overlayMessageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("ARE_YOU_SURE_QUIT_TO_MAIN"), Localisation.GetLocalisedString("ARE_YOU_SURE"), this);
+        overlayMessageBox.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_OK"), Localisation.GetLocalisedString("LOC_CANCEL"));
         AudioManager.it().playSFX(GlobalMembersMetaGameEnums.s_hud_select, eAudioChannel.eAudioChannelUI, false);
     }
 
@@ -95,8 +95,8 @@ public class OverlayMainMenu : OverlayComponent, MessageBoxDelegate, OverlayIAPD
         {
             return;
         }
-        overlayMessageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE"), DravoNia.GetLocalisedString("ARE_YOU_SURE"), this);
-        overlayMessageBox.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_OK"), DravoNia.GetLocalisedString("LOC_CANCEL"));
+        overlayMessageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("ARE_YOU_SURE_QUIT_ESCAPE"), Localisation.GetLocalisedString("ARE_YOU_SURE"), this);
+        overlayMessageBox.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_OK"), Localisation.GetLocalisedString("LOC_CANCEL"));
         AudioManager.it().playSFX(GlobalMembersMetaGameEnums.s_hud_select, eAudioChannel.eAudioChannelUI, false);
     }
 

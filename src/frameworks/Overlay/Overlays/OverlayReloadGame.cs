@@ -92,13 +92,13 @@ public class OverlayReloadGame : OverlayComponent
         this.m_overlayShowing = false;
         if (changedBy != null)
         {
-            this.m_explanationLabel.setText(NSString.stringWithFormat("% %.", new object[] { DravoNia.GetLocalisedString("SAVE_GAME_PLAYED_OTHER"), changedBy }));
+            this.m_explanationLabel.setText(NSString.stringWithFormat("% %.", new object[] { Localisation.GetLocalisedString("SAVE_GAME_PLAYED_OTHER"), changedBy }));
             this.m_saveSlot = SaveGameManager.it().getActiveSlot();
             this.m_reloadState = OverlayReloadGame.eReloadState.eReloadRequestShutdown;
         }
         else
         {
-            this.m_explanationLabel.setText(DravoNia.GetLocalisedString("SAVE_GAME_DELETED_OTHER"));
+            this.m_explanationLabel.setText(Localisation.GetLocalisedString("SAVE_GAME_DELETED_OTHER"));
             this.m_saveSlot = -1;
             this.m_reloadState = OverlayReloadGame.eReloadState.eReloadLoading;
         }

@@ -613,7 +613,7 @@ public class UnitSkillAttackMeleeST : IUnitSkillAttack
 				if(roll >=5)
 				{
 					res.m_wounds = target.getWounds();
-					res.setSourcePopupTextWithColour(DravoNia.GetLocalisedString("ITEM_HEARTSEEKER_NAME"), UIColor.whiteColor);
+					res.setSourcePopupTextWithColour(Localisation.GetLocalisedString("ITEM_HEARTSEEKER_NAME"), UIColor.whiteColor);
 					res.m_heartseekerTriggered = true;
 				}
 			}
@@ -715,7 +715,7 @@ public class UnitSkillAttackMeleeST : IUnitSkillAttack
 			int roll = Dungeon.it().rollD6();
 			if(roll > m_deathleapRoll)
 			{
-				CombatTextManager.it().triggerCombatTextUp(getOwner().getTransform().GetColumn(3), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("TALENT_DEATHLEAP_NAME"));
+				CombatTextManager.it().triggerCombatTextUp(getOwner().getTransform().GetColumn(3), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("TALENT_DEATHLEAP_NAME"));
 				m_deathleapTarget = getTarget();
 			}
 		}

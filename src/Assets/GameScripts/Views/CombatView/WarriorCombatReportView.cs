@@ -114,13 +114,13 @@ public class WarriorCombatReportView : UIView
     m_goldLabel.setText("0");
 
     m_progressView.setProgressFontSizeiPhone(13,10);
-    m_progressView.setStringWhenFull(DravoNia.GetLocalisedString("READY_FOR_TRAINING"));
+    m_progressView.setStringWhenFull(Localisation.GetLocalisedString("READY_FOR_TRAINING"));
     m_progressView.setAudioWhenFull("XP_ReceiveXP_1");
 
     warriorIsMaxLevel = false;
     if(unit.getLevel() == 7)
     {
-     m_progressView.setStringWhenFull(DravoNia.GetLocalisedString("LOC_MAX"));
+     m_progressView.setStringWhenFull(Localisation.GetLocalisedString("LOC_MAX"));
      m_progressView.setToMaximum();
      warriorIsMaxLevel = true;
     }

@@ -56,7 +56,7 @@ public class IUnitBlessing : IUnitSkillWithTarget
         int roll = Dungeon.it().rollD6();
         if (roll == 1)
         {
-            CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_IGNORED"));
+            CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_IGNORED"));
             m_triggered = true;
             m_store.setBlessingsRemaining(m_store.getBlessingsRemaining() - 1);
             return;
@@ -99,7 +99,7 @@ public class IUnitBlessing : IUnitSkillWithTarget
 
         if (targets.empty())
         {
-            CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_IGNORED"));
+            CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_IGNORED"));
             m_triggered = true;
             m_store.setBlessingsRemaining(m_store.getBlessingsRemaining() - 1);
             return;

@@ -134,26 +134,26 @@ using UnityEngine;
 
             if (PlayerPrefs.HasKey("language"))
             {
-                DravoNia.SetLanguage(PlayerPrefs.GetString("language"));
+                Localisation.SetLanguage(PlayerPrefs.GetString("language"));
             }
             else
             {
                 switch (Application.systemLanguage)
                 {
                 case SystemLanguage.French:
-                    DravoNia.SetLanguage("fr");
+                    Localisation.SetLanguage("fr");
                         break;
                 case SystemLanguage.German:
-                    DravoNia.SetLanguage("de");
+                    Localisation.SetLanguage("de");
                         break;
                 case SystemLanguage.Spanish:
-                    DravoNia.SetLanguage("es");
+                    Localisation.SetLanguage("es");
                         break;
                 case SystemLanguage.Italian:
-                    DravoNia.SetLanguage("it");
+                    Localisation.SetLanguage("it");
                         break;
                 default:
-                    DravoNia.SetLanguage("en-GB");
+                    Localisation.SetLanguage("en-GB");
                         break;
                 }
             }
@@ -166,7 +166,7 @@ using UnityEngine;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             }
 
-            if (DravoNia.GetLanguage() != eLanguageID.eLanguageID_EN)
+            if (Localisation.GetLanguage() != eLanguageID.eLanguageID_EN)
             {
                 StringTable stringtable = GameObject.Find("StringTable").GetComponent<StringTable>();
                 stringtable.ReloadStrings();

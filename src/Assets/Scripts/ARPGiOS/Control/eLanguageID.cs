@@ -1,5 +1,5 @@
-// the language ids the start-up compares DravoNia's language with
+// the language ids the start-up compares Localisation's language with
 public static class eLanguageID
 {
-	public const DravoNia.SupportedLanguages eLanguageID_EN = DravoNia.SupportedLanguages.eLanguageEnglish;
+	public const Localisation.SupportedLanguages eLanguageID_EN = Localisation.SupportedLanguages.eLanguageEnglish;
 }

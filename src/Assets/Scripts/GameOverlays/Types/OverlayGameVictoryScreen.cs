@@ -48,43 +48,43 @@ public class OverlayGameVictoryScreen : OverlayComponent {
         frame2.origin = vector2;
         m_introTextPart1.setFrame(frame);
         m_introTextPart2.setFrame(frame2);
-        localisedString = DravoNia.GetLocalisedString("GAME_VICTORY_TEXT_OPENING");
+        localisedString = Localisation.GetLocalisedString("GAME_VICTORY_TEXT_OPENING");
         text = Adventure.it().getAdventureHeader().getPartyName();
         localisedString += text;
         localisedString += "\n\n\n";
         blackboardFolder = GlobalMembersBlackboard.getBlackboardFolder(GlobalMembersBlackboard.s_legacyEventsAvailable);
         boolValue = blackboardFolder.objectForKey("q07").boolValue();
         if (boolValue) {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_NECROMANCER_LIE");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_NECROMANCER_LIE");
         } else {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_NECROMANCER_TRUTH");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_NECROMANCER_TRUTH");
         }
         localisedString += "\n\n";
         boolValue2 = blackboardFolder.objectForKey("hunt_the_baker").boolValue();
         if (boolValue2) {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_CHASE_BAKER");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_CHASE_BAKER");
         } else {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_CHASE_TANNER");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_CHASE_TANNER");
         }
         localisedString += "\n\n";
         boolValue3 = blackboardFolder.objectForKey("averheim_destroy_nose").boolValue();
         if (boolValue3) {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_BETRAY_UNDERWRITER");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_BETRAY_UNDERWRITER");
         } else {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_HONOUR_UNDERWRITER");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_HONOUR_UNDERWRITER");
         }
         localisedString += "\n\n";
         intValue = blackboardFolder.objectForKey("b03_correct_answers").intValue();
         if (intValue == 0) {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_B03_ALL_WRONG");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_B03_ALL_WRONG");
         } else if (intValue == 3) {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_B03_ALL_CORRECT");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_B03_ALL_CORRECT");
         } else {
-            localisedString += DravoNia.GetLocalisedString("GAME_CHOICE_B03_SOME_CORRECT");
+            localisedString += Localisation.GetLocalisedString("GAME_CHOICE_B03_SOME_CORRECT");
         }
         m_introTextPart1.text = localisedString;
         localisedString18 = text;
-        localisedString18 += DravoNia.GetLocalisedString("GAME_VICTORY_TEXT_CLOSING");
+        localisedString18 += Localisation.GetLocalisedString("GAME_VICTORY_TEXT_CLOSING");
         m_introTextPart2.text = localisedString18;
         m_initialisedForDisplay = true;
     }

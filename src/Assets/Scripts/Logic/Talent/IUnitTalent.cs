@@ -105,13 +105,13 @@ public abstract class IUnitTalent
 	public virtual string getDisplayName()
 	{
 		string rawString = (string)m_dictionary.objectForKey( "display_name" );
-		return DravoNia.GetLocalisedString( rawString );
+		return Localisation.GetLocalisedString( rawString );
 	}
 
 	public virtual string getLocalisedDescription()
 	{
 		string rawString = (string)m_dictionary.objectForKey( "description" );
-		return DravoNia.GetLocalisedString( rawString );
+		return Localisation.GetLocalisedString( rawString );
 	}
 
 	public virtual void prepareForSave()

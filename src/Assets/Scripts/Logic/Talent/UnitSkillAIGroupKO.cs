@@ -212,7 +212,7 @@ public class UnitSkillAIGroupKO : IUnitSkillAI
 				
 				if( false == m_knockdown[jjj] )
 				{
-					CombatTextManager.it().triggerCombatTextUp( unit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_RESIST") );
+					CombatTextManager.it().triggerCombatTextUp( unit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_RESIST") );
 				}
 				else
 				{

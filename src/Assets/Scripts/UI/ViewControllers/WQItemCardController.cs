@@ -180,7 +180,7 @@ public class WQItemCardController : UIViewController
             return;
         }
         ItemTemplate itemTemplate = _item.getItemTemplate();
-        m_itemName.text = DravoNia.GetLocalisedString( itemTemplate.getDisplayName() );
+        m_itemName.text = Localisation.GetLocalisedString( itemTemplate.getDisplayName() );
         m_backgroundImage.image = m_backgroundImages[(int)itemTemplate.getItemQuality() - 1].getAsset<UIImageAsset>().getImage();
 
         if (AssetManager.shouldUsePhoneUI())
@@ -193,8 +193,8 @@ public class WQItemCardController : UIViewController
         }
 
         m_itemDescription.text = _item.generateGameplayDescription();
-        m_rpItemDescription.text = DravoNia.GetLocalisedString( itemTemplate.getRoleplayDescription() );
-        m_itemUseBy.text = DravoNia.GetLocalisedString( itemTemplate.getUseBy() );
+        m_rpItemDescription.text = Localisation.GetLocalisedString( itemTemplate.getRoleplayDescription() );
+        m_itemUseBy.text = Localisation.GetLocalisedString( itemTemplate.getUseBy() );
         m_itemDescriptionScrollView.contentOffset = new Vector2(0, 0);
         m_itemDescriptionScrollView.unityScrollView.UpdateScrollbars();
         m_rpItemDescriptionScrollView.contentOffset = new Vector2(0, 0);
@@ -208,7 +208,7 @@ public class WQItemCardController : UIViewController
             m_itemGoldAmount.text = NSString.stringWithFormat("%i", _item.getGoldValue());
         }
         m_goldIcon.alpha = 1;
-        m_itemEquipType.text = DravoNia.GetLocalisedString( (string)(Database.it().getItem(WQCachedTables.eWQTableEquipType, (int)itemTemplate.getEquipType())) );
+        m_itemEquipType.text = Localisation.GetLocalisedString( (string)(Database.it().getItem(WQCachedTables.eWQTableEquipType, (int)itemTemplate.getEquipType())) );
         m_itemIcon.setForItemInstance(_item);
         if (m_itemIcon.unityWidget != null)
         {

@@ -30,7 +30,7 @@ public class WQLocationsPanel : UIViewController
         {
             int row = results.getRowIndexFromID((int)location);
             var locationButton = m_buttons.objectAtIndex(counter);
-            locationButton.setTitleforState(DravoNia.GetLocalisedString(results.stringForColumnIndex(row, 1)), UIControlState.Normal);
+            locationButton.setTitleforState(Localisation.GetLocalisedString(results.stringForColumnIndex(row, 1)), UIControlState.Normal);
             locationButton.alpha = 1;
             locationButton.enabled = enableAllButtons;
             locationButton.tag = location;
@@ -72,8 +72,8 @@ public class WQLocationsPanel : UIViewController
         {
             var row = results.getRowIndexFromID((int)location);
             var locationButton = m_buttons.objectAtIndex(count);
-            locationButton.setTitleforState(DravoNia.GetLocalisedString( results.stringForColumnIndex(row, 2) ), UIControlState.Normal);
-            locationButton.setTitleforState(DravoNia.GetLocalisedString( results.stringForColumnIndex(row, 2) ), UIControlState.Highlighted);
+            locationButton.setTitleforState(Localisation.GetLocalisedString( results.stringForColumnIndex(row, 2) ), UIControlState.Normal);
+            locationButton.setTitleforState(Localisation.GetLocalisedString( results.stringForColumnIndex(row, 2) ), UIControlState.Highlighted);
             locationButton.alpha = 1;
             locationButton.enabled = enableAllButtons;
             locationButton.tag = location;

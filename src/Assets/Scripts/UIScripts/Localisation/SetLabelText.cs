@@ -7,6 +7,6 @@ public class SetLabelText : MonoBehaviour {
     }
 
     private void Awake() {
-        GetComponent<UILabel>().text = DravoNia.GetLocalisedString(GetComponent<UILabel>().text);
+        GetComponent<UILabel>().text = Localisation.GetLocalisedString(GetComponent<UILabel>().text);
     }
 }

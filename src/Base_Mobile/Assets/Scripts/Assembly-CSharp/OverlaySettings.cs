@@ -25,8 +25,8 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
                         {
                             mOwner.copyCloudSavesOnceSyncDone = true;
                             OverlayMessageBox message = (OverlayMessageBox)(OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox));
-                            message.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("SYNCING_CLOUD_SAVES"), DravoNia.GetLocalisedString("PLEASE_WAIT"), this);
-                            message.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_CANCEL"));
+                            message.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("SYNCING_CLOUD_SAVES"), Localisation.GetLocalisedString("PLEASE_WAIT"), this);
+                            message.displayWithCenterButton(Localisation.GetLocalisedString("LOC_CANCEL"));
                         }
                         else
                         {
@@ -101,7 +101,7 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
         m_entryMusicVolume = GameSettings.it().getVolume(eAudioType.eAudioTypeMusic);
         m_entryBlood = GameSettings.it().getFeature(eFeature.eFeatureBlood);
         m_entryCloud = GameSettings.it().getFeature(eFeature.eFeatureCloud);
-        m_entryLanguage = (int)DravoNia.GetLanguage();
+        m_entryLanguage = (int)Localisation.GetLanguage();
         m_languageSelector.selectedSegmentIndex = m_entryLanguage;
         readabilityAtStart = GameStartup.androidSystemFont;
         m_sfxSlider.setValue(m_entrySFXVolume);
@@ -228,8 +228,8 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
                 //otherwise, if the user doesn't want to copy the saves, then we would be restoring the cloud saves (from the disabled setting) after we disable them
                 OverlayMessageBox message = (OverlayMessageBox)(OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox));
                 copyCloudSavesOnceSyncDone = false;
-                message.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("COPY_CLOUD_SAVES"), string.Empty, new CopyCloudSaveDelegate(this));
-                message.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_YES"), DravoNia.GetLocalisedString("LOC_NO"));
+                message.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("COPY_CLOUD_SAVES"), string.Empty, new CopyCloudSaveDelegate(this));
+                message.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_YES"), Localisation.GetLocalisedString("LOC_NO"));
             }
             else
             {
@@ -284,9 +284,9 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
             UpdateFont();
         }
 
-        if (m_entryLanguage != (int)DravoNia.GetLanguage())
+        if (m_entryLanguage != (int)Localisation.GetLanguage())
         {
-            DravoNia.SetLanguage((DravoNia.SupportedLanguages)m_entryLanguage);
+            Localisation.SetLanguage((Localisation.SupportedLanguages)m_entryLanguage);
         }
         m_languageSelector.selectedSegmentIndex = m_entryLanguage;
         m_isShowing = false;
@@ -308,7 +308,7 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
         m_isShowing = false;
         // if the language has been changed or the resolution has been changed: go back to the opening screen when resuming game
         //Also happens for screen size change
-        if (m_entryLanguage != (int)DravoNia.GetLanguage() || mNewResolutionSet ||
+        if (m_entryLanguage != (int)Localisation.GetLanguage() || mNewResolutionSet ||
                 (!AssetManager.isScreenSmallOrDistant() && readabilityAtStart != GameStartup.androidSystemFont))
         {
             if (Store.unsavedConsumables && Adventure.isActive() && SaveGameManager.isActive())
@@ -329,7 +329,7 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
 
     public virtual void onLanguageSelected()
     {
-        DravoNia.SetLanguage((DravoNia.SupportedLanguages)m_languageSelector.selectedSegmentIndex);
+        Localisation.SetLanguage((Localisation.SupportedLanguages)m_languageSelector.selectedSegmentIndex);
         AudioManager.it().playSFX(GlobalMembersMetaGameEnums.s_hud_select, eAudioChannel.eAudioChannelUI);
     }
 
@@ -456,8 +456,8 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
         if (setIt && !settingResItemsFromCode && !m_Windowed.isOn())
         {
             OverlayMessageBox message = (OverlayMessageBox)(OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox));
-            message.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("ARE_YOU_SURE"), DravoNia.GetLocalisedString("ARE_YOU_SURE"), this);
-            message.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_YES"), DravoNia.GetLocalisedString("LOC_NO"));
+            message.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("ARE_YOU_SURE"), Localisation.GetLocalisedString("ARE_YOU_SURE"), this);
+            message.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_YES"), Localisation.GetLocalisedString("LOC_NO"));
             confirmTimer = 15.0f;
         }
         else if (setIt && !settingResItemsFromCode)
@@ -552,7 +552,7 @@ public class OverlaySettings : OverlayComponent, MessageBoxDelegate
             }
             else
             {
-                message.updateButtonText(DravoNia.GetLocalisedString("LOC_NO") + " " + (Mathf.CeilToInt(confirmTimer)), eMessageBoxButtonIndex.eMBLeftButton);
+                message.updateButtonText(Localisation.GetLocalisedString("LOC_NO") + " " + (Mathf.CeilToInt(confirmTimer)), eMessageBoxButtonIndex.eMBLeftButton);
             }
         }
         if (!Adventure.isActive() || !Adventure.it().getIsLoaded())

@@ -247,7 +247,7 @@ public class UnitSkillAIGroupEffect : IUnitSkillAI
 				if ( !m_effected[i])
 				{
 					// not effected by attack
-					CombatTextManager.it().triggerCombatTextUp( enemyUnit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_RESIST") );
+					CombatTextManager.it().triggerCombatTextUp( enemyUnit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_RESIST") );
 				}
 				else
 				{

@@ -200,7 +200,7 @@ public class OverlayMessageBox : OverlayComponent
 
                     if (m_buttonArray.objectAtIndex(
                             (int) eMessageBoxButtonIndex.eMessageBoxButtonIndexLeft).IsVisibleAndClickable() &&
-                        normalTitle == DravoNia.GetLocalisedString("LOC_CANCEL"))
+                        normalTitle == Localisation.GetLocalisedString("LOC_CANCEL"))
                     {
                         onButtonTapped(m_buttonArray.objectAtIndex(
                             (int) eMessageBoxButtonIndex.eMessageBoxButtonIndexLeft));
@@ -212,8 +212,8 @@ public class OverlayMessageBox : OverlayComponent
 
                     if (m_buttonArray.objectAtIndex(buttonIndex).
                         IsVisibleAndClickable() &&
-                        (normalTitle == DravoNia.GetLocalisedString("LOC_OK") ||
-                         normalTitle == DravoNia.GetLocalisedString("LOC_CONTINUE")))
+                        (normalTitle == Localisation.GetLocalisedString("LOC_OK") ||
+                         normalTitle == Localisation.GetLocalisedString("LOC_CONTINUE")))
                     {
                         onButtonTapped(m_buttonArray.objectAtIndex(buttonIndex));
                     }

@@ -244,7 +244,7 @@ public class UnitSkillDamageMagicUsers : IUnitSkillWithTarget
 					int resultFromStringForUnit = DiceMaths.it().getResultFromStringForUnit(this.getOwner(), this.m_resistDice, DiceRollMode.eDiceRollResult);
 					if (resultFromStringForUnit >= this.m_resistValue)
 					{
-						combatResult = CombatManager.it().registerMagicMiss(this, unit.getGetHitTalent(), DravoNia.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
+						combatResult = CombatManager.it().registerMagicMiss(this, unit.getGetHitTalent(), Localisation.GetLocalisedString("LOC_RESIST"), UIColor.whiteColor);
 					}
 					else
 					{

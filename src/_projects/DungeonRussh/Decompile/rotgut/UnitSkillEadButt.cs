@@ -211,7 +211,7 @@ public class UnitSkillEadButt : UnitSkillProjectileMagic
 		}
 		else
 		{
-			this.m_combatResult = CombatManager.it().registerMagicMiss(this, getHitTalent, DravoNia.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
+			this.m_combatResult = CombatManager.it().registerMagicMiss(this, getHitTalent, Localisation.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
 		}
 	}
 

@@ -393,7 +393,7 @@ public class UnitTalentQuiver : IUnitTalent
                 int splashRoll = Dungeon.it().rollD6();
                 if (splashRoll < m_splashHitRollRequired)
                 {
-                    CombatTextManager.it().triggerCombatTextUp(neighbourUnit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_MISS"));
+                    CombatTextManager.it().triggerCombatTextUp(neighbourUnit.getPosition(), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_MISS"));
                     continue;
                 }
 

@@ -212,7 +212,7 @@ public class UnitSkillMassProjectiles : IUnitSkillWithTarget
                 }
                 else
                 {
-                    result = CombatManager.it().registerMagicMiss(this, getHit, DravoNia.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
+                    result = CombatManager.it().registerMagicMiss(this, getHit, Localisation.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
                 }
                 ProjectileData projData = new ProjectileData(splashTarget.getPosition(), result);
                 ProjectileManager.it().triggerProjectile(m_projectile, endpos, projData);

@@ -73,12 +73,12 @@ public class AbilityViewController : UIViewController
             m_abilityType.unityWidget.GetComponent<UILabel>().overflowMethod = UILabel.Overflow.ShrinkContent;
         }
 
-		m_abilityName.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "display_name"));
-        m_abilityType.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "type_description"));
+		m_abilityName.text = Localisation.GetLocalisedString(result.stringForColumn(0, "display_name"));
+        m_abilityType.text = Localisation.GetLocalisedString(result.stringForColumn(0, "type_description"));
 
-        string talentDesc = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+        string talentDesc = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
         if (talentDesc != null && talentDesc.Length > 0) {
-            m_abilityTextView.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+            m_abilityTextView.text = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
         } else {
             NSMutableDictionary newDict = UnitTalentFactory.it().convertSQLDictionaryToGameDictionary("base_talent_name", result.getSQLRow(0));
             IUnitTalent newTalent = UnitTalentFactory.it().createObject(newDict);
@@ -122,12 +122,12 @@ public class AbilityViewController : UIViewController
         m_abilityIcon.alpha = 0;
         m_abilityIcon.setImageDefault();
 
-        m_abilityName.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "display_name"));
+        m_abilityName.text = Localisation.GetLocalisedString(result.stringForColumn(0, "display_name"));
         m_abilityType.text = string.Empty;
 
-        string talentDesc = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+        string talentDesc = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
         if (talentDesc != null && talentDesc.Length > 0) {
-            m_abilityTextView.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+            m_abilityTextView.text = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
         } else {
             NSMutableDictionary newDict = UnitTalentFactory.it().convertSQLDictionaryToGameDictionary("base_talent_name", result.getSQLRow(0));
             IUnitTalent newTalent = UnitTalentFactory.it().createObject(newDict);
@@ -171,12 +171,12 @@ public class AbilityViewController : UIViewController
         m_abilityIcon.alpha = 0;
         m_abilityIcon.setImageDefault();
 
-        m_abilityName.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "display_name"));
+        m_abilityName.text = Localisation.GetLocalisedString(result.stringForColumn(0, "display_name"));
         m_abilityType.text = string.Empty;
 
-        string talentDesc = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+        string talentDesc = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
         if (talentDesc != null && talentDesc.Length > 0) {
-            m_abilityTextView.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+            m_abilityTextView.text = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
         } else {
             m_abilityTextView.text = GlobalMembersAbilityHelper.AutogenerateTalentDescription(talent);
         }
@@ -217,7 +217,7 @@ public class AbilityViewController : UIViewController
         m_abilityIcon.alpha = 0;
         m_abilityIcon.setImageDefault();
 
-        m_abilityName.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "display_name"));
+        m_abilityName.text = Localisation.GetLocalisedString(result.stringForColumn(0, "display_name"));
         m_abilityType.text = string.Empty;
 
         if (talentDesc != null && talentDesc.Length > 0)
@@ -227,9 +227,9 @@ public class AbilityViewController : UIViewController
         else
         {
             // use automatic descriptions if there is no talent default set in the database
-            string defaultTalentDesc = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+            string defaultTalentDesc = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
             if (defaultTalentDesc != null && defaultTalentDesc.Length > 0) {
-                m_abilityTextView.text = DravoNia.GetLocalisedString(result.stringForColumn(0, "description"));
+                m_abilityTextView.text = Localisation.GetLocalisedString(result.stringForColumn(0, "description"));
             } else {
                 NSMutableDictionary newDict = UnitTalentFactory.it().convertSQLDictionaryToGameDictionary("base_talent_name", result.getSQLRow(0));
                 IUnitTalent newTalent = UnitTalentFactory.it().createObject(newDict);
@@ -248,7 +248,7 @@ public class AbilityViewController : UIViewController
 		m_abilityName.text = string.Empty;
 		m_abilityType.text = string.Empty;
         m_abilityTextView.text = string.Empty;
-		m_requiredLevel.text = NSString.stringWithFormat("% % %i", DravoNia.GetLocalisedString("LOC_UNLOCKS_AT"), DravoNia.GetLocalisedString("LOC_LEVEL"), level);
+		m_requiredLevel.text = NSString.stringWithFormat("% % %i", Localisation.GetLocalisedString("LOC_UNLOCKS_AT"), Localisation.GetLocalisedString("LOC_LEVEL"), level);
         m_abilityDragger.unityWidget.collider.enabled = false;
         m_abilityDragger.unityWidget.gameObject.SetActive(false);
         m_abilityScrollView.unityScrollView.UpdateScrollbars();

@@ -79,9 +79,9 @@ public class EventConsumePerishables : IEvent
 			NSMutableDictionary meEvent = new NSMutableDictionary( );
 
 			meEvent.setObjectforKey( "gen_text_large", "type" );
-			meEvent.setObjectforKey( DravoNia.GetLocalisedString("EVENT_ROTTEN_TITLE"), "text_header" );
-			meEvent.setObjectforKey( DravoNia.GetLocalisedString("EVENT_ROTTEN_BODY_1"), "text_body");
-			meEvent.setObjectforKey( DravoNia.GetLocalisedString("LOC_CONTINUE"), "button_text" );
+			meEvent.setObjectforKey( Localisation.GetLocalisedString("EVENT_ROTTEN_TITLE"), "text_header" );
+			meEvent.setObjectforKey( Localisation.GetLocalisedString("EVENT_ROTTEN_BODY_1"), "text_body");
+			meEvent.setObjectforKey( Localisation.GetLocalisedString("LOC_CONTINUE"), "button_text" );
 			meEvent.setObjectforKey( (NSObject)0, "button_event" );
 
 			addEventToChain( meEvent );

@@ -20,7 +20,7 @@ public class StandardLoadingController : GameLoadController {
         if (AssetManager.shouldUsePhoneUI()) {
             m_hintLabel.unityWidget.GetComponent<UILabel>().fontSize = 18;
         }
-        m_hintLabel.text = DravoNia.GetLocalisedString(sQLResult.stringForColumnIndex(num, 0)).Trim();
+        m_hintLabel.text = Localisation.GetLocalisedString(sQLResult.stringForColumnIndex(num, 0)).Trim();
     }
 
     public override void recalculateDepthCallback(ref int currentDepth) {

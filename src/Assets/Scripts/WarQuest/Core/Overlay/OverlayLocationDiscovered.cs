@@ -24,15 +24,15 @@ public class OverlayLocationDiscovered : OverlayComponent
 		
 		if(location.isDungeon() == true)
 		{
-			m_newDiscovery.text = DravoNia.GetLocalisedString("DISCOVERY_DUNGEON");
+			m_newDiscovery.text = Localisation.GetLocalisedString("DISCOVERY_DUNGEON");
 		}
 		else if(location.isSettlement() == true)
 		{
-			m_newDiscovery.text = DravoNia.GetLocalisedString("DISCOVERY_SETTLEMENT");
+			m_newDiscovery.text = Localisation.GetLocalisedString("DISCOVERY_SETTLEMENT");
 		}
 		else
 		{
-			m_newDiscovery.text = DravoNia.GetLocalisedString("DISCOVERY_LOCATION");
+			m_newDiscovery.text = Localisation.GetLocalisedString("DISCOVERY_LOCATION");
 		}
 	}
 

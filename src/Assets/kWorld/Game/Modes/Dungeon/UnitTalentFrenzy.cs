@@ -144,7 +144,7 @@ public class UnitTalentFrenzy : IUnitTalent
 				if(curUnit.getRace() == getOwner().getRace())
 				{
 					GlobalMembersDungeonHelper.createAndAddTalentToUnit(this.getOwner(), m_frenziedEffectID);
-					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("TALENT_FRENZY_NAME"));
+					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("TALENT_FRENZY_NAME"));
 					return;
 				}
 			}

@@ -81,7 +81,7 @@ public class UnitTalentGetHit : IUnitTalent
 			// If someone attacked us and we reacted, show MISSED text
 			if(combat.getSourcePhysical() != null)
 			{
-				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, DravoNia.GetLocalisedString("LOC_MISS"));
+				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, Localisation.GetLocalisedString("LOC_MISS"));
 			}
             return;
         }
@@ -178,7 +178,7 @@ public class UnitTalentGetHit : IUnitTalent
 				UnitTalentWithValue endure = (UnitTalentWithValue)getOwner().getTalent("endure");
 				if (endure != null && endure.getValue() == 0)
 				{
-					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, DravoNia.GetLocalisedString("TALENT_ENDURE_NAME"));
+					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, Localisation.GetLocalisedString("TALENT_ENDURE_NAME"));
 					endure.setValue(1);
 					m_wounds = woundsBeforeAttack;
 				}
@@ -192,7 +192,7 @@ public class UnitTalentGetHit : IUnitTalent
 						}
 
 						if (!getOwner().isStanding())
-							CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, DravoNia.GetLocalisedString("KNOCKED_DOWN"));
+							CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, Localisation.GetLocalisedString("KNOCKED_DOWN"));
 						else
 						{
 							IUnitState deathstate = UnitStateFactory.it().createObject(UnitStateDeath.getNameStatic());
@@ -220,7 +220,7 @@ public class UnitTalentGetHit : IUnitTalent
 				}
 				else
 				{
-					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, DravoNia.GetLocalisedString("LOC_DEFLECT"));
+					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 1, UIColor.whiteColor, 1, Localisation.GetLocalisedString("LOC_DEFLECT"));
 				}
 			}
 		}
@@ -242,7 +242,7 @@ public class UnitTalentGetHit : IUnitTalent
 			stat = getOwner().getUnmodifiedProperty(eCharacterProperty.eStrength);
 			if(Adventure.it().getDifficulty() == eDifficulty.eDifficultyHardcore && stat <= 1 && this.m_wounds <= 0)
 			{
-				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0, UIColor.redColor, 1, DravoNia.GetLocalisedString("LOC_FAILED"));
+				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0, UIColor.redColor, 1, Localisation.GetLocalisedString("LOC_FAILED"));
 				return;
 			}
 
@@ -267,7 +267,7 @@ public class UnitTalentGetHit : IUnitTalent
 		}
 
 		int woundHealed = m_wounds - oldwounds;
-		string word = (woundHealed == 1) ? DravoNia.GetLocalisedString("HEALED_WOUND") : DravoNia.GetLocalisedString("HEALED_WOUNDS");
+		string word = (woundHealed == 1) ? Localisation.GetLocalisedString("HEALED_WOUND") : Localisation.GetLocalisedString("HEALED_WOUNDS");
 		
 		if(showCombatText)
 		{
@@ -359,7 +359,7 @@ public class UnitTalentGetHit : IUnitTalent
 
 				if (!getOwner().isStanding())
 				{
-					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0, UIColor.redColor, 1, DravoNia.GetLocalisedString("KNOCKED_DOWN"));
+					CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0, UIColor.redColor, 1, Localisation.GetLocalisedString("KNOCKED_DOWN"));
 					return;
 				}
 				else
@@ -427,7 +427,7 @@ public class UnitTalentGetHit : IUnitTalent
 			getOwner().knockDown(true); // This is forced
 			if(getOwner().isPlaced())
 			{
-				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0, UIColor.redColor, 1, DravoNia.GetLocalisedString("KNOCKED_DOWN"));
+				CombatTextManager.it().triggerCombatTextUp(getOwner().getPosition(), 0, UIColor.redColor, 1, Localisation.GetLocalisedString("KNOCKED_DOWN"));
 			}
 			IUnitState deathstate = UnitStateFactory.it().createObject(UnitStateDeath.getNameStatic());
 			getOwner().pushState(deathstate);

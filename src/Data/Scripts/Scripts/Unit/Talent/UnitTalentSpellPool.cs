@@ -327,7 +327,7 @@ public class UnitTalentSpellPool : IUnitTalent ///#index_start
                                                         UIColor.blueColor, 1.25f, NSString.stringWithFormat ("%i %", 
 
                                                         this.m_power, 
-                                                        DravoNia.GetLocalisedString("LOC_POWER")));
+                                                        Localisation.GetLocalisedString("LOC_POWER")));
    
     }
     

@@ -544,7 +544,7 @@ public class UnitTalentBerserk : IUnitSkillWithTarget
 					//failed
 					if ( getTargetEffectName() != null)
 					{
-						CombatTextManager.it().triggerCombatTextUp( getOwner().getTransform().GetColumn( 3), 1.0f, UIColor.whiteColor, 1.0f, DravoNia.GetLocalisedString("LOC_FAILED") );
+						CombatTextManager.it().triggerCombatTextUp( getOwner().getTransform().GetColumn( 3), 1.0f, UIColor.whiteColor, 1.0f, Localisation.GetLocalisedString("LOC_FAILED") );
 					}
 					m_state = eBerserkState.eBerserkFailed;
 					return false;

@@ -347,9 +347,9 @@ public class ItemTemplate
     {
         m_id = result.intForColumnIndex(rowIndex, 0);
         m_internalName = result.stringForColumnIndex(rowIndex, 1);
-        m_displayName = DravoNia.GetLocalisedString(result.stringForColumnIndex(rowIndex, 2));
-        m_description = DravoNia.GetLocalisedString(result.stringForColumnIndex(rowIndex, 3));
-        m_roleplayDescription = DravoNia.GetLocalisedString(result.stringForColumnIndex(rowIndex, 4));
+        m_displayName = Localisation.GetLocalisedString(result.stringForColumnIndex(rowIndex, 2));
+        m_description = Localisation.GetLocalisedString(result.stringForColumnIndex(rowIndex, 3));
+        m_roleplayDescription = Localisation.GetLocalisedString(result.stringForColumnIndex(rowIndex, 4));
         m_meshName = result.stringForColumnIndex(rowIndex, 5);
         m_gold = result.intForColumnIndex(rowIndex, 6);
         m_goldSellValue = result.intForColumnIndex(rowIndex, 7);

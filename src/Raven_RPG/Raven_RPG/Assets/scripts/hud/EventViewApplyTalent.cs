@@ -9,8 +9,8 @@ public class EventViewApplyTalent : EventView
         
     public virtual void setupForTalentIDnumDungeonseffectedName(int talentID, int dungeons, string name)
     {
-        m_unitName.text = string.Format("{0} {1}", name, DravoNia.GetLocalisedString("LOC_RECEIVES"));
-        m_effectDuration.text = string.Format("{0} {1} {2}", DravoNia.GetLocalisedString("EFFECT_LASTS"), dungeons, DravoNia.GetLocalisedString("LOC_DUNGEON_S"));
+        m_unitName.text = string.Format("{0} {1}", name, Localisation.GetLocalisedString("LOC_RECEIVES"));
+        m_effectDuration.text = string.Format("{0} {1} {2}", Localisation.GetLocalisedString("EFFECT_LASTS"), dungeons, Localisation.GetLocalisedString("LOC_DUNGEON_S"));
         
         if (m_abilityController.view.superview != null)
         {
@@ -24,8 +24,8 @@ public class EventViewApplyTalent : EventView
     
     public virtual void setupForTalentnumDungeonseffectedName(IUnitTalent talent, int dungeons, string name)
     {
-        m_unitName.text = string.Format("{0} {1}", name, DravoNia.GetLocalisedString("LOC_RECEIVES"));
-        m_effectDuration.text = string.Format("{0} {1} {2}", DravoNia.GetLocalisedString("EFFECT_LASTS"), dungeons, DravoNia.GetLocalisedString("LOC_DUNGEON_S"));
+        m_unitName.text = string.Format("{0} {1}", name, Localisation.GetLocalisedString("LOC_RECEIVES"));
+        m_effectDuration.text = string.Format("{0} {1} {2}", Localisation.GetLocalisedString("EFFECT_LASTS"), dungeons, Localisation.GetLocalisedString("LOC_DUNGEON_S"));
         
         if (m_abilityController.view.superview != null)
         {

@@ -47,7 +47,7 @@ public class EventViewReceiveItem : EventView, MessageBoxDelegate
     
     public virtual void setGoldAmount(int amount)
     {
-        m_goldAmountLabel.text = string.Format("{0} {1} {2}", DravoNia.GetLocalisedString("YOU_HAVE_RECEIVED"), amount, DravoNia.GetLocalisedString("LOC_GOLD_LOWER"));
+        m_goldAmountLabel.text = string.Format("{0} {1} {2}", Localisation.GetLocalisedString("YOU_HAVE_RECEIVED"), amount, Localisation.GetLocalisedString("LOC_GOLD_LOWER"));
     
         m_itemView.alpha = 0.0f;
         m_goldView.alpha = 1.0f;
@@ -99,8 +99,8 @@ public class EventViewReceiveItem : EventView, MessageBoxDelegate
                 {
                     OverlayMessageBox messageBox = (OverlayMessageBox) OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
                     
-                    messageBox.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("YOU_CANNOT_DISCARD"), DravoNia.GetLocalisedString("YOU_CANNOT_DISCARD_TITLE"), this);
-                	messageBox.displayWithCenterButton(DravoNia.GetLocalisedString("LOC_OK"));
+                    messageBox.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("YOU_CANNOT_DISCARD"), Localisation.GetLocalisedString("YOU_CANNOT_DISCARD_TITLE"), this);
+                	messageBox.displayWithCenterButton(Localisation.GetLocalisedString("LOC_OK"));
                 
                 	return;		// NOTE NOTE we don't want send anything down yet
                 }
@@ -108,8 +108,8 @@ public class EventViewReceiveItem : EventView, MessageBoxDelegate
             
             OverlayMessageBox messageBox2 = (OverlayMessageBox) OverlayManager.it().getComponent(OverlayComponentType.eOverlayMessageBox);
             
-            messageBox2.prepareToDisplayMessagewithTitledelegate(DravoNia.GetLocalisedString("ARE_YOU_SURE_DISCARD"), DravoNia.GetLocalisedString("ARE_YOU_SURE"), this);
-			messageBox2.displayWithRightButtonleftButton(DravoNia.GetLocalisedString("LOC_DISCARD"), DravoNia.GetLocalisedString("LOC_CANCEL"));
+            messageBox2.prepareToDisplayMessagewithTitledelegate(Localisation.GetLocalisedString("ARE_YOU_SURE_DISCARD"), Localisation.GetLocalisedString("ARE_YOU_SURE"), this);
+			messageBox2.displayWithRightButtonleftButton(Localisation.GetLocalisedString("LOC_DISCARD"), Localisation.GetLocalisedString("LOC_CANCEL"));
             
             return;		// NOTE NOTE we don't want send anything down yet
         }

@@ -6,7 +6,7 @@ public class MapLocation
 	{
 		m_id = dictionary.objectForKey("id").intValue();
 		m_regionID = (WQMapRegion)dictionary.objectForKey("map_region_id").intValue();
-		m_displayName = DravoNia.GetLocalisedString((string)dictionary.objectForKey("display_name"));
+		m_displayName = Localisation.GetLocalisedString((string)dictionary.objectForKey("display_name"));
 		m_x = dictionary.objectForKey("x").floatValue();
 		m_y = dictionary.objectForKey("y").floatValue();
 		m_videoIntroName = getOptionalString(dictionary, "video_intro");

@@ -1,7 +1,7 @@
 using ExtensionMethods;
 public class MapLocationType {
 	public MapLocationType(NSDictionary dictionary) {
-		m_name = StringFunctions.initWithString(DravoNia.GetLocalisedString((string)dictionary.objectForKey("name")));
+		m_name = StringFunctions.initWithString(Localisation.GetLocalisedString((string)dictionary.objectForKey("name")));
 		m_id = dictionary.objectForKey("id").intValue();
 		m_iconID = dictionary.objectForKey("icon").intValue();
 		m_isSettlement = dictionary.objectForKey("issettlement").boolValue();

@@ -63,7 +63,7 @@ public class PowerPhaseNotificationView : UIView
 				if (hitModifier < 0)
 				{
 					ELROREL.UILabel inaccurateLabel = this.m_powerLabel;
-					string inaccurateText = DravoNia.GetLocalisedString("LOC_WILDLY_INACCURATE");
+					string inaccurateText = Localisation.GetLocalisedString("LOC_WILDLY_INACCURATE");
 					inaccurateLabel.setText(inaccurateText);
 					break;
 				}
@@ -72,7 +72,7 @@ public class PowerPhaseNotificationView : UIView
 					if (attacks <= 0)
 					{
 						ELROREL.UILabel noAttacksLabel = this.m_powerLabel;
-						string noAttacksText = NSString.stringWithFormat("0 %", new object[] { DravoNia.GetLocalisedString("LOC_ATTACKS") });
+						string noAttacksText = NSString.stringWithFormat("0 %", new object[] { Localisation.GetLocalisedString("LOC_ATTACKS") });
 						noAttacksLabel.setText(noAttacksText);
 						break;
 					}
@@ -94,14 +94,14 @@ public class PowerPhaseNotificationView : UIView
 				if (bonusAttacks > 1)
 				{
 					ELROREL.UILabel attacksLabel = this.m_powerLabel;
-					string attacksText = NSString.stringWithFormat("+%i %", new object[] { bonusAttacks, DravoNia.GetLocalisedString("LOC_ATTACKS") });
+					string attacksText = NSString.stringWithFormat("+%i %", new object[] { bonusAttacks, Localisation.GetLocalisedString("LOC_ATTACKS") });
 					attacksLabel.setText(attacksText);
 					break;
 				}
 				else
 				{
 					ELROREL.UILabel attackLabel = this.m_powerLabel;
-					string attackText = NSString.stringWithFormat("+%i %", new object[] { bonusAttacks, DravoNia.GetLocalisedString("LOC_ATTACK") });
+					string attackText = NSString.stringWithFormat("+%i %", new object[] { bonusAttacks, Localisation.GetLocalisedString("LOC_ATTACK") });
 					attackLabel.setText(attackText);
 					break;
 				}
@@ -136,22 +136,22 @@ public class PowerPhaseNotificationView : UIView
 			{
 				case WQMagicType.eWQMagicTypeBlessed:
 					ELROREL.UILabel blessedLabel = this.m_talentLabel;
-					string blessedText = DravoNia.GetLocalisedString("LOC_BLESSING_STRENGTH");
+					string blessedText = Localisation.GetLocalisedString("LOC_BLESSING_STRENGTH");
 					blessedLabel.setText(blessedText);
 					break;
 				case WQMagicType.eWQMagicTypeDefensive:
 					ELROREL.UILabel defensiveLabel = this.m_talentLabel;
-					string defensiveText = DravoNia.GetLocalisedString("DEFENSIVE_MAGIC");
+					string defensiveText = Localisation.GetLocalisedString("DEFENSIVE_MAGIC");
 					defensiveLabel.setText(defensiveText);
 					break;
 				case WQMagicType.eWQMagicTypeOffensive:
 					ELROREL.UILabel offensiveLabel = this.m_talentLabel;
-					string offensiveText = DravoNia.GetLocalisedString("OFFENSIVE_MAGIC");
+					string offensiveText = Localisation.GetLocalisedString("OFFENSIVE_MAGIC");
 					offensiveLabel.setText(offensiveText);
 					break;
 				default:
 					ELROREL.UILabel windLabel = this.m_talentLabel;
-					string windText = DravoNia.GetLocalisedString("WIND_MAGIC");
+					string windText = Localisation.GetLocalisedString("WIND_MAGIC");
 					windLabel.setText(windText);
 					break;
 			}
@@ -163,13 +163,13 @@ public class PowerPhaseNotificationView : UIView
 			if (blessingStore.getBlessingStrength() == eBlessingStrength.eBlessingStrong)
 			{
 				ELROREL.UILabel strongLabel = this.m_powerLabel;
-				string strongText = text + DravoNia.GetLocalisedString("STRONG_MAGIC");
+				string strongText = text + Localisation.GetLocalisedString("STRONG_MAGIC");
 				strongLabel.setText(strongText);
 			}
 			else
 			{
 				ELROREL.UILabel weakLabel = this.m_powerLabel;
-				string weakText = text + DravoNia.GetLocalisedString("WEAK_MAGIC");
+				string weakText = text + Localisation.GetLocalisedString("WEAK_MAGIC");
 				weakLabel.setText(weakText);
 			}
 		}
@@ -185,7 +185,7 @@ public class PowerPhaseNotificationView : UIView
 				emptyButton.setBackgroundColor(emptyColor);
 			}
 			ELROREL.UILabel powerLabel = this.m_powerLabel;
-			string powerText = text + NSString.stringWithFormat("%i %", new object[] { store.getWindPower(), DravoNia.GetLocalisedString("LOC_POWER") });
+			string powerText = text + NSString.stringWithFormat("%i %", new object[] { store.getWindPower(), Localisation.GetLocalisedString("LOC_POWER") });
 			powerLabel.setText(powerText);
 		}
 		this.alpha = 0f;
@@ -200,13 +200,13 @@ public class PowerPhaseNotificationView : UIView
 	{
 		if ((int)DeviceSettings.it().getInterfaceIdiom() == 0)
 		{
-			this.m_talentLabel.setText(DravoNia.GetLocalisedString("LOC_WARRIORS"));
-			this.m_powerLabel.setText(DravoNia.GetLocalisedString("LOC_PHASE"));
+			this.m_talentLabel.setText(Localisation.GetLocalisedString("LOC_WARRIORS"));
+			this.m_powerLabel.setText(Localisation.GetLocalisedString("LOC_PHASE"));
 		}
 		else
 		{
 			ELROREL.UILabel phaseLabel = this.m_powerLabel;
-			string phaseText = NSString.stringWithFormat("% %", new object[] { DravoNia.GetLocalisedString("LOC_WARRIORS"), DravoNia.GetLocalisedString("LOC_PHASE") });
+			string phaseText = NSString.stringWithFormat("% %", new object[] { Localisation.GetLocalisedString("LOC_WARRIORS"), Localisation.GetLocalisedString("LOC_PHASE") });
 			phaseLabel.setText(phaseText);
 		}
 		this.m_icon.setClearImageID(290);

@@ -246,7 +246,7 @@ public class UnitTalentNecromancerSpellPool : UnitTalentSpellPool
 			}
 		}
 		
-		CombatTextManager.it().triggerCombatTextUp( getOwner().getTransform().GetColumn(3), 1.0f, UIColor.blueColor, 1.25f, NSString.stringWithFormat("%i %", m_power, DravoNia.GetLocalisedString("LOC_POWER") ) );
+		CombatTextManager.it().triggerCombatTextUp( getOwner().getTransform().GetColumn(3), 1.0f, UIColor.blueColor, 1.25f, NSString.stringWithFormat("%i %", m_power, Localisation.GetLocalisedString("LOC_POWER") ) );
 	}
 
 }

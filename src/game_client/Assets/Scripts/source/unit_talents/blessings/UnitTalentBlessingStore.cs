@@ -211,9 +211,9 @@ public class UnitTalentBlessingStore : UnitTalentPowerStore
 	{
 		if(m_blessingStrength == eBlessingStrength.eBlessingWeak)
 		{
-			return DravoNia.GetLocalisedString("WEAK_MAGIC");
+			return Localisation.GetLocalisedString("WEAK_MAGIC");
 		}
-		return DravoNia.GetLocalisedString("STRONG_MAGIC");
+		return Localisation.GetLocalisedString("STRONG_MAGIC");
 	}
 
 	public int getBlessingsRemaining()

@@ -114,7 +114,7 @@ public class WarriorEventRollView : UIViewController
 		SQLResult data = new SQLResult(Database.it().queryDatabase(NSString.stringWithFormat("SELECT * FROM RollConditions WHERE id=%i", rollID)));
 
 		// Set our texts
-		string text = DravoNia.GetLocalisedString(data.stringForColumn(0, "action_text"));
+		string text = Localisation.GetLocalisedString(data.stringForColumn(0, "action_text"));
 		m_actionText.text = (text != null) ? text : string.Empty;
 
 		// Set our time

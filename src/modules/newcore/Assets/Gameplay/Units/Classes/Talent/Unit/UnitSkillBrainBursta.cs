@@ -423,7 +423,7 @@ public class UnitSkillBrainBursta : UnitSkillProjectileMagic
 			}
             else
             {
-                result = CombatManager.it().registerMagicMiss(this, talent, DravoNia.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
+                result = CombatManager.it().registerMagicMiss(this, talent, Localisation.GetLocalisedString("LOC_MISS"), UIColor.whiteColor);
             }
 
             ProjectileData projectileData = new ProjectileData(getTarget().getPosition(),result);

@@ -6,13 +6,13 @@ using UnityEngine;
 using ExtensionMethods;
 using ELROREL;
 
-public static class GlobalMembersDravoNia
+public static class GlobalMembersLocalisation
 {
-    public static DravoNia.SupportedLanguages m_currentLanguage =
-        DravoNia.SupportedLanguages.eLanguageEnglish;
+    public static Localisation.SupportedLanguages m_currentLanguage =
+        Localisation.SupportedLanguages.eLanguageEnglish;
 }
 
-public class DravoNia
+public class Localisation
 {
     private static bool GetLocalisedString_writeErrorToFile;
     private static SupportedLanguages m_currentLanguage = 0;
