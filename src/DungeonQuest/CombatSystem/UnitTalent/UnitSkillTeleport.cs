@@ -150,6 +150,15 @@ public class UnitSkillTeleport : IUnitSkill
 	base.Dispose();
 	}
 
+	// the selected tile shows as a plain target again
+	private void showTargetTileUnselected()
+	{
+	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
+	{
+	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
+	}
+	}
+
 	public override bool onTap(UnityEngine.Vector4 worldPos)
 	{
 	if (getOwner().isTopState(this))
@@ -160,30 +169,21 @@ public class UnitSkillTeleport : IUnitSkill
 	DungeonTile newTargetTile = Dungeon.it().getTileFromWorldPosition(worldPos);
 	if (newTargetTile == null)
 	{
-	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
-	{
-	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
-	}
+	showTargetTileUnselected();
 	m_targetTile = null;
 	return false;
 	}
 
 	if (!m_viableTargets.Contains(newTargetTile))
 	{
-	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
-	{
-	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
-	}
+	showTargetTileUnselected();
 	m_targetTile = null;
 	return false;
 	}
 
 	if (newTargetTile != m_targetTile)
 	{
-	if (m_targetTile != null && m_effectMap.ContainsKey(m_targetTile))
-	{
-	EffectManager.it().switchEffect(m_effectMap[m_targetTile], m_targetEffectName);
-	}
+	showTargetTileUnselected();
 	m_targetTile = newTargetTile;
 	if (m_effectMap.ContainsKey(m_targetTile) != false)
 	{
