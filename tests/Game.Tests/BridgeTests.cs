@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class BridgeTests
@@ -24,5 +25,25 @@ public class BridgeTests
 		Assert.Equal(0, dict.objectForKey("absent").intValue());
 		Assert.Equal(4, dict.objectForKey("count").intValue());
 		Assert.Equal(4, ((NSNumber)dict.objectForKey("count")).intValue());
+	}
+
+	// A layout's child named like a field that holds no view (the turn counter's m_isCounting) binds nothing, and the
+	// children after it still bind to their views
+	[Fact]
+	public void ALayoutChildNamedLikeAFieldThatHoldsNoViewIsPassedOver()
+	{
+		GameObject root = new GameObject("OverlayTurnCounter");
+		UIView view = new UIView(root.AddComponent<UIWidget>());
+		GameObject counting = new GameObject("m_isCounting");
+		counting.AddComponent<UIWidget>();
+		counting.transform.parent = root.transform;
+		GameObject turns = new GameObject("m_turnsRemaining");
+		turns.AddComponent<UILabel>();
+		turns.transform.parent = root.transform;
+
+		UIViewController.SetReflectedFieldValues(new OverlayTurnCounter(), root.transform, view);
+
+		Assert.Single(view.subviews);
+		Assert.IsType<ELROREL.UILabel>(view.subviews[0]);
 	}
 }

@@ -150,9 +150,9 @@ public class UIViewController : UIGestureRecognizerDelegate {
                                 baseUIType = field.FieldType;
                             }
 
-                            // Prepare for a generic array of UIview of the field's view type
-                            arrayType = typeof(NSArray<>).MakeGenericType(new Type[] { baseUIType });
                             if (baseUIType != null) {
+                                // Prepare for a generic array of UIview of the field's view type
+                                arrayType = typeof(NSArray<>).MakeGenericType(new Type[] { baseUIType });
                                 // Check to see if we're using a custom class name
                                 if (child.GetComponent<CustomClassName>() != null) {
                                     var customType = Type.GetType(child.GetComponent<CustomClassName>().className);
