@@ -286,13 +286,8 @@ public static class GlobalMembersQuestHelper
 
 	public static int getCompletedRedQuestsForRegion(WQMapRegion regionID)
 	{
+		//Don't consider black quests for this function: the region's quest list holds its red quests only
 		int completedQuests = getCompleteQuestsForRegion(regionID);
-
-		//Don't consider black quests for this function
-		if(isBlackQuestComplete(regionID))
-		{
-			completedQuests--;
-		}
 
 		return completedQuests;
 	}
