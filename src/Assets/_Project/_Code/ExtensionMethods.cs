@@ -48,7 +48,7 @@ namespace ExtensionMethods{
 		public static string stringValue(this object o){ return Convert.ToString(o); }
 		public static string UTF8String(this object o){
 			byte[] bytes = Encoding.UTF8.GetBytes(o.stringValue());
-			return BitConverter.ToString(bytes);
+			return Encoding.UTF8.GetString(bytes);
 		}
 		
 		public static NSArray componentsSeparatedByString(this string str, string separator)
