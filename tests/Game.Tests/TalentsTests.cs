@@ -111,6 +111,63 @@ public class TalentsTests
 		Assert.Equal(1, Dungeon.it().getTurnCount());
 	}
 
+	// Deathblow: when the warrior fells a foe, the attack asks the talent for the next foe beside him to strike; one he
+	// has already struck this turn is never that foe
+	[Fact]
+	public void DeathblowStrikesOnAtNoFoeAlreadyStruckThisTurn()
+	{
+		EnterDungeon();
+		StepUntilState(DungeonStatePlayerTurn.getNameStatic(), 600);
+		Unit warrior = Dungeon.it().getPlayerUnitGroup().getUnit(0);
+		UnitTalentDeathBlow deathblow = (UnitTalentDeathBlow)GlobalMembersDungeonHelper.createTalentWithID(3051);
+		deathblow.addToUnitPermanent(warrior);
+		Unit struck = SpawnMonsterNextTo(warrior, 255, 200);
+		Unit felled = SpawnMonsterNextTo(warrior, 255, 200);
+
+		// the three on tiles of the room, the two monsters the only foes beside the warrior, where the deathblow carries
+		// on from the felled monster to the other
+		DungeonTileList roomTiles = warrior.getRoom().getTiles();
+		bool placed = false;
+		foreach (DungeonTile tile in roomTiles)
+		{
+			for (int pair = 0; pair < 64 && !placed; ++pair)
+			{
+				DungeonTile[] tiles = { tile, tile.getNeighbour((eDirection)(pair / 8)), tile.getNeighbour((eDirection)(pair % 8)) };
+				Unit[] units = { warrior, felled, struck };
+				foreach (Unit unit in units)
+				{
+					((StandST)unit.getStand()).removeFromBoard();
+				}
+				if (pair / 8 == pair % 8 || Array.Exists(tiles, delegate(DungeonTile t) { return t == null || !roomTiles.Contains(t) || t.getUnit() != null; }))
+				{
+					continue;
+				}
+				for (int i = 0; i < 3; ++i)
+				{
+					((StandST)units[i].getStand()).placeOnBoard(tiles[i]);
+				}
+				int foesBeside = 0;
+				for (int direction = 0; direction < 8; ++direction)
+				{
+					DungeonTile beside = tile.getNeighbour((eDirection)direction);
+					if (beside != null && beside.getUnit() != null && beside.getUnit().getPlayerType() != warrior.getPlayerType())
+					{
+						++foesBeside;
+					}
+				}
+				placed = foesBeside == 2 && deathblow.getNextTarget(felled) == struck;
+			}
+		}
+		Assert.True(placed, "no tiles where the deathblow carries on from one monster to the other");
+
+		for (int attack = 0; attack < 30 && deathblow.getNumTargets() == 0; ++attack)
+		{
+			AttackOnce(warrior, struck);
+		}
+		Assert.Equal(1, deathblow.getNumTargets());
+		Assert.Null(deathblow.getNextTarget(felled));
+	}
+
 	private static bool RegistersWithTheFactory(Type type)
 	{
 		foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))

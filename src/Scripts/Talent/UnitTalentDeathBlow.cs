@@ -167,10 +167,9 @@ public class UnitTalentDeathBlow : IUnitTalent
 			Unit neighbouringTarget = neighbouringTile.getUnit();
 			if(neighbouringTarget == null || !neighbouringTarget.isAlive() || !neighbouringTarget.isStanding() || !GlobalMembersBoardColourAsset.areEnemies(myPlayerType,neighbouringTarget.getPlayerType()) )
 				break;
-			clockwiseFoeCount++;
-			
 			if(m_unitsAttackedThisTurn.Contains(neighbouringTarget))
 				break;
+			clockwiseFoeCount++;
 		}
 
 		int antiClockwiseFoeCount = 0;
@@ -193,10 +192,9 @@ public class UnitTalentDeathBlow : IUnitTalent
 			Unit neighbouringTarget = neighbouringTile.getUnit();
 			if(neighbouringTarget == null || !neighbouringTarget.isAlive() || !neighbouringTarget.isStanding() || !GlobalMembersBoardColourAsset.areEnemies(myPlayerType,neighbouringTarget.getPlayerType()) )
 				break;
-			antiClockwiseFoeCount++;
-			
 			if(m_unitsAttackedThisTurn.Contains(neighbouringTarget))
 				break;
+			antiClockwiseFoeCount++;
 		}
 		
 		if(clockwiseFoeCount == 0 && antiClockwiseFoeCount == 0)
