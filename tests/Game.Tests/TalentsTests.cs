@@ -146,16 +146,9 @@ public class TalentsTests
 				{
 					((StandST)units[i].getStand()).placeOnBoard(tiles[i]);
 				}
-				int foesBeside = 0;
-				for (int direction = 0; direction < 8; ++direction)
-				{
-					DungeonTile beside = tile.getNeighbour((eDirection)direction);
-					if (beside != null && beside.getUnit() != null && beside.getUnit().getPlayerType() != warrior.getPlayerType())
-					{
-						++foesBeside;
-					}
-				}
-				placed = foesBeside == 2 && deathblow.getNextTarget(felled) == struck;
+				UnitList foesBeside = new UnitList();
+				warrior.getListOfAdjacentEnemies(foesBeside);
+				placed = foesBeside.size() == 2 && deathblow.getNextTarget(felled) == struck;
 			}
 		}
 		Assert.True(placed, "no tiles where the deathblow carries on from one monster to the other");
